@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Assets.Script.UIView
+{
+    public class PeacedMainView : MonoBehaviour
+    {
+        void Start()
+        {
+        }
+    }
+
+}

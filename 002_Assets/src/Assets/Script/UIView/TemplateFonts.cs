@@ -1,0 +1,13 @@
+/*
+ * Scene component that is a SingletonMBT of its own type; OnDestroy only forwards to the base.
+ */
+using Assets.Script.Tools;
+using UnityEngine;
+
+namespace Assets.Script.UIView 
+{
+    class TemplateFonts : SingletonMBT<TemplateFonts> 
+    {
+        protected override void OnDestroy() { base.OnDestroy(); }
+    }
+}

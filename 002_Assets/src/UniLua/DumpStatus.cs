@@ -1,0 +1,10 @@
+/*
+ * Reports whether a dump step succeeded; the LuaWriter delegate returns it.
+ */
+namespace UniLua
+{
+    public enum DumpStatus
+    {
+        OK, ERROR
+    }
+}

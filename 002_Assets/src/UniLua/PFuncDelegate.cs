@@ -1,0 +1,7 @@
+namespace UniLua
+{
+    /// <summary>
+    /// delegate for protected function
+    /// </summary>
+    internal delegate void PFuncDelegate<T>(ref T ud);
+}
