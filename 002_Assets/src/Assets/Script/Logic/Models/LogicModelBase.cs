@@ -316,6 +316,7 @@ namespace Assets.Script.Logic.Models
         private void Awake()
         {
             mInstance = this as T;
+            AutoSingleT<TcpIPNetwork>.Inst.RegisterRecvDelegate(this);
 
             if (ApplicationFocusFirst)
             {

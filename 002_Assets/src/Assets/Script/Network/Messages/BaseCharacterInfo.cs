@@ -4,10 +4,8 @@ using System.IO;
 
 using UnityEngine;
 
-using Assets.Script.Logical;
 using Assets.Script.Shared;
 using Assets.Script.LuaSupport;
-using Assets.Script.Datas;
 using Assets.Script.Tools;
 
 namespace Assets.Script.Network.Messages

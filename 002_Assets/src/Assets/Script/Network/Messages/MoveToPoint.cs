@@ -2,8 +2,6 @@ using UnityEngine;
 
 using Assets.Script.Tools;
 using Assets.Script.Shared;
-using Assets.Script.Logical;
-using Assets.Script.Datas;
 using Assets.Script.LuaSupport;
 
 namespace Assets.Script.Network.Messages

@@ -4,7 +4,6 @@ using System.IO;
 using UnityEngine;
 
 using Assets.Script.Shared;
-using Assets.Script.Logical;
 
 
 namespace Assets.Script.Network.Messages

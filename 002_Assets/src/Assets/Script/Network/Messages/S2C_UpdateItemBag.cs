@@ -322,7 +322,7 @@ namespace Assets.Script.Network.Messages
 	}
 
 	//C2S_ASpellExchange
-	class C2S_ASpellExchange : C2S_Msg_LockScreen<C2S_GemCompose>
+	class C2S_ASpellExchange : C2S_Msg_LockScreen<C2S_ASpellExchange>
 	{
 		private int bagIdx0;
 		private int bagIdx1;
