@@ -1,0 +1,231 @@
+// Stands in for the game's server: one client's connection, the dispatch by message id and the answers from login to the first map.
+using System;
+using System.IO;
+using Assets.Script.Network.Messages;
+
+namespace GameServer
+{
+    public class Session
+    {
+        public const int 密码最短 = 6;
+        public const int 错误信息 = 0;          // S2CPromptMode.错误信息
+
+        readonly Server mServer;
+        readonly Stream mStream;
+        Character mChara;
+
+        public Session(Server server, Stream stream)
+        {
+            mServer = server;
+            mStream = stream;
+        }
+
+        public void Handle(PacketReader p)
+        {
+            lock (mServer.Lock)
+            {
+                switch ((发送消息类型)p.MessageID)
+                {
+                    case 发送消息类型.注册账号: Register(p.Str(), p.Str()); break;
+                    case 发送消息类型.登陆游戏: Login(p.Str(), p.Str()); break;
+                    case 发送消息类型.角色列表:
+                        {
+                            p.Int();    // version
+                            Account a = CheckTicket(p);
+                            if (null != a)
+                                SendCharaList(a);
+                            break;
+                        }
+                    case 发送消息类型.创建角色: CreateChara(CheckTicket(p), p.Str(), p.Int()); break;
+                    case 发送消息类型.进入游戏:
+                        {
+                            string actorId = p.Str();
+                            EnterGame(CheckTicket(p), actorId);
+                            break;
+                        }
+                    case 发送消息类型.心跳包: Send(new PacketWriter(接收消息类型.心跳包)); break;
+                    case 发送消息类型.场景加载完毕: SceneReady(); break;
+                    default:
+                        Console.WriteLine("GameServer: 未处理的消息 " + p.MessageID);
+                        break;
+                }
+            }
+        }
+
+        void Send(PacketWriter w)
+        {
+            byte[] frame = w.ToFrame();
+            mStream.Write(frame, 0, frame.Length);
+        }
+
+        void Prompt(string hints)
+        {
+            Send(new PacketWriter(接收消息类型.提示信息).Int(错误信息).Str(hints));
+        }
+
+        #region 登陆服务器
+        void Register(string name, string password)
+        {
+            if (mServer.Accounts.ContainsKey(name))
+            {
+                Prompt("账号已存在");
+                return;
+            }
+            if (string.IsNullOrEmpty(name) || null == password || password.Length < 密码最短)
+            {
+                Prompt("账号不能为空，密码不能少于" + 密码最短 + "位");
+                return;
+            }
+            Account a = new Account() { Name = name, Password = password, UserID = (mServer.NextID++).ToString() };
+            mServer.Accounts.Add(name, a);
+            SendLogined(a);
+        }
+
+        void Login(string name, string password)
+        {
+            Account a;
+            if (!mServer.Accounts.TryGetValue(name, out a) || a.Password != password)
+            {
+                Prompt("账号或密码错误");
+                return;
+            }
+            SendLogined(a);
+        }
+
+        /// <summary>
+        /// S2C_LoginOrRegister：登陆凭证与服务器列表
+        /// </summary>
+        void SendLogined(Account a)
+        {
+            Ticket t = new Ticket() { Account = a, SysID = "1", Time = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond };
+            string sign = Guid.NewGuid().ToString("N");
+            mServer.Tickets[sign] = t;
+            Send(new PacketWriter(接收消息类型.注册登录).Str(t.SysID).Long(t.Time).Str(a.UserID).Str(sign)
+                .Int(1)
+                .Int(1).Str("127.0.0.1").Int(mServer.GamePort).Str("本地服务器").Byte(1));   // 服务器状态.流畅
+        }
+        #endregion
+
+        #region 游戏服务器
+        /// <summary>
+        /// 读出登陆凭证（userID, sysID, time, sign），核对登陆服务器发出的凭证
+        /// </summary>
+        Account CheckTicket(PacketReader p)
+        {
+            string userID = p.Str(), sysID = p.Str();
+            long time = p.Long();
+            string sign = p.Str();
+            Ticket t;
+            if (!mServer.Tickets.TryGetValue(sign, out t) || t.SysID != sysID || t.Time != time
+                || (!string.IsNullOrEmpty(userID) && userID != t.Account.UserID))
+            {
+                Prompt("登陆验证失败，请重新登陆");
+                return null;
+            }
+            return t.Account;
+        }
+
+        /// <summary>
+        /// S2C_CharacterList：新建的角色在前
+        /// </summary>
+        void SendCharaList(Account a)
+        {
+            PacketWriter w = new PacketWriter(接收消息类型.角色列表).Int(a.Characters.Count);
+            for (int i = a.Characters.Count - 1; i >= 0; i--)
+            {
+                Character c = a.Characters[i];
+                w.Str(c.ActorID).Int(c.Job).Str(c.Name).Int(c.Level).Int(c.Job);   // avatarID
+            }
+            Send(w);
+        }
+
+        void CreateChara(Account a, string name, int job)
+        {
+            if (null == a)
+                return;
+            if (string.IsNullOrEmpty(name))
+            {
+                Prompt("角色名不能为空");
+                return;
+            }
+            if (mServer.Characters.ContainsKey(name))
+            {
+                Prompt("角色名已存在");
+                return;
+            }
+            Character c = new Character() { ActorID = (mServer.NextID++).ToString(), Name = name, Job = job };
+            c.HP = c.MaxHP;
+            c.Energy = c.MaxEnergy;
+            a.Characters.Add(c);
+            mServer.Characters.Add(name, c);
+            SendCharaList(a);
+        }
+
+        void EnterGame(Account a, string actorId)
+        {
+            if (null == a)
+                return;
+            mChara = a.Characters.Find(c => c.ActorID == actorId);
+            if (null == mChara)
+            {
+                Prompt("角色不存在");
+                return;
+            }
+            Character ch = mChara;
+            // S2C_ChangeScene
+            Send(new PacketWriter(接收消息类型.切换场景).Int(ch.SceneID).Int(0).Int(0).Int(ch.Line).Double(ch.X).Double(ch.Y)
+                .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1))
+                .Int(0)                 // 怪物出生点数
+                .Byte(0).Int(0).Int(0)); // 场景类型, 擂台胜场, 离线修炼时间
+            // PlayerConsumeInfo
+            Send(new PacketWriter(接收消息类型.更新消耗性数值).Int(ch.Level).Long(ch.Exp).Int(ch.Gold).Long(ch.Money)
+                .Int(ch.SkillExp).Int(0).Byte(0).Int(0));
+            // PlayerCombatInfo
+            PacketWriter w = new PacketWriter(接收消息类型.更新战斗属性).Int(ch.MaxHP).Int(ch.MaxEnergy)
+                .Int(10 * ch.Level).Int(15 * ch.Level).Int(5 * ch.Level)        // 攻击, 防御
+                .Int(100).Int(10).Int(0).Double(0.05).Int(0).Double(1.5).Double(0); // 命中, 闪避, 致命, 暴击率, 暴击等级, 暴击强度, 吸血率
+            for (int i = 0; i < 9; i++)
+                w.Int(0);               // 水火雷 攻击与抗性
+            for (int i = 0; i < 8; i++)
+                w.Double(0);            // 击飞、减速、灼烧、致盲 触发与抵抗
+            Send(w.Double(0.3).Int(FightValue(ch)));
+            // 背包与装备栏
+            Send(new PacketWriter(接收消息类型.刷新背包).Byte(0).Short(60).Short(0));
+            Send(new PacketWriter(接收消息类型.刷新背包).Byte(2).Short(0).Short(0));
+            // 技能
+            w = new PacketWriter(接收消息类型.更新技能信息).Int(ch.Skills.Count);
+            foreach (int id in ch.Skills)
+                w.Int(id).Int(ch.Level).Int(ch.Level).Int(0);
+            Send(w);
+            // 任务
+            w = new PacketWriter(接收消息类型.刷新任务信息).Byte((byte)ch.Tasks.Count);
+            foreach (int id in ch.Tasks)
+                w.Int(id).Byte(0).Byte(0);
+            Send(w);
+        }
+
+        static int FightValue(Character ch)
+        {
+            return ch.MaxHP + 30 * ch.Level;
+        }
+
+        /// <summary>
+        /// 场景加载完毕：S2C_SceneReady，再通知玩家自己进入场景
+        /// </summary>
+        void SceneReady()
+        {
+            if (null == mChara)
+                return;
+            Character ch = mChara;
+            Send(new PacketWriter(接收消息类型.场景加载完毕).Int(0));
+            Send(new PacketWriter(接收消息类型.进入场景).Int(1)
+                .Str(ch.ActorID).Str(ch.Name).Int(ch.Job).Int(0).Int(ch.Level).Double(ch.X).Double(ch.Y)
+                .Byte(0).Double(0).Byte(0)                      // 飞行, 垂直速度, 移动
+                .Int(ch.HP).Int(ch.MaxHP).Int(ch.Energy).Int(ch.MaxEnergy).Byte((byte)(ch.HP > 0 ? 0 : 1)).Byte(0)
+                .Byte(0)                                        // 武器镶嵌属性数
+                .Double(0.3).Int(FightValue(ch)).Long(0).Byte(0).Byte(0)  // 移动速度, 战斗力, 总伤害, 托管, VIP等级
+                .Byte(0).Byte(0).Int(0));                       // 摄魂数, 摆擂, 擂台胜场
+        }
+        #endregion
+    }
+}
