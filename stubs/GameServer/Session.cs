@@ -93,7 +93,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// S2C_LoginOrRegister：登陆凭证与服务器列表
+        /// S2C_LoginOrRegister：登陆凭证与服务器列表，随后断开连接
         /// </summary>
         void SendLogined(Account a)
         {
@@ -103,6 +103,7 @@ namespace GameServer
             Send(new PacketWriter(接收消息类型.注册登录).Str(t.SysID).Long(t.Time).Str(a.UserID).Str(sign)
                 .Int(1)
                 .Int(1).Str("127.0.0.1").Int(mServer.GamePort).Str("本地服务器").Byte(1));   // 服务器状态.流畅
+            mStream.Close();
         }
         #endregion
 

@@ -33,9 +33,12 @@ namespace Game.Tests
             return new PacketReader(PacketReader.ReadFrame(s), 1);
         }
 
-        static PacketReader Account(NetworkStream s, 发送消息类型 id, string name, string password)
+        /// <summary>
+        /// 每次新连登陆服务器：成功应答后登陆服务器断开
+        /// </summary>
+        PacketReader Account(发送消息类型 id, string name, string password)
         {
-            return Ask(s, id, w => w.Str(name).Str(password));
+            return Ask(Connect(mServer.LoginPort), id, w => w.Str(name).Str(password));
         }
 
         static void AssertPrompt(PacketReader r, string hints)
@@ -48,20 +51,18 @@ namespace Game.Tests
         [Fact]
         public void RegisterGivesKeysAndRefusesTakenNameAndShortPassword()
         {
-            NetworkStream s = Connect(mServer.LoginPort);
-            Assert.Equal((int)接收消息类型.注册登录, Account(s, 发送消息类型.注册账号, "ann", "secret1").MessageID);
-            AssertPrompt(Account(s, 发送消息类型.注册账号, "ann", "secret2"), "账号已存在");
-            AssertPrompt(Account(s, 发送消息类型.注册账号, "bob", "12345"), "账号不能为空，密码不能少于6位");
+            Assert.Equal((int)接收消息类型.注册登录, Account(发送消息类型.注册账号, "ann", "secret1").MessageID);
+            AssertPrompt(Account(发送消息类型.注册账号, "ann", "secret2"), "账号已存在");
+            AssertPrompt(Account(发送消息类型.注册账号, "bob", "12345"), "账号不能为空，密码不能少于6位");
         }
 
         [Fact]
         public void LoginChecksPasswordAndListsServersOnLoopback()
         {
-            NetworkStream s = Connect(mServer.LoginPort);
-            Account(s, 发送消息类型.注册账号, "ann", "secret1");
-            AssertPrompt(Account(s, 发送消息类型.登陆游戏, "ann", "wrong12"), "账号或密码错误");
+            Account(发送消息类型.注册账号, "ann", "secret1");
+            AssertPrompt(Account(发送消息类型.登陆游戏, "ann", "wrong12"), "账号或密码错误");
 
-            PacketReader r = Account(s, 发送消息类型.登陆游戏, "ann", "secret1");
+            PacketReader r = Account(发送消息类型.登陆游戏, "ann", "secret1");
             Assert.Equal((int)接收消息类型.注册登录, r.MessageID);
             r.Str(); r.Long(); r.Str(); r.Str();        // sysId, time, userID, sign
             Assert.Equal(1, r.Int());
@@ -78,7 +79,7 @@ namespace Game.Tests
         {
             Func<string, Func<PacketWriter, PacketWriter>> keysOf = name =>
             {
-                PacketReader k = Account(Connect(mServer.LoginPort), 发送消息类型.注册账号, name, "secret1");
+                PacketReader k = Account(发送消息类型.注册账号, name, "secret1");
                 string sys = k.Str();
                 long time = k.Long();
                 string user = k.Str(), sign = k.Str();
