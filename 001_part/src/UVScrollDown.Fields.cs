@@ -1,0 +1,5 @@
+// The field of UVScrollDown that the editor set.
+public partial class UVScrollDown
+{
+	public float scrollSpeed;
+}
