@@ -25,6 +25,37 @@ namespace Assets.Script.CDebug
 
 		private int mCreatureCount = 2;
 
+		private int mFrames;
+
+		private float mFPSTimer;
+
+		private float mFPS;
+
+		/// <summary>
+		/// 最近一个更新间隔内的帧率
+		/// </summary>
+		public float FPS
+		{
+			get { return mFPS; }
+		}
+
+		private void Update()
+		{
+			++mFrames;
+			mFPSTimer += Time.deltaTime;
+			if (mFPSTimer < FPS更新间隔)
+				return;
+			mFPS = mFrames / mFPSTimer;
+			mFrames = 0;
+			mFPSTimer = 0f;
+			if (显示FPS && null != 调试信息面板)
+			{
+				UILabel label = 调试信息面板.GetComponentInChildren<UILabel>();
+				if (null != label)
+					label.text = "FPS:" + mFPS.ToString("f1");
+			}
+		}
+
 		private void Start()
 		{
 			if (AutoSingleT<TcpIPNetwork>.Inst.Connected)

@@ -9,9 +9,6 @@
 using System;
 
 using Assets.Script.Effect;
-using Assets.Script.Extentions;
-using Assets.Script.Util;
-using Assets.Script.Vo;
 
 using UnityEngine;
 

@@ -8,7 +8,6 @@ using Assets.Script.Effect;
 using Assets.Script.Objects;
 using Assets.Script.Shared;
 using UnityEngine;
-using Assets.Script.Extentions;
 namespace Assets.Script.Controllers
 {
     public abstract class ControllerBase:MonoBehaviour,IController

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Assets.Script.Objects.Sound;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Objects;
 using Assets.Script.Logic.Models;

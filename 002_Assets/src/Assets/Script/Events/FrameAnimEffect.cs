@@ -4,7 +4,6 @@ using UnityEngine;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.CustomComponent;
 
 namespace Assets.Script.Events
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Assets.Script.Shared;
-using Assets.Script.Objects.Items;
 using Assets.Script.Effect;
 using Assets.Script.Controllers;
 

@@ -1,10 +1,7 @@
 using UnityEngine;
-using Assets.Script.Controllers.Characters;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.Controllers.Items;
-using Assets.Script.Objects.Items;
 
 namespace Assets.Script.Events
 {

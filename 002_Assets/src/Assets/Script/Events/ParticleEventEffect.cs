@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using Assets.Script.Objects.Characters;
-using Assets.Script.Controllers.Characters;
 using Assets.Script.Shared;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.CustomComponent;
 
 namespace Assets.Script.Events
 {

@@ -394,6 +394,10 @@ namespace Assets.Script.Loader
                             {
                                 /*添加其他资源*/
                                 mOtherResList.Add(objs[i]);
+                                if (objs[i] is TextAsset)
+                                {
+                                    Read(new MemoryStream((objs[i] as TextAsset).bytes));
+                                }
                             }
                         }
                         ab.Unload(false);
@@ -420,6 +424,21 @@ namespace Assets.Script.Loader
             {
                 yield return StartCoroutine(DoLoadModelRes(n, sn, scale, null, false));
             }
+        }
+
+        /// <summary>
+        /// 创建生物控制器，异步载入模型后交给控制器的OnModelLoadOvered
+        /// </summary>
+        /// <param name="n">模型名</param>
+        /// <param name="sn">动画集名</param>
+        /// <param name="so">控制的场景对象</param>
+        public T LoadCharaModel<T>(string n, string sn, float scale, Assets.Script.Objects.ISceneObject so, bool noCache) where T : ControllerBase
+        {
+            T ctrl = new GameObject(n).AddComponent<T>();
+            ctrl.SceneObject = so;
+            ctrl.OnControllerDestroy += OnControllerDestroyed;
+            StartCoroutine(DoLoadModelRes(n, sn, scale, ctrl.OnModelLoadOvered, noCache));
+            return ctrl;
         }
 
         /// <summary>

@@ -445,6 +445,7 @@ namespace Assets.Script.Controllers.Movables
         public void Start()
         {
             ThisGrivaty.Init();
+            ThisCollider.Init();
             ThisMovable.Init();
             ThisAnim.Init();
             StartImpl();

@@ -8,8 +8,6 @@ using Assets.Script.Shared;
 using Assets.Script.U3DGUI;
 using Assets.Script.Text;
 using Assets.Script.Tools;
-using Assets.Script.UIView.Loader;
-using Assets.Script.Map;
 
 namespace Assets.Script.Effects.RenderTargert
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Assets.Script.UIView.Loader;
 using Assets.Script.Loader;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Controllers;
