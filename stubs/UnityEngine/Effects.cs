@@ -138,7 +138,7 @@ namespace UnityEngine
         public void AddMixingTransform(Transform mix, bool recursive) { }
     }
 
-    public class TrackedReference { }
+    public class TrackedReference { public static implicit operator bool(TrackedReference r) => r != null; }
 
     /// <summary>Keeps its clips and states; a played clip counts as playing until its length has passed in game time (or for ever when it loops).</summary>
     public class Animation : Behaviour, IEnumerable

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Assets.Script.Controllers;
 
 namespace Assets.Script.Effect
 {

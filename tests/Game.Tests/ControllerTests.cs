@@ -1,0 +1,99 @@
+using Assets.Script.Controllers;
+using Assets.Script.Tools.Maths;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Engine")]
+    public class ControllerTests
+    {
+        /// <summary>A body that runs the movable, gravity and collider controllers each frame in MovableController's order.</summary>
+        class Body : IH2DCMovable<H2DMovableController>, IH2DCGravity<H2DGravityController>, IH2DCCollider<H2DColliderController>
+        {
+            public readonly Transform T = new GameObject("body").transform;
+            public H2DMovableController Move; public H2DGravityController Grav; public H2DColliderController Col;
+            public float Input, Speed = 3f, G = 20f, LockHeight; public bool Ground, Locked; public int Topped;
+            float toGround;
+            public Body(Vector3 pos)
+            {
+                T.position = pos;
+                Move = new H2DMovableController(this); Grav = new H2DGravityController(this); Col = new H2DColliderController(this);
+                Col.Init(pos);
+            }
+            public void Frame()
+            {
+                Vector3 pos = T.position; bool collided = false; Vector3 off = Vector3.zero;
+                Move.UpdateSmoothedMovementDirection(T);
+                Grav.Update();
+                float v = Grav.VerticalSpeed;
+                Move.Movement(ref v, ref pos, ref collided, ref off);
+                Grav.VerticalSpeed = v;
+                Ground = Col.GroundMoveTest(false, Ground, Move.RealMovedDir, new Rect(-100, 100, 100, -100), ref pos, ref toGround);
+                Move.MovementAfter(Ground, pos, T);
+            }
+            bool IH2DCMovable<H2DMovableController>.Init() => true; bool IH2DCMovable<H2DMovableController>.Update() => true;
+            bool IH2DCGravity<H2DGravityController>.Init() => true; bool IH2DCGravity<H2DGravityController>.Update() => true;
+            bool IH2DCCollider<H2DColliderController>.Init() => true; bool IH2DCCollider<H2DColliderController>.Update() => true;
+            public bool Moving => Move.IsMoving; public bool Jumping => Grav.VerticalSpeed > 0; public bool Droping => !Ground && Grav.VerticalSpeed < 0;
+            public Rect InSceneRect => new Rect(-100, 100, 100, -100);
+            public float SpeedScaleX => Speed; public float InputSpeedX => Input; public bool UsedModelFlipX => true;
+            public float BeClobberHSpeed => 0; public float AttackHSmooth => 0;
+            public bool InMoveLockEndedPosX => false; public float MoveLockEndedPosX => 0;
+            public bool InMoveLockEndedHeight => Locked; public float MoveLockEndedHeight => LockHeight;
+            public float LastFrameOverplusTime => 0; public void OnJumpToTopper() => Topped++;
+            public bool Grounded => Ground; public float Gravity => G;
+            public float GroundColliderWidth => 1f; public Rect[] GroundList => null;
+        }
+
+        [Fact]
+        public void BodyMovesByItsSpeedJumpsAndLandsOnTheGroundSegment()
+        {
+            H2DColliderController.StaticSegments = new[] { new Segment2D(new Rect(-50, 0, 50, 0)) };
+            float dt = EngineLoop.FrameStep;
+            var b = new Body(new Vector3(0, 0.5f, 0));
+            for (int i = 0; i < 30 && !b.Ground; i++) { EngineLoop.RunFrame(); b.Frame(); }
+            Assert.True(b.Ground);
+            Assert.Equal(0f, b.T.position.y);
+
+            b.Input = -1;                               // run left: faces left, model mirrored on z
+            for (int i = 0; i < 10; i++) { EngineLoop.RunFrame(); b.Frame(); }
+            Assert.Equal(-3f * 10 * dt, b.T.position.x, 3);
+            Assert.True(b.T.localScale.z < 0);
+
+            b.Input = 0; b.Ground = false;              // jump 1 unit high, stopped at the locked top
+            b.Grav.VerticalSpeed = H2DMovableController.CalculateJumpVerticalSpeed(1f, b.G);
+            b.Locked = true; b.LockHeight = 0.8f;
+            float top = 0;
+            for (int i = 0; i < 60; i++) { EngineLoop.RunFrame(); b.Frame(); top = Mathf.Max(top, b.T.position.y); }
+            Assert.Equal(0.8f, top, 3);
+            Assert.Equal(1, b.Topped);
+            Assert.True(b.Ground);
+            Assert.Equal(0f, b.T.position.y);
+        }
+
+        [Fact]
+        public void BodyWalkingOffTheGroundsEndFalls()
+        {
+            H2DColliderController.StaticSegments = new[] { new Segment2D(new Rect(-1, 0, 1, 0)), new Segment2D(new Rect(-10, -3, 10, -3)) };
+            var b = new Body(new Vector3(0, 0, 0)) { Ground = true, Input = 1 };
+            for (int i = 0; i < 40; i++) { EngineLoop.RunFrame(); b.Frame(); }
+            Assert.True(b.Ground);
+            Assert.Equal(-3f, b.T.position.y);
+        }
+
+        [Fact]
+        public void UvAnimatorStepsItsTilesByTime()
+        {
+            var go = new GameObject("uv");
+            var r = go.AddComponent<MeshRenderer>();
+            var uv = go.AddComponent<UvAnimator>();
+            uv.tileX = 4; uv.fps = 10;
+            for (int i = 0; i < 3; i++) EngineLoop.RunFrame();
+            int index = (int)(Time.time * 10) % 4;
+            Assert.Equal(new Vector2(index * 0.25f, 0), r.material.GetTextureOffset("_MainTex"));
+            Assert.Equal(new Vector2(0.25f, 1), r.material.GetTextureScale("_MainTex"));
+            Object.Destroy(go);
+        }
+    }
+}
