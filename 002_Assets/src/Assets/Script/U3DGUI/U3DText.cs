@@ -1,5 +1,5 @@
 using UnityEngine;
-using Text3DOrder = UIOrder.Text3DOrder;
+using Text3DOrder = Assets.Script.U3DGUI.Text3DOrder;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Script.Tools;

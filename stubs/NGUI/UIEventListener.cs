@@ -1,0 +1,27 @@
+// Stand-in for the NGUI kit: UIEventListener turns the touch messages into delegate calls.
+using UnityEngine;
+
+public class UIEventListener : MonoBehaviour
+{
+    public delegate void VoidDelegate(GameObject go);
+    public delegate void BoolDelegate(GameObject go, bool state);
+    public delegate void VectorDelegate(GameObject go, Vector2 delta);
+
+    public object parameter;
+    public VoidDelegate onClick;
+    public BoolDelegate onPress;
+    public BoolDelegate onSelect;
+    public VectorDelegate onDrag;
+
+    void OnClick() { if (onClick != null) onClick(gameObject); }
+    void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
+    void OnSelect(bool selected) { if (onSelect != null) onSelect(gameObject, selected); }
+    void OnDrag(Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
+
+    public static UIEventListener Get(GameObject go)
+    {
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        if (listener == null) listener = go.AddComponent<UIEventListener>();
+        return listener;
+    }
+}
