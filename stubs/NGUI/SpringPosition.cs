@@ -40,19 +40,4 @@ public class SpringPosition : MonoBehaviour
             finally { current = null; }
         }
     }
-
-    public static SpringPosition Begin(GameObject go, Vector3 pos, float strength)
-    {
-        SpringPosition sp = go.GetComponent<SpringPosition>();
-        if (sp == null) sp = go.AddComponent<SpringPosition>();
-        sp.target = pos;
-        sp.strength = strength;
-        sp.onFinished = null;
-        if (!sp.enabled)
-        {
-            sp.mThreshold = 0f;
-            sp.enabled = true;
-        }
-        return sp;
-    }
 }
