@@ -54,6 +54,7 @@ namespace UnityEngine
         public string error { get; }
         public bool isDone => true;
         public float progress => 1;
+        public int size => bytes.Length;
         public float uploadProgress => 1;
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 

@@ -1,14 +1,99 @@
+using Assets.Script.Effect;
+using Assets.Script.Tools;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>The 001_part effect scripts and the engine order that the game's scripts rest on, run through EngineLoop's frames.</summary>
+    [Collection("Engine")]
     public class EngineTests
     {
+        static readonly float dt = EngineLoop.FrameStep;
+        static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.RunFrame(); }
+        static void Near(float expected, float actual) => Assert.InRange(actual, expected - 1e-3f, expected + 1e-3f);
+
         [Fact]
-        public void ObjectKeepsItsName()
+        public void MoveThisMovesBySpeedTimesTimeLocallyOrInTheWorld_RotateThisTurns()
         {
-            var o = new UnityEngine.Object { name = "a" };
-            Assert.Equal("a", o.name);
+            var turned = Quaternion.Euler(0, 0, 90);               // its own up is the world's left
+            var local = new GameObject("local").AddComponent<SM_moveThis>();
+            var world = new GameObject("world").AddComponent<SM_moveThis>();
+            world.local = false;
+            local.transform.rotation = world.transform.rotation = turned;
+            var spin = new GameObject("spin").AddComponent<SM_rotateThis>();
+            Frames(30);
+            float t = 30 * dt;
+            Near(-t, local.transform.position.x); Near(0, local.transform.position.y);
+            Near(0, world.transform.position.x); Near(t, world.transform.position.y);
+            Assert.InRange(Quaternion.Angle(spin.transform.rotation, Quaternion.Euler(90 * t, 0, 0)), 0f, 0.1f);
+        }
+
+        [Fact]
+        public void TrailFadeTintAlphaRisesStaysAndFalls()
+        {
+            var fade = new GameObject("trail").AddComponent<SM_trailFade>();
+            EngineLoop.FillEditorFields(fade);
+            System.Func<float> alpha = () => fade.thisTrail.material.GetColor("_TintColor").a;
+            Frames(1);
+            float first = alpha();
+            Frames(1);
+            Assert.InRange(first, 0.01f, 0.9f);
+            Assert.True(alpha() > first);
+            Frames(20);                                            // within fadeIn 0.1 + stay 1
+            Assert.Equal(1f, alpha());
+            Frames(20);                                            // into the 0.7 s fade out
+            float falling = alpha();
+            Frames(5);
+            Assert.InRange(falling, 0.01f, 0.99f);
+            Assert.True(alpha() < falling);
+        }
+
+        [Fact]
+        public void UvScrollersMoveTheirMaterialsTextureOffset()
+        {
+            var go = new GameObject("uv");
+            go.AddComponent<MeshRenderer>();
+            var down = go.AddComponent<UVScrollDown>(); down.scrollSpeed = 2;
+            var left = new GameObject("uv2"); left.AddComponent<MeshRenderer>();
+            left.AddComponent<UVScrollLeft>().scrollSpeed = 3;
+            var two = new GameObject("uv3"); two.AddComponent<MeshRenderer>();
+            two.AddComponent<UVScroller2>().speedX = 1;
+            Frames(10);
+            Near(-2 * Time.time, go.renderer.material.GetTextureOffset("_MainTex").y);
+            Near(-3 * Time.time, left.renderer.material.GetTextureOffset("_MainTex").x);
+            var m = two.renderer.materials[0];
+            Near(10 * dt, m.GetTextureOffset("_MainTex").x); Near(10 * dt * 0.5f, m.GetTextureOffset("_MainTex").y);
+            Near(10 * dt * 0.5f, m.GetTextureOffset("_Cutout").y);
+        }
+
+        [Fact]
+        public void ClockCountsFromStartNotBeforeItAndIsDestroyedAtTheEndOfTheFrameItEnds()
+        {
+            var go = new GameObject("clock");
+            var clock = go.AddComponent<ClockUtils>();
+            clock.总长 = 1; clock.间隔 = 10;                       // set after Awake, read by Start before the first Update
+            int overed = 0;
+            clock.OnOvered += () => overed++;
+            Frames(25);
+            Assert.Equal(0, overed);
+            Frames(10);
+            Assert.Equal(1, overed);
+            Assert.True(clock == null);
+            Assert.True(go != null);
+        }
+
+        [Fact]
+        public void UnusedParticleEffectStopsLoopsOnAwakeAndDestroysItsObjectOnceClear()
+        {
+            var go = new GameObject("fx");
+            var ps = go.AddComponent<ParticleSystem>();
+            ps.Play();
+            go.AddComponent<NoUsedParticleEffect>();
+            Assert.True(ps.isStopped);                             // Awake ran when it was added
+            Assert.True(go != null);
+            Frames(1);
+            Assert.True(go == null);
         }
     }
 }
