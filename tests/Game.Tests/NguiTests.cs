@@ -3,6 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("Engine")]
     public class NguiTests
     {
         [Fact]
