@@ -3,6 +3,9 @@ using Assets.Script.Tools;
 using UnityEngine;
 using Xunit;
 
+// The engine stand-in keeps one scene and one clock for the process, so tests that touch it must not run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Game.Tests
 {
     /// <summary>The 001_part effect scripts and the engine order that the game's scripts rest on, run through EngineLoop's frames.</summary>
