@@ -30,5 +30,14 @@ namespace Assets.Script.Loader
         /// 挂载的类特效类型
         /// </summary>
         public 事件特效类型 效果类型 = 事件特效类型.max;
+
+        /// <summary>
+        /// 挂载后由特效工厂创建对应的类特效，自身随即移除
+        /// </summary>
+        void Start()
+        {
+            EffectEventFactory.Create(效果类型, 源对象, 目标对象, null, 参数 ?? new object[0]);
+            Destroy(this);
+        }
     }
 }
