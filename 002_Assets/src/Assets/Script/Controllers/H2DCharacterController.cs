@@ -45,6 +45,14 @@ namespace Assets.Script.Controllers
             set { mSceneObject = value; }
         }
 
+        /// <summary>
+        /// 移动控制器
+        /// </summary>
+        public H2DMovableController MovableController
+        {
+            get { return mMovableController; }
+        }
+
         public override bool InGrounded
         {
             get { return Grounded; }
