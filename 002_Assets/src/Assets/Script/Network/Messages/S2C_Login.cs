@@ -75,6 +75,12 @@ namespace Assets.Script.Network.Messages
         internal int serverID = 0;
         private int mAddedIndex;
 
+        public string UserID { get { return userID; } set { userID = value; } }
+        public string SystemKey { get { return sysID; } set { sysID = value; } }
+        public long TStamp { get { return time; } set { time = value; } }
+        public string SignKeys { get { return sign; } set { sign = value; } }
+        public int ServerID { get { return serverID; } set { serverID = value; } }
+
         public CharaLoginInfo()
         {
             userID = string.Empty;
