@@ -1,14 +1,15 @@
 // Stands in for the game's server: one client's connection, the dispatch by message id and the answers from login to the first map.
 using System;
 using System.IO;
+using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.Messages;
+using Assets.Script.Text;
 
 namespace GameServer
 {
     public class Session
     {
         public const int 密码最短 = 6;
-        public const int 错误信息 = 0;          // S2CPromptMode.错误信息
 
         readonly Server mServer;
         readonly Stream mStream;
@@ -60,7 +61,7 @@ namespace GameServer
 
         void Prompt(string hints)
         {
-            Send(new PacketWriter(接收消息类型.提示信息).Int(错误信息).Str(hints));
+            Send(new PacketWriter(接收消息类型.提示信息).Int((int)S2CPromptMode.错误信息).Str(hints));
         }
 
         #region 登陆服务器
@@ -102,7 +103,7 @@ namespace GameServer
             mServer.Tickets[sign] = t;
             Send(new PacketWriter(接收消息类型.注册登录).Str(t.SysID).Long(t.Time).Str(a.UserID).Str(sign)
                 .Int(1)
-                .Int(1).Str("127.0.0.1").Int(mServer.GamePort).Str("本地服务器").Byte(1));   // 服务器状态.流畅
+                .Int(1).Str("127.0.0.1").Int(mServer.GamePort).Str("本地服务器").Byte((byte)服务器状态.流畅));
             mStream.Close();
         }
         #endregion
@@ -177,7 +178,7 @@ namespace GameServer
             Send(new PacketWriter(接收消息类型.切换场景).Int(ch.SceneID).Int(0).Int(0).Int(ch.Line).Double(ch.X).Double(ch.Y)
                 .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1))
                 .Int(0)                 // 怪物出生点数
-                .Byte(0).Int(0).Int(0)); // 场景类型, 擂台胜场, 离线修炼时间
+                .Byte((byte)场景类型.城镇).Int(0).Int(0)); // 擂台胜场, 离线修炼时间
             // PlayerConsumeInfo
             Send(new PacketWriter(接收消息类型.更新消耗性数值).Int(ch.Level).Long(ch.Exp).Int(ch.Gold).Long(ch.Money)
                 .Int(ch.SkillExp).Int(0).Byte(0).Int(0));

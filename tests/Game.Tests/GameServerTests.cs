@@ -44,7 +44,7 @@ namespace Game.Tests
         static void AssertPrompt(PacketReader r, string hints)
         {
             Assert.Equal((int)接收消息类型.提示信息, r.MessageID);
-            Assert.Equal(0, r.Int());
+            Assert.Equal((int)S2CPromptMode.错误信息, r.Int());
             Assert.Equal(hints, r.Str());
         }
 
