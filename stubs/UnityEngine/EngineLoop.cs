@@ -307,7 +307,7 @@ namespace UnityEngine
         {
             bool engineType = from.GetType().Assembly == typeof(Object).Assembly;
             foreach (var f in Fields(from.GetType()))
-                if (engineType ? !f.IsStatic : Serialized(f)) f.SetValue(to, Remap(f.GetValue(from), map, 0));
+                if (engineType ? !f.IsStatic && !f.IsNotSerialized : Serialized(f)) f.SetValue(to, Remap(f.GetValue(from), map, 0));
             if (from is Behaviour fb) ((Behaviour)to).enabled = fb.enabled;
         }
 
