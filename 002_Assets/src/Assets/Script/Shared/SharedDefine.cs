@@ -153,6 +153,7 @@ namespace Assets.Script.Shared
     {
         队长更新分配模式,
         队长踢出,
+        开始倒计时,
         /// <summary>
         /// 队员准备 is pinned at 3, which leaves 2 unnamed and makes 队长开始 4 and 离开 5.
         /// </summary>

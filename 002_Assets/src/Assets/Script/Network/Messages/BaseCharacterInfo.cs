@@ -6,6 +6,7 @@ using UnityEngine;
 
 using Assets.Script.Shared;
 using Assets.Script.LuaSupport;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Tools;
 
 namespace Assets.Script.Network.Messages

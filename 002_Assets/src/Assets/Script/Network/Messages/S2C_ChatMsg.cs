@@ -3,6 +3,7 @@ using System.IO;
 using Assets.Script.Tools;
 using Assets.Script.Shared;
 using Assets.Script.LuaSupport;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 
 namespace Assets.Script.Network.Messages {
     public class PlayerConsumeInfo {

@@ -12,6 +12,7 @@ using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Shared;
 using Assets.Script.Tools;
 using UnityEngine;
+using 逻辑 = Assets.Script.Network.Messages;
 
 namespace Assets.Script.Network.Messages
 {
