@@ -2,10 +2,10 @@
  * The game's connection to the login server or the game server. Bytes that arrive are split into
  * packets on the socket's thread and queued; on the game's frame TcpIPPacketQueue builds them into
  * messages and DispatchMessages hands each to every registered logic. Sending a
- * C2S_Msg_LockScreen request locks the screen until the message with its UnLockedID comes (or
- * UnLockNetMsgScreenLocked is called, or the connection drops). A game server connection that
- * drops reaches the logic as the error prompt 与服务器断开连接; the login server closes its
- * connection after answering, which the login logic waits for through Connected.
+ * C2S_Msg_LockScreen request locks the screen (ScreenLockedView's recv_msg lock) until the message
+ * with its UnLockedID comes, UnLockNetMsgScreenLocked is called or the connection drops. A game
+ * server connection that drops reaches the logic as the error prompt 与服务器断开连接; the login
+ * server closes its connection after answering, which the login logic waits for through Connected.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,6 +16,7 @@ using Assets.Script.Network.TcpIP.IO.Reader;
 using Assets.Script.Network.TcpIP.IO.Writer;
 using Assets.Script.Text;
 using Assets.Script.Tools;
+using Assets.Script.UIView;
 
 namespace Assets.Script.Network.TcpIP
 {
@@ -24,7 +25,8 @@ namespace Assets.Script.Network.TcpIP
         SocketClient mClient;
         volatile bool mConnected;
         bool mGameServer;       // 连接的是游戏服务器
-        volatile int mLockedID = -1;     // 锁屏等待的消息ID
+        const float LockedTimeout = 15f;    // 锁屏超时(秒)
+        int mLockedID = -1;     // 锁屏等待的消息ID
         readonly List<ILogicModel> mRecvDelegates = new List<ILogicModel>();
 
         public bool Connected
@@ -77,7 +79,6 @@ namespace Assets.Script.Network.TcpIP
             if (client != mClient)
                 return;
             mConnected = false;
-            mLockedID = -1;
             Debug.LogWarning("与服务器断开连接:" + message);
             if (mGameServer)
                 TcpIPMessageQueue.EnqueueRecv(S2C_Prompt.Builder(S2CPromptMode.错误信息, SharedShowStrings.与服务器断开连接.ToString()));
@@ -91,7 +92,10 @@ namespace Assets.Script.Network.TcpIP
                 return;
             }
             if (msg.UnLockedID != -1)
+            {
                 mLockedID = msg.UnLockedID;
+                ScreenLockedView.Lock(ScreenLockedType.recv_msg, LockedTimeout);
+            }
             mClient.Send(PacketWriter.Write(msg));
         }
 
@@ -101,7 +105,7 @@ namespace Assets.Script.Network.TcpIP
             SocketClient client = mClient;
             mClient = null;
             mConnected = false;
-            mLockedID = -1;
+            UnLockNetMsgScreenLocked();
             if (null != client)
                 client.Close();
             if (clearRecv)
@@ -126,6 +130,7 @@ namespace Assets.Script.Network.TcpIP
         public void UnLockNetMsgScreenLocked()
         {
             mLockedID = -1;
+            ScreenLockedView.Unlock(ScreenLockedType.recv_msg);
         }
 
         /// <summary>
@@ -133,6 +138,9 @@ namespace Assets.Script.Network.TcpIP
         /// </summary>
         public void DispatchMessages()
         {
+            if (!mConnected && NetMsgScreenLocked)
+                UnLockNetMsgScreenLocked();
+
             IS2C_Msg msg;
             while (null != (msg = TcpIPMessageQueue.DequeueRecv()))
             {
