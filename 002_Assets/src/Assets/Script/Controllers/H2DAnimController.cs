@@ -138,12 +138,7 @@ namespace Assets.Script.Controllers
                 anim.Stop();
                 anim.Play(name);
             }
-
-            ControllerBase ctrl = mH2DCAnimation as ControllerBase;
-            if (null != ctrl)
-            {
-                ctrl.OnAnimChangeed(name);
-            }
+            mH2DCAnimation.OnAnimChangeed(name);
         }
     }
 }

@@ -25,5 +25,9 @@ namespace Assets.Script.Controllers
         bool IsNowSkill_PIG_1000KG { get; }
         bool ChangeAnim(AnimType animType, bool stop);
         bool ChangeAnim(AnimType animType, int segNum);
+        /// <summary>
+        /// 播放的动画改变了
+        /// </summary>
+        void OnAnimChangeed(string name);
     }
 }
