@@ -176,6 +176,9 @@ namespace UnityEngine
     }
 
     /// <summary>The device's keys and touches; the start feeds them (PressKey, SetAxis, Touch) and each frame ends their one-frame states.</summary>
+    /// <summary>A GUI input event; the stand-in raises none.</summary>
+    public class Event { }
+
     public static class Input
     {
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
