@@ -19,6 +19,7 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> SceneObjects = new List<GameObject>();
         internal static int buildingAssets;
+        static int cloning;   // no Awake before a clone's fields are copied
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
@@ -115,7 +116,7 @@ namespace UnityEngine
         internal static void Refresh(Component c)
         {
             var g = c.go;
-            if (g == null || g.isAsset || c.destroyed) return;
+            if (g == null || g.isAsset || c.destroyed || cloning > 0) return;
             if (!g.activeInHierarchy)
             {
                 if (c.live) { c.live = false; if (c is MonoBehaviour m) { Call(m, "OnDisable", null, false, out _); StopCoroutines(m, x => true); } }
@@ -223,6 +224,7 @@ namespace UnityEngine
             }
             c.done = true;
             coroutines.Remove(c);
+            foreach (var parent in coroutines.Where(x => x.wait == c).ToArray()) Step(parent);   // the caller goes on in the same frame
         }
 
         static bool Ready(Coroutine c)
@@ -262,12 +264,18 @@ namespace UnityEngine
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null) { var a = original.CloneAsset(); a.name = original.name + "(Clone)"; return a; }
             var map = new Dictionary<Object, Object>();
-            var copy = CopyTree(srcGo, map);
-            copy.name = srcGo.name + "(Clone)";
-            if (position.HasValue) copy.transform.position = position.Value;
-            if (rotation.HasValue) copy.transform.rotation = rotation.Value;
-            foreach (var pair in map)
-                if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
+            GameObject copy;
+            cloning++;
+            try
+            {
+                copy = CopyTree(srcGo, map);
+                copy.name = srcGo.name + "(Clone)";
+                if (position.HasValue) copy.transform.position = position.Value;
+                if (rotation.HasValue) copy.transform.rotation = rotation.Value;
+                foreach (var pair in map)
+                    if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
+            }
+            finally { cloning--; }
             RefreshTree(copy);
             return map[original];
         }

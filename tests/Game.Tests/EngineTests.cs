@@ -98,5 +98,30 @@ namespace Game.Tests
             Frames(1);
             Assert.True(go == null);
         }
+
+        [Fact]
+        public void LaserLineScrollsItsLineTextureEachFrameByCoroutine()
+        {
+            var go = new GameObject("laser");
+            var line = go.AddComponent<LineRenderer>();
+            go.AddComponent<LaserLineEffect>();
+            Frames(4);                                             // Start begins the coroutine; it waits a frame, then scrolls each frame
+            Near(3 * dt * 5, line.material.GetTextureOffset("_MainTex").x);
+        }
+
+        [Fact]
+        public void ParticleTimerCallsBackAfterItsCountdownAndDestroysItsObject()
+        {
+            var timer = new GameObject("timer").AddComponent<AnimeParticleEffectTimer>();
+            timer.倒计时 = 0.5f;
+            int over = 0;
+            timer.OnTimeOver += () => over++;
+            timer.OnPlay();
+            Frames(14);
+            Assert.Equal(0, over);
+            Frames(2);
+            Assert.Equal(1, over);
+            Assert.True(timer.gameObject == null);
+        }
     }
 }
