@@ -13,7 +13,7 @@ using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.Logic.Models;
-using Assets.Script.Controllers.H2DLocalPlayerController;
+using static Assets.Script.Controllers.H2DLocalPlayerController;
 using Assets.Script.Objects.Characters;
 using Assets.Script.LuaSupport;
 using Assets.Script.Controllers;

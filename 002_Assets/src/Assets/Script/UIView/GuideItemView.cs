@@ -4,7 +4,7 @@ using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;
-using Assets.Script.Controllers.H2DLocalPlayerController;
+using static Assets.Script.Controllers.H2DLocalPlayerController;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;
 using Assets.Script.UIHlp;

@@ -15,7 +15,7 @@ using Assets.Script.Tools;
 using Assets.Script.UIView.Intro;
 using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Popup;
-using Assets.Script.UIView.Scrolling;
+using Scrolling;
 using UnityEngine;
 
 namespace Assets.Script.UIView.Login

@@ -1,7 +1,7 @@
 using Assets.Script.Shared;
 using Assets.Script.Tools;
 using UnityEngine;
-using Assets.Script.UIView.Scrolling;
+using Scrolling;
 using Assets.Script.Shared.Templetes;
 using Assets.Script.Agent;
 using Assets.Script.Network.TcpIP;

@@ -7,7 +7,7 @@ using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Shared.Templetes;
 using Assets.Script.Text;
-using Assets.Script.UIView.Scrolling;
+using Scrolling;
 using Assets.Script.UIView.Skill;
 using Assets.Script.UIView.Trumpet;
 using UnityEngine;

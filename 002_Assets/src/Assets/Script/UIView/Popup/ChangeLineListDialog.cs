@@ -9,7 +9,7 @@ using Assets.Script.Shared.Templetes;
 using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIView.Main;
-using Assets.Script.UIView.Scrolling;
+using Scrolling;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Assets.Script.UIView.Scrolling;
+using Scrolling;
 using Assets.Script.UIView.CastDice;
 using Assets.Script.UIView.CopyScene;
 using Assets.Script.UIView.Friends;

@@ -1,0 +1,128 @@
+/*
+ * 淡入淡出的界面: 初始化后等到 CheckCanFadeIn 允许时, 根面板的透明度逐帧升到1(淡入), 关闭时逐帧降到0(淡出)
+ * 再销毁自己. 淡入背景色不透明时, 界面后面垫一块该颜色的底板.
+ */
+using Assets.Script.UIView.Loader;
+using Assets.Script.Tools;
+using UnityEngine;
+
+namespace Assets.Script.UIView
+{
+    public class UIViewFadePanel : UIBaseView
+    {
+        public Color 淡入背景色 = new Color(0f, 0f, 0f, 0.5f);
+        public float 淡入淡出速度 = 5f;
+
+        protected bool mFadeIn;
+        protected bool mFadeOut;
+        private bool mFadeInOvered;
+        private UITexture mBackground;
+
+        protected override bool InitView()
+        {
+            if (!base.InitView())
+            {
+                return false;
+            }
+            RootPanel.alpha = 0f;
+            if (淡入背景色.a > 0f && null == mBackground)
+            {
+                mBackground = NGUITools.AddChild<UITexture>(gameObject);
+                mBackground.name = "淡入背景";
+                mBackground.depth = -1;
+                if (null != SingletonMBT<UIResourceManager>.Inst)
+                {
+                    mBackground.mainTexture = SingletonMBT<UIResourceManager>.Inst.WhiteBlockTex;
+                }
+                mBackground.color = 淡入背景色;
+                mBackground.width = (int)NGUI2DRootPanel.UIViewPortSize.x;
+                mBackground.height = (int)NGUI2DRootPanel.UIViewPortSize.y;
+            }
+            return true;
+        }
+
+        /// <summary>是否可以开始淡入</summary>
+        protected virtual bool CheckCanFadeIn()
+        {
+            return mInited;
+        }
+
+        /// <summary>开始淡入时</summary>
+        protected virtual void OnEnterFadeIn()
+        {
+        }
+
+        /// <summary>淡入或淡出完成时</summary>
+        protected virtual void OnFadeOvered(bool fadeIn)
+        {
+            if (!fadeIn)
+            {
+                Destroy(gameObject);
+            }
+        }
+
+        /// <summary>淡入完成, 界面开始显示</summary>
+        protected virtual void OnReadyShowing()
+        {
+        }
+
+        public virtual void FadeOut()
+        {
+            if (mFadeOut)
+            {
+                return;
+            }
+            mFadeIn = false;
+            mFadeOut = true;
+            mClosed = true;
+        }
+
+        public override void OnClose()
+        {
+            FadeOut();
+        }
+
+        protected override void Start()
+        {
+            if (!mInited && !InitView())
+            {
+                Debug.LogError("界面[" + name + "]初始化失败");
+            }
+        }
+
+        protected override void Update()
+        {
+            UpdateBefore();
+            if (mFadeOut)
+            {
+                RootPanel.alpha -= Time.deltaTime * 淡入淡出速度;
+                if (RootPanel.alpha <= 0f)
+                {
+                    mFadeOut = false;
+                    OnFadeOvered(false);
+                }
+            }
+            else if (!mFadeInOvered)
+            {
+                if (!mFadeIn && CheckCanFadeIn())
+                {
+                    mFadeIn = true;
+                    OnEnterFadeIn();
+                }
+                if (mFadeIn)
+                {
+                    RootPanel.alpha += Time.deltaTime * 淡入淡出速度;
+                    if (RootPanel.alpha >= 1f)
+                    {
+                        mFadeIn = false;
+                        mFadeInOvered = true;
+                        mReadyShowing = true;
+                        OnFadeOvered(true);
+                        OnReadyShowing();
+                    }
+                }
+            }
+            UpdateAfter();
+        }
+    }
+}
