@@ -142,12 +142,14 @@ namespace Assets.Script.Shared
     /// </summary>
     public enum 技能槽位
     {
+        被动 = 0,
         普攻 = 1,
         跳 = 2,
         技能1,
         技能2,
         技能3,
-        max
+        max,
+        总数 = max
     }
     public enum 房间参数类型
     {

@@ -9,7 +9,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using Assets.Script.Objects.Characters;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Tools;
-using Assets.Script.Tools.Internal;
 using Assets.Script.UIView;
 using Assets.Script.UIView.Login;
 using Assets.Script.Shared;

@@ -12,7 +12,6 @@ using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Tools;
 using Assets.Script.Objects.Maps;
-using Assets.Script.Tools.GoogleAnalytics;
 using Assets.Script.Effect;
 using Assets.Script.Objects;
 using Assets.Script.Text;

@@ -13,7 +13,6 @@ using Assets.Script.Shared;
 using Assets.Script.Tools;
 using Assets.Script.Tools.DataStruc;
 using Assets.Script.UIView;
-using Assets.Script.Workers;
 
 using UnityEngine;
 using UniLua;

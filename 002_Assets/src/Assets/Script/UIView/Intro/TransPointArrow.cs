@@ -8,7 +8,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Script.Objects.Characters;
-using Assets.Script.Tools.U3DJson;
 using Assets.Script.Core;
 using Assets.Script.Loader;
 using Assets.Script.Objects;

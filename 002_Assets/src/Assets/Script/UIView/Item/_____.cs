@@ -5,7 +5,6 @@
 using UnityEngine;
 using TELLALORMessage.MessageS2C;
 using Assets.Script.UIView.Popup;
-using Assets.Script.Tools.Data.Struct;
 namespace Assets.Script.UIView.Item
 {
     public enum 商城商品分类

@@ -5,7 +5,6 @@ using Assets.Script.Network.Messages;
 using Assets.Script.Shared;
 using Assets.Script.Shared.Models;
 using Assets.Script.Text;
-using Assets.Script.Tools.Logger;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Popup;

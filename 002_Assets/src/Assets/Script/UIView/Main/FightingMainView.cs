@@ -10,7 +10,6 @@ using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;
-using Assets.Script.Tools.UILabelEffect;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Chat;
 using Assets.Script.UIView.Control;

@@ -6,7 +6,6 @@ using Assets.Script.UIHlp;
 using Assets.Script.Logic.System;
 using Assets.Script.UIView.Item;
 using Assets.Script.Network.TcpIP;
-using Assets.Script.Tools.Configuration;
 using Assets.Script.Shared;
 using Assets.Script.AccessServersConfig;
 using Assets.Script.Objects.Characters;
