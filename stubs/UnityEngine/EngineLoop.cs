@@ -58,7 +58,11 @@ namespace UnityEngine
 
             foreach (var d in doomed.ToArray())
                 if (d.Value <= Time.time) { doomed.Remove(d); DestroyNow(d.Key); }
-            if (pendingLevel != null) LoadPendingLevel();
+            if (pendingLevel != null)
+            {   // an async load waits at 0.9 until its scene may be activated, as in Unity
+                if (pendingLevelOp != null && !pendingLevelOp.allowSceneActivation) pendingLevelOp.progress = 0.9f;
+                else LoadPendingLevel();
+            }
             Input.EndFrame();
         }
 

@@ -88,9 +88,9 @@ namespace UnityEngine
         public static bool quitRequested { get; private set; }
 
         // The level changes at the end of the frame, as in Unity.
-        public static void LoadLevel(string name) { EngineLoop.pendingLevel = name; EngineLoop.pendingAdditive = false; }
+        public static void LoadLevel(string name) { EngineLoop.pendingLevel = name; EngineLoop.pendingAdditive = false; EngineLoop.pendingLevelOp = null; }
         public static void LoadLevel(int index) => LoadLevel(levels[index]);
-        public static void LoadLevelAdditive(string name) { EngineLoop.pendingLevel = name; EngineLoop.pendingAdditive = true; }
+        public static void LoadLevelAdditive(string name) { EngineLoop.pendingLevel = name; EngineLoop.pendingAdditive = true; EngineLoop.pendingLevelOp = null; }
         public static AsyncOperation LoadLevelAsync(string name)
         {
             LoadLevel(name);
