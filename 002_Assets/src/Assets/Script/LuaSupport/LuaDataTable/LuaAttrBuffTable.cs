@@ -5,13 +5,11 @@
  * ratio-based text. Each concrete class fixes its Type, so a caller picks the class that matches
  * an effect and reads Type and StrValue for display.
  */
-using Assets.Script.Logic.ViewModels;
 using Assets.Script.LuaSupport;
 using UnityEngine;
 using UniLua;
 using Assets.Script.Shared;
 using Assets.Script.Controllers;
-using Assets.Script.Objects.Items;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Text;
 

@@ -1,7 +1,7 @@
 /*
  * 可镶嵌的物品类型.
  */
-namespace Assets.Script.LuaSupport.LuaDataTable
+namespace Assets.Script
 {
     public enum 镶嵌物品类型
     {
