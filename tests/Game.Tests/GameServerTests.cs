@@ -71,6 +71,14 @@ namespace Game.Tests
             Assert.Equal(mServer.GamePort, r.Int());
         }
 
+        [Fact]
+        public void GameServerAnswersHeartbeatAndRefusesKeysItDidNotIssue()
+        {
+            NetworkStream g = Connect(mServer.GamePort);
+            Assert.Equal((int)接收消息类型.心跳包, Ask(g, 发送消息类型.心跳包, w => w).MessageID);
+            AssertPrompt(Ask(g, 发送消息类型.角色列表, w => w.Int(1).Str("").Str("1").Long(0).Str("forged").Int(1).Int(0)), "登陆验证失败，请重新登陆");
+        }
+
         /// <summary>
         /// 登陆后在游戏服务器上建角（重名被拒），进入游戏得到切换场景
         /// </summary>
