@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using Assets.Script.Tools;
-using Assets.Script.Calculate;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Objects.Characters;
 using System;

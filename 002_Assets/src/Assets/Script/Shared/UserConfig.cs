@@ -9,10 +9,11 @@ using UnityEngine;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Logic.Models;
 using System.Collections;
+using Assets.Script.Tools;
 
 namespace Assets.Script.Shared
 {
-    public class UserConfig
+    public partial class SharedUserConfig : AutoSingleT<SharedUserConfig>
     {
         /// <summary>
         /// Yields the settings in the same order that Write joins them and Read indexes them.

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using Assets.Script.H2DCommon;
-using Assets.Script.Net;
 using Assets.Script.UIHlp;
-using Assets.Script.UIView.NGUI2DComponent;
 using Assets.Script.Loader;
-using Assets.Script.FilePath;
 using Assets.Script.Network.Messages;
 using Assets.Script.UIView;
 using Assets.Script.UIView.Chara;
@@ -15,7 +11,6 @@ using Assets.Script.UIView.Intro;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.Task;
-using Assets.Script.UIView.Topbar;
 using Assets.Script.UIView.VIP;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Tools;
@@ -26,11 +21,9 @@ using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.U3DGUI;
 using Assets.Script.Logic.Models;
 using Assets.Script.Text;
-using Assets.Script.Logic.EffectEvents;
 using Assets.Script.Objects;
 using Assets.Script.Shared;
 using Assets.Script.UIView.Activity;
-using Assets.Script.UIView.Wait;
 
 namespace Assets.Script.Objects.Characters
 {

@@ -7,11 +7,9 @@ using Assets.Script.Shared;
 using Assets.Script.Tools;
 using Assets.Script.U3DGUI;
 using Assets.Script.UIHlp;
-using Assets.Script.UIView.Battle.CharacterBuff;
 using Assets.Script.UIView.Chara;
 using UnityEngine;
 using ICSharpCode.SharpZipLib.Zip;
-using Assets.Script.Frame;
 
 
 namespace Assets.Script.Objects.Characters

@@ -3,7 +3,6 @@ using Assets.Script.Effects;
 using Assets.Script.Events;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Loader;
-using Assets.Script.Manager;
 using Assets.Script.Network.Messages;
 using Assets.Script.Shared;
 using Assets.Script.Text;

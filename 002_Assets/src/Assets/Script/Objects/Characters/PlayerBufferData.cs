@@ -10,13 +10,9 @@ using Assets.Script;
 using Assets.Script.Events;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Logic.Models;
-using Assets.Script.Net;
 using Assets.Script.Objects;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Objects.Movables;
-using Assets.Script.Objects.Movables.Characters;
-using Assets.Script.Utils;
-using Network.Connection;
 using UnityEngine;
 
 namespace Assets.Script.Objects.Characters
