@@ -1,9 +1,12 @@
 /*
  * 界面的公用操作: 载入界面根(LoadRootView)与界面(LoadUIViewRes, 界面类型的名字即界面资源名, 已打开的界面直接返回),
- * 以及在界面上加图片(AddUISprite)和文字(AddUILabel).
+ * 模板(UI模板类型的名字即模板资源名)挂到界面根下, 以及在界面上加图片(AddUISprite)和文字(AddUILabel), 按枚举名找属性标签并更新.
  */
+using System;
+using System.Collections.Generic;
 using Assets.Script.Tools;
 using Assets.Script.UIView;
+using Assets.Script.UIView.Intro;
 using Assets.Script.UIView.Loader;
 using UnityEngine;
 
@@ -21,7 +24,7 @@ namespace Assets.Script.UIHlp
             {
                 return null;
             }
-            GameObject root = Object.Instantiate(prefab) as GameObject;
+            GameObject root = UnityEngine.Object.Instantiate(prefab) as GameObject;
             root.name = RootViewName;
             root.transform.parent = parent;
             root.transform.localPosition = Vector3.zero;
@@ -54,7 +57,7 @@ namespace Assets.Script.UIHlp
             if (null == view)
             {
                 Debug.LogError("界面[" + t.ToString() + "]没有" + typeof(T).Name + "脚本");
-                Object.Destroy(go);
+                UnityEngine.Object.Destroy(go);
                 return null;
             }
             root.AddUI(t, view);
@@ -116,6 +119,86 @@ namespace Assets.Script.UIHlp
             lbl.fontSize = fontSize;
             lbl.color = color;
             return lbl;
+        }
+    
+        /// <summary>从界面集取出该模板挂到parent下</summary>
+        private static T AddTemplate<T>(UI模板类型 t, GameObject parent) where T : Component
+        {
+            UIResourceManager mgr = SingletonMBT<UIResourceManager>.Inst;
+            GameObject prefab = null == mgr ? null : mgr.GetUIPrefab(t.ToString());
+            if (null == prefab || null == parent)
+            {
+                return null;
+            }
+            GameObject go = NGUITools.AddChild(parent, prefab);
+            go.name = t.ToString();
+            T c = go.GetComponent<T>();
+            if (null == c)
+            {
+                Debug.LogError("模板[" + t.ToString() + "]没有" + typeof(T).Name + "脚本");
+            }
+            return c;
+        }
+
+        /// <summary>在界面根下加提示信息模板</summary>
+        public static IntroRootTemplate AddIntroPanel()
+        {
+            NGUI2DRootPanel root = SingletonMBT<NGUI2DRootPanel>.Inst;
+            return AddTemplate<IntroRootTemplate>(UI模板类型.提示信息模板, null == root ? null : root.gameObject);
+        }
+
+        /// <summary>在parent下加一串图片字: text的每个字符是图包at里同名的图片, 整串按pivot对齐到pos</summary>
+        public static UISprite[] AddUISprites(GameObject parent, UI图包类型 at, string text, int space, UIWidget.Pivot pivot, Vector3 pos, UIPanel panel, UIBasicSprite.Type type, int w, int h)
+        {
+            UISprite[] sps = new UISprite[text.Length];
+            float total = 0f;
+            for (int i = 0; i < text.Length; i++)
+            {
+                sps[i] = AddUISprite(parent, at, text[i].ToString(), panel, type, w, h);
+                total += sps[i].width + (i > 0 ? space : 0);
+            }
+            Vector2 po = NGUIMath.GetPivotOffset(pivot);
+            float x = pos.x - total * po.x;
+            for (int i = 0; i < sps.Length; i++)
+            {
+                sps[i].pivot = UIWidget.Pivot.Left;
+                sps[i].transform.localPosition = new Vector3(x, pos.y + (0.5f - po.y) * sps[i].height, pos.z);
+                x += sps[i].width + space;
+            }
+            return sps;
+        }
+
+        /// <summary>go下名字为各枚举值名的T控件, 按枚举值查</summary>
+        public static Dictionary<Enum, T> GenEnumDictValues<T>(GameObject go, List<Enum> keys, out Dictionary<Enum, T> dict) where T : Component
+        {
+            dict = new Dictionary<Enum, T>();
+            T[] all = go.GetComponentsInChildren<T>(true);
+            foreach (Enum key in keys)
+            {
+                string n = key.ToString();
+                T found = Array.Find(all, c => c.name == n);
+                if (null != found)
+                {
+                    dict[key] = found;
+                }
+            }
+            return dict;
+        }
+
+        /// <summary>把值显示到该枚举值的属性标签上</summary>
+        public static void UpdateAttributeLabel(Enum key, object value, ref Dictionary<Enum, UILabel> dict)
+        {
+            UILabel lbl;
+            if (null != dict && dict.TryGetValue(key, out lbl) && null != lbl)
+            {
+                lbl.text = null == value ? string.Empty : value.ToString();
+            }
+        }
+
+        /// <summary>把范围值(最小-最大)显示到该枚举值的属性标签上</summary>
+        public static void UpdateAttributeLabel(Enum key, object min, object max, ref Dictionary<Enum, UILabel> dict)
+        {
+            UpdateAttributeLabel(key, min + "-" + max, ref dict);
         }
     }
 }

@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
+using Assets.Script.UIView.Intro;
 using UnityEngine;
 
 namespace Assets.Script.UIView
@@ -13,6 +14,9 @@ namespace Assets.Script.UIView
     {
         public UIRoot mUIRoot;
         public Camera mUICamera;
+
+        /// <summary>提示信息的根(提示信息模板)</summary>
+        public IntroRootTemplate IntroRoot { get; set; }
 
         private readonly Dictionary<界面类型, UIBaseView> mUIViews = new Dictionary<界面类型, UIBaseView>();
 

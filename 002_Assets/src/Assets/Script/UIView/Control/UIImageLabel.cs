@@ -1,7 +1,8 @@
 /*
- * 图片字: Text的每个字符是图包里名为 Format+字符 的一张图片, 从左到右排开.
+ * 图片字: Text的每个字符是图包里的一张图片(名字见NGUIUtil.Number2ImageName), 从左到右排开.
  */
 using System.Collections.Generic;
+using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using UnityEngine;
 
@@ -43,7 +44,7 @@ namespace Assets.Script.UIView.Control
             float x = 0f;
             for (int i = 0; i < mText.Length; i++)
             {
-                UISprite sp = SharedUIViewData.AddUISprite(gameObject, 图包, 格式 + mText[i]);
+                UISprite sp = SharedUIViewData.AddUISprite(gameObject, 图包, NGUIUtil.Number2ImageName(mText[i], 格式));
                 sp.pivot = UIWidget.Pivot.Left;
                 sp.transform.localPosition = new Vector3(x, 0f, 0f);
                 x += sp.width + 字间距;

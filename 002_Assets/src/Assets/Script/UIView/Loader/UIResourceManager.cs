@@ -160,6 +160,21 @@ namespace Assets.Script.UIView.Loader
             return atlas;
         }
 
+        /// <summary>图包集里的图包, 它的名字和贴图尺寸; 没有该图包时为null</summary>
+        public ThreeData<UIAtlas, string, Vector2> this[UI图包类型 t]
+        {
+            get
+            {
+                UIAtlas atlas = GetAtlas(t);
+                if (null == atlas)
+                {
+                    return null;
+                }
+                Texture tex = atlas.texture;
+                return new ThreeData<UIAtlas, string, Vector2>(atlas, t.ToString(), null == tex ? Vector2.zero : new Vector2(tex.width, tex.height));
+            }
+        }
+
         /// <summary>图包引用数减一, 没有引用时卸下</summary>
         public bool RemoveAtlas(UI图包类型 t)
         {
@@ -188,6 +203,11 @@ namespace Assets.Script.UIView.Loader
         #endregion
 
         #region 字体
+        public UIFont this[动态字体类型 t]
+        {
+            get { return GetFont(t); }
+        }
+
         public UIFont GetFont(动态字体类型 t)
         {
             UIFont font;

@@ -1,11 +1,8 @@
-using Assets.Script.Agent;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.Main;
 using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
-using Assets.Script.Shared.Templetes;
 using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIView.CopyScene;

@@ -1,15 +1,11 @@
-using Assets.Script.Agent;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.Main;
 using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
-using Assets.Script.Shared.Templetes;
 using Assets.Script.Text;
 using Scrolling;
 using Assets.Script.UIView.Skill;
-using Assets.Script.UIView.Trumpet;
 using UnityEngine;
 
 namespace Assets.Script.UIView.Popup

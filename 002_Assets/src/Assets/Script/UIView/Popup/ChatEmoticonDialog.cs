@@ -1,14 +1,9 @@
 using UnityEngine;
 using Scrolling;
-using Assets.Script.UIView.CastDice;
 using Assets.Script.UIView.CopyScene;
-using Assets.Script.UIView.Friends;
 using Assets.Script.UIView.Chat;
-using Assets.Script.UIView.Shop;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
-using Assets.Script.Shared.Models;
-using Assets.Script.Shared.Templetes.Shops;
 using Assets.Script.Tools;
 using Assets.Script.LuaSupport.LuaDataTable;
 

@@ -1,10 +1,6 @@
-using Assets.Script.Agent;
-using Assets.Script.Charts;
-using Assets.Script.Main;
 using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Objects.Characters;
-using Assets.Script.Shared.Templetes;
 using Assets.Script.Text;
 using Assets.Script.UIView.Skill;
 using System.Collections;

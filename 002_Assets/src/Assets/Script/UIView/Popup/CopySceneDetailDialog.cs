@@ -1,4 +1,3 @@
-using Assets.Script.Agent;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Text;

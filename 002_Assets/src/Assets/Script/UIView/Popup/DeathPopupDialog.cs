@@ -1,9 +1,6 @@
 using UnityEngine;
-using Assets.Script.Common;
 using Assets.Script.Tools;
 using Assets.Script.Objects.Characters;
-using Assets.Script.Objects.SceneObjInfo;
-using Assets.Script.Scenes;
 using Assets;
 using Assets.Script.Objects;
 using Assets.Script.LuaSupport.LuaDataTable;
@@ -12,7 +9,6 @@ using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;
 using Assets.Script.Controllers;
 using Assets.Script.Text;
-using Assets.Script.GameConfig.Setting;
 using Assets.Script.UIView.Item;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIHlp;

@@ -8,13 +8,10 @@ using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Text;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;
-using Assets.Script.GameConfig.Setting;
-using Assets.Script.Common;
 using Assets.Script.Objects;
 using Assets.Script.Shared;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIHlp;
-using Assets.Script.Objects.SceneObjInfo;
 
 namespace Assets.Script.UIView.Popup
 {

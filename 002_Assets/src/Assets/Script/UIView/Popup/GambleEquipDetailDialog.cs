@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Assets.Script.UIView.Item;
 using Assets.Script.Tools;
-using Assets.Script.Logic.EquipHlp;
 using Assets.Script.Text;
 using Assets.Script.UIHlp;
 

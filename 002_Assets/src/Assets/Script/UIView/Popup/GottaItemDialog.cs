@@ -1,9 +1,7 @@
 using UnityEngine;
 using Assets.Script.Tools;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.AccessJsonData;
 using Assets.Script.UIHlp;
-using Assets.Script.Logic.System;
 using Assets.Script.UIView.Item;
 using Assets.Script.Shared;
 using Assets.Script.Objects.Characters;
@@ -11,7 +9,6 @@ using Assets.Script.Text;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;
 using Scrolling;
-using Assets.Script.AccessServersConfig;
 using Assets.Script.UIView.Society;
 
 namespace Assets.Script.UIView.Popup

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Assets.Script.Tools;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.AccessJsonData;
 using Assets.Script.UIHlp;
-using Assets.Script.Logic.System;
 using Assets.Script.UIView.Item;
 using Assets.Script.Shared;
 using Assets.Script.Objects.Characters;
@@ -12,7 +10,6 @@ using Assets.Script.Text;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;
 using Scrolling;
-using Assets.Script.AccessServersConfig;
 using Assets.Script.UIView.Society;
 
 namespace Assets.Script.UIView.Popup

@@ -1,13 +1,10 @@
 using UnityEngine;
 using Assets.Script.Tools;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.AccessJsonData;
 using Assets.Script.UIHlp;
-using Assets.Script.Logic.System;
 using Assets.Script.UIView.Item;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Shared;
-using Assets.Script.AccessServersConfig;
 using Assets.Script.Objects.Characters;
 using Assets.Script.UIView.Society;
 

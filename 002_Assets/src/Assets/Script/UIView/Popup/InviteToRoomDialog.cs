@@ -3,7 +3,6 @@ using UnityEngine;
 using Assets.Script.Tools;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.UIHlp;
-using Assets.Script.Logic.System;
 using Assets.Script.Shared;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;

@@ -10,7 +10,6 @@ using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
 using String = System.String;
 using System;
-using Assets.Script.Intersection;
 using Assets.Script.Text;
 
 namespace Assets.Script.UIView.Popup

@@ -16,7 +16,6 @@ using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Chat;
 using Assets.Script.UIView.CopyScene;
-using Assets.Script.UIView.Main.Communication;
 using Assets.Script.UIView.PVP;
 using Assets.Script.UIView.Society;
 using UnityEngine;

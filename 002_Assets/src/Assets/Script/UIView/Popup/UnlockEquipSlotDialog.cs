@@ -5,7 +5,6 @@ using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
-using Assets.Script.UIView.Configs;
 using Assets.Script.UIView.Item;
 using System;
 using System.Collections;
