@@ -1,4 +1,5 @@
 using UnityEngine;
+using Assets.Script.Shared;
 
 namespace Assets.Script.Effect
 {

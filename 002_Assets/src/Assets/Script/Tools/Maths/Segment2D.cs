@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Assets.Script.Tools.Maths
@@ -48,6 +49,59 @@ namespace Assets.Script.Tools.Maths
         {
             Min = new Vector2(pos.x - length * 0.5f, pos.y);
             Max = new Vector2(pos.x + length * 0.5f, pos.y);
+        }
+
+        /// <summary>
+        /// 改为由p1指向p2的线段(Min为起点p1, Max为终点p2)
+        /// </summary>
+        public void ChangeTo2P1(Vector2 p1, Vector2 p2)
+        {
+            Min = p1;
+            Max = p2;
+        }
+
+        /// <summary>
+        /// 由起点指向终点的单位方向
+        /// </summary>
+        public Vector2 Dir
+        {
+            get { return (Max - Min).normalized; }
+        }
+
+        public float Length
+        {
+            get { return (Max - Min).magnitude; }
+        }
+
+        /// <summary>
+        /// 线段与边长为1的正方形(0,0)-(1,1)(视口)四条边的交点, 按离起点由近到远排列; 不相交时为空
+        /// </summary>
+        public List<Vector2> IntersectSque1()
+        {
+            Vector2 d = Max - Min;
+            List<float> ts = new List<float>();
+            for (int edge = 0; edge <= 1; ++edge)
+            {
+                if (Mathf.Abs(d.x) > 0.000001f)
+                {
+                    float t = (edge - Min.x) / d.x;
+                    float y = Min.y + d.y * t;
+                    if (t >= 0f && t <= 1f && y >= 0f && y <= 1f && !ts.Contains(t)) ts.Add(t);
+                }
+                if (Mathf.Abs(d.y) > 0.000001f)
+                {
+                    float t = (edge - Min.y) / d.y;
+                    float x = Min.x + d.x * t;
+                    if (t >= 0f && t <= 1f && x >= 0f && x <= 1f && !ts.Contains(t)) ts.Add(t);
+                }
+            }
+            ts.Sort();
+            List<Vector2> ret = new List<Vector2>();
+            for (int i = 0; i < ts.Count; ++i)
+            {
+                ret.Add(Min + d * ts[i]);
+            }
+            return ret;
         }
 
         public void CopyTo(ref Segment2D s)

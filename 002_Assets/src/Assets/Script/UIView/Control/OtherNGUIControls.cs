@@ -1,5 +1,4 @@
 using UnityEngine;
-using GPCS = Assets.Script.Tools.GPCoordinateSystem;
 
 namespace Assets.Script.UIView.Control
 {
