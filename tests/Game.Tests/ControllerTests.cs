@@ -95,5 +95,43 @@ namespace Game.Tests
             Assert.Equal(new Vector2(0.25f, 1), r.material.GetTextureScale("_MainTex"));
             Object.Destroy(go);
         }
+
+        class Followed : MonoBehaviour, IH2DCCamera
+        {
+            public float LockCameraTimer => 1; public bool FaceRight => true;
+            public Bounds Bounds => new Bounds(transform.position, Vector3.one);
+        }
+
+        static Collider Wall(Component parent, float x, float y, float w, float h)
+        {
+            var c = new GameObject("wall").AddComponent<BoxCollider>();
+            c.transform.parent = parent.transform; c.transform.position = new Vector3(x, y, 0); c.size = new Vector3(w, h, 1);
+            return c;
+        }
+
+        [Fact]
+        public void CameraFollowsThePlayerInsideItsBounds()
+        {
+            var cam = new GameObject("cam") { tag = "MainCamera" }.AddComponent<Camera>();
+            cam.orthographic = true; cam.orthographicSize = 5;
+            var bounds = cam.gameObject.AddComponent<H2DCameraBoundsController>();
+            bounds.摄像机锁定左边界 = Wall(cam, -1, 5, 2, 20); bounds.摄像机锁定右边界 = Wall(cam, 41, 5, 2, 20);
+            bounds.摄像机锁定上边界 = Wall(cam, 20, 11, 50, 2); bounds.摄像机锁定下边界 = Wall(cam, 20, -1, 50, 2);
+            var player = new GameObject("player"); player.AddComponent<Followed>(); player.AddComponent<H2DCameraController>();
+            try
+            {
+                player.transform.position = new Vector3(1, 0, 0);
+                for (int i = 0; i < 5; i++) EngineLoop.RunFrame();
+                float half = 5 * Mathf.Min(cam.pixelWidth / cam.pixelHeight, 1.7558f);   // half the view (aspect capped)
+                Assert.Equal(new Vector3(half, 5, 0), cam.transform.position);   // held inside the left and bottom walls
+                player.transform.position = new Vector3(20, 3, 0);
+                for (int i = 0; i < 60; i++) EngineLoop.RunFrame();
+                Assert.Equal(21.5f, cam.transform.position.x, 2);       // 水平偏移 ahead of a player facing right
+                player.transform.position = new Vector3(45, 3, 0);
+                for (int i = 0; i < 60; i++) EngineLoop.RunFrame();
+                Assert.Equal(40 - half, cam.transform.position.x, 2);
+            }
+            finally { Object.Destroy(cam.gameObject); Object.Destroy(player); }
+        }
     }
 }
