@@ -115,9 +115,10 @@ namespace Game.Tests
             var cam = new GameObject("cam") { tag = "MainCamera" }.AddComponent<Camera>();
             cam.orthographic = true; cam.orthographicSize = 5;
             var bounds = cam.gameObject.AddComponent<H2DCameraBoundsController>();
-            bounds.摄像机锁定左边界 = Wall(cam, -1, 5, 2, 20); bounds.摄像机锁定右边界 = Wall(cam, 41, 5, 2, 20);
-            bounds.摄像机锁定上边界 = Wall(cam, 20, 11, 50, 2); bounds.摄像机锁定下边界 = Wall(cam, 20, -1, 50, 2);
-            var player = new GameObject("player"); player.AddComponent<Followed>(); player.AddComponent<H2DCameraController>();
+            var room = new GameObject("room").transform;
+            bounds.摄像机锁定左边界 = Wall(room, -1, 5, 2, 20); bounds.摄像机锁定右边界 = Wall(room, 41, 5, 2, 20);
+            bounds.摄像机锁定上边界 = Wall(room, 20, 11, 50, 2); bounds.摄像机锁定下边界 = Wall(room, 20, -1, 50, 2);
+            var player = new GameObject("player"); player.AddComponent<Followed>(); player.AddComponent<H2DCameraController>().摄像机 = cam;
             try
             {
                 player.transform.position = new Vector3(1, 0, 0);
@@ -131,7 +132,7 @@ namespace Game.Tests
                 for (int i = 0; i < 60; i++) EngineLoop.RunFrame();
                 Assert.Equal(40 - half, cam.transform.position.x, 2);
             }
-            finally { Object.Destroy(cam.gameObject); Object.Destroy(player); }
+            finally { Object.Destroy(cam.gameObject); Object.Destroy(player); Object.Destroy(room.gameObject); }
         }
     }
 }
