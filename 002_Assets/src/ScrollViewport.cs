@@ -1,25 +1,20 @@
 /*
- * 裁剪面板做的滚动视口: 视口向内容里移动的距离记为偏移(竖直向下, 水平向右为正), 面板随之移动而裁剪区反向移动,
- * 内容看上去向相反方向滚动. 偏移限制在 0 到 内容尺寸减视口尺寸 之间.
+ * 滚动视口: NGUI的滚动视图, 记着视口向内容里移动的距离(偏移, 竖直向下, 水平向右为正); 偏移限制在 0 到
+ * 内容尺寸减裁剪区尺寸 之间. 默认竖直滚动.
  */
 using UnityEngine;
 
-public class ScrollViewport : MonoBehaviour
+public class ScrollViewport : UIScrollView
 {
-    public delegate void EventHanler();
-    public EventHanler onDragFinished;
-
-    /// <summary>非0的方向可以滚动</summary>
-    public Vector2 滚动速度 = new Vector2(0f, 1f);
-    public UIWidget.Pivot contentPivot = UIWidget.Pivot.TopLeft;
-
-    private UIPanel mPanel;
-    private Vector3 mOrigin;
-    private bool mOriginSet;
     private Vector2 mOffset;
     private Vector2 mContentSize;
 
-    public UIPanel panel
+    public ScrollViewport()
+    {
+        movement = Movement.Vertical;
+    }
+
+    public new UIPanel panel
     {
         get
         {
@@ -37,11 +32,6 @@ public class ScrollViewport : MonoBehaviour
         get { return mOffset; }
     }
 
-    public Vector2 ViewSize
-    {
-        get { return new Vector2(panel.width, panel.height); }
-    }
-
     /// <summary>内容尺寸, 决定能滚多远</summary>
     public Vector2 ContentSize
     {
@@ -51,20 +41,16 @@ public class ScrollViewport : MonoBehaviour
 
     private void MoveTo(Vector2 offset)
     {
-        if (!mOriginSet)
-        {
-            mOrigin = transform.localPosition;
-            mOriginSet = true;
-        }
         Vector2 max = new Vector2(Mathf.Max(0f, mContentSize.x - panel.width), Mathf.Max(0f, mContentSize.y - panel.height));
-        mOffset.x = 滚动速度.x != 0f ? Mathf.Clamp(offset.x, 0f, max.x) : 0f;
-        mOffset.y = 滚动速度.y != 0f ? Mathf.Clamp(offset.y, 0f, max.y) : 0f;
-        transform.localPosition = mOrigin + new Vector3(-mOffset.x, mOffset.y, 0f);
-        panel.clipOffset = new Vector2(mOffset.x, -mOffset.y);
+        offset.x = canMoveHorizontally ? Mathf.Clamp(offset.x, 0f, max.x) : 0f;
+        offset.y = canMoveVertically ? Mathf.Clamp(offset.y, 0f, max.y) : 0f;
+        Vector2 d = offset - mOffset;
+        mOffset = offset;
+        MoveRelative(new Vector3(-d.x, d.y, 0f));
     }
 
     /// <summary>回到内容的开头</summary>
-    public void ResetPosition()
+    public new void ResetPosition()
     {
         MoveTo(Vector2.zero);
     }
@@ -74,20 +60,13 @@ public class ScrollViewport : MonoBehaviour
     {
         contentPivot = pivot;
         mContentSize = size;
-        if (滚动速度.x != 0f)
-        {
-            MoveTo(new Vector2(pos, mOffset.y));
-        }
-        else
-        {
-            MoveTo(new Vector2(mOffset.x, -pos));
-        }
+        MoveTo(canMoveVertically ? new Vector2(mOffset.x, -pos) : new Vector2(pos, mOffset.y));
     }
 
     /// <summary>拖动: 内容随手指移动delta</summary>
     public void Drag(Vector2 delta)
     {
-        MoveTo(new Vector2(mOffset.x - delta.x * 滚动速度.x, mOffset.y + delta.y * 滚动速度.y));
+        MoveTo(new Vector2(mOffset.x - delta.x, mOffset.y + delta.y));
         if (null != onDragFinished)
         {
             onDragFinished();

@@ -44,7 +44,7 @@ public static class NGUIMath
         if (relativeTo == null || content == null) return b;
         foreach (UIWidget w in content.GetComponentsInChildren<UIWidget>(considerInactive))
         {
-            if (!considerInactive && !w.enabled) continue;
+            if ((!considerInactive && !w.enabled) || !w.CalcRelativeBounds) continue;
             foreach (Vector3 c in w.worldCorners)
             {
                 Vector3 p = relativeTo.InverseTransformPoint(c);

@@ -11,7 +11,10 @@ public class UIWidget : UIRect
     [SerializeField] protected int mHeight = 100;
     [SerializeField] protected int mDepth = 0;
     public bool autoResizeBoxCollider = false;
+    /// <summary>False leaves the widget out of NGUIMath.CalculateRelativeWidgetBounds.</summary>
+    public bool CalcRelativeBounds = true;
     protected bool mChanged = true;
+    protected bool mNotDrawGeometry = false;
 
     public Color color { get { return mColor; } set { mColor = value; mChanged = true; } }
     public override float alpha { get { return mColor.a; } set { mColor.a = value; mChanged = true; } }

@@ -110,6 +110,16 @@ namespace UnityEngine
             return keys[keys.Length - 1].value;
         }
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
+        /// <summary>Adds a key in time order and gives its index.</summary>
+        public int AddKey(float time, float value)
+        {
+            var list = new System.Collections.Generic.List<Keyframe>(keys ?? new Keyframe[0]);
+            int i = list.FindIndex(k => k.time > time);
+            if (i < 0) i = list.Count;
+            list.Insert(i, new Keyframe(time, value));
+            keys = list.ToArray();
+            return i;
+        }
     }
 
     public struct Keyframe

@@ -78,7 +78,7 @@ namespace Game.Tests
             var pressed = new List<弹框按钮>();
             PopupDialogView.ButtonEventHandler handler = (t, ps) => { pressed.Add(t); return true; };
             var first = PopupDialogView.Popup(弹框类型.确认提示, handler, "标题", "要退出吗");
-            Assert.Equal("要退出吗", first.内容.text);
+            Assert.Equal("要退出吗", first.内容.内容);
             Assert.Null(PopupDialogView.Popup(弹框类型.确认提示, handler, "第二个"));
             Assert.Equal(1, PopupDialogView.WaitDialogCount);
             Frames(10);
@@ -88,7 +88,7 @@ namespace Game.Tests
             Frames(10);
             Assert.True(first == null);
             var second = SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentsInChildren<PopupDialogView>().Single();
-            Assert.Equal("第二个", second.内容.text);
+            Assert.Equal("第二个", second.内容.内容);
             Assert.Equal(0, PopupDialogView.WaitDialogCount);
 
             UICamera.Tap(second.确认按钮.gameObject);

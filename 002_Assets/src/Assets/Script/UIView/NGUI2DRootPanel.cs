@@ -19,6 +19,7 @@ namespace Assets.Script.UIView
         public IntroRootTemplate IntroRoot { get; set; }
 
         private readonly Dictionary<界面类型, UIBaseView> mUIViews = new Dictionary<界面类型, UIBaseView>();
+        private readonly List<UIWidget> mItemIcons = new List<UIWidget>();
 
         /// <summary>界面视口的尺寸(界面像素): 高为UIRoot的设计高度, 宽按屏幕宽高比</summary>
         public static Vector2 UIViewPortSize
@@ -54,6 +55,24 @@ namespace Assets.Script.UIView
         public void AddUI(界面类型 t, UIBaseView view)
         {
             mUIViews[t] = view;
+        }
+
+        /// <summary>界面上显示着的物品图标</summary>
+        public List<UIWidget> ItemIcons
+        {
+            get
+            {
+                mItemIcons.RemoveAll(i => null == i);
+                return mItemIcons;
+            }
+        }
+
+        public void AddItemIcon(UIWidget icon)
+        {
+            if (!ItemIcons.Contains(icon))
+            {
+                mItemIcons.Add(icon);
+            }
         }
 
         /// <summary>关闭(淡出)这些类型的界面</summary>

@@ -1,7 +1,7 @@
 /*
  * 简单富文本: 用HtmlParse读内容, 文字(按当前字体, 字号, 颜色)与图片逐个排进视图宽度里, 放不下就换行; 链接文字是
  * UIHyperLinkLabel, 点击时交给 OnLinkClicked. 单元挂在底板下, 原点在视图顶边的中点, mNowWritePos 是当前行的书写位置
- * (x从0到视图宽, y向下为负). 视图尺寸.y大于0时是最大高度, 超出的内容不再显示(DoReplaceLimitText 可补上省略号).
+ * (x从0到视图宽, y向下为负). 地址不为空时内容从该文件读. 视图尺寸.y大于0时是最大高度, 超出的内容不再显示(DoReplaceLimitText 可补上省略号).
  * 子类在 OnHandleTagBegin 里处理自己的标签, 交回基类的是通用排版标签.
  */
 using System.Collections.Generic;
@@ -19,6 +19,8 @@ namespace Assets.Script.UIView.Control
 
         [Multiline]
         public string 内容 = string.Empty;
+        /// <summary>不为空时, 内容为StreamingAssets下HTML目录里这个文件的文字</summary>
+        public string 地址 = string.Empty;
         public Vector2 视图尺寸 = new Vector2(300f, 0f);
         public UIWidget.Pivot 内容锚定方向 = UIWidget.Pivot.Top;
         public UIWidget 底板;
@@ -70,6 +72,14 @@ namespace Assets.Script.UIView.Control
                 mTexts.Add(text);
             }
             内容 = text ?? string.Empty;
+            DoParse();
+        }
+
+        /// <summary>清空内容与排好的单元</summary>
+        public void Clear()
+        {
+            内容 = string.Empty;
+            地址 = string.Empty;
             DoParse();
         }
 
@@ -131,6 +141,18 @@ namespace Assets.Script.UIView.Control
             重新解析 = false;
             ClearUnits();
             mTexts.Clear();
+            if (!string.IsNullOrEmpty(地址))
+            {
+                WWW file = StreamAssetHelper.LoadAsset(StreamAssetRoot.HTML_ROOT, 地址);
+                if (string.IsNullOrEmpty(file.error))
+                {
+                    内容 = file.text;
+                }
+                else
+                {
+                    Debug.LogError(file.error);
+                }
+            }
             if (!string.IsNullOrEmpty(内容))
             {
                 mTexts.Add(内容);

@@ -2,7 +2,6 @@
  * Names the intro panel's areas, center, left, combo, notice and debug, then max.
  */
 using UnityEngine;
-using TELLALORMessage.MessageS2C;
 namespace Assets.Script.UIView.Intro
 {
 	public enum IntroPanelArea

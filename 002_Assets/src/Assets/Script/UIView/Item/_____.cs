@@ -3,7 +3,6 @@
  * or equal.
  */
 using UnityEngine;
-using TELLALORMessage.MessageS2C;
 using Assets.Script.UIView.Popup;
 namespace Assets.Script.UIView.Item
 {

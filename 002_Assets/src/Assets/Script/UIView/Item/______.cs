@@ -2,7 +2,6 @@
  * Lists the operations on an item, from use at 0 to claim at 7.
  */
 using UnityEngine;
-using TELLALORMessage.MessageS2C;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Popup;
 namespace Assets.Script.UIView.Item

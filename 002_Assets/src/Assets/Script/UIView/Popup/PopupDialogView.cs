@@ -1,10 +1,11 @@
 /*
  * 弹框: Popup按弹框类型的名字从界面集取出弹框预设挂到界面根(或给定的对象)下, 参数交给弹框. 同类弹框正开着时,
  * 新弹框进等待队列, 前一个关掉后依次弹出. 确认/取消/重试按钮把按钮与GetParams的参数交给回调, 回调返回true(或没有回调)时关闭.
- * 提示类弹框(错误提示, 确认提示)的参数是内容, 或标题和内容.
+ * 提示类弹框(错误提示, 确认提示)的参数是内容(富文本), 或标题和内容.
  */
 using System.Collections.Generic;
 using Assets.Script.Tools;
+using Assets.Script.UIView.Control;
 using Assets.Script.UIView.Loader;
 using UnityEngine;
 
@@ -15,7 +16,7 @@ namespace Assets.Script.UIView.Popup
         public delegate bool ButtonEventHandler(弹框按钮 t, params object[] ps);
 
         public UILabel 标题;
-        public UILabel 内容;
+        public SimpleRichText 内容;
         public UIButton 确认按钮;
         public UIButton 取消按钮;
         public UIButton 重试按钮;
@@ -192,22 +193,15 @@ namespace Assets.Script.UIView.Popup
         #region 参数与按钮
         protected override void SetParam(params object[] ps)
         {
-            if (ps.Length == 1)
+            string title = ps.Length >= 2 ? ps[0] as string : null;
+            string text = ps.Length >= 1 ? ps[ps.Length >= 2 ? 1 : 0] as string : null;
+            if (null != title && null != 标题)
             {
-                SetText(内容, ps[0]);
+                标题.text = title;
             }
-            else if (ps.Length >= 2)
+            if (null != text && null != 内容)
             {
-                SetText(标题, ps[0]);
-                SetText(内容, ps[1]);
-            }
-        }
-
-        private static void SetText(UILabel lbl, object s)
-        {
-            if (null != lbl && s is string)
-            {
-                lbl.text = (string)s;
+                内容.SetText(text);
             }
         }
 
