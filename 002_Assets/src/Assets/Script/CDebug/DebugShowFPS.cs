@@ -8,6 +8,7 @@ using UnityEngine;
 using Assets.Script.LuaSupport;
 using Assets.Script.Logic.Models;
 using Assets.Script.Logic.ViewModels;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 
 namespace Assets.Script.CDebug
 {

@@ -3,6 +3,7 @@ using Assets.Script.LuaSupport;
 using Assets.Script.Network.Messages;
 using Assets.Script.Objects.Characters;
 using UnityEngine;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 
 namespace Assets.Script.Controllers
 {

@@ -98,7 +98,7 @@ namespace Assets.Script.Controllers
         {
             if (mAnimController.IsNowSkill_PIG_1000KG)
             {
-                SoundController.CreateSound(mAnimController as ControllerBase, 251);
+                SoundController.CreateSound(mAnimController as ControllerBase, new int[] { 251 });
 
                 if (mAnimController is H2DLocalPlayerController)
                 {

@@ -9,6 +9,7 @@ using Assets.Script.UIView.Popup;
 using Assets.Script.Logic;
 using Assets.Script.LuaSupport;
 using Assets.Script.Controllers;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 
 namespace Assets.Script.Effect
 {

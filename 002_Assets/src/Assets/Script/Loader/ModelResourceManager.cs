@@ -8,6 +8,7 @@ using Assets.Script.Tools;
 using Assets.Script.Logic.Models;
 using Assets.Script.LuaSupport;
 using Assets.Script.Controllers;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 
 namespace Assets.Script.Loader
 {

@@ -5,6 +5,7 @@ using UnityEngine;
 
 using Assets.Script.LuaSupport;
 using Assets.Script.Objects;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 
 namespace Assets.Script.Effects.RenderTargert
 {
