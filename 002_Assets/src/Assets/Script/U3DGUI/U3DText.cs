@@ -6,7 +6,6 @@ using Assets.Script.Tools;
 using Assets.Script.UIView.Loader;
 using Assets.Script.UIHlp;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.UILogic;
 using Assets.Script.Shared;
 
 namespace Assets.Script.U3DGUI
