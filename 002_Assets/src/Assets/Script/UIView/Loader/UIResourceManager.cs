@@ -145,17 +145,6 @@ namespace Assets.Script.UIView.Loader
             }
         }
 
-        /// <summary>图包, 图包名与图包贴图的尺寸(宽, 高), 不计引用</summary>
-        public ThreeData<UIAtlas, string, Vector2> this[UI图包类型 t]
-        {
-            get
-            {
-                UIAtlas atlas = GetAtlas(t);
-                Texture tex = null != atlas ? atlas.texture : null;
-                return new ThreeData<UIAtlas, string, Vector2>(atlas, t.ToString(), null != tex ? new Vector2(tex.width, tex.height) : Vector2.zero);
-            }
-        }
-
         /// <summary>图包集里该类型的图包, 不计引用</summary>
         public UIAtlas GetAtlas(UI图包类型 t)
         {
