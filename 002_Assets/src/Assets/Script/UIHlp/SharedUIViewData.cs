@@ -1,12 +1,14 @@
 /*
  * 界面的公用操作: 载入界面根(LoadRootView)与界面(LoadUIViewRes, 界面类型的名字即界面资源名, 已打开的界面直接返回),
- * 模板(UI模板类型的名字即模板资源名)挂到界面根下, 以及在界面上加图片(AddUISprite)和文字(AddUILabel), 按枚举名找属性标签并更新.
+ * 模板(UI模板类型的名字即模板资源名)挂到界面根下, 物品图标(图标类名即图标资源名)挂到给定对象下, 以及在界面上加图片(AddUISprite)和文字(AddUILabel), 按枚举名找属性标签并更新.
  */
 using System;
 using System.Collections.Generic;
 using Assets.Script.Tools;
 using Assets.Script.UIView;
+using Assets.Script.Text;
 using Assets.Script.UIView.Intro;
+using Assets.Script.UIView.Item;
 using Assets.Script.UIView.Loader;
 using UnityEngine;
 
@@ -199,6 +201,48 @@ namespace Assets.Script.UIHlp
         public static void UpdateAttributeLabel(Enum key, object min, object max, ref Dictionary<Enum, UILabel> dict)
         {
             UpdateAttributeLabel(key, min + "-" + max, ref dict);
+        }
+    
+        /// <summary>从界面集取出图标T(资源名为类名)挂到parent下; 给了面板时深度接在面板之上, 给了名字时显示在物品名上</summary>
+        private static T AddIcon<T>(GameObject parent, UIPanel panel, string name, int fontSize) where T : IconViewItemBase
+        {
+            UIResourceManager mgr = SingletonMBT<UIResourceManager>.Inst;
+            GameObject prefab = null == mgr ? null : mgr.GetUIPrefab(typeof(T).Name);
+            if (null == prefab || null == parent)
+            {
+                return null;
+            }
+            GameObject go = NGUITools.AddChild(parent, prefab);
+            go.name = typeof(T).Name;
+            T icon = go.GetComponent<T>();
+            if (null == icon)
+            {
+                Debug.LogError("图标资源[" + typeof(T).Name + "]没有它的脚本");
+                UnityEngine.Object.Destroy(go);
+                return null;
+            }
+            if (null != panel)
+            {
+                icon.depth = panel.depth + 1;
+            }
+            if (null != icon.物品名)
+            {
+                icon.物品名.gameObject.SetActive(!string.IsNullOrEmpty(name));
+                icon.物品名.text = name;
+                icon.物品名.fontSize = fontSize;
+            }
+            return icon;
+        }
+
+        /// <summary>未知装备(只知部位)的图标</summary>
+        public static IconViewGambleEquip AddGambleEquipIcon(装备物品类型 part, GameObject parent, UIPanel panel = null, string name = "", int fontSize = 17)
+        {
+            IconViewGambleEquip icon = AddIcon<IconViewGambleEquip>(parent, panel, name, fontSize);
+            if (null != icon)
+            {
+                icon.SetData(part, true);
+            }
+            return icon;
         }
     }
 }

@@ -202,7 +202,7 @@ namespace Assets.Script.UIView.Popup
 		{
 			switch (t)
 			{
-				case 弹框按钮.Left:
+				case 弹框按钮.确认:
 					if ( mEquipData != null )
 					{
 						if ( mInBagType == BagType.bag || mInBagType == BagType.equip )

@@ -107,7 +107,7 @@ namespace Assets.Script.UIView.Popup
 
 		protected override object[] GetParams(弹框按钮 t)
 		{
-			if (t == 弹框按钮.确定)
+			if (t == 弹框按钮.确认)
 			{
 				if (null != mItemData)
 				{
