@@ -63,6 +63,23 @@ public class ScrollViewport : UIScrollView
         MoveTo(canMoveVertically ? new Vector2(mOffset.x, -pos) : new Vector2(pos, mOffset.y));
     }
 
+    /// <summary>滚动方向上把视口的位置直接设为pos, 不受内容范围限制</summary>
+    public void ScrollNotChcekBounds(float pos, Vector2 size, UIWidget.Pivot pivot)
+    {
+        contentPivot = pivot;
+        Vector3 p = transform.localPosition;
+        Vector2 d = canMoveHorizontally ? new Vector2(p.x - pos, 0f) : new Vector2(0f, pos - p.y);
+        mOffset += d;
+        MoveRelative(new Vector3(-d.x, d.y, 0f));
+    }
+
+    /// <summary>竖直滚到偏移offs处(按内容尺寸size限制)</summary>
+    public void Scroll_TaskList(Vector3 size, float offs)
+    {
+        mContentSize = size;
+        MoveTo(new Vector2(mOffset.x, offs));
+    }
+
     /// <summary>拖动: 内容随手指移动delta</summary>
     public void Drag(Vector2 delta)
     {

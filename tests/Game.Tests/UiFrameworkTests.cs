@@ -104,7 +104,7 @@ namespace Game.Tests
             table.视口.panel.baseClipRegion = new Vector4(0, 0, 200, 100);
             table.transform.parent = table.视口.transform;
             table.元素尺寸 = new Vector2(200, 50);
-            table.模板 = new GameObject("模板");
+            table.单元模板 = new GameObject("模板");
             var shown = new Dictionary<GameObject, int>();
             table.OnItemOpt += (index, opt, item, ps) => { if (opt == TableItemOpt.add) shown[item] = (int)ps[0]; };
 

@@ -16,7 +16,7 @@ namespace Scrolling
         public event ItemOptEvent OnItemOpt;
         public event OveredEvent OnItemOvered;
 
-        public GameObject 模板;
+        public GameObject 单元模板;
         public ScrollViewport 视口;
         public Vector2 元素尺寸 = new Vector2(100f, 50f);
         public int 列数 = 1;
@@ -88,9 +88,9 @@ namespace Scrolling
 
         void Awake()
         {
-            if (null != 模板)
+            if (null != 单元模板)
             {
-                模板.SetActive(false);
+                单元模板.SetActive(false);
             }
         }
 
@@ -110,6 +110,26 @@ namespace Scrolling
             UpdateContent();
             Viewport.ResetPosition();
             Bind();
+        }
+
+        /// <summary>销毁空闲(没在显示项)的行, 换了单元模板后新行用新模板</summary>
+        public void ClearFreeedList()
+        {
+            for (int r = mRows.Count - 1; r >= 0; r--)
+            {
+                if (mRowIndex[r] < 0)
+                {
+                    mRows[r].transform.parent = null;
+                    Destroy(mRows[r]);
+                    mRows.RemoveAt(r);
+                    mRowIndex.RemoveAt(r);
+                }
+            }
+        }
+
+        public void ResetPosWithIndex(int index)
+        {
+            ScrollToIndex(index, false);
         }
 
         public void ScrollFront(bool anim)
@@ -141,7 +161,7 @@ namespace Scrolling
             int need = Mathf.Min(mItems.Count - mFirst, (VisibleLines + 1) * Cols);
             while (mRows.Count < need)
             {
-                GameObject row = null != 模板 ? NGUITools.AddChild(gameObject, 模板) : NGUITools.AddChild(gameObject);
+                GameObject row = null != 单元模板 ? NGUITools.AddChild(gameObject, 单元模板) : NGUITools.AddChild(gameObject);
                 mRows.Add(row);
                 mRowIndex.Add(-1);
             }

@@ -37,13 +37,13 @@ namespace Assets.Script.UIView
             get { return Screen.height > ((null != Inst && null != Inst.mUIRoot) ? Inst.mUIRoot.manualHeight : 720); }
         }
 
-        /// <summary>打开着的该类型界面, 没有则为null</summary>
+        /// <summary>打开着(未关闭)的该类型界面, 没有则为null</summary>
         public UIBaseView this[界面类型 t]
         {
             get
             {
                 UIBaseView v;
-                if (mUIViews.TryGetValue(t, out v) && null != v)
+                if (mUIViews.TryGetValue(t, out v) && null != v && !v.IsClosed)
                 {
                     return v;
                 }

@@ -15,6 +15,12 @@ namespace Assets.Script.UIView
         protected bool mReadyShowing;
         protected bool mClosed;
 
+        /// <summary>已关闭(正在淡出或已销毁)</summary>
+        public bool IsClosed
+        {
+            get { return mClosed; }
+        }
+
         private UIPanel mRootPanel;
         public UIPanel RootPanel
         {
