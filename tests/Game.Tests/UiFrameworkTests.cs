@@ -28,6 +28,7 @@ namespace Game.Tests
         {
             { "NGUI2DRootPanel", typeof(NGUI2DRootPanel) },
             { "人物属性界面", typeof(UiTestView) },
+            { "场景Loading界面", typeof(UiTestView) },
             { "确认提示", typeof(PopupDialogView) },
         };
         static string assets;
@@ -93,6 +94,21 @@ namespace Game.Tests
 
             UICamera.Tap(second.确认按钮.gameObject);
             Assert.Equal(new[] { 弹框按钮.取消, 弹框按钮.确认 }, pressed.ToArray());
+            Frames(10);
+        }
+
+        [Fact]
+        public void PromptReadiedWhileTheSceneLoadsComesUpOnceItHasLoaded()
+        {
+            var root = LoadUI();
+            SharedUIViewData.LoadUIViewRes<UiTestView>(界面类型.场景Loading界面);
+            root.ReadyVipExpChanged();
+            Assert.Empty(root.GetComponentsInChildren<PopupDialogView>());
+
+            root.CloseUI(界面类型.场景Loading界面);
+            root.CheckAutoLastUIs();
+            Assert.Equal("查看VIP特权", root.GetComponentsInChildren<PopupDialogView>().Single().标题.text);
+            PopupDialogView.CloseDialogs();
             Frames(10);
         }
 

@@ -1,11 +1,15 @@
 /*
  * 2D界面的根: 带UIRoot和界面相机, 所有界面与弹框都挂在它下面. 按界面类型记着打开的界面,
- * 关闭(CloseUI, 淡出), 清除(ClearUI, 留下指定的)和立即销毁(ForceDestroyUI)都经过这里.
+ * 关闭(CloseUI, 淡出), 清除(ClearUI, 留下指定的)和立即销毁(ForceDestroyUI)都经过这里. 准备好(Ready...)的提示在
+ * 场景载入中时留着, 载入完(CheckAutoLastUIs)再弹出.
  */
+using System;
 using System.Collections.Generic;
+using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Intro;
+using Assets.Script.UIView.Popup;
 using UnityEngine;
 
 namespace Assets.Script.UIView
@@ -20,6 +24,7 @@ namespace Assets.Script.UIView
 
         private readonly Dictionary<界面类型, UIBaseView> mUIViews = new Dictionary<界面类型, UIBaseView>();
         private readonly List<UIWidget> mItemIcons = new List<UIWidget>();
+        private readonly List<Action> mLastUIs = new List<Action>();
 
         /// <summary>界面视口的尺寸(界面像素): 高为UIRoot的设计高度, 宽按屏幕宽高比</summary>
         public static Vector2 UIViewPortSize
@@ -105,6 +110,43 @@ namespace Assets.Script.UIView
             if (null != v)
             {
                 Destroy(v.gameObject);
+            }
+        }
+    
+        /// <summary>VIP经验增加了: 准备弹出可前往查看VIP特权的提示</summary>
+        public void ReadyVipExpChanged()
+        {
+            ReadyLastUI(() => PopupDialogView.Popup(弹框类型.确认提示, OnViewVip, SharedShowStrings.查看VIP特权.ToString(),
+                SharedShowStrings.您的VIP经验已增加.ToString() + "，" + SharedShowStrings.可前往查看VIP特权.ToString()));
+        }
+
+        private bool OnViewVip(弹框按钮 t, params object[] ps)
+        {
+            if (t == 弹框按钮.确认)
+            {
+                SharedUIViewData.LoadUIViewRes<UIBaseView>(界面类型.VIP充值界面);
+            }
+            return true;
+        }
+
+        private void ReadyLastUI(Action show)
+        {
+            mLastUIs.Add(show);
+            CheckAutoLastUIs();
+        }
+
+        /// <summary>场景载入界面开着时等着, 否则弹出准备好的提示</summary>
+        public void CheckAutoLastUIs()
+        {
+            if (null != this[界面类型.场景Loading界面])
+            {
+                return;
+            }
+            Action[] uis = mLastUIs.ToArray();
+            mLastUIs.Clear();
+            foreach (Action show in uis)
+            {
+                show();
             }
         }
     }
