@@ -648,7 +648,7 @@ namespace Assets.Script.Logic.Models
 
         public bool BackToLoginScene(弹框按钮 bt, params object[] ps)
         {
-            if (弹框按钮.确定 == bt)
+            if (弹框按钮.确认 == bt)
             {
                 StartCoroutine("DoWaitBackToLogin");
                 return true;

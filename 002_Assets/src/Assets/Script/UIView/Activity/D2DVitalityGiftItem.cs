@@ -140,7 +140,7 @@ namespace Assets.Script.UIView.Activity
 
         bool OnReaward(弹框按钮 t, params object[] ps)
         {
-            if(t == 弹框按钮.按钮_右)
+            if(t == 弹框按钮.确认)
             {
                 TcpIPNetwork.Inst.SendMessage(
                         C2S_Msg_LockScreen<C2S_GetVitalityAward>.Create(mEndVitValue));

@@ -44,7 +44,7 @@ namespace Assets.Script.UIView.Activity
 
         private bool OnCreateRoom(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.确定)
+            if (t == 弹框按钮.确认)
             {
                 if (LocalPlayer.Inst.InRingState)
                 {
@@ -68,7 +68,7 @@ namespace Assets.Script.UIView.Activity
 
         private bool OnJoinRoom(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.确定)
+            if (t == 弹框按钮.确认)
             {
                 if (LocalPlayer.Inst.InRingState)
                 {

@@ -433,7 +433,7 @@ namespace Assets.Script.UIView.CopyScene
 
         bool OnInvitePlayers(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.确定)
+            if (t == 弹框按钮.确认)
             {
                 var playerIDs = ps[0] as string[];
 
@@ -454,7 +454,7 @@ namespace Assets.Script.UIView.CopyScene
             {
                 PopupDialogView.Popup(弹框类型.确认提示, (t, ps) =>
                 {
-                    if (t == 弹框按钮.确定)
+                    if (t == 弹框按钮.确认)
                     {
                         AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_NoLock<C2S_ChangeRoomParam>.Create(房间参数类型.队长开始));
                     }

@@ -271,7 +271,7 @@ namespace Assets.Script.UIView.CopyScene
 
         private bool OnLeaveCopyScene(弹框按钮 t, params object[] ps)
         {
-            if (弹框按钮.左键 == t)
+            if (弹框按钮.确认 == t)
             {
                 AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_NoLock<C2S_LeaveCopyScene>.Create());
 

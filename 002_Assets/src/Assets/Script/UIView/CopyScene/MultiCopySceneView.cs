@@ -479,7 +479,7 @@ namespace Assets.Script.UIView.CopyScene
         }
         System.Boolean OnJoinRoom(弹框按钮 t, params System.Object[] ps)
         {
-            if (弹框按钮.确定 == t)
+            if (弹框按钮.确认 == t)
             {
                 if (LocalPlayer.Inst.InRingState) { return true; }
                 AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_LockScreen<C2S_EnterCopySceneRoom>.Create(mSelectedInstID, mSelectedRoomID, ps[0] as System.String));
@@ -506,7 +506,7 @@ namespace Assets.Script.UIView.CopyScene
         }
         System.Boolean OnCreateRoom(弹框按钮 t, params System.Object[] ps)
         {
-            if (弹框按钮.确定 == t)
+            if (弹框按钮.确认 == t)
             {
                 if (LocalPlayer.Inst.InRingState) { return true; }
                 AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_LockScreen<C2S_CreateCopySceneRoom>.Create(mSelectedInstID, ps[0] as System.String));

@@ -1146,7 +1146,7 @@ namespace Assets.Script.UIView.Item
         }
         private bool OnPutOnEquip(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.确定)
+            if (t == 弹框按钮.确认)
             {
                 DoClear();
                 BagType bag = BagType.max;
@@ -1200,7 +1200,7 @@ namespace Assets.Script.UIView.Item
         }
         private bool OnReplaceEquip(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.确定)
+            if (t == 弹框按钮.确认)
             {
                 if (!InRePrefixPage)
                 {
@@ -1228,7 +1228,7 @@ namespace Assets.Script.UIView.Item
         }
         private bool OnGetOutEquip(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.确定)
+            if (t == 弹框按钮.确认)
             {
                 DoClear();
                 mItemBag.OnEquipSelectedIntensify(false);
@@ -1242,7 +1242,7 @@ namespace Assets.Script.UIView.Item
         }
         private bool OnPutOnPrefix(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.确定)
+            if (t == 弹框按钮.确认)
             {
                 ItemBaseData item = ps[0] as ItemBaseData;
                 if (null != item)
@@ -1273,7 +1273,7 @@ namespace Assets.Script.UIView.Item
         }
         private bool OnGetOutPrefix(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.确定)
+            if (t == 弹框按钮.确认)
             {
                 ItemBaseData item = ps[0] as ItemBaseData;
                 if (null != item)

@@ -335,7 +335,7 @@ namespace Assets.Script.UIView.Item
         /// <param name="ps">Ps.</param>
         bool OnReadyCompose(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.按钮第1个)
+            if (t == 弹框按钮.确认)
             {
                 mSelectGemItem = ps[0] as ItemBaseData;
                 //查找合成物品

@@ -415,7 +415,7 @@ namespace Assets.Script.UIView.Item
         /// </summary>
         bool OnGoToRecharge(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.按钮1 && null != UISingleViewFadePanel<ItemMallView>.Inst)
+            if (t == 弹框按钮.确认 && null != UISingleViewFadePanel<ItemMallView>.Inst)
             {
                 VIPRechargeView crv = SharedUIViewData.LoadUIViewRes<VIPRechargeView>(界面类型.VIP充值界面);
                 crv.返回界面 = UISingleViewFadePanel<ItemMallView>.Inst;

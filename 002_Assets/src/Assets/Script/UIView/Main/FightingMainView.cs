@@ -490,7 +490,7 @@ namespace Assets.Script.UIView.Main
 
 		public bool OnPopupPlayerFuncs(弹框按钮 t, params object[] ps)
 		{
-			if (t == 弹框按钮.被点击_玩家)
+			if (t == 弹框按钮.确认)
 			{
 				string id = ps[0] as string;
 				Player find = AutoSingleT<PlayerManager>.Inst.FindPlayer(id);

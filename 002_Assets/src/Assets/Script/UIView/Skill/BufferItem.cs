@@ -200,7 +200,7 @@ namespace Assets.Script.UIView.Skill
         /// </summary>
         bool DoFree(弹框按钮 t, params object[] ps)
         {
-            if (t == 弹框按钮.OK)
+            if (t == 弹框按钮.确认)
             {
                 TcpIPNetwork.Inst.SendMessage(C2S_Msg_NoLock<C2S_ClearWeakBuffer>.Create());
             }

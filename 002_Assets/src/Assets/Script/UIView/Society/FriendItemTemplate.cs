@@ -129,7 +129,7 @@ namespace Assets.Script.UIView.Society
 
 		private bool OnMoveToBlackResult(弹框按钮 t, params object[] ps)
 		{
-			if (t == 弹框按钮.Sure)
+			if (t == 弹框按钮.确认)
 			{
 				TcpIPNetwork.Inst.SendMessage(C2S_MoveFriend.Create(new object[]{ true, ps[0] }));
 			}
@@ -153,7 +153,7 @@ namespace Assets.Script.UIView.Society
 
 		private bool OnRemoveFriendResult(弹框按钮 t, params object[] ps)
 		{
-			if (t == 弹框按钮.Sure)
+			if (t == 弹框按钮.确认)
 			{
 				TcpIPNetwork.Inst.SendMessage(C2S_MoveFriend.Create(new object[] { false, ps[0] }));
 			}

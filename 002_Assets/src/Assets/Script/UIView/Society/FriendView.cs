@@ -211,7 +211,7 @@ namespace Assets.Script.UIView.Society
 
 		private bool OnInvited(弹框按钮 t, params object[] ps)
 		{
-			if (t == 弹框按钮.Sure)
+			if (t == 弹框按钮.确认)
 			{
 				TcpIPNetwork.Inst.SendMessage(C2S_InviteFriend.Create(new object[] { string.Empty, ps[0] as string}));
 			}
