@@ -206,6 +206,7 @@ namespace Assets.Script.Shared
         被动技能点,
         技能进阶点,
         荣誉,
+        亲密,
         max
     }
 

@@ -375,6 +375,12 @@ namespace Assets.Script.Text
         /// SharedDefine.
         /// </summary>
         用户登陆失败,
+        更新状态,
+        下载完毕,
+        解压中,
+        开始解压文件,
+        解压文件,
+        解压完毕,
     }
 
 }

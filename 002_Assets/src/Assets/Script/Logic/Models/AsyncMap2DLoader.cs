@@ -6,6 +6,7 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using ICSharpCode.SharpZipLib.Zip;
+using Assets.Script.Tools.Internal;
 using Assets.Script.Objects.Characters;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Tools;

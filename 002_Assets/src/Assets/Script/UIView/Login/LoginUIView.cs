@@ -2,6 +2,7 @@ using Assets.Script;
 using Assets.Script.Network.Messages;
 using Assets.Script.Text;
 using Assets.Script.Tools;
+using Assets.Script.Tools.Logger;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Control;
 using Assets.Script.UIView.Loader;
