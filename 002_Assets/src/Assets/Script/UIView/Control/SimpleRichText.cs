@@ -31,6 +31,9 @@ namespace Assets.Script.UIView.Control
         public bool 重新解析 = true;
         public bool 重新计算边界 = false;
 
+        /// <summary>置位时下一段文字不显示(随后自动复位)</summary>
+        protected bool NextTextIsNotShow;
+
         protected Vector2 mNowWritePos = Vector2.zero;
         protected List<UIWidget> mNowLineUnits = new List<UIWidget>();
         protected List<UIWidget> mUnits = new List<UIWidget>();
@@ -126,6 +129,7 @@ namespace Assets.Script.UIView.Control
             mNowWritePos = Vector2.zero;
             mNowLineHeight = 0f;
             mLimited = false;
+            NextTextIsNotShow = false;
             mFontSizeTagStack.Clear();
             mFontSizeTagStack.Push(字号);
             mColorTagStack.Clear();
@@ -307,6 +311,11 @@ namespace Assets.Script.UIView.Control
         /// <summary>文字: 放不下的部分换行接着排</summary>
         protected void OnCreateText(string text)
         {
+            if (NextTextIsNotShow)
+            {
+                NextTextIsNotShow = false;
+                return;
+            }
             while (!string.IsNullOrEmpty(text) && !mLimited)
             {
                 OnUnitAddBefore();

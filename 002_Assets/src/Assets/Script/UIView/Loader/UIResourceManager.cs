@@ -294,9 +294,10 @@ namespace Assets.Script.UIView.Loader
             }
         }
 
-        public void RemoveTexture(string fileName)
+        /// <summary>放掉缓存的贴图, 缓存里有它时返回true</summary>
+        public bool RemoveTexture(string fileName)
         {
-            mTextures.Remove(fileName);
+            return mTextures.Remove(fileName);
         }
         #endregion
     }
