@@ -10,6 +10,7 @@ using Assets.Script.UIHlp;
 using Assets.Script.UIView;
 using Assets.Script.U3DGUI;
 using Assets.Script.Tools;
+using Assets.Script.UIView.Loader;
 
 namespace Assets.Script.Effects.RenderTargert
 {

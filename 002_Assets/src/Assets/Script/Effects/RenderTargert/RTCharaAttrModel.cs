@@ -8,6 +8,7 @@ using Assets.Script.Shared;
 using Assets.Script.U3DGUI;
 using Assets.Script.Text;
 using Assets.Script.Tools;
+using Assets.Script.UIView.Loader;
 
 namespace Assets.Script.Effects.RenderTargert
 {

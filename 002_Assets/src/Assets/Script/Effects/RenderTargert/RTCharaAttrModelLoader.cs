@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using Assets.Script.UIView.Loader;
 using Assets.Script.Loader;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Controllers;
