@@ -616,6 +616,14 @@ namespace Assets.Script.Controllers
         }
 
 
+        /// <summary>
+        /// 技能释放失败时结束长按技能的位移状态
+        /// </summary>
+        public void TransToPointEnded()
+        {
+            mInTransToPoint = false;
+        }
+
         public void OnFindWay(SceneTransPoint tp)
         {
             OnFindWay(tp, -1, 0);

@@ -111,6 +111,8 @@ namespace Assets.Script.Shared
         单人,
         多人,
         max,
+        玩家个人 = 单人,
+        无 = 单人,
     }
     public enum 装备背包类型
     {
@@ -229,6 +231,7 @@ namespace Assets.Script.Shared
     public enum 邮件更新模式
     {
         初始化,
+        全部更新 = 初始化,
         更新信息,
         删除,
         新邮件,

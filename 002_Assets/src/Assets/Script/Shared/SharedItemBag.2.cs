@@ -7,6 +7,7 @@ using Assets.Script.Tools;
 using Assets.Script.UIView.Intro;
 using Assets.Script.LuaSupport.LuaDataTable;
 using UnityEngine;
+using 物品父类型 = Assets.Script.LuaSupport.LuaDataTable.咒文物品类型;
 
 namespace Assets.Script.Shared
 {

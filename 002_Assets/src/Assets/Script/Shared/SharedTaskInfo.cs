@@ -14,6 +14,7 @@ using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.PVP;
 using Assets.Script.UIView.Task;
 using UnityEngine;
+using MapType = Assets.Script.LuaSupport.LuaDataTable.场景类型;
 
 namespace Assets.Script.Shared
 {

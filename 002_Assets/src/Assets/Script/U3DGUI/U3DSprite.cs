@@ -386,7 +386,7 @@ namespace Assets.Script.U3DGUI
             }
         }
 
-        public static U3DSprite CreateSprite(UI图包类型 t, string spName, int spIdx, Transform parent, int w, int h, int layer)
+        public static U3DSprite CreateSprite(UI图包类型 t, string spName, int spIdx, Transform parent, int w = 0, int h = 0, int layer = 0)
         {
             GameObject gObj = new GameObject(t.ToString() + "/" + spName);
             gObj.layer = layer;

@@ -11,6 +11,7 @@ using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Tools;
+using Assets.Script.Tools.DataStruc;
 using Assets.Script.UIView;
 
 using UnityEngine;

@@ -5,5 +5,6 @@ namespace Assets.Script.LuaSupport.LuaDataTable
 {
     public enum 咒文物品类型
     {
+        Base,       // 基础咒文，需凑足数量兑换
     }
 }

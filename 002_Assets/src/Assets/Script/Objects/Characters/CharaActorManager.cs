@@ -214,7 +214,7 @@ namespace Assets.Script.Objects.Characters
                         break;
                     case 战斗事件.移除buff:
                         RemoveBuffFightEvent lv_rbfe = fe as RemoveBuffFightEvent;
-                        _actor.DoBufferChanged(lv_rbfe.buffId, false);
+                        _actor.DoBufferChanged(lv_rbfe.buffId, false, 0, 0);
                         break;
                     case 战斗事件.移动速度变化:
                         ChangeMoveSpeedFightEvent lv_cmsfe = fe as ChangeMoveSpeedFightEvent;

@@ -20,7 +20,7 @@ using Assets.Script.Objects.Movables;
 
 namespace Assets.Script.Objects.Characters
 {
-    public abstract class CharacterActor : MovableBase, IActor
+    public abstract class CharacterActor : MovableBase, IActor, ICharacter
     {
         protected int mNowSkillID = -1;
         protected int mNowSkillDir = 2;

@@ -24,6 +24,7 @@ using Assets.Script.Text;
 using Assets.Script.Objects;
 using Assets.Script.Shared;
 using Assets.Script.UIView.Activity;
+using SceneType = Assets.Script.LuaSupport.LuaDataTable.场景类型;
 
 namespace Assets.Script.Objects.Characters
 {
@@ -689,7 +690,7 @@ namespace Assets.Script.Objects.Characters
             var vNoFightView = UISingleViewFadePanel<NoFightMainView>.Inst;
 
             if (null != vNoFightView)
-                vNoFightView.OnUpdateGuide(!auto);
+                vNoFightView.OnUpdateGuide(!auto, false);
         }
 
         public override void OnDeath()

@@ -57,7 +57,7 @@ namespace Assets.Script.Objects.Characters
 						buff.effect = e;
 					}, id);
 			// 非基础场景中显示获得状态冒字特效
-			if (null != InSceneLogicModel.Inst && SCENETYPE.BASE != InSceneLogicModel.Inst.SceneType)
+			if (null != InSceneLogicModel.Inst && 场景类型.城镇 != InSceneLogicModel.Inst.SceneType)
 			{
 				EffectEventFactory.Create(事件特效类型.获得状态冒字, owner, null, null, id);
 			}
