@@ -10,6 +10,8 @@ public class ScrollTable : MonoBehaviour
     public int 列数 = 1;
     public Vector2 元素间距 = Vector2.zero;
     public bool repositionNow = false;
+    /// <summary>ScrollTableView 的行在视口宽度里的对齐</summary>
+    public UIWidget.Pivot 容器锚点 = UIWidget.Pivot.Left;
 
     public List<Transform> Childrens
     {

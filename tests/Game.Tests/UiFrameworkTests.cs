@@ -116,9 +116,9 @@ namespace Game.Tests
         public void ScrollTableShowsRowsForItsItemsAndReusesThemWhenScrolled()
         {
             var table = new GameObject("列表").AddComponent<ScrollTableView>();
-            table.视口 = new GameObject("视口").AddComponent<ScrollViewport>();
-            table.视口.panel.baseClipRegion = new Vector4(0, 0, 200, 100);
-            table.transform.parent = table.视口.transform;
+            table.滚动视图 = new GameObject("视口").AddComponent<ScrollViewport>();
+            table.滚动视图.panel.baseClipRegion = new Vector4(0, 0, 200, 100);
+            table.transform.parent = table.滚动视图.transform;
             table.元素尺寸 = new Vector2(200, 50);
             table.单元模板 = new GameObject("模板");
             var shown = new Dictionary<GameObject, int>();

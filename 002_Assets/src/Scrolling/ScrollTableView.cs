@@ -1,5 +1,5 @@
 /*
- * 滚动列表: AddItem的每组参数是一项, 只为看得见的项建行(视口高度能放下的行数再多一行). 行从模板复制,
+ * 滚动列表: AddItem的每组参数是一项, 只为看得见的项建行(滚动视图高度能放下的行数再多一行). 行从模板复制,
  * 一行显示一项时以 OnItemOpt(序号, add, 行, 该项参数) 通知填内容; 滚动后看不见的行拿去显示新露出的项(行复用).
  * 一帧里加的项加完后以 OnItemOvered 通知, 回调可要求回到开头.
  */
@@ -17,7 +17,9 @@ namespace Scrolling
         public event OveredEvent OnItemOvered;
 
         public GameObject 单元模板;
-        public ScrollViewport 视口;
+        public ScrollViewport 滚动视图;
+        /// <summary>放行的表格, 没有时行放在本对象下</summary>
+        public ScrollTable 表格;
         public Vector2 元素尺寸 = new Vector2(100f, 50f);
         public int 列数 = 1;
 
@@ -36,11 +38,11 @@ namespace Scrolling
         {
             get
             {
-                if (null == 视口)
+                if (null == 滚动视图)
                 {
-                    视口 = GetComponentInParent<ScrollViewport>() ?? gameObject.AddComponent<ScrollViewport>();
+                    滚动视图 = GetComponentInParent<ScrollViewport>() ?? gameObject.AddComponent<ScrollViewport>();
                 }
-                return 视口;
+                return 滚动视图;
             }
         }
 
@@ -154,14 +156,15 @@ namespace Scrolling
             Viewport.ContentSize = new Vector2(Cols * 元素尺寸.x, Lines * 元素尺寸.y);
         }
 
-        /// <summary>按视口的偏移让行显示看得见的项</summary>
+        /// <summary>按滚动视图的偏移让行显示看得见的项</summary>
         private void Bind()
         {
             mFirst = Mathf.Clamp(Mathf.FloorToInt(Viewport.Offset.y / Mathf.Max(1f, 元素尺寸.y)), 0, Mathf.Max(0, Lines - 1)) * Cols;
             int need = Mathf.Min(mItems.Count - mFirst, (VisibleLines + 1) * Cols);
             while (mRows.Count < need)
             {
-                GameObject row = null != 单元模板 ? NGUITools.AddChild(gameObject, 单元模板) : NGUITools.AddChild(gameObject);
+                GameObject parent = null != 表格 ? 表格.gameObject : gameObject;
+                GameObject row = null != 单元模板 ? NGUITools.AddChild(parent, 单元模板) : NGUITools.AddChild(parent);
                 mRows.Add(row);
                 mRowIndex.Add(-1);
             }
@@ -203,7 +206,13 @@ namespace Scrolling
             mRowIndex[r] = index;
             row.SetActive(true);
             row.name = index.ToString();
-            row.transform.localPosition = new Vector3((index % Cols) * 元素尺寸.x, -(index / Cols) * 元素尺寸.y, 0f);
+            float x = (index % Cols) * 元素尺寸.x;
+            if (null != 表格)
+            {
+                // 容器锚点决定整行在视口宽度里靠左, 居中还是靠右
+                x += (Viewport.panel.width - Cols * 元素尺寸.x) * NGUIMath.GetPivotOffset(表格.容器锚点).x;
+            }
+            row.transform.localPosition = new Vector3(x, -(index / Cols) * 元素尺寸.y, 0f);
             if (null != OnItemOpt)
             {
                 OnItemOpt(index, TableItemOpt.add, row, mItems[index]);

@@ -9,7 +9,6 @@ using Assets.Script.UIHlp;
 using UnityEngine;
 using Assets.Script.UIView.Popup;
 using Scrolling;
-using Assets.Script.Util;
 using Assets.Script.LuaSupport.LuaDataTable;
 
 namespace Assets.Script.UIView.Activity

@@ -6,24 +6,16 @@ using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIView.CopyScene;
 using Assets.Script.UIView.Item;
-using Assets.Script.UIView.PVE;
 using Assets.Script.UIView.PVP;
 using Assets.Script.UIView.Skill;
 using Assets.Script.UIView.Society;
 using Assets.Script.UIView.Task;
-using Assets.Script.UIView.Talk;
 using UnityEngine;
-using LuaInterface;
 using Assets.Script.UIView.Chara;
 using Assets.Script.UIView.Chat;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.UIHlp;
 using Assets.Script.Logic.Models;
-using Assets.Script.UIView.Summon;
-using Assets.Script.UIView.Civilian;
-using Assets.Script.UIView.Operation;
-using Assets.Script.UIView.Arena;
-using Assets.Script.UIView.Mall;
 
 namespace Assets.Script.UIView.Activity
 {

@@ -8,7 +8,6 @@ using Assets.Script.Tools;
 using Assets.Script.U3DGUI;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Popup;
-using Assets.Script.U3DScriptsPreload;
 using System;
 using System.Collections.Generic;
 using System.Linq;

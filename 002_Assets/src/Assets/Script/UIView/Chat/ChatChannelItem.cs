@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Script.Tools;
-using Assets.Script.U3DScriptsPreload;
 using Assets.Script.Shared;
 
 namespace Assets.Script.UIView.Chat

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Script.U3DScriptsPreload;
 using Assets.Script.UIHlp;
 using Assets.Script.Shared;
 using Assets.Script.Network.TcpIP;

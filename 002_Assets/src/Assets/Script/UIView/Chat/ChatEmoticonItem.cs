@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Assets.Script.U3DScriptsPreload;
 
 namespace Assets.Script.UIView.Chat
 {

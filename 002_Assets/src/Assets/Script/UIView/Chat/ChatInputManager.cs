@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Assets.Script.U3DScriptsPreload;
 using Assets.Script.Shared;
 using Assets.Script.Tools;
 using Assets.Script.Logic.ViewModels;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Assets.Script.Tools;
-using Assets.Script.U3DScriptsPreload;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;
 using Assets.Script.Shared;

@@ -7,7 +7,6 @@ using Assets.Script.Effects.RenderTargert;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Text;
-using Assets.Script.Text.Channels;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Loader;

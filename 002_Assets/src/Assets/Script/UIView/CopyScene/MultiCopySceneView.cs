@@ -9,7 +9,6 @@ using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIView.Popup;
-using Assets.Script.Widgets;
 using UnityEngine;
 
 namespace Assets.Script.UIView.CopyScene

@@ -3,7 +3,6 @@ using Assets.Script.Shared;
 using Assets.Script.UIView.Control;
 using Assets.Script.UIView.Item;
 using Assets.Script.UIView.Popup;
-using Assets.Script.Widgets;
 using UnityEngine;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network;

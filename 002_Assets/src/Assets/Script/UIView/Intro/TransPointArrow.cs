@@ -8,11 +8,9 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Script.Objects.Characters;
-using Assets.Script.Core;
 using Assets.Script.Loader;
 using Assets.Script.Objects;
 using Assets.Script.Tools;
-using Assets.Script.Objects.World;
 using Assets.Script.Tools.Maths;
 
 namespace Assets.Script.UIView.Intro

@@ -1,8 +1,5 @@
-using Assets.Script.CharacterLogic;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Objects.Characters;
-using Assets.Script.Objects.Enemies;
-using Assets.Script.Objects.ItemHandler;
 using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;

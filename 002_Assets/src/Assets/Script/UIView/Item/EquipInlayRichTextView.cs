@@ -1,5 +1,4 @@
 using Assets.Script.Shared;
-using Assets.Script.CharacterLogic;
 using System;
 using Assets.Script.Tools;
 using Assets.Script.UIView.Control;

@@ -6,7 +6,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
 using Assets.Script.Shared;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.QuestSys.TaskEvents;
 using Assets.Script.Text;
 using Assets.Script.UIView.Popup;
 using Assets.Script.Network.TcpIP;

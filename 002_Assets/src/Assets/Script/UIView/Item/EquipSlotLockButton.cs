@@ -1,8 +1,6 @@
 using System;
 using Assets.Script.Shared;
-using Assets.Script.Common;
 using Assets.Script.Logic.Models;
-using ICSharpCode.SharpZipLib.Checksums;
 using Assets.Script.Tools;
 using Assets.Script.Text;
 using Assets.Script.UIView.Control;

@@ -7,16 +7,12 @@ using Assets.Script.Network.Messages;
 using Assets.Script.Shared;
 using Assets.Script.Objects.Characters;
 using Assets.Script.UIView.Control;
-using Assets.Script.Common;
 using Assets.Script.LuaSupport.LuaDataTable;
 using System.Collections.Generic;
 using Assets.Script.UIView.Popup;
-using Assets.Script.Objects.Items;
 using Assets.Script.Objects;
 using Assets.Script.UIView.Template;
 using Assets.Script.UIHlp;
-using Assets.Script.ConstDefine;
-using Assets.Script.Graph;
 
 namespace Assets.Script.UIView.Item
 {

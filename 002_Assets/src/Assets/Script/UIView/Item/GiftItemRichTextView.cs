@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Script.Objects.Items;
 using Assets.Script.UIView.Control;
 using UnityEngine;
 using Assets.Script.Tools;
@@ -11,11 +10,9 @@ using Assets.Script.Shared;
 
 using Assets.Script.Logic.Models;
 
-using Assets.Script.Common;
 
 using Assets.Script.UIView.Popup;
 
-using ICSharpCode.SharpZipLib.Checksums;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;
 using Assets.Script.Objects.Characters;
@@ -28,10 +25,7 @@ using Assets.Script.LuaSupport;
 
 using Assets;
 
-using Assets.Script.Graph;
 
-using Assets.Script.Store.Backup;
-using Assets.Script.Store.Backup.Item;
 
 namespace Assets.Script.UIView.Item
 {

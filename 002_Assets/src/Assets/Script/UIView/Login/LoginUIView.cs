@@ -9,7 +9,6 @@ using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Popup;
 using UnityEngine;
 using Assets.Script.Logic.Models;
-using Assets.Script.Logic.Models.Sub_Block;
 using Assets.Script.Shared;
 using ICSharpCode.SharpZipLib.Zip;
 using System;

@@ -3,12 +3,10 @@ using Assets.Script.Logic.Models;
 using Assets.Script.Network;
 using Assets.Script.Network.Messages;
 using Assets.Script.Shared;
-using Assets.Script.Shared.Models;
 using Assets.Script.Text;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Popup;
-using Assets.Script.UIView.Tip;
 using UnityEngine;
 
 namespace Assets.Script.UIView.Login

@@ -1,6 +1,4 @@
-using Assets.Script.Controllers.Models;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.UIView.Tools;
 using UnityEngine;
 
 namespace Assets.Script.UIView.Main

@@ -1,5 +1,4 @@
 using Assets.Script.Controllers;
-using Assets.Script.Controllers.Models;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Objects;
 using Assets.Script.Objects.Characters;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Script.Text;
-using Assets.Script.UIView.Event;
 
 namespace Assets.Script.UIView.Task
 {

@@ -9,15 +9,12 @@
  */
 using UnityEngine;
 using Scrolling;
-using Assets.Script.Objects.Items;
 using Assets.Script.LuaSupport.LuaDataTable;
 using System.Collections.Generic;
 using Assets.Script.Shared;
 using Assets.Script.Objects;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Tools;
-using Assets.Script.Objects.Entity.Monster;
-using Assets.Script.Common;
 using Assets.Script.UIView.Control;
 using System;
 using Assets.Script.UIView.Activity;
