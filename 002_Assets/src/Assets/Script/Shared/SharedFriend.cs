@@ -80,6 +80,7 @@ namespace Assets.Script.Shared
 
         public void Read(Assets.Script.Objects.Characters.Player p)
         {
+            actorId = p.ActorID;
             actorName = p.ActorName;
             level = p.Lvl;
             job = (职业类型)p.Job;
