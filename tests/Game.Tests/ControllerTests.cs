@@ -134,5 +134,24 @@ namespace Game.Tests
             }
             finally { Object.Destroy(cam.gameObject); Object.Destroy(player); Object.Destroy(room.gameObject); }
         }
+
+        [Fact]
+        public void TrailNodeDrawsAWeaponTrailWhileItsAnimationPlays()
+        {
+            var scripts = EngineLoop.PrefabScript;
+            EngineLoop.PrefabScript = n => n == "通用条带对象" ? typeof(WeaponTrail) : scripts?.Invoke(n);
+            var anim = new GameObject("model").AddComponent<Animation>();
+            anim.AddClip(new AnimationClip { name = "m@攻击1_1", length = 1 }, "m@攻击1_1");
+            var node = new GameObject("weapon").AddComponent<Assets.Script.Effect.AnimTrailEffectNode>();
+            node.生物动作实例 = anim; node.监听动作名 = "m@攻击1_1"; node.拖尾时间 = 0.5f; node.拖尾高度 = 2;
+            try
+            {
+                for (int i = 0; i < 30; i++) { node.transform.position = new Vector3(i * 0.1f, 0, 0); EngineLoop.RunFrame(); }
+                var trail = node.GetComponentInChildren<WeaponTrail>();
+                Assert.Equal(2f, trail.height);
+                Assert.InRange(trail.PointCount, 14, 16);               // the samples of the last 拖尾时间 only
+            }
+            finally { EngineLoop.PrefabScript = scripts; Object.Destroy(anim.gameObject); Object.Destroy(node.gameObject); }
+        }
     }
 }
