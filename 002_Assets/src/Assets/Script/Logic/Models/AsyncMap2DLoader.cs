@@ -14,7 +14,6 @@ using Assets.Script.UIView;
 using Assets.Script.UIView.Login;
 using Assets.Script.Shared;
 using Assets.Script.Objects;
-using Assets.Script.Objects.Spells;
 using Assets.Script.Effects.RenderTargert;
 using Assets.Script.U3DGUI;
 using Assets.Script.UIHlp;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Script.Objects.Maps._2DMap;
 using Assets.Script.Network.Messages;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Loading;
@@ -11,7 +10,6 @@ using Assets.Script.UIView.Main;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Tools;
-using Assets.Script.Objects.Maps;
 using Assets.Script.Effect;
 using Assets.Script.Objects;
 using Assets.Script.Text;
