@@ -275,7 +275,7 @@ namespace Assets.Script.Shared
             msgs.Add(mChatMessages.Count);
             mChatMessages.Add(msg);
 
-            int limit = mChannelLimits[(byte)msg.Channel];
+            int limit = mChannelLimits[msg.channel];
             int uplimit = limit / 2;
             bool limmited = false;
             if (msgs.Count > limit)
