@@ -280,8 +280,8 @@ namespace Assets.Script.Shared
             bool limmited = false;
             if (msgs.Count > limit)
             {
-                int start = msgs[0];
-                mChatMessages.RemoveRange(start, uplimit);
+                List<int> removed = msgs.GetRange(0, uplimit);
+                for (int i = uplimit - 1; i >= 0; i--) { mChatMessages.RemoveAt(removed[i]); }
                 msgs.RemoveRange(0, uplimit);
                 for (int i = 0; i < msgs.Count; i++)
                 {
@@ -294,8 +294,8 @@ namespace Assets.Script.Shared
                     List<int> cmsgs = mChannelMsgs[(byte)c];
                     for (int i = 0; i < cmsgs.Count; i++)
                     {
-                        if (cmsgs[i] < start + uplimit) { continue; }
-                        cmsgs[i] -= uplimit;
+                        int idx = cmsgs[i];
+                        cmsgs[i] -= removed.FindAll(r => r < idx).Count;
                     }
                 }
 
