@@ -29,12 +29,7 @@ namespace Assets.Script.Effect
         /// </summary>
         public static ColorValueTween Begin(GameObject go, float duration, Color color)
         {
-            ColorValueTween tw = go.GetComponent<ColorValueTween>();
-            if (null == tw)
-            {
-                tw = go.AddComponent<ColorValueTween>();
-                tw.mColor = color;
-            }
+            ColorValueTween tw = Begin<ColorValueTween>(go);
             tw.mFromColor = tw.mColor;
             tw.mToColor = color;
             tw.Play(duration);

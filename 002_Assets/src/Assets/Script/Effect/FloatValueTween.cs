@@ -29,12 +29,7 @@ namespace Assets.Script.Effect
         /// </summary>
         public static FloatValueTween Begin(GameObject go, float duration, float val)
         {
-            FloatValueTween tw = go.GetComponent<FloatValueTween>();
-            if (null == tw)
-            {
-                tw = go.AddComponent<FloatValueTween>();
-                tw.mValue = val;
-            }
+            FloatValueTween tw = Begin<FloatValueTween>(go);
             tw.mFromVal = tw.mValue;
             tw.mToVal = val;
             tw.Play(duration);

@@ -34,6 +34,12 @@ namespace Assets.Script.Effect
             get { return mFactor; }
         }
 
+        protected static T Begin<T>(GameObject go) where T : ValueTweener
+        {
+            T tw = go.GetComponent<T>();
+            return null != tw ? tw : go.AddComponent<T>();
+        }
+
         protected void Play(float duration)
         {
             时长 = duration;
