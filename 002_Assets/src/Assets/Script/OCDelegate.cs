@@ -1,10 +1,7 @@
 using System.IO;
-using Assets.Script.MessageCtrl;
 using Assets.Script.Tools;
 using Assets.Script.UIView;
 using Assets.Script.UIView.Login;
-using Assets.Script.UIView.MSGUI;
-using LuaInterface;
 using UnityEngine;
 
 namespace Assets.Script

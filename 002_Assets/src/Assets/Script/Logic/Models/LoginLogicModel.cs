@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets.Script.Network.Messages;
 using Assets.Script.UIHlp;
-using Assets.Script.UIView.Loading;
 using Assets.Script.UIView;
 using Assets.Script.UIView.Login;
 using Assets.Script.UIView.Intro;

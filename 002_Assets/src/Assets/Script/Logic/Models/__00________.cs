@@ -10,7 +10,6 @@ using Assets.Script.Text;
 using Assets.Script.Shared;
 using Assets.Script.Logic.Models;
 using Assets.Script.UIView.Popup;
-using Assets.Script.UIView.Loading;
 using Assets.Script.UIView.Login;
 using Assets.Script.Objects.Characters;
 

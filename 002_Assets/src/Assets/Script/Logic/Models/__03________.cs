@@ -9,7 +9,6 @@ using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Popup;
-using Assets.Script.UIView.Mask;
 
 namespace Assets.Script.Logic.Models
 {

@@ -11,7 +11,6 @@ using Assets.Script.Logic.ViewModels;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Popup;
 using Assets.Script.UIHlp;
-using Assets.Script.Logic.Interfaces;
 using Assets.Script.Controllers;
 using Assets.Script.Text;
 
