@@ -1,9 +1,12 @@
 /*
- * Holds one reader for every Lua data table. Begining registers them, opens the data-table Lua
- * state and starts the loader, which reads each table over the following frames and then sets
- * Loaded. Inst[type] gives the reader of a table.
+ * Holds one reader for every Lua data table. Begining registers them (each reader class names its
+ * table in its TableType constant), opens the data-table Lua state and starts the loader, which
+ * reads each table over the following frames and then sets Loaded. Inst[type] gives the reader of
+ * a table.
  */
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.LuaSupport.LuaGameLogic;
 using UnityEngine;
@@ -36,55 +39,30 @@ namespace Assets.Script.LuaSupport
                 return;
             }
 
+            // 每个读取器以常量TableType声明它读的表, 按LuaTableType的顺序登记
+            var readers = new Dictionary<LuaTableType, ILuaTableReader>();
+            foreach (var t in typeof(LuaDataTableProxy).Assembly.GetTypes())
+            {
+                var f = t.GetField("TableType", BindingFlags.Public | BindingFlags.Static);
+                if (f != null && !t.IsAbstract && typeof(ILuaTableReader).IsAssignableFrom(t))
+                {
+                    readers[(LuaTableType)f.GetValue(null)] = (ILuaTableReader)Activator.CreateInstance(t);
+                }
+            }
             mDataReader.Clear();
-            mDataReader.Add(LuaTableType.Animation, new AnimationLuaTable());
-            mDataReader.Add(LuaTableType.Buffer, new BufferLuaTable());
-            mDataReader.Add(LuaTableType.Chapter, new ChapterLuaTable());
-            mDataReader.Add(LuaTableType.Const, new ConstLuaTable());
-            mDataReader.Add(LuaTableType.D2DLoginGift, new D2DLoginGiftLuaTable());
-            mDataReader.Add(LuaTableType.DropList, new DropListLuaTable());
-            mDataReader.Add(LuaTableType.DropRule, new DropRuleLuaTable());
-            mDataReader.Add(LuaTableType.EffectEvent, new EffectEventLuaTable());
-            mDataReader.Add(LuaTableType.Emoticon, new EmoticonLuaTable());
-            mDataReader.Add(LuaTableType.Enemy, new EnemyLuaTable());
-            mDataReader.Add(LuaTableType.Equip, new EquipLuaTable());
-            mDataReader.Add(LuaTableType.EquipUpgrade, new EquipUpgradeLuaTable());
-            mDataReader.Add(LuaTableType.Event, new EventLuaTable());
-            mDataReader.Add(LuaTableType.FloatingText, new FloatingTextLuaTable());
-            mDataReader.Add(LuaTableType.Guide, new GuideLuaTable());
-            mDataReader.Add(LuaTableType.HideWeapon, new HideWeaponLuaTable());
-            mDataReader.Add(LuaTableType.HideWeaponRes, new HideWeaponResLuaTable());
-            mDataReader.Add(LuaTableType.InlayItem, new InlayItemLuaTable());
-            mDataReader.Add(LuaTableType.Instance, new InstanceLuaTable());
-            mDataReader.Add(LuaTableType.Item, new ItemLuaTable());
-            mDataReader.Add(LuaTableType.LoadingTips, new LoadingTipsLuaTable());
-            mDataReader.Add(LuaTableType.Model, new ModelLuaTable());
-            mDataReader.Add(LuaTableType.Music, new MusicLuaTable());
-            mDataReader.Add(LuaTableType.Notice, new NoticeLuaTable());
-            mDataReader.Add(LuaTableType.Npc, new NpcLuaTable());
-            mDataReader.Add(LuaTableType.PlayerName, new PlayerNameLuaTable());
-            mDataReader.Add(LuaTableType.Prefix, new PrefixLuaTable());
-            mDataReader.Add(LuaTableType.Prop, new PropLuaTable());
-            mDataReader.Add(LuaTableType.Role, new RoleLuaTable());
-            mDataReader.Add(LuaTableType.Scene, new SceneLuaTable());
-            mDataReader.Add(LuaTableType.Shop, new ShopLuaTable());
-            mDataReader.Add(LuaTableType.Skill, new SkillLuaTable());
-            mDataReader.Add(LuaTableType.SkillAdd, new SkillAddLuaTable());
-            mDataReader.Add(LuaTableType.SkillDamage, new SkillDamageLuaTable());
-            mDataReader.Add(LuaTableType.SkillShake, new SkillShakeLuaTable());
-            mDataReader.Add(LuaTableType.Sound, new SoundLuaTable());
-            mDataReader.Add(LuaTableType.SuitItem, new SuitItemLuaTable());
-            mDataReader.Add(LuaTableType.Task, new TaskLuaTable());
-            mDataReader.Add(LuaTableType.Title, new TitleLuaTable());
-            mDataReader.Add(LuaTableType.VIP, new VIPLuaTable());
-            mDataReader.Add(LuaTableType.Vitality, new VitalityLuaTable());
-            mDataReader.Add(LuaTableType.VitalityGift, new VitalityGiftLuaTable());
+            foreach (LuaTableType type in Enum.GetValues(typeof(LuaTableType)))
+            {
+                if (readers.ContainsKey(type))
+                {
+                    mDataReader.Add(type, readers[type]);
+                }
+            }
 
             // 数据表的全局变量由数据表脚本入口(main.lua)定义
             LuaGameLogicMain.Begining();
 
             var go = new GameObject("LuaDataTableLoader");
-            Object.DontDestroyOnLoad(go);
+            UnityEngine.Object.DontDestroyOnLoad(go);
             Loader = go.AddComponent<LuaDataTableLoader>();
         }
     }
