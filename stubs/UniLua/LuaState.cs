@@ -11,12 +11,14 @@ namespace UniLua
     internal class LuaState : ILuaState
     {
         private readonly Script mScript = new Script(CoreModules.None);
+        private readonly Table mRegistry;
         private readonly List<DynValue> mStack = new List<DynValue>();
         private int mBase;                          // 当前C#函数栈帧的起点
         private IList<WatchItem> mErrorStack;       // 出错时的调用栈, 供L_Traceback使用
 
         public LuaState()
         {
+            mRegistry = new Table(mScript);
             mScript.Options.ScriptLoader = new StreamingAssetsLoader();
             mScript.Options.DebugPrint = s => UnityEngine.Debug.Log(s);
         }
@@ -43,7 +45,7 @@ namespace UniLua
         private DynValue Get(int index)
         {
             if (index == LuaDef.LUA_REGISTRYINDEX)
-                return DynValue.NewTable(mScript.Registry);
+                return DynValue.NewTable(mRegistry);
             int i = AbsIndex(index);
             return i >= mBase && i < mStack.Count ? mStack[i] : null;
         }
@@ -156,7 +158,7 @@ namespace UniLua
             if (v.IsNil()) return LuaConstants.LUA_REFNIL;
             var table = Get(t).Table;
             int r = 1;
-            while (!table.RawGet(r).IsNil()) ++r;
+            while (table.RawGet(r) != null) ++r;     // RawGet gives null for an absent key
             table.Set(r, v);
             return r;
         }
@@ -244,10 +246,13 @@ namespace UniLua
             var stack = ((LuaState)otherLua).mErrorStack;
             if (stack != null)
             {
-                foreach (var w in stack)
+                // MoonSharp gives each frame's place with the name of the function it was calling
+                for (int i = 0; i < stack.Count; ++i)
                 {
-                    var where = w.Location == null || w.Location.IsClrLocation ? "[C]" : w.Location.FormatLocation(mScript, true);
-                    sb.Append("\n\t").Append(where).Append(": in ").Append(w.Name != null ? "function '" + w.Name + "'" : "?");
+                    var where = stack[i].Location;
+                    if (where == null || where.IsClrLocation) continue;
+                    var name = i + 1 < stack.Count ? stack[i + 1].Name : null;
+                    sb.Append("\n\t").Append(where.FormatLocation(mScript, true)).Append(": in ").Append(name != null ? "function '" + name + "'" : "main chunk");
                 }
             }
             PushString(sb.ToString());

@@ -45,9 +45,8 @@ namespace Game.Tests
 
             Assert.True(LuaDataTableProxy.Loaded);
             var errors = log.ToString().Split('\n').Where(l => l.StartsWith("[Error]")).ToArray();
-            Assert.Equal(2, errors.Length);                                 // the bad row, then the table
-            Assert.Contains("NoticeLuaTable第2行", errors[0]);
-            Assert.Contains("__NoticeTable", errors[1]);
+            Assert.Equal(new[] { "[Error] NoticeLuaTable第2行: 应有3列, 实有2列" }, errors.Where(l => l.Contains("行:")));
+            Assert.Equal(new[] { "[Error] 读取LUA数据表__NoticeTable失败" }, errors.Where(l => l.Contains("读取LUA数据表")));
             Assert.NotNull(NoticeLuaTable.Inst[1]);
 
             Assert.Equal("登陆游戏", SceneLuaTable.Inst[1].Name);
@@ -84,7 +83,7 @@ namespace Game.Tests
             var tb = s.Call("check", "x");
             Assert.Contains("坏参数 x", tb);
             Assert.Contains("stack traceback:", tb);
-            Assert.Contains(":2", tb);
+            Assert.Contains(":2: in function 'check", tb);
         }
     }
 }
