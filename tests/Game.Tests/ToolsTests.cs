@@ -1,5 +1,6 @@
 using Assets.Script.Shared;
 using Assets.Script.Tools;
+using Assets.Script.Tools.Maths;
 using Assets.Script.UIView;
 using UnityEngine;
 using Xunit;
@@ -52,6 +53,21 @@ namespace Game.Tests
             var t2 = new GameObject("atlas").AddComponent<TemplateAtlas>();
             Assert.NotSame(t, t2);
             Assert.Same(t2, SingletonMBT<TemplateAtlas>.Inst);
+        }
+
+        [Fact]
+        public void SegmentFromInsideToOffScreenCrossesTheViewportEdgeOnce()
+        {
+            var s = new Segment2D();
+            s.ChangeTo2P1(new Vector2(0.5f, 0.5f), new Vector2(2.5f, 0.5f));
+            var pts = s.IntersectSque1();
+            Assert.Single(pts);
+            Assert.Equal(new Vector2(1f, 0.5f), pts[0]);
+            Assert.Equal(new Vector2(1f, 0f), s.Dir);
+            Assert.Equal(2f, s.Length);
+
+            s.ChangeTo2P1(new Vector2(0.2f, 0.2f), new Vector2(0.8f, 0.6f));
+            Assert.Empty(s.IntersectSque1());
         }
     }
 }
