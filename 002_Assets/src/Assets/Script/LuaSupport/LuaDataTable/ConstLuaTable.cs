@@ -3,6 +3,7 @@
  * int, a number, an int array or an array of pairs ("a,b").
  */
 using System;
+using System.Globalization;
 using Assets.Script.Tools;
 using UniLua;
 
@@ -72,7 +73,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
         {
             var v = this[name];
             double ret = 0;
-            if (v != null && v.values.Length > 0) { double.TryParse(v.values[0], out ret); }
+            if (v != null && v.values.Length > 0) { double.TryParse(v.values[0], NumberStyles.Float, CultureInfo.InvariantCulture, out ret); }
             return ret;
         }
 
@@ -96,7 +97,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                 for (int i = 0; i < ret.Length; ++i)
                 {
                     var two = v.values[i].Split(',');
-                    ret[i] = new TwoData<T1, T2>((T1)Convert.ChangeType(two[0].Trim(), typeof(T1)), (T2)Convert.ChangeType(two[1].Trim(), typeof(T2)));
+                    ret[i] = new TwoData<T1, T2>((T1)Convert.ChangeType(two[0].Trim(), typeof(T1), CultureInfo.InvariantCulture), (T2)Convert.ChangeType(two[1].Trim(), typeof(T2), CultureInfo.InvariantCulture));
                 }
             }
             catch (Exception)

@@ -48,7 +48,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
 
         public class ValDesc : LuaTableKeyValue
         {
-            private Assets.Script.镶嵌物品类型 type = Assets.Script.镶嵌物品类型.max;
+            private 镶嵌物品类型 type = 镶嵌物品类型.max;
             private byte compNeedNum;
             private int compedItemID;
             private int compNeedCoin;
@@ -74,9 +74,9 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                 if (!ps[index++].V.ReadNumber<int>(out t))
                     return false;
                 if (t == 0)
-                    type = Assets.Script.镶嵌物品类型.宝石;
+                    type = 镶嵌物品类型.宝石;
                 else if (t == 1)
-                    type = Assets.Script.镶嵌物品类型.咒文;
+                    type = 镶嵌物品类型.咒文;
 
                 if (!ps[index++].V.ReadNumber<byte>(out compNeedNum))
                 {

@@ -1,7 +1,7 @@
 /*
  * 可镶嵌的物品类型.
  */
-namespace Assets.Script
+namespace Assets.Script.LuaSupport.LuaDataTable
 {
     public enum 镶嵌物品类型
     {
