@@ -135,7 +135,7 @@ namespace Assets.Script.Shared
 
         public int[] ReadMailList(邮件更新模式 t, Stream s)
         {
-            if (t == 邮件更新模式.全部更新)
+            if (t == 邮件更新模式.初始化)
             {
                 mSystemMailList.Clear();
                 mPlayerMailList.Clear();

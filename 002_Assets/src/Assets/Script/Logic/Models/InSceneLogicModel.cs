@@ -1512,7 +1512,7 @@ namespace Assets.Script.Logic.Models
                             }
                             else
                             {
-                                if (SharedCopyScenesInfo.结算类型 == 副本结算类型.无 ||
+                                if (SharedCopyScenesInfo.结算类型 == 副本结算类型.单人 ||
                                     AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.Players.Length <= 1)
                                 {
                                     if (null == UISingleViewFadePanel<ItemAssigningLeaderView>.Inst &&
@@ -1821,7 +1821,7 @@ namespace Assets.Script.Logic.Models
                             ActivityInfo ai = AutoSingleT<SharedActivityInfo>.Inst[castMsg.id];
                             if (ai != null)
                             {
-                                if (ai.Div == 活动类型.无尽挑战 && av.InD2DPage)
+                                if (ai.Div == 活动类型.每日 && av.InD2DPage)
                                 {
                                     av.OnUpdateD2DInfo(ai);
                                 }

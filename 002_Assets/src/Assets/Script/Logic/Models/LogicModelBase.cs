@@ -419,7 +419,7 @@ namespace Assets.Script.Logic.Models
 
         public bool HandleMessage(IS2C_Msg msg)
         {
-            if (msg.MessageID == (int)接收消息类型.提示消息)
+            if (msg.MessageID == (int)接收消息类型.提示信息)
             {
                 var s2c = msg as S2C_Prompt;
                 switch (s2c.mode)
@@ -440,7 +440,7 @@ namespace Assets.Script.Logic.Models
                 }
                 return true;
             }
-            else if (msg.MessageID == (int)接收消息类型.登录注册)
+            else if (msg.MessageID == (int)接收消息类型.注册登录)
             {
                 if (!HandleLoginedImpl(msg as S2C_LoginOrRegister))
                 {

@@ -123,7 +123,7 @@ namespace Assets.Script.Objects.Characters
                     // 物体拥有者不存在，那么处理物体掉落事件
                     if (fe.eType == 战斗事件.获得道具)
                     {
-                        if (SharedCopyScenesInfo.结算类型 == 副本结算类型.玩家个人)
+                        if (SharedCopyScenesInfo.结算类型 == 副本结算类型.单人)
                         {
                             InSceneLogicModel.Inst.AddDropedItem(LocalPlayer.Inst, fe as ItemGottaFightEvent);
                         }
@@ -230,7 +230,7 @@ namespace Assets.Script.Objects.Characters
                         break;
                     // ------------------------- 物体事件 --------------------
                     case 战斗事件.获得道具: // 角色获得道具
-                        if (SharedCopyScenesInfo.结算类型 == 副本结算类型.玩家个人)
+                        if (SharedCopyScenesInfo.结算类型 == 副本结算类型.单人)
                         {
                             InSceneLogicModel.Inst.AddDropedItem(LocalPlayer.Inst, fe as ItemGottaFightEvent);
                         }

@@ -58,7 +58,7 @@ namespace Assets.Script.UIView.Activity
         protected override void OnEnterFadeIn()
         {
             base.OnEnterFadeIn();
-            if ((this.类型 > 活动绑定功能类型.none) && (this.类型 < 活动绑定功能类型.XueFengZhiRenShouChong))
+            if ((this.类型 > 活动绑定功能类型.无) && (this.类型 < 活动绑定功能类型.max))
             {
                 this.简介.Clear();
                 this.简介.地址 = "Activity/AT" + this.类型.ToString("D4") + "_Desc.html";

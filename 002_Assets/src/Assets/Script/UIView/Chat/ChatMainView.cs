@@ -116,7 +116,7 @@ namespace Assets.Script.UIView.Chat
                 return;
             }
             var cc = mNowChannelToggle.GetComponent<ChatChannelViewModel>();
-            if (null == cc || (cc.频道 != 频道筛选.全部 && cc.频道 != msg.Channel))
+            if (null == cc || (cc.频道 != 频道筛选.综合 && cc.频道 != msg.Channel))
             {
                 return;
             }

@@ -193,7 +193,7 @@ namespace Assets.Script.UIView.Main
 							}
 							break;
 						}
-						if (SharedCopyScenesInfo.结算类型 == CopyResulttType.none 
+						if (SharedCopyScenesInfo.结算类型 == 副本结算类型.单人 
 							|| copyDesc.InsType == 副本类型.无尽挑战 
 							|| copyDesc.InsType == 副本类型.天降财神)
 						{
@@ -475,7 +475,7 @@ namespace Assets.Script.UIView.Main
 		#region 聊天
 		void OnChatOutput(ChatMessage msg, bool limited)
 		{
-			if (msg.Channel == SharedChatMessages.选中筛选频道 || SharedChatMessages.选中筛选频道 == ChatChannel.All)
+			if (msg.Channel == SharedChatMessages.选中筛选频道 || SharedChatMessages.选中筛选频道 == 频道筛选.综合)
 			{
 				List<ItemBaseData> items = new List<ItemBaseData>();
 				if (msg.items != null)

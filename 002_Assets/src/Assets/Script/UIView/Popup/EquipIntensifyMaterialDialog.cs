@@ -116,7 +116,7 @@ namespace Assets.Script.UIView.Popup
 
 			switch (材料操作)
 			{
-				case 强化材料操作类型.所有材料:
+				case 强化材料操作类型.分解:
 					{
 						分解按钮.isEnabled = (mInBagType == BagType.bag);
 					}
