@@ -32,6 +32,7 @@ namespace Game.Tests
             // the shipped data, with one row of the notice table missing a column
             var dir = TempCopyOfStreamingAssets();
             File.AppendAllText(Path.Combine(dir, "GameLogic", "Tables", "Notice.lua"), "\ntable.insert(__NoticeTable, {2, \"少一列\"})\n");
+            var shipped = Application.streamingAssetsPath;
             Application.streamingAssetsPath = dir;
             var log = new StringWriter();
             var console = Console.Out;
@@ -41,7 +42,12 @@ namespace Game.Tests
                 LuaDataTableProxy.Begining();
                 for (int i = 0; i < 100 && !LuaDataTableProxy.Loaded; i++) EngineLoop.RunFrame();
             }
-            finally { Console.SetOut(console); }
+            finally
+            {
+                Console.SetOut(console);
+                Application.streamingAssetsPath = shipped;
+                Directory.Delete(dir, true);
+            }
 
             Assert.True(LuaDataTableProxy.Loaded);
             var errors = log.ToString().Split('\n').Where(l => l.StartsWith("[Error]")).ToArray();
@@ -77,6 +83,7 @@ namespace Game.Tests
             File.WriteAllText(file, "local function check(a)\n  if a ~= 'ok' then error('坏参数 ' .. a) end\n  return a\nend\n" +
                                     "return { join = function(a, b) return a .. '+' .. b end, check = check }\n");
             var s = new Script(file);
+            File.Delete(file);
 
             Assert.Equal("1+2", s.Call("join", "1", "2"));
             Assert.Equal("ok", s.Call("check", "ok"));
