@@ -10,6 +10,7 @@ using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.Chat;
 using Assets.Script.Objects.Characters;
 using Assets.Script.LuaSupport.LuaDataTable;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 
 namespace Assets.Script.UIView.Activity
 {

@@ -3,6 +3,7 @@ using Assets.Script.Shared;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Tools;
 using Assets.Script.LuaSupport.LuaDataTable;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 using System.Collections.Generic;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;

@@ -55,7 +55,7 @@ namespace Assets.Script.UIView.Activity
                 this.领取按钮.isEnabled = false;
             }
             
-            this.天数.text = day + SharedShowStrings.天;
+            this.天数.text = day + SharedShowStrings.天.ToString();
 
             StopAllCoroutines();
             DoAddItemIcon(awards, svp);

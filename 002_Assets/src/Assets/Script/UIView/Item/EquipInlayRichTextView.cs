@@ -1,4 +1,5 @@
 using Assets.Script.Shared;
+using Assets.Script.Text;
 using System;
 using Assets.Script.Tools;
 using Assets.Script.UIView.Control;

@@ -263,8 +263,8 @@ namespace Assets.Script.UIView.Login
                 ScreenLockedView.Unlock(ScreenLockedType.conn_srv);
                 if (String.IsNullOrEmpty(mPatchVersionInfo))
                 {
-                    OCDelegate.Inst.OnOpenConnectFailedDialog(SharedShowStrings.连接失败, SharedShowStrings.连接服务器失败+ "，" + SharedShowStrings.请检查您的网络 + "！"
-                        , SharedShowStrings.重试连接, SharedShowStrings.退回桌面);
+                    OCDelegate.Inst.OnOpenConnectFailedDialog(SharedShowStrings.连接失败.ToString(), SharedShowStrings.连接服务器失败.ToString() + "，" + SharedShowStrings.请检查您的网络 + "！"
+                        , SharedShowStrings.重试连接.ToString(), SharedShowStrings.退回桌面.ToString());
                     while (true) yield return 0;
                 }
 
@@ -316,7 +316,7 @@ namespace Assets.Script.UIView.Login
             if (String.IsNullOrEmpty(mPatchVersionInfo))
             {
                 string errMsg = SharedShowStrings.连接更新服务器失败 + "," + SharedShowStrings.无法获取最新版本 + "!";
-                更新进度.text = SharedShowStrings.错误;
+                更新进度.text = SharedShowStrings.错误.ToString();
                 更新状态.text = errMsg;
                 Debug.LogError(errMsg);
                 if (null != OnUpdateSucessed)
@@ -419,7 +419,7 @@ namespace Assets.Script.UIView.Login
                 OnUpdateSucessed();
             }
 
-            更新进度.text = SharedShowStrings.解压中;
+            更新进度.text = SharedShowStrings.解压中.ToString();
             CommonLog.Log(SharedShowStrings.开始解压文件 + ":" + SharedGlobalParams.PackageName);
             更新状态.text = SharedShowStrings.解压文件 + ":" + SharedGlobalParams.PackageName;
             {

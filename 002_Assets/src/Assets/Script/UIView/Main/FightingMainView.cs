@@ -250,7 +250,7 @@ namespace Assets.Script.UIView.Main
 		public void OnUpdateWave(int wave)
 		{
 			场景数量.text = "(" + SharedShowStrings.第 + AutoSingleT<SharedActivityInfo>.Inst.ForeverWave + SharedShowStrings.波 + ")";
-			无尽挑战波数.text = SharedShowStrings.第 + wave + SharedShowStrings.波怪物来袭 + "！";
+			无尽挑战波数.text = SharedShowStrings.第.ToString() + wave + SharedShowStrings.波怪物来袭 + "！";
 			无尽挑战波数.transform.parent.gameObject.SetActive(true);
 			StopCoroutine("DoForeverWaveAnim");
 			StartCoroutine("DoForeverWaveAnim");

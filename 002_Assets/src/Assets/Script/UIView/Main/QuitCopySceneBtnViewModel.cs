@@ -6,6 +6,7 @@ using Assets.Script.Logic.Models;
 using Assets.Script.UIView.Popup;
 using Assets.Script.Tools;
 using Assets.Script.LuaSupport;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Text;
 
 namespace Assets.Script.UIView.Main
