@@ -153,5 +153,51 @@ namespace Game.Tests
             }
             finally { EngineLoop.PrefabScript = scripts; Object.Destroy(anim.gameObject); Object.Destroy(node.gameObject); }
         }
+
+        class Model : IH2DCAnimation<H2DAnimController>
+        {
+            public readonly Animation Anim = new GameObject("model").AddComponent<Animation>();
+            public readonly System.Collections.Generic.Dictionary<AnimType, AnimationClipInfo> Clips = new System.Collections.Generic.Dictionary<AnimType, AnimationClipInfo>();
+            public bool Move, Ground = true; public string Changed;
+            public void Add(AnimType t, float length, WrapMode mode, params string[] names)
+            {
+                var info = new AnimationClipInfo { type = t, names = names, clip = new AnimationClip[names.Length], aSpeed = new float[names.Length], cFade = new float[names.Length], wMode = new WrapMode[names.Length] };
+                for (int i = 0; i < names.Length; i++)
+                {
+                    Anim.AddClip(new AnimationClip { name = names[i], length = length, wrapMode = mode }, names[i]);
+                    info.clip[i] = Anim.GetClip(names[i]); info.aSpeed[i] = 1; info.wMode[i] = mode;
+                }
+                Clips[t] = info;
+            }
+            public bool Init() => true; public bool Update() => true;
+            public Animation AnimationInst => Anim; public bool Grounded => Ground; public bool Droping => false; public bool Moving => Move;
+            public AnimationClipInfo this[AnimType t] => Clips.TryGetValue(t, out var i) ? i : null;
+            public AnimType NowAnimType => 0; public int AnimSegment => 0; public bool IsNowSkill_PIG_1000KG => false;
+            public bool ChangeAnim(AnimType a, bool s) => true; public bool ChangeAnim(AnimType a, int s) => true;
+            public void OnAnimChangeed(string name) => Changed = name;
+        }
+
+        [Fact]
+        public void AnimControllerPlaysTheClipsOfItsAnimTypeAndReturnsToRunOrIdle()
+        {
+            var m = new Model();
+            m.Add(AnimType.待机1, 1, WrapMode.Loop, "m@待机1_1");
+            m.Add(AnimType.跑1, 1, WrapMode.Loop, "m@跑1_1");
+            m.Add(AnimType.攻击1, 0.2f, WrapMode.Once, "m@攻击1_1", "m@攻击1_2");
+            var ac = new H2DAnimController(m);
+            ac.Update();
+            Assert.True(m.Anim.IsPlaying("m@待机1_1"));
+            m.Move = true; ac.Update();
+            Assert.Equal(AnimType.跑1, ac.NowAnimType);
+            Assert.Equal("m@跑1_1", m.Changed);
+
+            ac.NowAnimType = AnimType.攻击1; ac.Update();
+            Assert.True(m.Anim.IsPlaying("m@攻击1_1"));
+            for (int i = 0; i < 7; i++) { EngineLoop.RunFrame(); ac.Update(); }
+            Assert.Equal(1, ac.Segment);                       // first segment over: the second plays
+            Assert.True(m.Anim.IsPlaying("m@攻击1_2"));
+            for (int i = 0; i < 8; i++) { EngineLoop.RunFrame(); ac.Update(); }
+            Assert.Equal(AnimType.跑1, ac.NowAnimType);       // the attack ended while moving
+        }
     }
 }
