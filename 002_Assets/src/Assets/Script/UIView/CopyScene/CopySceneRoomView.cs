@@ -84,7 +84,7 @@ namespace Assets.Script.UIView.CopyScene
             {
                 mChatPanel.transform.localPosition = Vector3.zero;
 
-                mChatPanel.SetParams(聊天频道.SceneRoom,
+                mChatPanel.SetParams(聊天频道.当前,
                                      new Vector2(聊天面板.width, 聊天面板.height),
                                      new object[] { new List<频道筛选> { 频道筛选.当前 }, false });
 

@@ -42,7 +42,7 @@ namespace Assets.Script.UIView.CopyScene
             {
                 mChatPanel.transform.localPosition = Vector3.zero;
                 mChatPanel.SetParams(
-                   聊天频道.聊天频道_副本
+                   聊天频道.当前
                     , new Vector2(聊天面板.width, 聊天面板.height)
                     , new List<频道筛选> { 频道筛选.当前 }
                     , false

@@ -3,6 +3,7 @@ using UnityEngine;
 namespace Assets.Script.UIView.CopyScene
 {
     using Assets.Script.UIHlp;
+    using Assets.Script.Tools;
     using Item;
     using Objects.Characters;
     using Shared;

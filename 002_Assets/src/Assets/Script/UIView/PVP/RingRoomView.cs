@@ -82,7 +82,7 @@ namespace Assets.Script.UIView.PVP
             {
                 频道筛选.当前
             };
-            this.聊天界面.SetParams(Assets.Script.Text.聊天频道.PVPChallenge, new Vector2((float)this.聊天面板.width, (float)this.聊天面板.height), new object[] { chatFilters, false });
+            this.聊天界面.SetParams(Assets.Script.Text.聊天频道.当前, new Vector2((float)this.聊天面板.width, (float)this.聊天面板.height), new object[] { chatFilters, false });
             EventDelegate.Add(this.聊天界面.表情按钮.onChange, new EventDelegate(new EventDelegate.Callback(this.OnPopEmoticonDialog)));
             AutoSingleT<Assets.Script.Shared.SharedChatMessages>.Inst.OnChatOutput += new Assets.Script.Shared.SharedChatMessages.EventHandler(this.聊天界面.OnChatOutput);
             List<Enum> lstKeys = new List<Enum>();
