@@ -533,12 +533,12 @@ namespace Assets.Script.UIView.Chara
                     if (monster.BaseInfo.MaxMP > 0)
                     {
                         com.UpdateMP(monster.BaseInfo.MP, monster.BaseInfo.MaxMP);
-                        var prog1 = U3DProgressBar.CreateProgressBar(UI图包类型.UI_主界面通用, "xuetiao_bg3", "lantiao", 12, 14, com.transform, 0, 0, 5);
+                        var prog1 = U3DProgressBar.CreateProgressBar(UI图包类型.UI_主界面通用, "xuetiao_bg3", "lantiao", 12, 14, com.transform, 0, 0, 0, 0, 0, 0, 5);
                         com.OnMpProgLoaded(prog1);
                         y += 0.14f;
                     }
                     com.UpdateHP(monster.BaseInfo.HP, monster.BaseInfo.MaxHP);
-                    var prog = U3DProgressBar.CreateProgressBar(UI图包类型.UI_主界面通用, "xuetiao_bg3", "xuetiao", 12, 13, com.transform, 0, 0, 5);
+                    var prog = U3DProgressBar.CreateProgressBar(UI图包类型.UI_主界面通用, "xuetiao_bg3", "xuetiao", 12, 13, com.transform, 0, 0, 0, 0, 0, 0, 5);
                     com.OnHpProgLoaded(prog);
                     y += 0.2f;
                     com.NowLV = data.lvl;
@@ -579,7 +579,7 @@ namespace Assets.Script.UIView.Chara
                         com.mHeaderLocalPosY = roleData.MoveBoxSize.y;
                     }
                     com.UpdateHP(pl.BaseInfo.HP, pl.BaseInfo.MaxHP);
-                    var prog = U3DProgressBar.CreateProgressBar(UI图包类型.UI_主界面通用, "xuetiao_bg3", "xuetiao", 12, 13, com.transform, 0, 0, 5);
+                    var prog = U3DProgressBar.CreateProgressBar(UI图包类型.UI_主界面通用, "xuetiao_bg3", "xuetiao", 12, 13, com.transform, 0, 0, 0, 0, 0, 0, 5);
                     com.OnHpProgLoaded(prog);
                     y += 0.2f;
                     com.NowLV = pl.Lvl;

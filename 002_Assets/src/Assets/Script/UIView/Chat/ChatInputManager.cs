@@ -24,7 +24,7 @@ namespace Assets.Script.UIView.Chat
         {
             int amount = mInputUIView.value.Length;
             ItemLuaTable.ValDesc item = ItemLuaTable.Inst[data.id];
-            var ct = data.ChatText(item.QualityColorHTTPStr);
+            var ct = data.ChatText(item.QualityColorHTTPStr, false);
             int mul = ct.Length;
             mSendItemBagList.Add(bg);
             mSendItemList.Add(data);
@@ -52,7 +52,7 @@ namespace Assets.Script.UIView.Chat
             for (int i = 0; i < mSendItemList.Count; )
             {
                 ItemLuaTable.ValDesc item = ItemLuaTable.Inst[mSendItemList[i].id];
-                var ct = mSendItemList[i].ChatText(item.QualityColorHTTPStr);
+                var ct = mSendItemList[i].ChatText(item.QualityColorHTTPStr, false);
                 if (!newValue.Contains(ct))
                 {
                     remove += ct.Length;

@@ -308,6 +308,13 @@ namespace Assets.Script.UIView.Control
         #endregion
 
         #region 排版
+        object[] mTextParams;
+        /// <summary>下一段文字的参数: 文字里的{0}{1}..由它们填上</summary>
+        protected void SetParam(params object[] ps)
+        {
+            mTextParams = ps;
+        }
+
         /// <summary>文字: 放不下的部分换行接着排</summary>
         protected void OnCreateText(string text)
         {
@@ -315,6 +322,11 @@ namespace Assets.Script.UIView.Control
             {
                 NextTextIsNotShow = false;
                 return;
+            }
+            if (null != mTextParams)
+            {
+                text = string.Format(text, mTextParams);
+                mTextParams = null;
             }
             while (!string.IsNullOrEmpty(text) && !mLimited)
             {

@@ -362,7 +362,7 @@ namespace Assets.Script.UIView.Item
             SharedItemBag itemBag = AutoSingleT<SharedItemBag>.Inst;
             int needCount = mComposedGemData.CompNeedItemNum;
             int hasCount = 0;
-            List<TwoData<ItemBaseData, byte>> itemList = itemBag.FindGroupItems(mSelectGemItem.id, true, out hasCount);
+            List<TwoData<ItemBaseData, byte>> itemList = itemBag.FindGroupItems(mSelectGemItem.id, true, ref hasCount);
             int index = 0;
             for (int i = 0; i < needCount; i++)
             {

@@ -98,7 +98,7 @@ namespace Assets.Script.UIView.Item
                         bool bResult = false;
                         货币类型 moneyType = 货币类型.max;
                         long moneyNum = 0;
-                        if (ItemLuaTable.GetGiftGivedCoins(物品ID, out moneyType, out moneyNum))
+                        if (ItemLuaTable.GetGiftGivedCoins(物品ID, ref moneyType, ref moneyNum))
                         {
                             PropLuaTable.ValDesc val = PropLuaTable.Inst[(int)moneyType];
                             if (val != null)

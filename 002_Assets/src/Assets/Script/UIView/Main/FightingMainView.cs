@@ -164,7 +164,7 @@ namespace Assets.Script.UIView.Main
 							case 副本类型.精英副本:
 							case 副本类型.试炼副本:
 							{
-								公用文字描边.FillLabel(副本名称);
+								UILabelEffect.公用文字描边.FillLabel(副本名称);
 								未托管.transform.parent.gameObject.SetActive(true);
 								SkillBtnAction.ShowAttackButtons();
 
@@ -177,7 +177,7 @@ namespace Assets.Script.UIView.Main
 							break;
 							case 副本类型.天降财神:
 							{
-								活动副本名描边.FillLabel(副本名称);
+								UILabelEffect.活动副本名描边.FillLabel(副本名称);
 								SkillBtnAction.HideAttackButtons();
 								未托管.transform.parent.gameObject.SetActive(false);
 								场景数量.gameObject.SetActive(false);
@@ -185,7 +185,7 @@ namespace Assets.Script.UIView.Main
 							break;
 							case 副本类型.无尽挑战:
 							{
-								活动副本名描边.FillLabel(副本名称);
+								UILabelEffect.活动副本名描边.FillLabel(副本名称);
 								未托管.transform.parent.gameObject.SetActive(true);
 								SkillBtnAction.ShowAttackButtons();
 								场景数量.text = "(" + SharedShowStrings.第 + AutoSingleT<SharedActivityInfo>.Inst.ForeverWave + SharedShowStrings.波 + ")";

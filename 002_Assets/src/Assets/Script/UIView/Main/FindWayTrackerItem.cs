@@ -114,14 +114,14 @@ namespace Assets.Script.UIView.Main
 
     public void OnSelectItem() {
       if (null != mTransPoint) {
-        H2DLocalPlayerController.OnFindWay(mTransPoint);
+        H2DLocalPlayerController.LocalPlayerController.OnFindWay(mTransPoint);
       } else if (null != mTaskData) {
         UIView.Task.TaskMainUIView.OnTaskTracker(mTaskData, null);
       } else {
         var npc = AutoSingleT<NpcManager>.Inst.FindNpc(mNpcID);
         if (null != npc) {
           var tagPos = npc.CtrlTrans.localPosition;
-          H2DLocalPlayerController.OnFindWay(tagPos, mNpcID, mNpcFuncType, mTaskID);
+          H2DLocalPlayerController.LocalPlayerController.OnFindWay(tagPos, mNpcID, mNpcFuncType, mTaskID);
         }
       }
     }

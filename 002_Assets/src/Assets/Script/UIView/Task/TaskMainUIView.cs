@@ -688,7 +688,7 @@ namespace Assets.Script.UIView.Task
                 var m = InSceneLogicModel.Inst;
                 for(int j = 0; j < m.场景传送阵.Count; j++)
                 {
-                    if (m.场景传送阵[j].章节入口ID == csvChap.EnterID && csvChap.NeedJob == LocalPlayer.Inst.Job)
+                    if (m.场景传送阵[j].章节入口ID == csvChap.EnterID && (int)csvChap.NeedJob == LocalPlayer.Inst.Job)
                     {
                         H2DLocalPlayerController.LocalPlayerController.OnFindWay(m.场景传送阵[j], normalChapIDs[i], 0);
                         break;
@@ -726,7 +726,7 @@ namespace Assets.Script.UIView.Task
                     var m = InSceneLogicModel.Inst;
                     for (int j = 0; j < m.场景传送阵.Count; j++)
                     {
-                        if (m.场景传送阵[j].章节入口ID == csvChap.EnterID && csvChap.NeedJob == LocalPlayer.Inst.Job)
+                        if (m.场景传送阵[j].章节入口ID == csvChap.EnterID && (int)csvChap.NeedJob == LocalPlayer.Inst.Job)
                         {
                             H2DLocalPlayerController.LocalPlayerController.OnFindWay(m.场景传送阵[j], mapper.First, mapper.Second);
                             return;
@@ -783,7 +783,7 @@ namespace Assets.Script.UIView.Task
                             if (null != csv)
                             {
                                 var pos = npc.CtrlTrans.localPosition;
-                                H2DLocalPlayerController.LocalPlayerController.OnFindWay(pos, list[i], t);
+                                H2DLocalPlayerController.LocalPlayerController.OnFindWay(pos, list[i], t, 0);
                                 break;
                             }
                         }
