@@ -16,6 +16,7 @@ namespace Assets.Script.Text
     public enum 服务器状态
     {
         维护,
+        Correct = 维护,
         流畅,
         拥挤,
         火爆,

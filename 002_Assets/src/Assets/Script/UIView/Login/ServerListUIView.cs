@@ -15,6 +15,7 @@ using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Popup;
 using Scrolling;
 using UnityEngine;
+using ServerState = Assets.Script.Text.服务器状态;
 
 namespace Assets.Script.UIView.Login
 {
