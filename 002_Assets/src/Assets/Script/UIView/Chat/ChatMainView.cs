@@ -214,7 +214,7 @@ namespace Assets.Script.UIView.Chat
             }
         }
 
-        public static void OnSendItem(BagType bg, ItemBaseData data, UIBaseView[] vs)
+        public static void OnSendItem(BagType bg, ItemBaseData data, params UIBaseView[] vs)
         {
             if (null != vs && vs.Length > 0)
             {

@@ -98,7 +98,7 @@ namespace Assets.Script.UIView.Item
             return this.SetData(bag, itemData, 物品操作类型.max, this.transform.localPosition, canTigger);
         }
 
-        public bool SetData(BagType bag, ItemBaseData itemData, bool canTigger)
+        public bool SetData(BagType bag, ItemBaseData itemData, bool canTigger = true)
         {
             return this.SetData(bag, itemData, 物品操作类型.max, this.transform.localPosition, canTigger);
         }
@@ -113,7 +113,7 @@ namespace Assets.Script.UIView.Item
         {
             return this.SetData(bag, itemData, 物品操作类型.max, pos, canTigger);
         }
-        public bool SetData(BagType bag, ItemBaseData itemData, 物品操作类型 t, bool canTigger)
+        public bool SetData(BagType bag, ItemBaseData itemData, 物品操作类型 t, bool canTigger = true)
         {
             return this.SetData(bag, itemData, t, this.transform.localPosition, canTigger);
         }
