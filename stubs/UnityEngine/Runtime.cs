@@ -164,6 +164,13 @@ namespace UnityEngine
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(p => Escape(p.Key) + "\t" + Escape(p.Value)).ToArray());
     }
 
+    public class Display
+    {
+        public static Display main { get; } = new Display();
+        public int renderingWidth => Screen.width;
+        public int renderingHeight => Screen.height;
+    }
+
     public static class Screen
     {
         public static int width { get; set; } = 1280;

@@ -16,7 +16,7 @@ namespace Assets.Script.Effect
 	public class MusicController : MonoBehaviour
 	{
 		private static Transform mCustomAudioListener = null;
-		public static void CreateMusic(int[] musicIDs)
+		public static void CreateMusic(params int[] musicIDs)
 		{
 			if (null == musicIDs || musicIDs.Length == 0)
 			{

@@ -595,15 +595,15 @@ namespace Assets.Script.Logic.Models
             {
                 ItemBaseData ibd = bag[allItems[i]];
                 ItemLuaTable.ValDesc itemval = iLt[ibd.id];
-                if (null == itemval || itemval.PaterType != 商店类型.亲密度)
+                if (null == itemval || itemval.PaterType != 咒文物品类型.亲密度)
                 {
                     continue;
                 }
 
                 int extype = 0;
-                int ncount = ItemLuaTable.ExchangeNeedCount(ibd.id, out extype);
+                int ncount = ItemLuaTable.ExchangeNeedCount(ibd.id, ref extype);
                 int hascount = 0;
-                bag.FindItems(ibd.id, out hascount);
+                bag.FindItems(ibd.id, ref hascount);
 
                 if (hascount >= ncount)
                 {

@@ -517,7 +517,7 @@ namespace Assets.Script.Logic.Models
                         var localPlayer = LocalPlayer.Inst;
                         localPlayer.InSceneID = m.InSceneID;
                         localPlayer.InCopySceneID = m.InInstID;
-                        localPlayer.SetCopySceneTimer(m.Timer);
+                        localPlayer.SetCopySceneTimer(m.Timer, 0);
                         localPlayer.InLineID = m.InLineID;
 
                         localPlayer.BaseInfo.X = m.PosX;

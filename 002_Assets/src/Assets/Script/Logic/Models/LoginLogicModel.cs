@@ -368,7 +368,7 @@ namespace Assets.Script.Logic.Models
 
                 case 接收消息类型.更新道具CD:
                     S2C_UpdateItemCD UpdateItemCDMsg = msg as S2C_UpdateItemCD;
-                    AutoSingleT<SharedItemBag>.Inst.SetItemCDs(UpdateItemCDMsg.cds);
+                    AutoSingleT<SharedItemBag>.Inst.SetItemCDs(UpdateItemCDMsg.cds, 0);
                     handled = true;
                     return true;
 

@@ -9,6 +9,7 @@ using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Popup;
+using Assets.Script.LuaSupport.LuaDataTable;
 
 namespace Assets.Script.Logic.Models
 {

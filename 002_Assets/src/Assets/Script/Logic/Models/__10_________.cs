@@ -71,7 +71,7 @@ namespace Assets.Script.Logic.Models
 
         protected override void OnResFinderLoadOvered()
         {
-            if (SingletonMBT<Map2DDataViewModel>.Inst.类型 == 地图类型.非战斗)
+            if (SingletonMBT<Map2DDataViewModel>.Inst.类型 == 场景类型.非战斗场景)
             {
                 SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面, null);
             }

@@ -6,5 +6,6 @@ namespace Assets.Script.LuaSupport.LuaDataTable
     public enum 咒文物品类型
     {
         Base,       // 基础咒文，需凑足数量兑换
+        亲密度,     // 亲密度咒文，赠送所需
     }
 }

@@ -75,7 +75,7 @@ namespace Assets.Script.Objects.Characters
         /// both return a Vector3.
         /// </summary>
         Vector3 DoForceFixedPos(Vector3 pos);
-        Vector3 DoForceFixedPos(Vector3 pos, double verticalSpeed, bool sendMsg);    // 受到强制拉回
+        Vector3 DoForceFixedPos(Vector3 pos, double verticalSpeed, bool sendMsg = false);    // 受到强制拉回
         void DoBeAttacked(Vector3 pos, float hSpeed, float vSpeed, float time, float freeTimer, float r, bool isDirect);    // 受到普通攻击
 
         /// <summary>
