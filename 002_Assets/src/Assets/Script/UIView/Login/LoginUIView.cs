@@ -382,6 +382,14 @@ namespace Assets.Script.UIView.Login
             }
         }
 
+        /// <summary>解压进度: 已解出的字节数占包大小的百分比, 显示在更新进度条上</summary>
+        private void 数据解压(ref float prog, int done, int total)
+        {
+            prog = total > 0 ? Math.Min(99.9f, done * 100f / total) : 0f;
+            更新进度条.value = prog / 100f;
+            更新进度.text = string.Format("{0}:{1:F2}%", SharedShowStrings.解压中, prog);
+        }
+
         private IEnumerator DoUpdateAssets(Boolean diffBundle)
         {
             bool loaded = false;
@@ -666,6 +674,15 @@ namespace Assets.Script.UIView.Login
         private void OnAndroidExitGame()
         {
             PlatformSDKInterface.SDKExitGame();
+        }
+    }
+
+    /// <summary>更新包的地址: 在更新服上与版本文件同在 Android/ 下, 差异包在 Diff/, 整包在 Full/</summary>
+    public static class PatchURLPaths
+    {
+        public static string GetUpdatePackRoot(bool diffBundle)
+        {
+            return LoginUIView.更新服地址 + "Android/" + (diffBundle ? "Diff/" : "Full/");
         }
     }
 }
