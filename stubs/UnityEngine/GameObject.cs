@@ -55,7 +55,7 @@ namespace UnityEngine
             if (type == typeof(Transform)) return tr;
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (need != null && !need.IsAbstract && GetComponent(need) == null) AddComponent(need);
+                    if (need != null && !need.IsAbstract && !need.IsAssignableFrom(type) && GetComponent(need) == null) AddComponent(need);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             comps.Add(c);
