@@ -8,6 +8,19 @@ public class UIButton : UIButtonColor
 
     public List<EventDelegate> onClick = new List<EventDelegate>();
     bool mIsEnabled = true;
+    string mNormalSprite;
+
+    /// <summary>The sprite that the target shows in the normal state.</summary>
+    public string normalSprite
+    {
+        get { return mNormalSprite; }
+        set
+        {
+            mNormalSprite = value;
+            UISprite sp = (tweenTarget != null ? tweenTarget : gameObject).GetComponent<UISprite>();
+            if (sp != null && mState == State.Normal) sp.spriteName = value;
+        }
+    }
 
     /// <summary>Whether the button takes clicks: off when the script or its collider is off.</summary>
     public override bool isEnabled

@@ -10,4 +10,7 @@ public abstract class UIRect : MonoBehaviour
     public GameObject cachedGameObject { get { if (mGo == null) mGo = gameObject; return mGo; } }
 
     public abstract float alpha { get; set; }
+
+    /// <summary>The nearest widget or panel above this one.</summary>
+    public UIRect parent { get { Transform p = cachedTransform.parent; return p != null ? p.GetComponentInParent<UIRect>() : null; } }
 }
