@@ -55,6 +55,7 @@ namespace UnityEngine
         public bool isDone => true;
         public float progress => 1;
         public int size => bytes.Length;
+        public int bytesDownloaded => bytes.Length;
         public float uploadProgress => 1;
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 

@@ -12,6 +12,8 @@ namespace Assets.Script.UIView
     {
         public Color 淡入背景色 = new Color(0f, 0f, 0f, 0.5f);
         public float 淡入淡出速度 = 5f;
+        public float 淡入时间 { get { return 1f / 淡入淡出速度; } }   // 淡入所需的秒数
+        public float 淡出时间 { get { return 1f / 淡入淡出速度; } }   // 淡出所需的秒数
 
         protected bool mFadeIn;
         protected bool mFadeOut;

@@ -882,7 +882,7 @@ namespace Assets.Script.Logic.Models
                         SingletonMBT<NGUI2DRootPanel>.Inst.ForceDestroyUI(界面类型.掷点分配界面);
 
                         //对话界面消失
-                        if (null != DeathPopupDialog.Inst && !DeathPopupDialog.Inst.Closeing)
+                        if (null != DeathPopupDialog.Inst && !DeathPopupDialog.Inst.IsClosed)
                         {
                             DeathPopupDialog.Inst.RootPanel.alpha = 0;
                             GameObject.Destroy(DeathPopupDialog.Inst.gameObject);

@@ -20,7 +20,7 @@ namespace Assets.Script.Logic.Models
         /// <summary>
         /// 场景(或资源)载入中, 收到的消息先留着
         /// </summary>
-        protected bool Loading = true;
+        public bool Loading = true;
 
         protected override bool HandleMsgImpl(IS2C_Msg msg)
         {

@@ -73,6 +73,62 @@ namespace Assets.Script.Logic.Models
                     continue;
                 }
 
+                yield return StartCoroutine(DoLoadResourceFinder(t));
+            }
+            Debug.Log("载入资源列表总耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
+
+            //载入资源索引脚本
+            startTime = Time.realtimeSinceStartup;
+            yield return StartCoroutine(DoLoadMonoIndex(ResourceType.UIView, "UIScriptIndex.idx"));
+            Debug.Log("载入UI资源脚本索引耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
+
+            startTime = Time.realtimeSinceStartup;
+            yield return StartCoroutine(DoLoadMonoIndex(ResourceType.Model, "ModelMonoIndex.idx"));
+            Debug.Log("载入模型资源脚本索引耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
+
+            //载入公用材质
+            startTime = Time.realtimeSinceStartup;
+            yield return StartCoroutine(DoLoadSharedMaterials());
+            Debug.Log("载入公用材质耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
+
+            startTime = Time.realtimeSinceStartup;
+            UIResourceManager.LoadAtlasPacket();
+            while (!SingletonMBT<UIResourceManager>.Inst.AtlasPacketLoaded)
+            {
+                yield return 0;
+            }
+            Debug.Log("载入图包集耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
+
+            //载入UI资源集
+            startTime = Time.realtimeSinceStartup;
+            UIResourceManager.LoadUIPacket();
+            while (!SingletonMBT<UIResourceManager>.Inst.UIPacketLoaded)
+            {
+                yield return 0;
+            }
+            Debug.Log("载入UI集耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
+
+            startTime = Time.realtimeSinceStartup;
+            var modelLoader = ModelResourceManager.OnLoadCharaModel();
+            while (null != modelLoader && !modelLoader.CharaModelLoadOvered)
+            {
+                yield return 0;
+            }
+            Debug.Log("载入生物模型耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
+
+            Caching.CleanCache();
+            var unloadAsync = Resources.UnloadUnusedAssets();
+            while (!unloadAsync.isDone || unloadAsync.progress < 0.9f)
+            {
+                yield return 0;
+            }
+            System.GC.Collect();
+            OnResFinderLoadOvered();
+        }
+
+        public IEnumerator DoLoadResourceFinder(ResourceType t)
+        {
+            {
                 var time = Time.realtimeSinceStartup;
                 var file = StreamAssetHelper.LoadAsset(t.ToString() + ".list");
                 yield return file;
@@ -80,7 +136,7 @@ namespace Assets.Script.Logic.Models
                 {
                     PopupDialogView.Popup(弹框类型.错误提示, "找不到文件[" + t.ToString() + ".list]");
                     Debug.LogWarning(file.error);
-                    continue;
+                    yield break;
                 }
 
                 var data = file.bytes;
@@ -159,55 +215,6 @@ namespace Assets.Script.Logic.Models
 
                 Debug.Log("载入资源列表[" + t.ToString() + "]耗时：" + (Time.realtimeSinceStartup - time).ToString("F4"));
             }
-            Debug.Log("载入资源列表总耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
-
-            //载入资源索引脚本
-            startTime = Time.realtimeSinceStartup;
-            yield return StartCoroutine(DoLoadMonoIndex(ResourceType.UIView, "UIScriptIndex.idx"));
-            Debug.Log("载入UI资源脚本索引耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
-
-            startTime = Time.realtimeSinceStartup;
-            yield return StartCoroutine(DoLoadMonoIndex(ResourceType.Model, "ModelMonoIndex.idx"));
-            Debug.Log("载入模型资源脚本索引耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
-
-            //载入公用材质
-            startTime = Time.realtimeSinceStartup;
-            yield return StartCoroutine(DoLoadSharedMaterials());
-            Debug.Log("载入公用材质耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
-
-            startTime = Time.realtimeSinceStartup;
-            UIResourceManager.LoadAtlasPacket();
-            while (!SingletonMBT<UIResourceManager>.Inst.AtlasPacketLoaded)
-            {
-                yield return 0;
-            }
-            Debug.Log("载入图包集耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
-
-            //载入UI资源集
-            startTime = Time.realtimeSinceStartup;
-            UIResourceManager.LoadUIPacket();
-            while (!SingletonMBT<UIResourceManager>.Inst.UIPacketLoaded)
-            {
-                yield return 0;
-            }
-            Debug.Log("载入UI集耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
-
-            startTime = Time.realtimeSinceStartup;
-            var modelLoader = ModelResourceManager.OnLoadCharaModel();
-            while (null != modelLoader && !modelLoader.CharaModelLoadOvered)
-            {
-                yield return 0;
-            }
-            Debug.Log("载入生物模型耗时：" + (Time.realtimeSinceStartup - startTime).ToString("F4"));
-
-            Caching.CleanCache();
-            var unloadAsync = Resources.UnloadUnusedAssets();
-            while (!unloadAsync.isDone || unloadAsync.progress < 0.9f)
-            {
-                yield return 0;
-            }
-            System.GC.Collect();
-            OnResFinderLoadOvered();
         }
 
         IEnumerator DoLoadMonoIndex(ResourceType t, string idxName)
