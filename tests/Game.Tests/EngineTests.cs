@@ -1,5 +1,7 @@
 using Assets.Script.Effect;
 using Assets.Script.Tools;
+using Assets.Script.UIView;
+using Assets.Script.UIView.Loader;
 using UnityEngine;
 using Xunit;
 
@@ -122,6 +124,22 @@ namespace Game.Tests
             Frames(2);
             Assert.Equal(1, over);
             Assert.True(timer.gameObject == null);
+        }
+
+        [Fact]
+        public void ScreenLockWaitsItsStartTimeBeforeTheMaskFadesIn()
+        {
+            if (SingletonMBT<NGUI2DRootPanel>.Inst == null) new GameObject("UIRoot").AddComponent<NGUI2DRootPanel>();
+            if (SingletonMBT<UIResourceManager>.Inst == null) new GameObject("UIResourceManager").AddComponent<UIResourceManager>();
+            var view = ScreenLockedView.Lock(ScreenLockedType.conn_srv, 1f, 60f);   // as the login screen locks while it connects
+            var mask = view.GetComponentInChildren<UIPanel>();
+            Frames(28);                                            // WaitForSeconds(1) holds the fade
+            Assert.Equal(0f, mask.alpha);
+            Frames(6);
+            Assert.InRange(mask.alpha, 0.01f, 0.5f);
+            ScreenLockedView.Unlock(ScreenLockedType.conn_srv);
+            Frames(30);
+            Assert.True(view == null);
         }
     }
 }
