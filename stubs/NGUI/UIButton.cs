@@ -8,18 +8,21 @@ public class UIButton : UIButtonColor
 
     public List<EventDelegate> onClick = new List<EventDelegate>();
     bool mIsEnabled = true;
-    string mNormalSprite;
+    string mNormalSprite, mHoverSprite, mPressedSprite, mDisabledSprite;
 
-    /// <summary>The sprite that the target shows in the normal state.</summary>
-    public string normalSprite
+    /// <summary>The sprites that the target shows in each state; an unset one shows the normal sprite.</summary>
+    public string normalSprite { get { return mNormalSprite; } set { mNormalSprite = value; SetState(mState, true); } }
+    public string hoverSprite { get { return mHoverSprite; } set { mHoverSprite = value; SetState(mState, true); } }
+    public string pressedSprite { get { return mPressedSprite; } set { mPressedSprite = value; SetState(mState, true); } }
+    public string disabledSprite { get { return mDisabledSprite; } set { mDisabledSprite = value; SetState(mState, true); } }
+
+    public override void SetState(State state, bool instant)
     {
-        get { return mNormalSprite; }
-        set
-        {
-            mNormalSprite = value;
-            UISprite sp = (tweenTarget != null ? tweenTarget : gameObject).GetComponent<UISprite>();
-            if (sp != null && mState == State.Normal) sp.spriteName = value;
-        }
+        base.SetState(state, instant);
+        UISprite sp = (tweenTarget != null ? tweenTarget : gameObject).GetComponent<UISprite>();
+        if (sp == null || mNormalSprite == null) return;
+        string name = state == State.Hover ? mHoverSprite : state == State.Pressed ? mPressedSprite : state == State.Disabled ? mDisabledSprite : null;
+        sp.spriteName = string.IsNullOrEmpty(name) ? mNormalSprite : name;
     }
 
     /// <summary>Whether the button takes clicks: off when the script or its collider is off.</summary>
