@@ -18,6 +18,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
         where V : LuaTableKeyValue, new()
     {
         protected Dictionary<K, V> mTableDatas = new Dictionary<K, V>();
+        public Dictionary<K, V> Datas { get { return mTableDatas; } }
 
         public bool ReadTable(LuaTable table)
         {
