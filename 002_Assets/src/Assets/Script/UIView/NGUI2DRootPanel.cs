@@ -14,7 +14,7 @@ using UnityEngine;
 
 namespace Assets.Script.UIView
 {
-    public class NGUI2DRootPanel : SingletonMBT<NGUI2DRootPanel>
+    public partial class NGUI2DRootPanel : SingletonMBT<NGUI2DRootPanel>
     {
         public UIRoot mUIRoot;
         public Camera mUICamera;
