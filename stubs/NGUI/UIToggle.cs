@@ -16,6 +16,9 @@ public class UIToggle : UIWidgetContainer
     bool mIsActive = true;
     bool mStarted = false;
 
+    /// <summary>Whether Start has run and the toggle shows its state.</summary>
+    public bool Started { get { return mStarted; } }
+
     public bool value
     {
         get { return mStarted ? mIsActive : startsActive; }
