@@ -14,7 +14,7 @@ using UnityEngine;
 
 namespace Assets.Script.UIHlp
 {
-    public static class SharedUIViewData
+    public static partial class SharedUIViewData
     {
         public const string RootViewName = "NGUI2DRootPanel";
 
