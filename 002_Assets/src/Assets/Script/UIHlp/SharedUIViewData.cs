@@ -188,19 +188,21 @@ namespace Assets.Script.UIHlp
         }
 
         /// <summary>把值显示到该枚举值的属性标签上</summary>
-        public static void UpdateAttributeLabel(Enum key, object value, ref Dictionary<Enum, UILabel> dict)
+        public static UILabel UpdateAttributeLabel(Enum key, object value, ref Dictionary<Enum, UILabel> dict, string 后缀 = null)
         {
             UILabel lbl;
             if (null != dict && dict.TryGetValue(key, out lbl) && null != lbl)
             {
-                lbl.text = null == value ? string.Empty : value.ToString();
+                lbl.text = (null == value ? string.Empty : value.ToString()) + 后缀;
+                return lbl;
             }
+            return null;
         }
 
         /// <summary>把范围值(最小-最大)显示到该枚举值的属性标签上</summary>
-        public static void UpdateAttributeLabel(Enum key, object min, object max, ref Dictionary<Enum, UILabel> dict)
+        public static UILabel UpdateAttributeLabel(Enum key, object min, object max, ref Dictionary<Enum, UILabel> dict, string 后缀 = null)
         {
-            UpdateAttributeLabel(key, min + "-" + max, ref dict);
+            return UpdateAttributeLabel(key, min + "-" + max, ref dict, 后缀);
         }
     
         /// <summary>从界面集取出图标T(资源名为类名)挂到parent下; 给了面板时深度接在面板之上, 给了名字时显示在物品名上</summary>

@@ -16,6 +16,7 @@ using Assets.Script.Logic.Models;
 using static Assets.Script.Controllers.H2DLocalPlayerController;
 using Assets.Script.Objects.Characters;
 using Assets.Script.LuaSupport;
+using LuaDataTable = Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Controllers;
 using Assets.Script.Shared;
 using Assets.Script.UIHlp;
@@ -372,7 +373,7 @@ namespace Assets.Script.UIView
                         if (vd != null)
                         {
                             Vector3 endPoint = partyNpc.CtrlTrans.localPosition;
-                            LocalPlayerController.OnFindWay(endPoint, npcMappers[i], t);
+                            LocalPlayerController.OnFindWay(endPoint, npcMappers[i], t, 0);
                             break;
                         }
                     }

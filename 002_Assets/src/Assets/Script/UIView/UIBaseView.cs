@@ -61,6 +61,12 @@ namespace Assets.Script.UIView
             gameObject.SetActive(true);
         }
 
+        /// <summary>转到别的界面, 本界面先隐藏, 等返回时(OnGoBack)再显示</summary>
+        public virtual void OnGoTo()
+        {
+            gameObject.SetActive(false);
+        }
+
         public virtual void OnClose()
         {
             if (mClosed)

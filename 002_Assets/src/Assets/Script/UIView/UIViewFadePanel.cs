@@ -2,6 +2,7 @@
  * 淡入淡出的界面: 初始化后等到 CheckCanFadeIn 允许时, 根面板的透明度逐帧升到1(淡入), 关闭时逐帧降到0(淡出)
  * 再销毁自己. 淡入背景色不透明时, 界面后面垫一块该颜色的底板.
  */
+using System.Collections.Generic;
 using Assets.Script.UIView.Loader;
 using Assets.Script.Tools;
 using UnityEngine;
@@ -14,6 +15,8 @@ namespace Assets.Script.UIView
         public float 淡入淡出速度 = 5f;
         public float 淡入时间 { get { return 1f / 淡入淡出速度; } }   // 淡入所需的秒数
         public float 淡出时间 { get { return 1f / 淡入淡出速度; } }   // 淡出所需的秒数
+
+        public List<UIPanel> 忽略淡入关联面板 = new List<UIPanel>();    // 不随本界面淡入淡出的子面板
 
         protected bool mFadeIn;
         protected bool mFadeOut;
@@ -68,6 +71,32 @@ namespace Assets.Script.UIView
         {
         }
 
+        /// <summary>重新淡入(如准备好后再显示的子界面)</summary>
+        public virtual void FadeIn()
+        {
+            if (mFadeIn)
+            {
+                return;
+            }
+            mFadeOut = false;
+            mFadeInOvered = false;
+            mFadeIn = true;
+            OnEnterFadeIn();
+        }
+
+        /// <summary>根面板与关联的子面板一起改变透明度, 忽略的子面板除外</summary>
+        private void SetFadeAlpha(float alpha)
+        {
+            RootPanel.alpha = alpha;
+            foreach (UIPanel p in GetComponentsInChildren<UIPanel>())
+            {
+                if (p != RootPanel && !忽略淡入关联面板.Contains(p))
+                {
+                    p.alpha = RootPanel.alpha;
+                }
+            }
+        }
+
         public virtual void FadeOut()
         {
             if (mFadeOut)
@@ -97,7 +126,7 @@ namespace Assets.Script.UIView
             UpdateBefore();
             if (mFadeOut)
             {
-                RootPanel.alpha -= Time.deltaTime * 淡入淡出速度;
+                SetFadeAlpha(RootPanel.alpha - Time.deltaTime * 淡入淡出速度);
                 if (RootPanel.alpha <= 0f)
                 {
                     mFadeOut = false;
@@ -113,7 +142,7 @@ namespace Assets.Script.UIView
                 }
                 if (mFadeIn)
                 {
-                    RootPanel.alpha += Time.deltaTime * 淡入淡出速度;
+                    SetFadeAlpha(RootPanel.alpha + Time.deltaTime * 淡入淡出速度);
                     if (RootPanel.alpha >= 1f)
                     {
                         mFadeIn = false;

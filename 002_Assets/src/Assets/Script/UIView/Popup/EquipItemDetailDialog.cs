@@ -7,6 +7,7 @@ using Assets.Script.UIHlp;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Network.Messages;
 using Assets.Script.Text;
+using Assets.Script.Tools;
 using Assets.Script.Logic.Models;
 
 namespace Assets.Script.UIView.Popup

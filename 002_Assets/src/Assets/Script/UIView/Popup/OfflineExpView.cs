@@ -209,7 +209,7 @@ namespace Assets.Script.UIView.Popup
 		// 点击领取VIP额外经验按钮
 		private void OnVIPGetExp()
 		{
-			string content = SharedShowStrings.确定花费 + mNeedGold
+			string content = SharedShowStrings.确定花费.ToString() + mNeedGold
 							+ SharedShowStrings.元宝领取 + mVIPGetExp
 							+ SharedShowStrings.经验吗 +"？";
 			PopupDialogView.Popup(弹框类型.确认提示, 
