@@ -27,6 +27,7 @@ public class UILabel : UIWidget
     public int fontSize { get { return mFontSize; } set { mFontSize = value; } }
     public Overflow overflowMethod { get { return mOverflow; } set { mOverflow = value; } }
     public Effect effectStyle { get { return mEffectStyle; } set { mEffectStyle = value; } }
+    public Color effectColor { get; set; } = Color.black;
     public bool supportEncoding { get { return mEncoding; } set { mEncoding = value; } }
 
     /// <summary>The font: a UIFont or a dynamic Font.</summary>

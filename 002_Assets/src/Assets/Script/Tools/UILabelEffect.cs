@@ -16,6 +16,13 @@ namespace Assets.Script.Tools
             {
                 color = c;
             }
+
+            /// <summary>给标签描上这种边</summary>
+            public void FillLabel(UILabel label)
+            {
+                label.effectStyle = UILabel.Effect.Outline;
+                label.effectColor = color;
+            }
         }
 
         public static readonly 描边 公用文字描边 = new 描边(new Color(0.2f, 0.1f, 0f, 1f));

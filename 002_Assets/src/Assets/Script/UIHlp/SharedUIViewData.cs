@@ -73,7 +73,7 @@ namespace Assets.Script.UIHlp
         }
 
         /// <summary>在parent下加一个图包at里的图片; 宽高为0时按图片原尺寸</summary>
-        public static UISprite AddUISprite(GameObject parent, UI图包类型 at, string spriteName, UIPanel panel, UIBasicSprite.Type type, int w, int h)
+        public static UISprite AddUISprite(GameObject parent, UI图包类型 at, string spriteName, UIPanel panel, UIBasicSprite.Type type, int w = 0, int h = 0)
         {
             UISprite sp = NGUITools.AddWidget<UISprite>(parent);
             sp.name = spriteName;

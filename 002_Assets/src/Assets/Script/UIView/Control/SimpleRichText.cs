@@ -29,6 +29,12 @@ namespace Assets.Script.UIView.Control
         public Color 颜色 = Color.white;
         public float 行间距 = 4f;
         public bool 重新解析 = true;
+        public string[] 文本片段;       // 界面上设好的固定文字片段, 子类按序号取用
+
+        public string this[int i]
+        {
+            get { return null != 文本片段 && i < 文本片段.Length ? 文本片段[i] : string.Empty; }
+        }
         public bool 重新计算边界 = false;
 
         /// <summary>置位时下一段文字不显示(随后自动复位)</summary>

@@ -8,6 +8,8 @@ using Assets.Script.Shared;
 using Assets.Script.Objects.Characters;
 using Assets.Script.UIView.Society;
 
+using 物品大类 = Assets.Script.LuaSupport.LuaDataTable.咒文物品类型;
+
 namespace Assets.Script.UIView.Popup
 {
     // 物品详细信息对话框

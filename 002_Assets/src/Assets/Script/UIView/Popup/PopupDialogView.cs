@@ -20,6 +20,9 @@ namespace Assets.Script.UIView.Popup
         public UIButton 确认按钮;
         public UIButton 取消按钮;
         public UIButton 重试按钮;
+        public Collider LockScreenCollider;     // 挡住界面后面点击的碰撞体
+        public bool 淡入后锁定 = true;           // 淡入完成后用LockScreenCollider挡住后面的点击
+        public int 倒计时;                       // 弹框显示的倒计时(秒)
 
         private 弹框类型 mDialogType = 弹框类型.max;
         private ButtonEventHandler mHandler;
@@ -241,6 +244,15 @@ namespace Assets.Script.UIView.Popup
             if (null == mHandler || mHandler(t, GetParams(t)))
             {
                 OnClose();
+            }
+        }
+
+        protected override void OnReadyShowing()
+        {
+            base.OnReadyShowing();
+            if (淡入后锁定 && null != LockScreenCollider)
+            {
+                LockScreenCollider.enabled = true;
             }
         }
 
