@@ -31,6 +31,10 @@ static class Program
             Console.WriteLine("started the stand-in server on " + SharedGlobalParams.LoginPort + "/" + (SharedGlobalParams.LoginPort + 1));
         }
 
+        // the script index: a prefab placeholder carries the script that UIScriptIndex.idx names for it
+        var scripts = typeof(LoginLogicModel).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
+        var index = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIScriptIndex.idx")).Select(l => l.Split(' ')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
+        EngineLoop.PrefabScript = n => index.TryGetValue(n, out var s) && scripts.TryGetValue(s, out var t) ? t : null;
         EngineLoop.SceneBuilder = BuildScene;
         BuildScene("Login");
 
