@@ -14,7 +14,7 @@ namespace GameServer
         public readonly List<Character> Characters = new List<Character>();
     }
 
-    public class Character
+    public partial class Character
     {
         public string ActorID, Name;
         public int Job, Level = 1, SceneID = Server.出生场景, Line = 1;
@@ -39,7 +39,7 @@ namespace GameServer
         public long Time;
     }
 
-    public class Server
+    public partial class Server
     {
         public const int 默认登陆端口 = 7000;   // 场景00/01 的 服务器端口号
         public const int 默认游戏端口 = 7001;

@@ -7,7 +7,7 @@ using Assets.Script.Text;
 
 namespace GameServer
 {
-    public class Session
+    public partial class Session
     {
         public const int 密码最短 = 6;
 
@@ -47,7 +47,8 @@ namespace GameServer
                     case 发送消息类型.心跳包: Send(new PacketWriter(接收消息类型.心跳包)); break;
                     case 发送消息类型.场景加载完毕: SceneReady(); break;
                     default:
-                        Console.WriteLine("GameServer: 未处理的消息 " + p.MessageID);
+                        if (!HandleInScene(p) && !HandleSociety(p))
+                            Console.WriteLine("GameServer: 未处理的消息 " + p.MessageID);
                         break;
                 }
             }
