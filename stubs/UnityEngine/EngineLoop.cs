@@ -353,8 +353,10 @@ namespace UnityEngine
 
         // ---- blank placeholders for what the editor would have set ----
         /// <summary>Gives each editor-set field of c (public or [SerializeField], of a GameObject or Component type) that is
-        /// still null a blank child object carrying that component, as the scene or prefab would have.</summary>
-        public static void FillEditorFields(Component c)
+        /// still null a blank child object carrying that component, as the scene or prefab would have. Under a prefab's path, a
+        /// child whose path (prefab/field/field) PrefabScript names carries that script too (further ones named path#1, path#2),
+        /// and its components' fields are filled the same way: the prefab's nested parts, such as a list's row template.</summary>
+        public static void FillEditorFields(Component c, string path = null)
         {
             foreach (var f in Fields(c.GetType()))
             {
@@ -364,6 +366,13 @@ namespace UnityEngine
                 var child = new GameObject(f.Name);
                 child.transform.SetParent(c.transform, false);
                 f.SetValue(c, t == typeof(GameObject) ? (object)child : child.GetComponent(t) ?? child.AddComponent(t));
+                string at = path + "/" + f.Name;
+                bool nested = false;
+                for (int n = 0; path != null && PrefabScript?.Invoke(n == 0 ? at : at + "#" + n) is Type script; n++, nested = true)
+                    if (child.GetComponent(script) == null) child.AddComponent(script);
+                if (nested)
+                    foreach (var part in child.GetComponents<Component>())
+                        if (!(part is Transform)) FillEditorFields(part, at);
             }
         }
 
@@ -375,7 +384,7 @@ namespace UnityEngine
             {
                 var g = new GameObject(name);
                 var script = PrefabScript?.Invoke(name);
-                if (script != null) FillEditorFields(g.AddComponent(script));
+                if (script != null) FillEditorFields(g.AddComponent(script), name);
                 return g;
             }
             finally { buildingAssets--; }

@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Assets.Script.LuaSupport;
+using Assets.Script.Logic.Models;
+using Assets.Script.Network.TcpIP;
+using Assets.Script.Shared;
+using Assets.Script.Text;
+using Assets.Script.Tools;
+using Assets.Script.UIHlp;
+using Assets.Script.UIView;
+using Assets.Script.UIView.Loader;
+using Assets.Script.UIView.Popup;
+using Assets.Script.UIView.Society;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Engine")]
+    public class ScreensPart2Tests : IDisposable
+    {
+        // The game as it opens its screens: the shipped StreamingAssets (packets, script index, tables), the screen root
+        // under an in-scene logic that takes the server's messages, and the game server's connection to a test listener.
+        readonly TcpListener mListener = new TcpListener(IPAddress.Loopback, 0);
+        readonly Socket mServer;
+        readonly NGUI2DRootPanel mRoot;
+        static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
+
+        public ScreensPart2Tests()
+        {
+            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "GameLogic"))) d = d.Parent;
+            Application.streamingAssetsPath = Path.Combine(d.FullName, "StreamingAssets");
+            StreamAssetHelper.WWWAssetPath = Application.streamingAssetsPath + "/";
+            var scripts = typeof(NGUI2DRootPanel).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
+            var index = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIScriptIndex.idx")).Select(l => l.Split(' ')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
+            EngineLoop.PrefabScript = n => index.TryGetValue(n, out var s) && scripts.TryGetValue(s, out var t) ? t : null;
+            Clear();
+            if (!LuaDataTableProxy.Loaded) LuaDataTableProxy.Begining();
+            UIResourceManager.LoadAtlasPacket();
+            UIResourceManager.LoadUIPacket();
+            Frames(() => LuaDataTableProxy.Loaded && SingletonMBT<UIResourceManager>.Inst.UIPacketLoaded);
+
+            LogicModelBase<LogicModel>.ApplicationFocusFirst = false;    // the login scene loaded the start's data
+            var logic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
+            logic.enabled = false;     // takes the messages; the scene it would load is not part of these screens
+            mRoot = SingletonMBT<NGUI2DRootPanel>.Inst;
+            mListener.Start();
+            Assert.True(Net.ConnectGameServer("127.0.0.1", ((IPEndPoint)mListener.LocalEndpoint).Port));
+            mServer = mListener.AcceptSocket();
+        }
+
+        public void Dispose()
+        {
+            Net.Close();
+            mServer.Close();
+            mListener.Stop();
+            PopupDialogView.CloseDialogs();
+            Clear();
+        }
+
+        static void Clear()
+        {
+            foreach (var g in new[] { "InSceneLogicModel", "NGUI2DRootPanel", "UIResourceManager" })
+                for (var o = GameObject.Find(g); o != null; o = null) UnityEngine.Object.DestroyImmediate(o);
+            EngineLoop.RunFrame();
+        }
+
+        static void Frames(Func<bool> done)
+        {
+            for (int i = 0; i < 400 && !done(); ++i) { EngineLoop.RunFrame(); Thread.Sleep(2); }
+            Assert.True(done());
+        }
+
+        static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.RunFrame(); }
+
+        /// <summary>The ids of the requests that the game has sent so far, each with its fields.</summary>
+        List<KeyValuePair<int, MemoryStream>> Sent()
+        {
+            var got = new List<KeyValuePair<int, MemoryStream>>();
+            Thread.Sleep(20);
+            while (mServer.Available >= 4)
+            {
+                int len = BitConverter.ToInt32(Read(4), 0);
+                var body = new MemoryStream(Read(len));
+                body.Read(out int id);
+                got.Add(new KeyValuePair<int, MemoryStream>(id, body));
+            }
+            return got;
+        }
+
+        byte[] Read(int n)
+        {
+            var b = new byte[n];
+            for (int got = 0; got < n; ) got += mServer.Receive(b, got, n - got, SocketFlags.None);
+            return b;
+        }
+
+        /// <summary>Sends the game an answer (id and fields, unpacked) and runs frames until its handler has run.</summary>
+        void Answer(int id, Action<Stream> fields)
+        {
+            var pkt = new MemoryStream();
+            pkt.Write(0);
+            pkt.Write((byte)0);
+            pkt.Write(id);
+            fields(pkt);
+            pkt.Position = 0;
+            pkt.Write((int)pkt.Length - 4);
+            mServer.Send(pkt.ToArray());
+            Thread.Sleep(20);
+            Frames(5);
+        }
+
+        PopupDialogView Popup() { return mRoot.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
+
+        [Fact]
+        public void AMailWithNoReceiverShowsTheWarningAndSendsNothing()
+        {
+            var mail = SharedUIViewData.LoadUIViewRes<MailView>(界面类型.邮件界面);
+            Frames(10);
+            UICamera.Type(mail.标题.gameObject, "你好", false);
+            UICamera.Tap(mail.发送按钮.gameObject);
+            Assert.Equal(SharedShowStrings.选择收件人后才能发送邮件.ToString(), Popup().内容.内容);
+            Assert.Empty(Sent());
+        }
+    }
+}
