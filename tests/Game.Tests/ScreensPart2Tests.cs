@@ -29,6 +29,7 @@ namespace Game.Tests
         readonly TcpListener mListener = new TcpListener(IPAddress.Loopback, 0);
         readonly Socket mServer;
         readonly NGUI2DRootPanel mRoot;
+        readonly InSceneLogicModel mLogic;
         static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
 
         public ScreensPart2Tests()
@@ -47,8 +48,10 @@ namespace Game.Tests
             Frames(() => LuaDataTableProxy.Loaded && SingletonMBT<UIResourceManager>.Inst.UIPacketLoaded);
 
             LogicModelBase<LogicModel>.ApplicationFocusFirst = false;    // the login scene loaded the start's data
-            var logic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
-            logic.enabled = false;     // takes the messages; the scene it would load is not part of these screens
+            mLogic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
+            mLogic.enabled = false;     // takes the messages (Answer runs its update); the scene it would load is not part of these screens
+            mLogic.Loading = false;
+            _ = TcpIPPacketQueue.Inst;     // the frame's packet queue, as the login logic makes it
             mRoot = SingletonMBT<NGUI2DRootPanel>.Inst;
             mListener.Start();
             Assert.True(Net.ConnectGameServer("127.0.0.1", ((IPEndPoint)mListener.LocalEndpoint).Port));
@@ -112,8 +115,19 @@ namespace Game.Tests
             pkt.Position = 0;
             pkt.Write((int)pkt.Length - 4);
             mServer.Send(pkt.ToArray());
-            Thread.Sleep(20);
-            Frames(5);
+            for (int i = 0; i < 20; i++) { Thread.Sleep(5); EngineLoop.RunFrame(); mLogic.UpdateImpl(); }
+        }
+
+        /// <summary>Puts each part in a blank group of its own, as the screen's layout holds it (the placeholder has no layout),
+        /// so that the screen's showing and hiding of a part's group (part.transform.parent) leaves the screen be.</summary>
+        static void InGroups(params Component[] parts)
+        {
+            foreach (var p in parts)
+            {
+                var g = new GameObject(p.name + "组");
+                g.transform.SetParent(p.transform.parent, false);
+                p.transform.SetParent(g.transform, false);
+            }
         }
 
         PopupDialogView Popup() { return mRoot.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
@@ -127,6 +141,35 @@ namespace Game.Tests
             UICamera.Tap(mail.发送按钮.gameObject);
             Assert.Equal(SharedShowStrings.选择收件人后才能发送邮件.ToString(), Popup().内容.内容);
             Assert.Empty(Sent());
+        }
+    
+        [Fact]
+        public void TheRankingAsksForThePageOfItsTabAndShowsThePageOfTheAnswer()
+        {
+            var view = SharedUIViewData.LoadUIViewRes<RankingView>(界面类型.排行榜界面);
+            InGroups(view.红包图标, view.可赞次数, view.我的排名);
+            Frames(10);
+            UICamera.Tap(view.战力页签.gameObject);
+            Frames(2);
+            var ask = Assert.Single(Sent());
+            Assert.Equal(800, ask.Key);
+            Assert.Equal((int)排行榜分类.战力, ask.Value.Read(out int mode));
+            Assert.Equal(1, ask.Value.Read(out int page));
+
+            Answer(800, s =>
+            {
+                s.Write((int)排行榜分类.战力); s.Write(0); s.Write(1); s.Write(3);
+                s.Write(2);
+                foreach (var p in new[] { "悟空", "八戒" })
+                {
+                    s.Write(p == "悟空" ? 1 : 2); s.Write("id" + p); s.Write(p); s.Write((byte)0); s.Write(30); s.Write(9000); s.Write(9000L); s.Write("帮会"); s.Write((short)0);
+                }
+            });
+            var rows = view.列表.Rows.Select(r => r.GetComponent<RankPlayerItemTemplate>()).ToList();
+            Assert.Equal(new[] { "1 悟空 9000", "2 八戒 9000" }, rows.Select(r => r.排名.text + " " + r.玩家名.text + " " + r.参数1.text));
+            Assert.Equal("1/3", view.页数.text);
+            Assert.True(view.未上榜.activeSelf);
+            Assert.True(view.后一页按钮.isEnabled);
         }
     }
 }
