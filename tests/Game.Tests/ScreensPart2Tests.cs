@@ -14,6 +14,7 @@ using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView;
 using Assets.Script.UIView.Loader;
+using Assets.Script.UIView.Activity;
 using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.Society;
 using UnityEngine;
@@ -170,6 +171,25 @@ namespace Game.Tests
             Assert.Equal("1/3", view.页数.text);
             Assert.True(view.未上榜.activeSelf);
             Assert.True(view.后一页按钮.isEnabled);
+        }
+    
+        [Fact]
+        public void TheDayToDayViewMarksTheVitalityGiftsTakenAsTheUpdatesReportThem()
+        {
+            Action<Stream> vitality(params int[] taken) => s => { s.Write(45); s.Write((byte)0); s.Write((byte)taken.Length); foreach (var v in taken) s.Write(v); };
+            Answer(2500, vitality(20));
+            var view = SharedUIViewData.LoadUIViewRes<Day2DayView>(界面类型.日常界面);
+            InGroups(view.指引箭头, view.还差活跃度);
+            Frames(10);
+            UICamera.Tap(view.活跃度页签.gameObject);
+            Assert.True(view.活跃度页.activeSelf);
+            Assert.Equal("45", view.当前活跃度.text);
+            Assert.Equal("15", view.还差活跃度.text);
+            Dictionary<string, bool> marks() => view.GetComponentsInChildren<D2DVitalityGiftItem>().Where(g => g.gameObject != view.活跃度礼包模板).ToDictionary(g => g.数值.text, g => g.已领取.activeSelf);
+            Assert.Equal(new Dictionary<string, bool> { { "20", true }, { "40", false }, { "60", false } }, marks());
+
+            Answer(2500, vitality(20, 40));
+            Assert.Equal(new Dictionary<string, bool> { { "20", true }, { "40", true }, { "60", false } }, marks());
         }
     }
 }
