@@ -9,11 +9,22 @@ using Assets.Script.Shared;
 using Assets.Script.Tools;
 using Assets.Script.UIView;
 using Assets.Script.UIView.Login;
+using Assets.Script.UIView.Popup;
 using Assets.Script.Logic.Models;
 
-static class Program
+public static class Program
 {
+    static System.Collections.Generic.Dictionary<string, Type> scripts;
+
     static void Main(string[] args)
+    {
+        Setup(args);
+        Commands(Console.In);
+        Environment.Exit(0);
+    }
+
+    /// <summary>The engine's part: StreamingAssets, the server setting (and the stand-in server), the script index, the login scene.</summary>
+    public static void Setup(string[] args)
     {
         string top = FindTop();
         Application.streamingAssetsPath = Path.Combine(top, "StreamingAssets");
@@ -31,15 +42,25 @@ static class Program
             Console.WriteLine("started the stand-in server on " + SharedGlobalParams.LoginPort + "/" + (SharedGlobalParams.LoginPort + 1));
         }
 
-        // the script index: a prefab placeholder carries the script that UIScriptIndex.idx names for it
-        var scripts = typeof(LoginLogicModel).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
-        var index = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIScriptIndex.idx")).Select(l => l.Split(' ')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
+        // the script indexes: a prefab placeholder carries the script that UIScriptIndex.idx (screens) or ModelMonoIndex.idx (models) names for it
+        scripts = typeof(LoginLogicModel).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
+        var index = new[] { "UIScriptIndex.idx", "ModelMonoIndex.idx" }.SelectMany(f => File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, f)))
+            .Select(l => l.Split(' ')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
         EngineLoop.PrefabScript = n => index.TryGetValue(n, out var s) && scripts.TryGetValue(s, out var t) ? t : null;
+        // what the editor set on the prefabs beyond their script (UIEditorIndex.idx, a line each): "PREFAB/FIELD N [COMPONENT...]" gives an array field
+        // N blank elements FIELD0.. carrying the element type (and the components named); "PREFAB/PATH METHOD" sends the click of the object at PATH
+        // (a toggle: its change) to METHOD of the prefab's script, the object made blank where the script names no field for it
+        var edits = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIEditorIndex.idx")).Select(l => l.Split(' ')).Where(p => p.Length >= 2).ToList();
+        EngineLoop.PrefabMade = g => { foreach (var e in edits.Where(e => e[0].StartsWith(g.name + "/"))) EditorSet(g, e[0].Substring(g.name.Length + 1), e.Skip(1).ToArray()); };
         EngineLoop.SceneBuilder = BuildScene;
         BuildScene("Login");
+    }
 
+    /// <summary>The device: one command a line until quit or the end of the input.</summary>
+    public static void Commands(TextReader input)
+    {
         string line;
-        while ((line = Console.ReadLine()) != null)
+        while ((line = input.ReadLine()) != null)
         {
             string[] w = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (w.Length == 0) continue;
@@ -47,19 +68,19 @@ static class Program
             {
                 switch (w[0])
                 {
-                    case "quit": Environment.Exit(0); break;
-                    case "frames": for (int i = int.Parse(w[1]); i > 0; i--) EngineLoop.RunFrame(); break;
+                    case "quit": return;
+                    case "frames": for (int i = int.Parse(w[1]); i > 0; i--) { EngineLoop.RunFrame(); System.Threading.Thread.Sleep(10); } break;
                     case "tap": Console.WriteLine(UICamera.Tap(Find(w[1])) ? "tapped" : "not there: " + w[1]); break;
                     case "type":
                         Console.WriteLine(UICamera.Type(Find(w[1]), w.Length > 2 ? w[2] : "", false) ? "typed" : "not there: " + w[1]); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
+                    case "popup": Console.WriteLine(PopupDialogView.Popup((弹框类型)Enum.Parse(typeof(弹框类型), w[1])) != null ? "popped" : "no popup: " + w[1]); break;
                     case "screens": Screens(); break;
-                    default: Console.WriteLine("commands: frames N | tap PATH | type PATH TEXT | key NAME | screens | quit"); break;
+                    default: Console.WriteLine("commands: frames N | tap PATH | type PATH TEXT | key NAME | popup NAME | screens | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }
         }
-        Environment.Exit(0);
     }
 
     // the scene's name to its logic model: the login scene carries LoginLogicModel, the others InSceneLogicModel
@@ -69,7 +90,32 @@ static class Program
         var go = new GameObject(login ? "LoginLogicModel" : "InSceneLogicModel");
         Component logic = login ? (Component)go.AddComponent<LoginLogicModel>() : go.AddComponent<InSceneLogicModel>();
         EngineLoop.FillEditorFields(logic);
+        if (login) new GameObject("PlatformSDKInterface").AddComponent<PlatformSDKInterface>();
         Console.WriteLine("scene " + name + ": " + logic.GetType().Name);
+    }
+
+    static void EditorSet(GameObject prefab, string path, string[] what)
+    {
+        var script = (MonoBehaviour)prefab.GetComponent(EngineLoop.PrefabScript(prefab.name));
+        if (int.TryParse(what[0], out int n))
+        {
+            var f = script.GetType().GetField(path);
+            var a = Array.CreateInstance(f.FieldType.GetElementType(), n);
+            for (int i = 0; i < n; i++)
+            {
+                var child = new GameObject(path + i);
+                child.transform.SetParent(prefab.transform, false);
+                foreach (var c in what.Skip(1)) child.AddComponent(scripts[c]);
+                a.SetValue(f.FieldType.GetElementType() == typeof(GameObject) ? (object)child : child.GetComponent(f.FieldType.GetElementType()) ?? child.AddComponent(f.FieldType.GetElementType()), i);
+            }
+            f.SetValue(script, a);
+            return;
+        }
+        var t = prefab.transform.Find(path);
+        if (t == null) { t = new GameObject(path).transform; t.SetParent(prefab.transform, false); }
+        var toggle = t.GetComponent<UIToggle>();
+        if (toggle != null) EventDelegate.Add(toggle.onChange, new EventDelegate(script, what[0]));
+        else { var m = t.gameObject.AddComponent<UIButtonMessage>(); m.target = prefab; m.functionName = what[0]; }
     }
 
     static GameObject Find(string path) => GameObject.Find(path);

@@ -94,15 +94,16 @@ namespace GameServer
         {
             using (c)
             {
-                Session session = new Session(this, c.GetStream());
                 try
                 {
+                    Session session = new Session(this, c.GetStream());
                     byte[] body;
                     while (null != (body = PacketReader.ReadFrame(c.GetStream())))
                         session.Handle(new PacketReader(body));
                 }
                 catch (IOException) { }
                 catch (ObjectDisposedException) { }
+                catch (InvalidOperationException) { }   // 客户端连上即断开
             }
         }
 

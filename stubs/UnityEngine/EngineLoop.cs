@@ -16,6 +16,8 @@ namespace UnityEngine
         public static Action<string> SceneBuilder;
         /// <summary>The script that a prefab placeholder of this name carries (from the game's script index); the game side fills it.</summary>
         public static Func<string, Type> PrefabScript;
+        /// <summary>Called with each prefab placeholder once it carries its script: the game side adds what the editor set on it (its buttons' messages).</summary>
+        public static Action<GameObject> PrefabMade;
 
         internal static readonly List<GameObject> SceneObjects = new List<GameObject>();
         internal static int buildingAssets;
@@ -385,6 +387,7 @@ namespace UnityEngine
                 var g = new GameObject(name);
                 var script = PrefabScript?.Invoke(name);
                 if (script != null) FillEditorFields(g.AddComponent(script), name);
+                PrefabMade?.Invoke(g);
                 return g;
             }
             finally { buildingAssets--; }

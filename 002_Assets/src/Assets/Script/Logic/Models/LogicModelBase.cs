@@ -123,6 +123,7 @@ namespace Assets.Script.Logic.Models
                 yield return 0;
             }
             System.GC.Collect();
+            while (!LuaDataTableProxy.Loaded) yield return 0;
             OnResFinderLoadOvered();
         }
 
