@@ -104,6 +104,7 @@ namespace GameServer
                 catch (IOException) { }
                 catch (ObjectDisposedException) { }
                 catch (InvalidOperationException) { }   // 客户端连上即断开
+                session.Closed();
             }
         }
 

@@ -205,6 +205,7 @@ namespace GameServer
             foreach (int id in ch.Tasks)
                 w.Int(id).Byte(0).Byte(0);
             Send(w);
+            Entered();
         }
 
         static int FightValue(Character ch)

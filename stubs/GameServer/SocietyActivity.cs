@@ -1,0 +1,132 @@
+// Stands in for the game's server: activities (the activity copy scenes of the instance table), day-to-day login gifts and vitality.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Script.LuaSupport.LuaDataTable;
+using Assets.Script.Network.Messages;
+using Assets.Script.Shared;
+using MoonSharp.Interpreter;
+
+namespace GameServer
+{
+    public partial class Character
+    {
+        public int 登录天数, 活跃度;
+        public DateTime 登录日期 = DateTime.MinValue;
+        public readonly List<int> 已领登录奖励 = new List<int>(), 已领活跃度奖励 = new List<int>();
+    }
+
+    public partial class Session
+    {
+        bool HandleActivity(PacketReader p)
+        {
+            switch ((发送消息类型)p.MessageID)
+            {
+                case 发送消息类型.获取活动列表: ActivityList(); break;
+                case 发送消息类型.获取活动信息: ActivityInfo(p.Int()); break;
+                case 发送消息类型.点击连接:
+                    {
+                        int id = p.Int();
+                        p.Int();
+                        if (null != Activities().Find(r => SocietyTables.Int(r, 1) == id))
+                            EnterCopyScene(id);
+                        break;
+                    }
+                case 发送消息类型.领取连登陆奖励:
+                    {
+                        int day = p.Int();
+                        if (NotRewardedDays().Contains(day))
+                            mChara.已领登录奖励.Add(day);
+                        else
+                            Prompt("不能领取该奖励");
+                        SendDay2Day();
+                        break;
+                    }
+                case 发送消息类型.领取活跃度奖励:
+                    {
+                        int vit = p.Int();
+                        if (null != SocietyTables.Row("VitalityGift", vit) && vit <= mChara.活跃度 && !mChara.已领活跃度奖励.Contains(vit))
+                            mChara.已领活跃度奖励.Add(vit);
+                        else
+                            Prompt("活跃度不足");
+                        SendDay2Day();
+                        break;
+                    }
+                default:
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 活动：副本表里不属于系列（系列ID为0）的副本，每日开放
+        /// </summary>
+        static List<Table> Activities()
+        {
+            return SocietyTables.Rows("Instance").FindAll(r => 0 == SocietyTables.Int(r, 9));
+        }
+
+        void ActivityList()
+        {
+            List<Table> acts = Activities();
+            string today = DateTime.Now.ToString("yyyy/MM/dd ");
+            PacketWriter w = new PacketWriter(接收消息类型.获取活动列表).Int(acts.Count);
+            foreach (Table r in acts)
+                w.Int(SocietyTables.Int(r, 1)).Str(SocietyTables.Str(r, 2)).Byte((byte)活动类型.每日).Str(today).Str(today).Str("00:00").Str("24:00").Byte(0);
+            Send(w);
+        }
+
+        void ActivityInfo(int id)
+        {
+            Table r = Activities().Find(x => SocietyTables.Int(x, 1) == id);
+            if (null == r)
+            {
+                Prompt("活动不存在");
+                return;
+            }
+            场景类型 t = InstanceType(id);
+            活动绑定功能类型 func = 场景类型.无尽挑战 == t ? 活动绑定功能类型.无尽挑战 : 场景类型.天降财神 == t ? 活动绑定功能类型.天降财神 : 活动绑定功能类型.无;
+            Send(new PacketWriter(接收消息类型.获取活动信息).Int(id).Str(SocietyTables.Str(r, 2)).Str(SocietyTables.Str(r, 14)).Byte((byte)活动类型.每日)
+                .Int(SocietyTables.Int(r, 7)).Byte((byte)(mChara.Level >= SocietyTables.Int(r, 7) ? 1 : 0))
+                .Byte((byte)mChara.TimesToday(id)).Byte((byte)SocietyTables.Int(r, 8))
+                .Str("").Str(SocietyTables.Str(r, 13)).Byte((byte)func));    // 奖励物品, 图片, 绑定功能
+        }
+
+        /// <summary>
+        /// 已登录、表里有礼包、还没领的天数
+        /// </summary>
+        List<int> NotRewardedDays()
+        {
+            return SocietyTables.Rows("D2DLoginGift").Select(r => SocietyTables.Int(r, 1))
+                .Where(d => d <= mChara.登录天数 && !mChara.已领登录奖励.Contains(d)).ToList();
+        }
+
+        /// <summary>
+        /// 天天福利（连续登录天数与未领的天）与活跃度（开放的活跃度任务与已领的奖励）
+        /// </summary>
+        void SendDay2Day()
+        {
+            Character ch = mChara;
+            if (ch.登录日期 != DateTime.Now.Date)
+            {
+                ch.登录天数 = ch.登录日期 == DateTime.Now.Date.AddDays(-1) ? ch.登录天数 + 1 : 1;
+                ch.登录日期 = DateTime.Now.Date;
+            }
+            List<int> days = NotRewardedDays();
+            PacketWriter w = new PacketWriter(接收消息类型.连续登陆信息).Int(ch.登录天数).Int(days.Count);
+            days.ForEach(d => w.Int(d));
+            Send(w);
+
+            List<Table> tasks = SocietyTables.Rows("Vitality").FindAll(r => SocietyTables.Int(r, 2) <= ch.Level);
+            w = new PacketWriter(接收消息类型.更新活跃度).Int(ch.活跃度).Byte((byte)tasks.Count);
+            foreach (Table r in tasks)
+            {
+                string[] ev = r.Get(5).Table.Get(1).String.Split(':');     // 事件类型:参数:次数
+                w.Int(SocietyTables.Int(r, 1)).Byte(0).Byte(1).Int(int.Parse(ev[0])).Int(0).Int(0);
+            }
+            w.Byte((byte)ch.已领活跃度奖励.Count);
+            ch.已领活跃度奖励.ForEach(v => w.Int(v));
+            Send(w);
+        }
+    }
+}

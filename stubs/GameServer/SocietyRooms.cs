@@ -1,0 +1,471 @@
+// Stands in for the game's server: copy scenes, multi-player rooms, trans points, the PVP ring and duels, and the arena queue.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.Script.LuaSupport.LuaDataTable;
+using Assets.Script.Network.Messages;
+using Assets.Script.Shared;
+using MoonSharp.Interpreter;
+
+namespace GameServer
+{
+    /// <summary>
+    /// 多人副本房间，Players[0]是队长
+    /// </summary>
+    public class Room
+    {
+        public string ID, Password;
+        public int Index, InstID;
+        public byte Mode;               // 分配模式
+        public readonly List<Character> Players = new List<Character>();
+        public readonly List<Character> Ready = new List<Character>();
+    }
+
+    public partial class Character
+    {
+        public Room 房间, 房间邀请;
+        public int 副本ID, 副本关卡, 返回场景 = Server.出生场景;
+        public readonly Dictionary<int, int> 副本次数 = new Dictionary<int, int>();
+        public DateTime 次数日期 = DateTime.UtcNow.Date;
+        public bool 摆擂;
+        public int 擂台元宝, 擂台胜场, 荣誉;
+        public long 擂台银两;
+        public Character 切磋邀请;
+        public DateTime 竞技场CD = DateTime.MinValue;
+        public int 清除CD次数;
+
+        /// <summary>今天进入该副本的次数（隔天清零）</summary>
+        public int TimesToday(int instId)
+        {
+            if (次数日期 != DateTime.UtcNow.Date)
+            {
+                副本次数.Clear();
+                次数日期 = DateTime.UtcNow.Date;
+            }
+            return 副本次数.ContainsKey(instId) ? 副本次数[instId] : 0;
+        }
+    }
+
+    public partial class Server
+    {
+        public readonly List<Room> 房间 = new List<Room>();
+        public readonly List<Character> 竞技场队列 = new List<Character>();
+        public int NextRoomIndex = 1;
+        public const int 房间人数 = 3;
+        public const int 竞技场冷却秒 = 60;
+    }
+
+    public partial class Session
+    {
+        bool HandleRooms(PacketReader p)
+        {
+            switch ((发送消息类型)p.MessageID)
+            {
+                case 发送消息类型.创建单人副本: EnterCopyScene(p.Int()); break;
+                case 发送消息类型.退出副本: LeaveCopyScene(); break;
+                case 发送消息类型.通关进传送阵: EnterTransPoint(); break;
+                case 发送消息类型.查看副本房间列表: RoomList(p.Int()); break;
+                case 发送消息类型.创建多人房间: CreateRoom(p.Int(), p.Str()); break;
+                case 发送消息类型.申请进入房间:
+                    {
+                        int inst = p.Int();
+                        string id = p.Str(), psd = p.Str();
+                        Room r = mServer.房间.Find(x => x.ID == id && x.InstID == inst);
+                        if (null != r && !string.IsNullOrEmpty(r.Password) && r.Password != psd)
+                            Prompt("房间密码错误");
+                        else
+                            JoinRoom(r);
+                        break;
+                    }
+                case 发送消息类型.离开副本房间:
+                    LeaveRoom();
+                    Send(new PacketWriter(接收消息类型.离开副本房间));
+                    break;
+                case 发送消息类型.房间操作: RoomOperate((房间参数类型)p.Int(), p.Int()); break;
+                case 发送消息类型.邀请进房间:
+                    {
+                        Character c = FindChara(p.Str());
+                        if (null == mChara.房间 || null == c || !mServer.在线.ContainsKey(c))
+                            Prompt("对方不在线");
+                        else if (null != c.房间)
+                            Prompt(c.Name + "已在房间中");
+                        else
+                        {
+                            c.房间邀请 = mChara.房间;
+                            SendTo(c, new PacketWriter(接收消息类型.邀请进房间).Str(mChara.Name).Int(mChara.房间.InstID));
+                        }
+                        break;
+                    }
+                case 发送消息类型.回复房间邀请:
+                    {
+                        Room r = mChara.房间邀请;
+                        mChara.房间邀请 = null;
+                        if (0 == p.Int())
+                            JoinRoom(r);
+                        else if (null != r)
+                            SendTo(r.Players[0], PromptOf(mChara.Name + "拒绝了你的邀请"));
+                        break;
+                    }
+                case 发送消息类型.开始摆擂: StartRing(p.Int(), p.Int(), p.Str()); break;
+                case 发送消息类型.取消摆擂:
+                    mChara.摆擂 = false;
+                    Send(new PacketWriter(接收消息类型.自己取消摆擂));
+                    break;
+                case 发送消息类型.挑战擂台:
+                    {
+                        Character c = FindChara(p.Str());
+                        if (null == c || !c.摆擂 || !mServer.在线.ContainsKey(c))
+                            Prompt("擂台已关闭");
+                        else
+                            Challenge(c);
+                        break;
+                    }
+                case 发送消息类型.邀请切磋:
+                    {
+                        Character c = FindChara(p.Str());
+                        if (null == c || !mServer.在线.ContainsKey(c))
+                            Prompt("对方不在线");
+                        else
+                            Challenge(c);
+                        break;
+                    }
+                case 发送消息类型.切磋反馈: AnswerDuel((InterchangeMode)p.Int()); break;
+                case 发送消息类型.竞技场报名: Signup((ArenaSignup)p.Int()); break;
+                case 发送消息类型.重置竞技场CD:
+                    mChara.竞技场CD = DateTime.MinValue;
+                    mChara.清除CD次数++;
+                    SendArena();
+                    break;
+                default:
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 在对方的会话里做事（对方已断开时略过）
+        /// </summary>
+        void With(Character c, Action<Session> a)
+        {
+            Session s;
+            if (!mServer.在线.TryGetValue(c, out s))
+                return;
+            try { a(s); }
+            catch (IOException) { }
+            catch (ObjectDisposedException) { }
+        }
+
+        /// <summary>
+        /// S2C_ChangeScene：进入场景（副本ID为0时不在副本）
+        /// </summary>
+        void ChangeScene(int scene, int inst, 场景类型 t)
+        {
+            Character ch = mChara;
+            ch.SceneID = scene;
+            ch.X = Server.出生X;
+            ch.Y = Server.出生Y;
+            Send(new PacketWriter(接收消息类型.切换场景).Int(scene).Int(inst).Int(0).Int(ch.Line).Double(ch.X).Double(ch.Y)
+                .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1))
+                .Int(0)                 // 怪物出生点数
+                .Byte((byte)t).Int(ch.擂台胜场).Int(0));
+        }
+
+        #region 副本
+        static Table Instance(int id) { return SocietyTables.Row("Instance", id); }
+
+        static 场景类型 InstanceType(int id)
+        {
+            if (id == (int)SocietyTables.Const("FOREVER_FIGHT_INSTANCE_ID"))
+                return 场景类型.无尽挑战;
+            if (id == (int)SocietyTables.Const("GOLD_GOD_INSTANCE_ID"))
+                return 场景类型.天降财神;
+            return 场景类型.副本;
+        }
+
+        /// <summary>
+        /// 进入副本的检查：副本表的限制等级与每日次数
+        /// </summary>
+        string CanEnter(Character ch, int instId)
+        {
+            Table row = Instance(instId);
+            if (null == row)
+                return "副本不存在";
+            if (ch.Level < SocietyTables.Int(row, 7))
+                return "等级不足" + SocietyTables.Int(row, 7) + "级";
+            if (ch.TimesToday(instId) >= SocietyTables.Int(row, 8))
+                return "今日进入次数已满";
+            return null;
+        }
+
+        void EnterCopyScene(int instId)
+        {
+            string error = CanEnter(mChara, instId);
+            if (null != error)
+            {
+                Prompt(error);
+                return;
+            }
+            if (0 == mChara.副本ID)
+                mChara.返回场景 = mChara.SceneID;
+            mChara.副本次数[instId] = mChara.TimesToday(instId) + 1;
+            mChara.副本ID = instId;
+            mChara.副本关卡 = 0;
+            ChangeScene(InstanceScene(instId, 0), instId, InstanceType(instId));
+        }
+
+        static int InstanceScene(int instId, int step)
+        {
+            Table scenes = Instance(instId).Get(10).Table;
+            return step < scenes.Length ? (int)scenes.Get(step + 1).Number : -1;
+        }
+
+        void LeaveCopyScene()
+        {
+            if (0 == mChara.副本ID)
+                return;
+            mChara.副本ID = 0;
+            ChangeScene(mChara.返回场景, 0, 场景类型.城镇);
+        }
+
+        /// <summary>
+        /// 通关后进传送阵：副本的下一个场景，最后一个场景之后回城
+        /// </summary>
+        void EnterTransPoint()
+        {
+            int next = 0 == mChara.副本ID ? -1 : InstanceScene(mChara.副本ID, mChara.副本关卡 + 1);
+            if (next < 0)
+            {
+                mChara.副本ID = 0;
+                ChangeScene(mChara.返回场景, 0, 场景类型.城镇);
+                return;
+            }
+            mChara.副本关卡++;
+            ChangeScene(next, mChara.副本ID, InstanceType(mChara.副本ID));
+        }
+        #endregion
+
+        #region 房间
+        static PacketWriter RoomPlayers(PacketWriter w, Room r, bool inRoom)
+        {
+            w.Byte((byte)r.Players.Count);
+            for (int i = 0; i < r.Players.Count; i++)
+            {
+                Character c = r.Players[i];
+                w.Byte((byte)i).Str(c.Name).Short((short)c.Level).Byte((byte)c.Job).Byte(c.VipLevel).Int(FightValue(c))
+                    .Byte((byte)(r.Ready.Contains(c) ? 1 : 0));
+                if (inRoom)
+                    w.Byte(0);          // 武器镶嵌属性数
+            }
+            return w;
+        }
+
+        void RoomList(int instId)
+        {
+            List<Room> rooms = mServer.房间.FindAll(r => r.InstID == instId);
+            PacketWriter w = new PacketWriter(接收消息类型.查看副本房间列表).Int(instId).Short((short)rooms.Count);
+            foreach (Room r in rooms)
+                RoomPlayers(w.Str(r.ID).Int(r.Index).Int(0).Byte((byte)(string.IsNullOrEmpty(r.Password) ? 0 : 1)).Byte(r.Mode), r, false);
+            Send(w);
+        }
+
+        /// <summary>
+        /// 房间里的每个人收到房间信息
+        /// </summary>
+        void SendRoom(Room r)
+        {
+            foreach (Character c in r.Players.ToList())
+                SendTo(c, RoomPlayers(new PacketWriter(接收消息类型.进入副本房间).Str(r.ID).Int(r.Index).Int(0).Int(r.InstID).Str(r.Password).Byte(r.Mode), r, true));
+        }
+
+        void CreateRoom(int instId, string psd)
+        {
+            string error = null != mChara.房间 ? "已在房间中" : CanEnter(mChara, instId);
+            if (null != error)
+            {
+                Prompt(error);
+                return;
+            }
+            Room r = new Room() { Index = mServer.NextRoomIndex++, InstID = instId, Password = psd ?? "" };
+            r.ID = "R" + r.Index;
+            r.Players.Add(mChara);
+            mServer.房间.Add(r);
+            mChara.房间 = r;
+            SendRoom(r);
+        }
+
+        void JoinRoom(Room r)
+        {
+            string error = null == r || !mServer.房间.Contains(r) ? "房间不存在" : null != mChara.房间 ? "已在房间中"
+                : r.Players.Count >= Server.房间人数 ? "房间已满" : CanEnter(mChara, r.InstID);
+            if (null != error)
+            {
+                Prompt(error);
+                return;
+            }
+            r.Players.Add(mChara);
+            mChara.房间 = r;
+            SendRoom(r);
+        }
+
+        /// <summary>
+        /// 离开房间：没人时房间解散，否则其余的人收到房间信息（队长离开时下一位成为队长）
+        /// </summary>
+        void LeaveRoom()
+        {
+            Room r = mChara.房间;
+            if (null == r)
+                return;
+            mChara.房间 = null;
+            r.Players.Remove(mChara);
+            r.Ready.Remove(mChara);
+            if (0 == r.Players.Count)
+                mServer.房间.Remove(r);
+            else
+                SendRoom(r);
+        }
+
+        void RoomOperate(房间参数类型 t, int param)
+        {
+            Room r = mChara.房间;
+            if (null == r)
+                return;
+            bool leader = r.Players[0] == mChara;
+            switch (t)
+            {
+                case 房间参数类型.队长更新分配模式:
+                    if (leader)
+                        r.Mode = (byte)param;
+                    break;
+                case 房间参数类型.队长踢出:
+                    if (!leader || param <= 0 || param >= r.Players.Count)
+                        return;
+                    With(r.Players[param], s =>
+                    {
+                        s.LeaveRoom();
+                        s.Send(new PacketWriter(接收消息类型.离开副本房间));
+                    });
+                    return;
+                case 房间参数类型.队员准备:
+                    if (!r.Ready.Remove(mChara))
+                        r.Ready.Add(mChara);
+                    break;
+                case 房间参数类型.队长开始:
+                    if (!leader)
+                        return;
+                    if (r.Players.Skip(1).Any(c => !r.Ready.Contains(c)))
+                    {
+                        Prompt("还有队员没有准备");
+                        return;
+                    }
+                    mServer.房间.Remove(r);
+                    foreach (Character c in r.Players)
+                    {
+                        c.房间 = null;
+                        With(c, s => s.EnterCopyScene(r.InstID));
+                    }
+                    return;
+                case 房间参数类型.离开:
+                    LeaveRoom();
+                    Send(new PacketWriter(接收消息类型.离开副本房间));
+                    return;
+                default:
+                    return;
+            }
+            SendRoom(r);
+        }
+        #endregion
+
+        #region 擂台, 切磋, 竞技场
+        /// <summary>
+        /// 摆擂：等级与押金（元宝、银两）在常量表的范围内，且不超过身上的
+        /// </summary>
+        void StartRing(int gold, int money, string tips)
+        {
+            Character ch = mChara;
+            if (ch.Level < SocietyTables.Const("RING_MIN_LEVEL"))
+                Prompt("等级不足" + SocietyTables.Const("RING_MIN_LEVEL") + "级，不能摆擂");
+            else if (gold < 0 || money < 0 || gold > ch.Gold || money > ch.Money)
+                Prompt("元宝或银两不足");
+            else if (gold > 0 && (gold < SocietyTables.Const("RING_MIN_GOLD") || gold > SocietyTables.Const("RING_MAX_GOLD"))
+                || money > 0 && (money < SocietyTables.Const("RING_MIN_SILVER") || money > SocietyTables.Const("RING_MAX_SILVER")))
+                Prompt("押金不在范围内");
+            else
+            {
+                ch.摆擂 = true;
+                ch.擂台元宝 = gold;
+                ch.擂台银两 = money;
+            }
+            if (ch.摆擂)
+                Send(new PacketWriter(接收消息类型.自己摆擂成功));
+        }
+
+        /// <summary>
+        /// 挑战擂台／邀请切磋：对方收到挑战者的名字、职业、等级、战力
+        /// </summary>
+        void Challenge(Character c)
+        {
+            if (c == mChara)
+                return;
+            c.切磋邀请 = mChara;
+            SendTo(c, new PacketWriter(接收消息类型.邀请切磋).Str(mChara.Name).Byte((byte)mChara.Job).Int(mChara.Level).Int(FightValue(mChara)));
+        }
+
+        /// <summary>
+        /// 回复挑战：同意时双方进入擂台（摆擂者）或切磋场景
+        /// </summary>
+        void AnswerDuel(InterchangeMode mode)
+        {
+            Character c = mChara.切磋邀请;
+            mChara.切磋邀请 = null;
+            if (null == c)
+                return;
+            if (InterchangeMode.Accepted != mode)
+            {
+                SendTo(c, PromptOf(mChara.Name + "拒绝了你的挑战"));
+                return;
+            }
+            场景类型 t = mChara.摆擂 ? 场景类型.擂台 : 场景类型.切磋;
+            int scene = mChara.SceneID;
+            ChangeScene(scene, 0, t);
+            With(c, s => s.ChangeScene(scene, 0, t));
+        }
+
+        void SendArena()
+        {
+            int cd = Math.Max(0, (int)(mChara.竞技场CD - DateTime.UtcNow).TotalMilliseconds);
+            Send(new PacketWriter(接收消息类型.竞技场报名).Int((int)(mServer.竞技场队列.Contains(mChara) ? ArenaSignup.Start : ArenaSignup.Stop))
+                .Int(cd).Int(mChara.清除CD次数));
+        }
+
+        /// <summary>
+        /// 竞技场报名：排队，凑够两人时双方进入竞技场（之后冷却）
+        /// </summary>
+        void Signup(ArenaSignup mode)
+        {
+            List<Character> q = mServer.竞技场队列;
+            if (ArenaSignup.Start != mode)
+                q.Remove(mChara);
+            else if (mChara.Level < SocietyTables.Const("ARENA_JOIN_LEVEL"))
+                Prompt("等级不足" + SocietyTables.Const("ARENA_JOIN_LEVEL") + "级，不能报名");
+            else if (mChara.竞技场CD <= DateTime.UtcNow && !q.Contains(mChara))
+                q.Add(mChara);
+            SendArena();
+            if (q.Count < 2)
+                return;
+            Character[] two = { q[0], q[1] };
+            q.RemoveRange(0, 2);
+            int scene = mChara.SceneID;
+            foreach (Character c in two)
+            {
+                c.竞技场CD = DateTime.UtcNow.AddSeconds(Server.竞技场冷却秒);
+                With(c, s =>
+                {
+                    s.Send(new PacketWriter(接收消息类型.竞技场倒计时).Int(0).Int((int)SocietyTables.Const("MAX_ARENA_DELAY")));
+                    s.ChangeScene(scene, 0, 场景类型.竞技场);
+                });
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,435 @@
+extern alias server;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using Assets.Script.LuaSupport;
+using Assets.Script.LuaSupport.LuaDataTable;
+using Assets.Script.Logic.Models;
+using Assets.Script.Network.Messages;
+using Assets.Script.Network.TcpIP;
+using Assets.Script.Shared;
+using Assets.Script.Text;
+using Assets.Script.Tools;
+using UnityEngine;
+using Xunit;
+using GS = server::GameServer;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// 社交与活动：游戏自己的C2S消息经TcpIPNetwork发给替身服务器，应答由游戏自己的读取器读入；另一位玩家走裸连接
+    /// </summary>
+    [Collection("Network")]
+    public class GameServerSocietyTests : IDisposable
+    {
+        class Logic : ILogicModel
+        {
+            public readonly List<IS2C_Msg> Got = new List<IS2C_Msg>();
+            public bool HandleMessage(IS2C_Msg msg) { lock (Got) Got.Add(msg); return true; }
+            public void ActiveLogic() { }
+        }
+
+        readonly GS.Server mServer = new GS.Server();
+        readonly Logic mLogic = new Logic();
+        static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
+
+        public GameServerSocietyTests()
+        {
+            mServer.Start(0, 0);
+            if (!LuaDataTableProxy.Loaded)
+            {
+                var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "GameLogic"))) d = d.Parent;
+                Application.streamingAssetsPath = Path.Combine(d.FullName, "StreamingAssets");
+                LuaDataTableProxy.Begining();
+                for (int i = 0; i < 100 && !LuaDataTableProxy.Loaded; i++) EngineLoop.RunFrame();
+            }
+            Net.RegisterRecvDelegate(mLogic);
+            _ = TcpIPPacketQueue.Inst;
+        }
+
+        public void Dispose()
+        {
+            Net.UnRegisterRecvDelegate(mLogic);
+            Net.Close();
+            mServer.Stop();
+        }
+
+        #region 登陆
+        static NetworkStream Connect(int port)
+        {
+            var s = new TcpClient("127.0.0.1", port).GetStream();
+            s.ReadTimeout = 5000;
+            return s;
+        }
+
+        static void Send(NetworkStream s, 发送消息类型 id, Func<GS.PacketWriter, GS.PacketWriter> fields)
+        {
+            byte[] frame = fields(new GS.PacketWriter((int)id, false)).ToFrame();
+            s.Write(frame, 0, frame.Length);
+        }
+
+        /// <summary>裸连接上读到指定消息为止</summary>
+        static GS.PacketReader Expect(NetworkStream s, 接收消息类型 id)
+        {
+            while (true)
+            {
+                var r = new GS.PacketReader(GS.PacketReader.ReadFrame(s), 1);
+                if (r.MessageID == (int)id) return r;
+            }
+        }
+
+        /// <summary>注册账号并建角，返回登陆凭证与角色ID</summary>
+        CharaLoginInfo NewChara(string name, out string actor, int level, int gold)
+        {
+            var k = new GS.PacketReader(Ask(Connect(mServer.LoginPort), 发送消息类型.注册账号, w => w.Str(name).Str("secret1")), 1);
+            var info = new CharaLoginInfo { SystemKey = k.Str(), TStamp = k.Long(), UserID = k.Str(), SignKeys = k.Str() };
+            var g = Connect(mServer.GamePort);
+            Send(g, 发送消息类型.创建角色, w => w.Str(info.UserID).Str(info.SystemKey).Long(info.TStamp).Str(info.SignKeys).Str(name).Int(0).Int(1).Int(0));
+            var list = Expect(g, 接收消息类型.角色列表);
+            list.Int();
+            actor = list.Str();
+            g.Close();
+            mServer.Characters[name].Level = level;
+            mServer.Characters[name].Gold = gold;
+            return info;
+        }
+
+        static byte[] Ask(NetworkStream s, 发送消息类型 id, Func<GS.PacketWriter, GS.PacketWriter> fields)
+        {
+            Send(s, id, fields);
+            return GS.PacketReader.ReadFrame(s);
+        }
+
+        /// <summary>游戏自己登入游戏服务器（C2S_EnterGame），等到切换场景</summary>
+        GS.Character Play(string name, int level = 1, int gold = 0)
+        {
+            string actor;
+            var info = NewChara(name, out actor, level, gold);
+            return Enter(actor, info);
+        }
+
+        GS.Character Enter(string actor, CharaLoginInfo info)
+        {
+            Assert.True(Net.ConnectGameServer("127.0.0.1", mServer.GamePort));
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_EnterGame>.Create(actor, 1, info, 0, ""));
+            Await<S2C_ChangeScene>();
+            Await<S2C_UpdateVitalityInfo>();
+            return mServer.Characters.Values.Single(c => c.ActorID == actor);
+        }
+
+        /// <summary>另一位玩家：裸连接进入游戏</summary>
+        NetworkStream Other(string name, int level = 1, int gold = 0)
+        {
+            string actor;
+            var info = NewChara(name, out actor, level, gold);
+            var g = Connect(mServer.GamePort);
+            Send(g, 发送消息类型.进入游戏, w => w.Str(actor).Str(info.UserID).Str(info.SystemKey).Long(info.TStamp).Str(info.SignKeys).Int(1).Int(1).Int(0).Str(""));
+            Expect(g, 接收消息类型.更新活跃度);
+            return g;
+        }
+
+        /// <summary>跑帧直到游戏的逻辑收到T</summary>
+        T Await<T>(Func<T, bool> match = null) where T : IS2C_Msg
+        {
+            for (int i = 0; i < 400; ++i)
+            {
+                EngineLoop.RunFrame();
+                lock (mLogic.Got)
+                {
+                    int at = mLogic.Got.FindIndex(m => m is T && (null == match || match((T)m)));
+                    if (at >= 0)
+                    {
+                        var m = (T)mLogic.Got[at];
+                        mLogic.Got.RemoveRange(0, at + 1);
+                        return m;
+                    }
+                }
+                Thread.Sleep(5);
+            }
+            throw new Xunit.Sdk.XunitException("没有收到 " + typeof(T).Name);
+        }
+
+        string AwaitPrompt() { return Await<S2C_Prompt>().Hints; }
+        #endregion
+
+        [Fact]
+        public void FriendsInviteAnswerMoveToBlackAndRemove()
+        {
+            var ann = Play("ann");
+            var bob = Other("bob");
+            string bobId = mServer.Characters["bob"].ActorID;
+
+            Net.SendMessage(C2S_InviteFriend.Create(string.Empty, "bob"));       // 按名字加好友
+            var invite = Expect(bob, 接收消息类型.申请好友);
+            Assert.Equal(1, invite.Byte());
+            Assert.Equal(ann.ActorID, invite.Str());
+            Send(bob, 发送消息类型.申请好友反馈, w => w.Int(0).Str(ann.ActorID));
+            var added = Await<S2C_UpdateFriendInfo>();
+            Assert.Equal("bob", added.Name);
+            Assert.True(SharedFriendInfo.Inst[好友类型.好友, bobId].Online);
+            var upd = Expect(bob, 接收消息类型.更新好友信息);
+            Assert.Equal((int)好友类型.好友, upd.Int());
+            Assert.Equal(ann.ActorID, upd.Str());
+
+            Net.SendMessage(C2S_MoveFriend.Create(new object[] { true, bobId }));    // 拉黑
+            Assert.Equal(好友类型.黑名单, Await<S2C_UpdateFriendInfo>().Type);
+            Assert.Empty(SharedFriendInfo.Inst[好友类型.好友]);
+            Assert.NotNull(SharedFriendInfo.Inst[好友类型.黑名单, bobId]);
+
+            bob.Close();
+            for (int i = 0; i < 200 && mServer.在线.Count > 1; i++) Thread.Sleep(5);
+            Net.SendMessage(C2S_InviteFriend.Create(bobId, "bob"));
+            Assert.Equal("bob不在线", AwaitPrompt());
+            Net.SendMessage(C2S_MoveFriend.Create(new object[] { true, bobId }));    // 移回好友
+            Assert.False(Await<S2C_UpdateFriendInfo>(m => m.Type == 好友类型.好友).JustOnline);
+            Net.SendMessage(C2S_MoveFriend.Create(new object[] { false, bobId }));   // 删除
+            Await<S2C_FriendList>();
+            Assert.Empty(SharedFriendInfo.Inst[好友类型.好友]);
+        }
+
+        [Fact]
+        public void FriendInviteRefusedReachesTheInviter()
+        {
+            var ann = Play("ann");
+            var bob = Other("bob");
+            Send(bob, 发送消息类型.申请好友, w => w.Str(ann.ActorID).Str("ann"));
+            Await<S2C_InviteFriend>();
+            Assert.True(SharedMessageBtns.Inst[消息栈类型.好友].ContainsKey(mServer.Characters["bob"].ActorID));
+            Net.SendMessage(C2S_Msg_NoLock<C2S_InviteFriendResult>.Create(false, mServer.Characters["bob"].ActorID));
+            var prompt = Expect(bob, 接收消息类型.提示信息);
+            prompt.Int();
+            Assert.Equal("ann拒绝了你的好友申请", prompt.Str());
+            Assert.Empty(ann.好友);
+        }
+
+        [Fact]
+        public void MailWriteReadTakeAttachmentAndDeleteReturnsIt()
+        {
+            var ann = Play("ann", 10, 100);
+            var bob = Other("bob", 10, 50);
+            string bobId = mServer.Characters["bob"].ActorID;
+
+            Net.SendMessage(C2S_WriteMail.Create(bobId, "你好", "送你元宝", 30, 0L, 0, 0L));
+            Assert.True(Await<S2C_WriteMailResult>().Sucessed);
+            Assert.Equal(70, ann.Gold);
+            var got = Expect(bob, 接收消息类型.邮件列表);
+            Assert.Equal((byte)邮件更新模式.新邮件, got.Byte());
+
+            for (int i = 0; i < 2; i++)
+                Send(bob, 发送消息类型.写邮件, w => w.Str(ann.ActorID).Str("回信").Str("还你").Int(5).Long(0).Int(0).Long(0).Int(0));
+            var m1 = Await<S2C_MailList>(m => m.Mode == 邮件更新模式.新邮件).UpdateIDs[0];
+            var m2 = Await<S2C_MailList>(m => m.Mode == 邮件更新模式.新邮件).UpdateIDs[0];
+            Assert.Equal(5, SharedMailInfo.Inst[m1].Gold);
+
+            Net.SendMessage(C2S_ReadMail.Create(m1, (int)邮操作类型.阅读));
+            Await<S2C_MailList>(m => m.Mode == 邮件更新模式.更新信息);
+            Assert.True(SharedMailInfo.Inst[m1].Readed);
+            Net.SendMessage(C2S_ReadMail.Create(m1, (int)邮操作类型.提取附件));
+            Await<S2C_MailList>(m => m.Mode == 邮件更新模式.更新信息);
+            Assert.False(SharedMailInfo.Inst[m1].HasAttach);
+            Assert.Equal(75, ann.Gold);
+
+            Net.SendMessage(C2S_ReadMail.Create(m2, (int)邮操作类型.删除));     // 未提取的附件退回发件人
+            Await<S2C_MailList>(m => m.Mode == 邮件更新模式.删除);
+            Assert.Null(SharedMailInfo.Inst[m2]);
+            var back = Expect(bob, 接收消息类型.邮件列表);
+            back.Byte(); back.Int(); back.Int(); back.Byte();
+            Assert.Equal("退信：回信", back.Str());
+        }
+
+        [Fact]
+        public void MailNeedsTheLevelAndAnExistingReceiver()
+        {
+            Play("ann", 1, 100);
+            Net.SendMessage(C2S_WriteMail.Create("nobody", "t", "m", 0, 0L, 0, 0L));
+            Assert.False(Await<S2C_WriteMailResult>().Sucessed);
+            mServer.Characters["ann"].Level = 10;
+            Net.SendMessage(C2S_WriteMail.Create("nobody", "t", "m", 0, 0L, 0, 0L));
+            Assert.False(Await<S2C_WriteMailResult>().Sucessed);
+        }
+
+        [Fact]
+        public void RankingPageListsEveryCharacterByLevel()
+        {
+            Play("ann", 5);
+            Other("bob", 9);
+            string carl;
+            NewChara("carl", out carl, 2, 0);
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_RequestPageRanking>.Create((int)排行榜分类.等级, 1));
+            Assert.True(Net.NetMsgScreenLocked);
+            var page = Await<S2C_ResponsePageRanking>();
+            Assert.False(Net.NetMsgScreenLocked);
+            Assert.Equal(2, page.MyRank);
+            Assert.Equal(1, page.MaxPage);
+            Assert.Equal(new[] { "bob", "ann", "carl" }, SharedRankingInfo.Inst.RankList.OrderBy(p => p.Key).Select(p => p.Value.Name));
+        }
+
+        [Fact]
+        public void CopySceneEntersByTheInstanceTableAndTransPointLeads()
+        {
+            var ann = Play("ann");
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_CreateCopyScene>.Create(new object[] { 2 }));
+            Assert.Equal("等级不足3级", AwaitPrompt());
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_CreateCopyScene>.Create(new object[] { 1 }));
+            var scene = Await<S2C_ChangeScene>();
+            Assert.Equal(1, scene.InInstID);
+            Assert.Equal(场景类型.副本, scene.SceneType);
+            Assert.Equal(1, ann.TimesToday(1));
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_EnterTransPoint>.Create());    // 只有一个场景：回城
+            scene = Await<S2C_ChangeScene>();
+            Assert.Equal(0, scene.InInstID);
+            Assert.Equal(场景类型.城镇, scene.SceneType);
+        }
+
+        [Fact]
+        public void RoomCreateInviteReadyStartAndLeave()
+        {
+            Play("ann");
+            var bob = Other("bob");
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_CreateCopySceneRoom>.Create(1, ""));
+            Await<S2C_EnterCopySceneRoom>();
+            Assert.Equal("ann", SharedCopyScenesInfo.Inst.MyRoomData.Players.Single().mName);
+
+            Net.SendMessage(C2S_Msg_NoLock<C2S_InviteJoinOursRoom>.Create(mServer.Characters["bob"].ActorID));
+            var invite = Expect(bob, 接收消息类型.邀请进房间);
+            Assert.Equal("ann", invite.Str());
+            Assert.Equal(1, invite.Int());
+            Send(bob, 发送消息类型.回复房间邀请, w => w.Int(0));
+            Await<S2C_EnterCopySceneRoom>();
+            Assert.Equal(2, SharedCopyScenesInfo.Inst.MyRoomData.Players.Length);
+
+            Net.SendMessage(C2S_Msg_NoLock<C2S_ChangeRoomParam>.Create(房间参数类型.队长开始));
+            Assert.Equal("还有队员没有准备", AwaitPrompt());
+            Send(bob, 发送消息类型.房间操作, w => w.Int((int)房间参数类型.队员准备).Int(0));
+            Await<S2C_EnterCopySceneRoom>();
+            Assert.True(SharedCopyScenesInfo.Inst.MyRoomData.Players[1].Ready);
+            Net.SendMessage(C2S_Msg_NoLock<C2S_ChangeRoomParam>.Create(房间参数类型.队长开始));
+            Assert.Equal(1, Await<S2C_ChangeScene>().InInstID);
+            var bobScene = Expect(bob, 接收消息类型.切换场景);
+            bobScene.Int();
+            Assert.Equal(1, bobScene.Int());
+            Assert.Empty(mServer.房间);
+        }
+
+        [Fact]
+        public void RingChallengeAcceptedTakesBothIntoTheRing()
+        {
+            Play("ann", 20, 100);
+            var bob = Other("bob", 20);
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_RingStarted>.Create(5, 0, "来"));
+            Assert.Equal("押金不在范围内", AwaitPrompt());
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_RingStarted>.Create(10, 0, "来"));
+            Await<S2C_LocalPlayerRingStartOK>();
+
+            Send(bob, 发送消息类型.挑战擂台, w => w.Str(mServer.Characters["ann"].ActorID));
+            var challenge = Await<S2C_Interchange>();
+            Assert.Equal("bob", challenge.sender);
+            Assert.Equal(20, challenge.lv);
+            Net.SendMessage(C2S_Msg_NoLock<C2S_InterchangeResult>.Create(true));
+            Assert.Equal(场景类型.擂台, Await<S2C_ChangeScene>().SceneType);
+            Expect(bob, 接收消息类型.切换场景);
+
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_RingCanceled>.Create(new object[0]));
+            Await<S2C_LocalPlayerRingCancelOK>();
+            Assert.False(mServer.Characters["ann"].摆擂);
+        }
+
+        [Fact]
+        public void ArenaQueueMatchesTwoThenCoolsDownUntilCleared()
+        {
+            Play("ann", 20);
+            var bob = Other("bob", 20);
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_ArenaSignup>.Create(true));
+            Assert.True(Await<S2C_ArenaSignup>().InQueue);
+            Send(bob, 发送消息类型.竞技场报名, w => w.Int((int)ArenaSignup.Start));
+            Await<S2C_ArenaTimer>();
+            Assert.Equal(场景类型.竞技场, Await<S2C_ChangeScene>().SceneType);
+            Expect(bob, 接收消息类型.竞技场倒计时);
+
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_ArenaSignup>.Create(true));
+            var again = Await<S2C_ArenaSignup>();
+            Assert.False(again.InQueue);
+            Assert.True(again.CD > 0);
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_ClearArenaCD>.Create());
+            Assert.Equal(0, Await<S2C_ArenaSignup>().CD);
+            Assert.Equal(1, SharedArenaInfo.Inst.ClearCDTimes);
+        }
+
+        [Fact]
+        public void ActivityListUnlocksTheScreenAndItsLinkEntersTheActivity()
+        {
+            Play("ann", 10);
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_GetActivityList>.Create());
+            Assert.True(Net.NetMsgScreenLocked);
+            Await<S2C_ActivityList>();
+            Assert.False(Net.NetMsgScreenLocked);
+            Assert.Equal(new[] { 901, 902 }, SharedActivityInfo.Inst[活动类型.每日].Select(a => a.ID));
+
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_GetActivityInfo>.Create(901));
+            Assert.Equal(901, Await<S2C_ActivityInfo>().id);
+            var info = SharedActivityInfo.Inst[901];
+            Assert.Equal(活动绑定功能类型.无尽挑战, info.FuncType);
+            Assert.Equal(1, info.MaxTimes);
+            Assert.Equal(0, info.Times);
+
+            Net.SendMessage(C2S_Msg_NoLock<C2S_SendLinkCommand>.Create(new object[] { 901, 0 }));
+            Assert.Equal(场景类型.无尽挑战, Await<S2C_ChangeScene>().SceneType);
+            Net.SendMessage(C2S_Msg_NoLock<C2S_SendLinkCommand>.Create(new object[] { 901, 0 }));
+            Assert.Equal("今日进入次数已满", AwaitPrompt());
+        }
+
+        [Fact]
+        public void DayToDayGiftVitalityAndUnpaidRechargeKeepsVip()
+        {
+            Play("ann");
+            Assert.Equal(1, SharedDay2DayInfo.Inst.AlreadyLoginDays);
+            Assert.Equal(new[] { 1 }, SharedDay2DayInfo.Inst.D2DNotRewardDays);
+            Assert.Equal(new[] { 1, 2 }, SharedDay2DayInfo.Inst.Vitalitys.TaskList.Keys.OrderBy(k => k));
+
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_GetD2DLoginAward>.Create(1));
+            Await<S2C_UpdateD2DLoginInfo>();
+            Assert.Null(SharedDay2DayInfo.Inst.D2DNotRewardDays);
+            Assert.False(Net.NetMsgScreenLocked);
+
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_GetVitalityAward>.Create(20));
+            Assert.Equal("活跃度不足", AwaitPrompt());
+            Await<S2C_UpdateVitalityInfo>();
+            Assert.Null(SharedDay2DayInfo.Inst.Vitalitys.Rewardeds);
+
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_GetPayOrderNumber>.Create());
+            Assert.False(string.IsNullOrEmpty(Await<S2C_GetPayOrderNumber>().sid));
+            Assert.Equal(0, SharedVipInfo.Inst.VipLv);
+            Assert.Equal(0, mServer.Characters["ann"].VipLevel);
+        }
+
+        [Fact]
+        public void OfflineExpGuideStepAndChangeLine()
+        {
+            string actor;
+            var info = NewChara("ann", out actor, 10, 0);
+            var ann = mServer.Characters["ann"];
+            ann.下线时间 = DateTime.UtcNow.AddHours(-2);        // 两小时前下线
+            SharedOfflineExpInfo.Inst.Clear();
+            Enter(actor, info);
+            Assert.InRange(SharedOfflineExpInfo.Inst.Time, 7200, 7260);
+            Net.SendMessage(C2S_Msg_NoLock<C2S_GetOfflineExp>.Create(0));
+            Await<S2C_OfflineExpInfo>();
+            Assert.Equal(30 * 120, ann.Exp);           // 角色表：10级离线修为30/分钟
+            Assert.Equal(0, ann.离线秒数);
+
+            Assert.Contains((GuideType)6, SharedGuideList.Inst.GuideList);
+            Net.SendMessage(C2S_UpdateGuideStep.Create(5));
+            Assert.Equal(5, Await<S2C_UpdateGuideStep>().step);
+
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_RequestLineList>.Create());
+            var lines = Await<S2C_LineList>();
+            Assert.Equal(new[] { 1, 0, 0 }, lines.infos.Select(l => l.Second));
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_ChangeLine>.Create(2));
+            Assert.Equal(2, Await<S2C_ChangeScene>().InLineID);
+        }
+    }
+}
