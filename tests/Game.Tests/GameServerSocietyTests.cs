@@ -15,10 +15,22 @@ using Assets.Script.Text;
 using Assets.Script.Tools;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
 using GS = server::GameServer;
+
+// 测试集合按名字依次运行：Engine（数据表的第一次载入由LuaTests检查）在Network之前
+[assembly: TestCollectionOrderer("Game.Tests.CollectionsByName", "Game.Tests")]
 
 namespace Game.Tests
 {
+    public class CollectionsByName : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+        }
+    }
+
     /// <summary>
     /// 社交与活动：游戏自己的C2S消息经TcpIPNetwork发给替身服务器，应答由游戏自己的读取器读入；另一位玩家走裸连接
     /// </summary>
