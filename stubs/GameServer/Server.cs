@@ -94,9 +94,10 @@ namespace GameServer
         {
             using (c)
             {
+                Session session = null;
                 try
                 {
-                    Session session = new Session(this, c.GetStream());
+                    session = new Session(this, c.GetStream());
                     byte[] body;
                     while (null != (body = PacketReader.ReadFrame(c.GetStream())))
                         session.Handle(new PacketReader(body));
@@ -104,7 +105,8 @@ namespace GameServer
                 catch (IOException) { }
                 catch (ObjectDisposedException) { }
                 catch (InvalidOperationException) { }   // 客户端连上即断开
-                session.Closed();
+                if (null != session)
+                    session.Closed();
             }
         }
 
