@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Assets.Script.LuaSupport;
 using Assets.Script.Logic.Models;
+using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Shared;
 using Assets.Script.Text;
@@ -17,6 +18,7 @@ using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Activity;
 using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.Society;
+using Assets.Script.UIView.VIP;
 using UnityEngine;
 using Xunit;
 
@@ -190,6 +192,27 @@ namespace Game.Tests
 
             Answer(2500, vitality(20, 40));
             Assert.Equal(new Dictionary<string, bool> { { "20", true }, { "40", true }, { "60", false } }, marks());
+        }
+    
+        [Fact]
+        public void ARechargeAsksForAnOrderAndThePaymentLeavesItUnpaidWithTheVipLevelAsItWas()
+        {
+            SingletonT<SharedServerList>.Create(new[] { new GameServerInfo { serverId = 1, serverName = "一区" } }).Selected = SingletonT<SharedServerList>.Inst[0];
+            new GameObject("PlatformSDKInterface").AddComponent<PlatformSDKInterface>();    // as the scene holds it
+            var view = SharedUIViewData.LoadUIViewRes<VIPRechargeView>(界面类型.VIP充值界面);
+            InGroups(view.充值文本, view.已充值文本);
+            Frames(15);
+            var rows = view.滚动视图_充值.Rows.Select(r => r.GetComponent<VIPRechargeItem>()).ToList();
+            Assert.Equal(SharedShowStrings.仅需 + "6" + SharedShowStrings.元, rows[0].需要人民币.text);
+            UICamera.Tap(rows[0].gameObject);
+            Assert.Equal(new[] { 204 }, Sent().Select(m => m.Key));
+
+            Answer(204, s => s.Write("订单1"));
+            Assert.Equal(-1, VIPRechargeItem.WaitPayOrderNumberIndex);
+            Assert.Null(Popup());
+            Assert.Equal(0, AutoSingleT<SharedVipInfo>.Inst.VipLv);
+            Assert.Equal(SharedVipInfo.VIP0Yellow, view.当前VIP等级.spriteName);
+            Assert.StartsWith("0/", view.VIP进度文本.text);
         }
     }
 }
