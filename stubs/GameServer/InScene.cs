@@ -1,11 +1,408 @@
 // Stands in for the game's server: the answers inside a map scene (moving, fighting, drops, NPCs, tasks, chat, bag, equipment, skills).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.Script.LuaSupport.LuaDataTable;
+using Assets.Script.Network.Messages;
+using Assets.Script.Shared;
+using Assets.Script.Text;
+
 namespace GameServer
 {
     public partial class Session
     {
+        public const double 攻击距离 = 200, 攻击高度 = 100;
+
+        public Character Chara { get { return mChara; } }
+
         bool HandleInScene(PacketReader p)
         {
-            return false;
+            if (null == mChara)
+                return false;
+            switch ((发送消息类型)p.MessageID)
+            {
+                case 发送消息类型.生物移动: Move(p.Int(), Float(p), Float(p), p.Double()); break;
+                case 发送消息类型.生物跳跃: Jump(Float(p), Float(p), p.Int()); break;
+                case 发送消息类型.生物攻击: Attack(p.Int(), p.Int(), p.Int()); break;
+                case 发送消息类型.发起聊天: Chat(p); break;
+                case 发送消息类型.使用物品: UseItem((short)p.Int()); break;
+                case 发送消息类型.出售物品: SellItem((short)p.Int(), p.Int()); break;
+                case 发送消息类型.购买商城物品: BuyItem(p.Int(), p.Int(), p.Str()); break;
+                case 发送消息类型.更换装备: ChangeEquip(p.Int(), p.Int()); break;
+                case 发送消息类型.强化装备: Intensify(p.Int(), p.Int(), Ints(p)); break;
+                case 发送消息类型.装备镶嵌: Inlay(p.Int(), (short)p.Int(), p.Int(), p.Int()); break;
+                case 发送消息类型.摘除镶嵌: UnInlay(p.Int(), p.Int(), p.Int()); break;
+                case 发送消息类型.宝石合成: ComposeGem(p.Int(), p.Int()); break;
+                case 发送消息类型.装备打孔: OpenSlot(p.Int(), p.Int()); break;
+                case 发送消息类型.交任务: CompleteTask(p.Int()); break;
+                case 发送消息类型.任务动作: TaskAction(p.Int(), p.Int()); break;
+                case 发送消息类型.技能强化操作: UpgradeSkill(p.Int(), p.Int()); break;
+                default: return false;
+            }
+            return true;
         }
+
+        static float Float(PacketReader p)
+        {
+            return BitConverter.ToSingle(BitConverter.GetBytes(p.Int()), 0);
+        }
+
+        static int[] Ints(PacketReader p)
+        {
+            int[] vs = new int[p.Int()];
+            for (int i = 0; i < vs.Length; i++)
+                vs[i] = p.Int();
+            return vs;
+        }
+
+        #region 场景里的人
+        /// <summary>
+        /// 同一场景同一线路的其他连接
+        /// </summary>
+        IEnumerable<Session> Others()
+        {
+            return mServer.Online.Where(s => s != this && s.mChara.SceneID == mChara.SceneID && s.mChara.Line == mChara.Line);
+        }
+
+        /// <summary>
+        /// 发给对方，对方已断开时移出场景，不影响自己
+        /// </summary>
+        void SendTo(Session s, PacketWriter w)
+        {
+            try { s.Send(w); }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
+            {
+                mServer.Online.Remove(s);
+            }
+        }
+
+        void Broadcast(PacketWriter w, bool self = false)
+        {
+            foreach (Session s in Others().ToList())
+                SendTo(s, w);
+            if (self)
+                Send(w);
+        }
+
+        /// <summary>
+        /// 进入场景信息：玩家
+        /// </summary>
+        static PacketWriter ActorInfo(PacketWriter w, Character ch)
+        {
+            return w.Str(ch.ActorID).Str(ch.Name).Int(ch.Job).Int(0).Int(ch.Level).Double(ch.X).Double(ch.Y)
+                .Byte(0).Double(0).Byte(0)                      // 飞行, 垂直速度, 移动
+                .Int(ch.HP).Int(ch.MaxHP).Int(ch.Energy).Int(ch.MaxEnergy).Byte((byte)(ch.HP > 0 ? 0 : 1)).Byte(0)
+                .Byte(0)                                        // 武器镶嵌属性数
+                .Double(0.3).Int(FightValue(ch)).Long(0).Byte(0).Byte(0)  // 移动速度, 战斗力, 总伤害, 托管, VIP等级
+                .Byte(0).Byte(0).Int(0);                        // 摄魂数, 摆擂, 擂台胜场
+        }
+
+        /// <summary>
+        /// 进入场景信息：怪物（怪物ID不为0）
+        /// </summary>
+        static PacketWriter ActorInfo(PacketWriter w, Monster m)
+        {
+            return w.Str(m.ActorID).Str(m.Name).Int(0).Int(m.EnemyID).Int(m.Level).Double(m.X).Double(m.Y)
+                .Byte(0).Double(0).Byte(0)
+                .Int(m.HP).Int(m.MaxHP).Int(0).Int(0).Byte(0).Byte(0)
+                .Byte(0)
+                .Double(m.Speed).Int(m.MaxHP).Long(0).Byte(0).Byte(0)
+                .Byte(0).Byte(0).Int(0);
+        }
+
+        /// <summary>
+        /// 场景加载完毕后：登记到场景，互相通知进入；刷怪，送上背包、技能和任务
+        /// </summary>
+        void EnterScene()
+        {
+            Character ch = mChara;
+            mServer.Online.Remove(this);
+            mServer.Online.Add(this);
+            LearnSkills();
+            AcceptTasks();
+            SendBag();
+            SendSkills();
+            SendTasks();
+
+            List<Monster> ms = SceneMonsters(ch.SceneID).Where(m => m.HP > 0).ToList();
+            List<Session> others = Others().ToList();
+            if (others.Count + ms.Count > 0)
+            {
+                PacketWriter w = new PacketWriter(接收消息类型.进入场景).Int(others.Count + ms.Count);
+                foreach (Session s in others)
+                    ActorInfo(w, s.mChara);
+                foreach (Monster m in ms)
+                    ActorInfo(w, m);
+                Send(w);
+            }
+            Broadcast(ActorInfo(new PacketWriter(接收消息类型.进入场景).Int(1), ch));
+        }
+
+        void LeaveScene()
+        {
+            if (mServer.Online.Remove(this))
+                Broadcast(new PacketWriter(接收消息类型.离开场景).Str(mChara.ActorID));
+        }
+
+        /// <summary>
+        /// 连接断开
+        /// </summary>
+        public void Closed()
+        {
+            lock (mServer.Lock)
+                LeaveScene();
+        }
+
+        /// <summary>
+        /// 切换场景：离开当前场景，S2C_ChangeScene（带怪物出生点），等客户端场景加载完毕
+        /// </summary>
+        public void ChangeScene(int sceneId, double x, double y)
+        {
+            Character ch = mChara;
+            LeaveScene();
+            ch.SceneID = sceneId;
+            ch.X = x;
+            ch.Y = y;
+            int[][] bps;
+            if (!Server.场景刷怪.TryGetValue(sceneId, out bps))
+                bps = new int[0][];
+            PacketWriter w = new PacketWriter(接收消息类型.切换场景).Int(sceneId).Int(0).Int(0).Int(ch.Line).Double(x).Double(y)
+                .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1)).Int(bps.Length);
+            for (int i = 0; i < bps.Length; i++)
+                w.Int(i).Int(bps[i][1]).Int(bps[i][2]);
+            Send(w.Byte((byte)场景类型.城镇).Int(0).Int(0));
+        }
+
+        /// <summary>
+        /// 场景里的怪物，全部死亡后有人进入时重新刷出
+        /// </summary>
+        List<Monster> SceneMonsters(int sceneId)
+        {
+            List<Monster> ms;
+            if (!mServer.Monsters.TryGetValue(sceneId, out ms))
+                mServer.Monsters[sceneId] = ms = new List<Monster>();
+            int[][] spawns;
+            if (ms.All(m => m.HP <= 0) && Server.场景刷怪.TryGetValue(sceneId, out spawns))
+            {
+                ms.Clear();
+                foreach (int[] s in spawns)
+                {
+                    var row = 数据表.Row("Enemy", s[0]);
+                    int lv = row.I(3);
+                    ms.Add(new Monster()
+                    {
+                        ActorID = "m" + (mServer.NextID++), EnemyID = s[0], Name = row.S(2), Level = lv, HP = 50 * lv, MaxHP = 50 * lv,
+                        X = s[1], Y = s[2], Speed = row.I(8) * 1e-3, DropRule = s[3]
+                    });
+                }
+            }
+            return ms;
+        }
+        #endregion
+
+        #region 移动与战斗
+        void Move(int dir, float x, float y, double speed)
+        {
+            mChara.X = x;
+            mChara.Y = y;
+            Broadcast(new PacketWriter(接收消息类型.生物移动).Str(mChara.ActorID).Int(dir).Double(x).Double(y).Double(speed));
+        }
+
+        void Jump(float x, float y, int step)
+        {
+            mChara.X = x;
+            mChara.Y = y;
+            Broadcast(new PacketWriter(接收消息类型.生物跳跃).Str(mChara.ActorID).Double(x).Double(y).Int(step));
+        }
+
+        /// <summary>
+        /// 战斗事件：byte类型, 目标ID, 各类型的字段
+        /// </summary>
+        class 战斗事件包
+        {
+            readonly List<Action<PacketWriter>> mEvents = new List<Action<PacketWriter>>();
+            public int Count { get { return mEvents.Count; } }
+
+            public void Add(战斗事件 t, string actorId, Func<PacketWriter, PacketWriter> fields)
+            {
+                mEvents.Add(w => fields(w.Byte((byte)t).Str(actorId)));
+            }
+
+            public PacketWriter ToPacket()
+            {
+                PacketWriter w = new PacketWriter(接收消息类型.战斗事件).Short((short)mEvents.Count);
+                mEvents.ForEach(e => e(w));
+                return w;
+            }
+        }
+
+        /// <summary>
+        /// 攻击：确认（攻击反馈），广播攻击动作，打中面前攻击距离内的怪物；怪物死亡时给经验、掉落并推进击杀任务
+        /// </summary>
+        void Attack(int face, int skillId, int code)
+        {
+            Character ch = mChara;
+            int lv = 0;
+            bool ok = ch.HP > 0 && (0 == skillId || ch.SkillLv.TryGetValue(skillId, out lv));
+            Send(new PacketWriter(接收消息类型.攻击反馈).Int(code).Byte((byte)(ok ? 1 : 0)));
+            if (!ok)
+                return;
+            Broadcast(new PacketWriter(接收消息类型.生物攻击).Str(ch.ActorID).Int(face).Int(skillId).Int(lv));
+
+            bool right = face == (int)ActorFaceRight.Right;
+            战斗事件包 events = new 战斗事件包();
+            foreach (Monster m in SceneMonsters(ch.SceneID))
+            {
+                double dx = m.X - ch.X;
+                if (m.HP <= 0 || Math.Abs(dx) > 攻击距离 || Math.Abs(m.Y - ch.Y) > 攻击高度 || (right ? dx < 0 : dx > 0))
+                    continue;
+                int dmg = mServer.Rand.Next(10 * ch.Level, 15 * ch.Level + 1) * (10 + lv) / 10;   // 攻击力, 技能每级加一成
+                int lost = Math.Min(m.HP, dmg), now = m.HP -= lost;
+                events.Add(战斗事件.掉血, m.ActorID, w => w.Byte(0).Byte(0).Int(lost).Int(now).Str(ch.ActorID)
+                    .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(dmg).Short(1));
+                if (0 == m.HP)
+                {
+                    events.Add(战斗事件.生物死亡, m.ActorID, w => w.Int(1).Int(0).Str(ch.ActorID));
+                    foreach (int[] drop in Drop(m.DropRule))
+                        if (AddItem(drop[0], drop[1]))
+                            events.Add(战斗事件.获得道具, ch.ActorID, w => w.Int((int)m.X).Int((int)m.Y).Int(drop[0]).Int(drop[1]));
+                    TaskEvent(事件类型.击杀怪物, m.EnemyID);
+                }
+            }
+            if (events.Count > 0)
+                Broadcast(events.ToPacket(), true);
+            foreach (Monster m in SceneMonsters(ch.SceneID).Where(m => 0 == m.HP).ToList())
+            {
+                AddExp(20 * m.Level);
+                m.HP = -1;      // 已结算
+            }
+        }
+
+        /// <summary>
+        /// 按掉落规则：若干掉落组，每组按权重抽若干物品
+        /// </summary>
+        List<int[]> Drop(int ruleId)
+        {
+            List<int[]> drops = new List<int[]>();
+            var rule = 数据表.Row("DropRule", ruleId);
+            if (null == rule)
+                return drops;
+            var groups = rule.T(4);
+            for (int n = mServer.Rand.Next(rule.I(2), rule.I(3) + 1); n > 0; n--)
+            {
+                var list = 数据表.Row("DropList", groups.I(mServer.Rand.Next(groups.Count()) + 1));
+                for (int k = mServer.Rand.Next(list.I(2), list.I(3) + 1); k > 0; k--)
+                {
+                    int roll = mServer.Rand.Next(list.I(6));
+                    for (int i = 1; i <= list.T(5).Count(); roll -= list.T(5).I(i), i++)
+                        if (roll < list.T(5).I(i))
+                        {
+                            drops.Add(new[] { list.T(4).I(i), 1 });
+                            break;
+                        }
+                }
+            }
+            return drops;
+        }
+
+        /// <summary>
+        /// 加经验，满100×等级升一级（升级事件，生命回满）
+        /// </summary>
+        void AddExp(long exp)
+        {
+            Character ch = mChara;
+            ch.Exp += exp;
+            战斗事件包 events = new 战斗事件包();
+            while (ch.Exp >= 100 * ch.Level)
+            {
+                ch.Exp -= 100 * ch.Level;
+                ch.Level++;
+                ch.HP = ch.MaxHP;
+                int lv = ch.Level;
+                events.Add(战斗事件.升级, ch.ActorID, w => w.Int(lv));
+            }
+            if (events.Count > 0)
+            {
+                Broadcast(events.ToPacket(), true);
+                LearnSkills();
+                SendSkills();
+            }
+            SendConsume();
+        }
+
+        /// <summary>
+        /// PlayerConsumeInfo
+        /// </summary>
+        void SendConsume()
+        {
+            Character ch = mChara;
+            Send(new PacketWriter(接收消息类型.更新消耗性数值).Int(ch.Level).Long(ch.Exp).Int(ch.Gold).Long(ch.Money)
+                .Int(ch.SkillExp).Int(0).Byte(0).Int(0));
+        }
+        #endregion
+
+        #region 聊天
+        /// <summary>
+        /// 聊天：世界发给所有在线的人，当前发给同场景的人，私聊发给对方和自己；"@g 场景ID"切换场景
+        /// </summary>
+        void Chat(PacketReader p)
+        {
+            聊天频道 channel = (聊天频道)p.Byte();
+            p.Str();            // 对方ID
+            string target = p.Str(), msg = p.Str(), face = p.Str();
+            List<物品> items = new List<物品>();
+            for (int n = p.Byte(); n > 0; n--)
+            {
+                byte bag = p.Byte();
+                short index = p.Short();
+                p.Short();
+                物品 it = Find(bag == 0 ? 装备背包类型.背包 : 装备背包类型.身上, index);
+                if (null != it)
+                    items.Add(it);
+            }
+
+            int sceneId;
+            if (channel == 聊天频道.当前 && msg.StartsWith("@g ") && int.TryParse(msg.Substring(3), out sceneId))
+            {
+                var row = 数据表.Row("Scene", sceneId);
+                if (null == row || 1 == row.I(3))
+                    Prompt("未知的场景");
+                else
+                    ChangeScene(sceneId, Server.出生X, Server.出生Y);
+                return;
+            }
+
+            Character ch = mChara;
+            PacketWriter w = new PacketWriter(接收消息类型.接收聊天).Byte((byte)channel).Str(ch.ActorID).Str(ch.Name).Str(target)
+                .Byte((byte)ch.Job).Byte(0).Str(msg).Str(face).Short((short)items.Count);
+            foreach (物品 it in items)
+                ItemInfo(w, (short)items.IndexOf(it), it);
+            switch (channel)
+            {
+                case 聊天频道.世界:
+                    foreach (Session s in mServer.Online.ToList())
+                        SendTo(s, w);
+                    break;
+                case 聊天频道.当前:
+                    Broadcast(w, true);
+                    break;
+                case 聊天频道.私聊:
+                    Session to = mServer.Online.Find(s => s.mChara.Name == target);
+                    if (null == to)
+                    {
+                        Prompt(target + "不在线");
+                        return;
+                    }
+                    SendTo(to, w);
+                    if (to != this)
+                        Send(w);
+                    break;
+                case 聊天频道.帮派: Prompt("你还没有加入帮派"); break;
+                case 聊天频道.组队: Prompt("你还没有队伍"); break;
+                default: Prompt("不能在该频道发言"); break;
+            }
+        }
+        #endregion
     }
 }

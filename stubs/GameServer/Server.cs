@@ -101,6 +101,7 @@ namespace GameServer
                     byte[] body;
                     while (null != (body = PacketReader.ReadFrame(c.GetStream())))
                         session.Handle(new PacketReader(body));
+                    session.Closed();
                 }
                 catch (IOException) { }
                 catch (ObjectDisposedException) { }

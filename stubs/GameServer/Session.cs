@@ -222,13 +222,8 @@ namespace GameServer
                 return;
             Character ch = mChara;
             Send(new PacketWriter(接收消息类型.场景加载完毕).Int(0));
-            Send(new PacketWriter(接收消息类型.进入场景).Int(1)
-                .Str(ch.ActorID).Str(ch.Name).Int(ch.Job).Int(0).Int(ch.Level).Double(ch.X).Double(ch.Y)
-                .Byte(0).Double(0).Byte(0)                      // 飞行, 垂直速度, 移动
-                .Int(ch.HP).Int(ch.MaxHP).Int(ch.Energy).Int(ch.MaxEnergy).Byte((byte)(ch.HP > 0 ? 0 : 1)).Byte(0)
-                .Byte(0)                                        // 武器镶嵌属性数
-                .Double(0.3).Int(FightValue(ch)).Long(0).Byte(0).Byte(0)  // 移动速度, 战斗力, 总伤害, 托管, VIP等级
-                .Byte(0).Byte(0).Int(0));                       // 摄魂数, 摆擂, 擂台胜场
+            Send(ActorInfo(new PacketWriter(接收消息类型.进入场景).Int(1), ch));
+            EnterScene();
         }
         #endregion
     }

@@ -1,0 +1,200 @@
+// Stands in for the game's server: tasks (accept, progress by NPC dialogue, kills and collecting, complete with rewards) and skills (learnt by job and level, upgraded), by the game's task and skill tables.
+using System;
+using System.Linq;
+using Assets.Script.LuaSupport.LuaDataTable;
+using Assets.Script.Network.Messages;
+using Assets.Script.Shared;
+using Assets.Script.Text;
+
+namespace GameServer
+{
+    public partial class Session
+    {
+        #region 技能
+        /// <summary>
+        /// 学会本职业到了等级的技能
+        /// </summary>
+        void LearnSkills()
+        {
+            foreach (var row in 数据表.Rows("Skill").Where(r => r.I(4) == mChara.Job && r.I(22) <= mChara.Level && !mChara.SkillLv.ContainsKey(r.I(1))))
+            {
+                mChara.SkillLv[row.I(1)] = 1;
+                mChara.Skills.Add(row.I(1));
+            }
+        }
+
+        void SendSkills()
+        {
+            PacketWriter w = new PacketWriter(接收消息类型.更新技能信息).Int(mChara.SkillLv.Count);
+            foreach (var kv in mChara.SkillLv)
+                w.Int(kv.Key).Int(kv.Value).Int(kv.Value).Int(0);
+            Send(w);
+        }
+
+        /// <summary>
+        /// 升级：按技能表扣技能经验和铜钱（按当前等级取，超出列表取最后一项）；进阶：换成进阶技能
+        /// </summary>
+        void UpgradeSkill(int mode, int skillId)
+        {
+            int lv;
+            var row = 数据表.Row("Skill", skillId);
+            if (null == row || !mChara.SkillLv.TryGetValue(skillId, out lv))
+            {
+                Prompt("还没有学会该技能");
+                return;
+            }
+            if (mode == (int)技能强化类型.进阶)
+            {
+                if (row.I(23) <= 0)
+                {
+                    Prompt("该技能不能进阶");
+                    return;
+                }
+                mChara.SkillLv.Remove(skillId);
+                mChara.SkillLv[row.I(23)] = lv;
+                SendSkills();
+                return;
+            }
+            var exps = row.T(26);
+            var moneys = row.T(27);
+            if (lv >= row.I(24) || 0 == exps.Count())
+            {
+                Prompt("技能已到等级上限");
+                return;
+            }
+            int exp = exps.I(Math.Min(lv, exps.Count())), money = moneys.I(Math.Min(lv, moneys.Count()));
+            if (mChara.SkillExp < exp || mChara.Money < money)
+            {
+                Prompt(mChara.SkillExp < exp ? "技能经验不足" : "铜钱不足");
+                return;
+            }
+            mChara.SkillExp -= exp;
+            mChara.Money -= money;
+            mChara.SkillLv[skillId] = lv + 1;
+            SendSkills();
+            SendConsume();
+        }
+        #endregion
+
+        #region 任务
+        /// <summary>
+        /// 完成条件 "事件类型:参数:次数"
+        /// </summary>
+        static int[][] Conditions(int taskId)
+        {
+            var conds = 数据表.Row("Task", taskId).T(5);
+            return Enumerable.Range(1, conds.Count()).Select(i => conds.S(i).Split(':').Select(int.Parse).ToArray()).ToArray();
+        }
+
+        /// <summary>
+        /// 接任务：主线只接下一个没完成的，其他类型接所有没完成的
+        /// </summary>
+        void AcceptTasks()
+        {
+            Character ch = mChara;
+            bool main = ch.Tasks.Any(id => 0 == 数据表.Row("Task", id).I(2));
+            foreach (var row in 数据表.Rows("Task"))
+            {
+                int id = row.I(1);
+                if (ch.DoneTasks.Contains(id) || ch.Tasks.Contains(id) || (0 == row.I(2) && main))
+                    continue;
+                main |= 0 == row.I(2);
+                ch.Tasks.Add(id);
+                ch.TaskTimes[id] = new int[Conditions(id).Length];
+            }
+        }
+
+        /// <summary>
+        /// 收集道具按背包里的数量算
+        /// </summary>
+        bool TaskDone(int id)
+        {
+            int[][] conds = Conditions(id);
+            for (int i = 0; i < conds.Length; i++)
+                if (conds[i][0] == (int)事件类型.收集道具)
+                    mChara.TaskTimes[id][i] = Math.Min(conds[i][2], CountItem(conds[i][1]));
+            return Enumerable.Range(0, conds.Length).All(i => mChara.TaskTimes[id][i] >= conds[i][2]);
+        }
+
+        /// <summary>
+        /// S2C_UpdateTaskList：任务ID, 状态, 条件(事件类型, 已完成次数, 需要次数)
+        /// </summary>
+        void SendTasks()
+        {
+            PacketWriter w = new PacketWriter(接收消息类型.刷新任务信息).Byte((byte)mChara.Tasks.Count);
+            foreach (int id in mChara.Tasks)
+            {
+                int[][] conds = Conditions(id);
+                w.Int(id).Byte((byte)(TaskDone(id) ? 任务状态.已完成 : 任务状态.进行中)).Byte((byte)conds.Length);
+                for (int i = 0; i < conds.Length; i++)
+                    w.Int(conds[i][0]).Int(mChara.TaskTimes[id][i]).Int(conds[i][2]);
+            }
+            Send(w);
+        }
+
+        /// <summary>
+        /// 事件推进进行中任务的条件
+        /// </summary>
+        void TaskEvent(事件类型 type, int param)
+        {
+            bool changed = false;
+            foreach (int id in mChara.Tasks)
+            {
+                int[][] conds = Conditions(id);
+                for (int i = 0; i < conds.Length; i++)
+                    if (conds[i][0] == (int)type && conds[i][1] == param && mChara.TaskTimes[id][i] < conds[i][2])
+                    {
+                        mChara.TaskTimes[id][i]++;
+                        changed = true;
+                    }
+            }
+            if (changed)
+                SendTasks();
+        }
+
+        /// <summary>
+        /// 玩家触发事件：与NPC对话
+        /// </summary>
+        void TaskAction(int mode, int param)
+        {
+            if (mode != (int)任务事件类型.对话 || null == 数据表.Row("Npc", param))
+            {
+                Prompt("无效的操作");
+                return;
+            }
+            TaskEvent(事件类型.对话NPC, param);
+        }
+
+        /// <summary>
+        /// 交任务：条件都完成后交出收集的道具，给奖励（铜钱、元宝、技能经验、本职业的物品、经验），接下一个
+        /// </summary>
+        void CompleteTask(int id)
+        {
+            Character ch = mChara;
+            if (!ch.Tasks.Contains(id) || !TaskDone(id))
+            {
+                Prompt("任务还没有完成");
+                return;
+            }
+            var row = 数据表.Row("Task", id);
+            foreach (int[] c in Conditions(id).Where(c => c[0] == (int)事件类型.收集道具))
+                TakeItems(c[1], c[2]);
+            ch.Tasks.Remove(id);
+            ch.TaskTimes.Remove(id);
+            ch.DoneTasks.Add(id);
+            ch.Money += row.I(8);
+            ch.Gold += row.I(9);
+            ch.SkillExp += row.I(11);
+            var items = row.T(12 + ch.Job);
+            for (int i = 1; i <= items.Count(); i++)
+            {
+                int[] g = items.S(i).Split(':').Select(int.Parse).ToArray();
+                AddItem(g[0], g[1]);
+            }
+            AcceptTasks();
+            SendTasks();
+            AddExp(row.I(15));
+        }
+        #endregion
+    }
+}
