@@ -67,6 +67,7 @@ namespace Game.Tests
             Net.UnRegisterRecvDelegate(mLogic);
             Net.Close();
             mServer.Stop();
+            LuaDataTableProxy.Loaded = false;      // 下一个测试按它的数据重读
         }
 
         /// <summary>登陆服务器给的凭证</summary>
