@@ -58,29 +58,17 @@ namespace GameServer
 
         #region 场景里的人
         /// <summary>
-        /// 同一场景同一线路的其他连接
+        /// 同一场景同一线路的其他在线角色
         /// </summary>
-        IEnumerable<Session> Others()
+        IEnumerable<Character> Others()
         {
-            return mServer.Online.Where(s => s != this && s.mChara.SceneID == mChara.SceneID && s.mChara.Line == mChara.Line);
-        }
-
-        /// <summary>
-        /// 发给对方，对方已断开时移出场景，不影响自己
-        /// </summary>
-        void SendTo(Session s, PacketWriter w)
-        {
-            try { s.Send(w); }
-            catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
-            {
-                mServer.Online.Remove(s);
-            }
+            return mServer.在线.Keys.Where(c => c != mChara && c.SceneID == mChara.SceneID && c.Line == mChara.Line).ToList();
         }
 
         void Broadcast(PacketWriter w, bool self = false)
         {
-            foreach (Session s in Others().ToList())
-                SendTo(s, w);
+            foreach (Character c in Others())
+                SendTo(c, w);
             if (self)
                 Send(w);
         }
@@ -112,13 +100,11 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 场景加载完毕后：登记到场景，互相通知进入；刷怪，送上背包、技能和任务
+        /// 场景加载完毕后：互相通知进入；刷怪，送上背包、技能和任务
         /// </summary>
         void EnterScene()
         {
             Character ch = mChara;
-            mServer.Online.Remove(this);
-            mServer.Online.Add(this);
             LearnSkills();
             AcceptTasks();
             SendBag();
@@ -126,12 +112,12 @@ namespace GameServer
             SendTasks();
 
             List<Monster> ms = SceneMonsters(ch.SceneID).Where(m => m.HP > 0).ToList();
-            List<Session> others = Others().ToList();
+            List<Character> others = Others().ToList();
             if (others.Count + ms.Count > 0)
             {
                 PacketWriter w = new PacketWriter(接收消息类型.进入场景).Int(others.Count + ms.Count);
-                foreach (Session s in others)
-                    ActorInfo(w, s.mChara);
+                foreach (Character c in others)
+                    ActorInfo(w, c);
                 foreach (Monster m in ms)
                     ActorInfo(w, m);
                 Send(w);
@@ -141,37 +127,17 @@ namespace GameServer
 
         void LeaveScene()
         {
-            if (mServer.Online.Remove(this))
-                Broadcast(new PacketWriter(接收消息类型.离开场景).Str(mChara.ActorID));
+            Broadcast(new PacketWriter(接收消息类型.离开场景).Str(mChara.ActorID));
         }
 
         /// <summary>
-        /// 连接断开
+        /// 连接断开：同场景的人看到离开
         /// </summary>
-        public void Closed()
+        public void LeftScene()
         {
             lock (mServer.Lock)
-                LeaveScene();
-        }
-
-        /// <summary>
-        /// 切换场景：离开当前场景，S2C_ChangeScene（带怪物出生点），等客户端场景加载完毕
-        /// </summary>
-        public void ChangeScene(int sceneId, double x, double y)
-        {
-            Character ch = mChara;
-            LeaveScene();
-            ch.SceneID = sceneId;
-            ch.X = x;
-            ch.Y = y;
-            int[][] bps;
-            if (!Server.场景刷怪.TryGetValue(sceneId, out bps))
-                bps = new int[0][];
-            PacketWriter w = new PacketWriter(接收消息类型.切换场景).Int(sceneId).Int(0).Int(0).Int(ch.Line).Double(x).Double(y)
-                .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1)).Int(bps.Length);
-            for (int i = 0; i < bps.Length; i++)
-                w.Int(i).Int(bps[i][1]).Int(bps[i][2]);
-            Send(w.Byte((byte)场景类型.城镇).Int(0).Int(0));
+                if (null != mChara && mServer.在线.ContainsKey(mChara))
+                    LeaveScene();
         }
 
         /// <summary>
@@ -188,7 +154,7 @@ namespace GameServer
                 ms.Clear();
                 foreach (int[] s in spawns)
                 {
-                    var row = 数据表.Row("Enemy", s[0]);
+                    var row = SocietyTables.Row("Enemy", s[0]);
                     int lv = row.I(3);
                     ms.Add(new Monster()
                     {
@@ -285,13 +251,13 @@ namespace GameServer
         List<int[]> Drop(int ruleId)
         {
             List<int[]> drops = new List<int[]>();
-            var rule = 数据表.Row("DropRule", ruleId);
+            var rule = SocietyTables.Row("DropRule", ruleId);
             if (null == rule)
                 return drops;
             var groups = rule.T(4);
             for (int n = mServer.Rand.Next(rule.I(2), rule.I(3) + 1); n > 0; n--)
             {
-                var list = 数据表.Row("DropList", groups.I(mServer.Rand.Next(groups.Count()) + 1));
+                var list = SocietyTables.Row("DropList", groups.I(mServer.Rand.Next(groups.Count()) + 1));
                 for (int k = mServer.Rand.Next(list.I(2), list.I(3) + 1); k > 0; k--)
                 {
                     int roll = mServer.Rand.Next(list.I(6));
@@ -330,16 +296,6 @@ namespace GameServer
             }
             SendConsume();
         }
-
-        /// <summary>
-        /// PlayerConsumeInfo
-        /// </summary>
-        void SendConsume()
-        {
-            Character ch = mChara;
-            Send(new PacketWriter(接收消息类型.更新消耗性数值).Int(ch.Level).Long(ch.Exp).Int(ch.Gold).Long(ch.Money)
-                .Int(ch.SkillExp).Int(0).Byte(0).Int(0));
-        }
         #endregion
 
         #region 聊天
@@ -365,11 +321,14 @@ namespace GameServer
             int sceneId;
             if (channel == 聊天频道.当前 && msg.StartsWith("@g ") && int.TryParse(msg.Substring(3), out sceneId))
             {
-                var row = 数据表.Row("Scene", sceneId);
+                var row = SocietyTables.Row("Scene", sceneId);
                 if (null == row || 1 == row.I(3))
                     Prompt("未知的场景");
                 else
-                    ChangeScene(sceneId, Server.出生X, Server.出生Y);
+                {
+                    LeaveScene();
+                    ChangeScene(sceneId, 0, 场景类型.城镇);
+                }
                 return;
             }
 
@@ -381,21 +340,21 @@ namespace GameServer
             switch (channel)
             {
                 case 聊天频道.世界:
-                    foreach (Session s in mServer.Online.ToList())
-                        SendTo(s, w);
+                    foreach (Character c in mServer.在线.Keys.ToList())
+                        SendTo(c, w);
                     break;
                 case 聊天频道.当前:
                     Broadcast(w, true);
                     break;
                 case 聊天频道.私聊:
-                    Session to = mServer.Online.Find(s => s.mChara.Name == target);
+                    Character to = mServer.在线.Keys.FirstOrDefault(c => c.Name == target);
                     if (null == to)
                     {
                         Prompt(target + "不在线");
                         return;
                     }
                     SendTo(to, w);
-                    if (to != this)
+                    if (to != mChara)
                         Send(w);
                     break;
                 case 聊天频道.帮派: Prompt("你还没有加入帮派"); break;

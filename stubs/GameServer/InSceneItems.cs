@@ -73,7 +73,7 @@ namespace GameServer
         /// </summary>
         bool AddItem(int id, int num)
         {
-            var row = 数据表.Row("Item", id);
+            var row = SocietyTables.Row("Item", id);
             if (null == row)
                 return false;
             int stack = Math.Max(1, row.I(14));
@@ -216,13 +216,18 @@ namespace GameServer
         /// </summary>
         void BuyItem(int goodsId, int num, string friendId)
         {
-            var row = 数据表.Row("Shop", goodsId);
+            var row = SocietyTables.Row("Shop", goodsId);
             if (null == row || num <= 0)
             {
                 Prompt("商品不存在");
                 return;
             }
-            Session to = string.IsNullOrEmpty(friendId) ? this : mServer.Online.Find(s => s.mChara.ActorID == friendId);
+            Session to = this;
+            if (!string.IsNullOrEmpty(friendId))
+            {
+                Character c = mServer.在线.Keys.FirstOrDefault(k => k.ActorID == friendId);
+                to = null == c ? null : mServer.在线[c];
+            }
             if (null == to)
             {
                 Prompt("好友不在线");
@@ -309,8 +314,8 @@ namespace GameServer
         {
             装备背包类型 bag = (装备背包类型)mode;
             物品 it = Find(bag, index);
-            var equip = null == it ? null : 数据表.Row("Equip", it.ID);
-            var up = null == equip ? null : 数据表.Rows("EquipUpgrade").Find(r => r.I(1) == it.ID && r.I(2) == it.Strong + 1);
+            var equip = null == it ? null : SocietyTables.Row("Equip", it.ID);
+            var up = null == equip ? null : SocietyTables.Rows("EquipUpgrade").Find(r => r.I(1) == it.ID && r.I(2) == it.Strong + 1);
             if (null == up || it.Strong >= equip.I(2))
             {
                 Fail("该装备不能再强化", bag, index);
@@ -354,7 +359,7 @@ namespace GameServer
         {
             装备背包类型 bag = (装备背包类型)mode;
             物品 it = Find(bag, index);
-            var equip = null == it ? null : 数据表.Row("Equip", it.ID);
+            var equip = null == it ? null : SocietyTables.Row("Equip", it.ID);
             if (null == equip || it.Slots >= equip.I(3))
             {
                 Fail("该装备不能再打孔", bag, index);
@@ -385,7 +390,7 @@ namespace GameServer
         {
             装备背包类型 bag = (装备背包类型)mode;
             物品 it = Find(bag, index), gem = Find(装备背包类型.背包, gemIndex);
-            var inlay = null == gem ? null : 数据表.Row("InlayItem", gem.ID);
+            var inlay = null == gem ? null : SocietyTables.Row("InlayItem", gem.ID);
             if (null == it || null == inlay || slot < 0 || slot >= it.Slots || it.Inlays.ContainsKey((byte)slot))
             {
                 Fail("不能镶嵌", bag, index);
@@ -411,7 +416,7 @@ namespace GameServer
                 Fail("不能摘除", bag, index);
                 return;
             }
-            if (!Pay(铜钱, 数据表.Row("InlayItem", gemId).I(7)))
+            if (!Pay(铜钱, SocietyTables.Row("InlayItem", gemId).I(7)))
             {
                 Fail("铜钱不足", bag, index);
                 return;
@@ -426,7 +431,7 @@ namespace GameServer
         /// </summary>
         void ComposeGem(int mode, int gemId)
         {
-            var row = 数据表.Row("InlayItem", gemId);
+            var row = SocietyTables.Row("InlayItem", gemId);
             int have = CountItem(gemId);
             if (null == row || have < row.I(3))
             {

@@ -1,54 +1,17 @@
-// Stands in for the game's server: its data read from the game's own tables (StreamingAssets/GameLogic/Tables), and the state that the answers in a scene keep.
+// Stands in for the game's server: the state that the answers in a scene keep (bag, equipment, skills, tasks, monsters) and the columns of the data tables they read.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using MoonSharp.Interpreter;
 
 namespace GameServer
 {
     /// <summary>
-    /// 游戏的Lua数据表，一行一个Table（列从1起）
+    /// 按列号(从1起)取数据表一行的值
     /// </summary>
-    public static class 数据表
+    public static class 列
     {
-        /// <summary>为空时从程序目录向上找 StreamingAssets/GameLogic/Tables</summary>
-        public static string 目录;
-        static readonly Dictionary<string, List<Table>> mTables = new Dictionary<string, List<Table>>();
-
-        public static List<Table> Rows(string name)
-        {
-            List<Table> rows;
-            if (!mTables.TryGetValue(name, out rows))
-            {
-                Script lua = new Script();
-                lua.DoString(File.ReadAllText(Path.Combine(目录 ?? Find(), name + ".lua")));
-                rows = new List<Table>();
-                Table t = lua.Globals.Get("__" + name + "Table").Table;
-                for (int i = 1; i <= t.Length; i++)
-                    rows.Add(t.Get(i).Table);
-                mTables[name] = rows;
-            }
-            return rows;
-        }
-
-        public static Table Row(string name, int id)
-        {
-            return Rows(name).Find(r => r.I(1) == id);
-        }
-
-        static string Find()
-        {
-            for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); null != d; d = d.Parent)
-            {
-                string dir = Path.Combine(d.FullName, "StreamingAssets", "GameLogic", "Tables");
-                if (Directory.Exists(dir))
-                    return 目录 = dir;
-            }
-            throw new DirectoryNotFoundException("StreamingAssets/GameLogic/Tables");
-        }
-
-        public static int I(this Table t, int col) { return (int)t.Get(col).Number; }
-        public static string S(this Table t, int col) { return t.Get(col).String; }
+        public static int I(this Table t, int col) { return SocietyTables.Int(t, col); }
+        public static string S(this Table t, int col) { return SocietyTables.Str(t, col); }
         public static Table T(this Table t, int col) { return t.Get(col).Table; }
         public static int Count(this Table t) { return t.Length; }
     }
@@ -57,7 +20,7 @@ namespace GameServer
     {
         public int ID, Count, Strong, Slots;
         public readonly SortedDictionary<byte, int> Inlays = new SortedDictionary<byte, int>();   // 孔位 -> 宝石ID
-        public Table Row { get { return 数据表.Row("Item", ID); } }
+        public Table Row { get { return SocietyTables.Row("Item", ID); } }
         public bool IsEquip { get { return 0 == Row.I(4); } }
     }
 
@@ -86,7 +49,6 @@ namespace GameServer
             { 101, new[] { new[] { 1, 600, 600, 1 }, new[] { 1, 800, 600, 1 }, new[] { 1, 1000, 600, 1 }, new[] { 2, 1200, 600, 1 } } },
         };
 
-        public readonly List<Session> Online = new List<Session>();               // 已进入场景的连接
         public readonly Dictionary<int, List<Monster>> Monsters = new Dictionary<int, List<Monster>>();
         public readonly Random Rand = new Random();
     }

@@ -16,7 +16,7 @@ namespace GameServer
         /// </summary>
         void LearnSkills()
         {
-            foreach (var row in 数据表.Rows("Skill").Where(r => r.I(4) == mChara.Job && r.I(22) <= mChara.Level && !mChara.SkillLv.ContainsKey(r.I(1))))
+            foreach (var row in SocietyTables.Rows("Skill").Where(r => r.I(4) == mChara.Job && r.I(22) <= mChara.Level && !mChara.SkillLv.ContainsKey(r.I(1))))
             {
                 mChara.SkillLv[row.I(1)] = 1;
                 mChara.Skills.Add(row.I(1));
@@ -37,7 +37,7 @@ namespace GameServer
         void UpgradeSkill(int mode, int skillId)
         {
             int lv;
-            var row = 数据表.Row("Skill", skillId);
+            var row = SocietyTables.Row("Skill", skillId);
             if (null == row || !mChara.SkillLv.TryGetValue(skillId, out lv))
             {
                 Prompt("还没有学会该技能");
@@ -82,7 +82,7 @@ namespace GameServer
         /// </summary>
         static int[][] Conditions(int taskId)
         {
-            var conds = 数据表.Row("Task", taskId).T(5);
+            var conds = SocietyTables.Row("Task", taskId).T(5);
             return Enumerable.Range(1, conds.Count()).Select(i => conds.S(i).Split(':').Select(int.Parse).ToArray()).ToArray();
         }
 
@@ -92,8 +92,8 @@ namespace GameServer
         void AcceptTasks()
         {
             Character ch = mChara;
-            bool main = ch.Tasks.Any(id => 0 == 数据表.Row("Task", id).I(2));
-            foreach (var row in 数据表.Rows("Task"))
+            bool main = ch.Tasks.Any(id => 0 == SocietyTables.Row("Task", id).I(2));
+            foreach (var row in SocietyTables.Rows("Task"))
             {
                 int id = row.I(1);
                 if (ch.DoneTasks.Contains(id) || ch.Tasks.Contains(id) || (0 == row.I(2) && main))
@@ -157,7 +157,7 @@ namespace GameServer
         /// </summary>
         void TaskAction(int mode, int param)
         {
-            if (mode != (int)任务事件类型.对话 || null == 数据表.Row("Npc", param))
+            if (mode != (int)任务事件类型.对话 || null == SocietyTables.Row("Npc", param))
             {
                 Prompt("无效的操作");
                 return;
@@ -176,7 +176,7 @@ namespace GameServer
                 Prompt("任务还没有完成");
                 return;
             }
-            var row = 数据表.Row("Task", id);
+            var row = SocietyTables.Row("Task", id);
             foreach (int[] c in Conditions(id).Where(c => c[0] == (int)事件类型.收集道具))
                 TakeItems(c[1], c[2]);
             ch.Tasks.Remove(id);

@@ -101,11 +101,12 @@ namespace GameServer
                     byte[] body;
                     while (null != (body = PacketReader.ReadFrame(c.GetStream())))
                         session.Handle(new PacketReader(body));
-                    session.Closed();
                 }
                 catch (IOException) { }
                 catch (ObjectDisposedException) { }
                 catch (InvalidOperationException) { }   // 客户端连上即断开
+                if (null != session)
+                    session.LeftScene();
                 if (null != session)
                     session.Closed();
             }

@@ -14,24 +14,10 @@ using Assets.Script.Text;
 using Assets.Script.Tools;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using S = server::GameServer;
-
-[assembly: TestCollectionOrderer("Game.Tests.CollectionsByName", "Game.Tests")]
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// 集合按名字的次序跑：Engine 的 LuaTests 要先读数据表（只能读一次），Network 里的测试用读好的表
-    /// </summary>
-    public class CollectionsByName : ITestCollectionOrderer
-    {
-        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
-        {
-            return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
-        }
-    }
-
     /// <summary>
     /// 游戏（自己的发送与接收）在替身服务器的场景里；另一个玩家bob用裸连接
     /// </summary>
