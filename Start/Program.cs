@@ -42,6 +42,14 @@ public static class Program
             Console.WriteLine("started the stand-in server on " + SharedGlobalParams.LoginPort + "/" + (SharedGlobalParams.LoginPort + 1));
         }
 
+        Indexes();
+        EngineLoop.SceneBuilder = BuildScene;
+        BuildScene("Login");
+    }
+
+    /// <summary>The prefabs as the editor made them: the script indexes and the editor index under Application.streamingAssetsPath.</summary>
+    public static void Indexes()
+    {
         // the script indexes: a prefab placeholder carries the script that UIScriptIndex.idx (screens) or ModelMonoIndex.idx (models) names for it
         scripts = typeof(LoginLogicModel).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
         var index = new[] { "UIScriptIndex.idx", "ModelMonoIndex.idx" }.SelectMany(f => File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, f)))
@@ -49,11 +57,11 @@ public static class Program
         EngineLoop.PrefabScript = n => index.TryGetValue(n, out var s) && scripts.TryGetValue(s, out var t) ? t : null;
         // what the editor set on the prefabs beyond their script (UIEditorIndex.idx, a line each): "PREFAB/FIELD N [COMPONENT...]" gives an array field
         // N blank elements FIELD0.. carrying the element type (and the components named); "PREFAB/PATH METHOD" sends the click of the object at PATH
-        // (a toggle: its change) to METHOD of the prefab's script, the object made blank where the script names no field for it
+        // (a toggle: its change) to METHOD of the prefab's script, the object made blank where the script names no field for it; "PREFAB/PATH
+        // COMPONENT [FIELD=VALUE...]" gives the prefab a part at PATH that its script names no field for, carrying COMPONENT with those values;
+        // "PREFAB/PATH grouped" puts the object at PATH in a blank group of its own, as the prefab's layout holds it (the screen shows and hides the group)
         var edits = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIEditorIndex.idx")).Select(l => l.Split(' ')).Where(p => p.Length >= 2).ToList();
         EngineLoop.PrefabMade = g => { foreach (var e in edits.Where(e => e[0].StartsWith(g.name + "/"))) EditorSet(g, e[0].Substring(g.name.Length + 1), e.Skip(1).ToArray()); };
-        EngineLoop.SceneBuilder = BuildScene;
-        BuildScene("Login");
     }
 
     /// <summary>The device: one command a line until quit or the end of the input.</summary>
@@ -113,6 +121,21 @@ public static class Program
         }
         var t = prefab.transform.Find(path);
         if (t == null) { t = new GameObject(path).transform; t.SetParent(prefab.transform, false); }
+        if (what[0] == "grouped")
+        {
+            var g = new GameObject(t.name + "组").transform;
+            g.SetParent(t.parent, false);
+            t.SetParent(g, false);
+            return;
+        }
+        if (scripts.TryGetValue(what[0], out var partType))
+        {
+            var part = t.gameObject.AddComponent(partType);
+            foreach (var v in what.Skip(1).Select(w => w.Split('=')))
+                partType.GetField(v[0]).SetValue(part, Convert.ChangeType(v[1], partType.GetField(v[0]).FieldType));
+            EngineLoop.FillEditorFields(part, prefab.name + "/" + path);
+            return;
+        }
         var toggle = t.GetComponent<UIToggle>();
         if (toggle != null) EventDelegate.Add(toggle.onChange, new EventDelegate(script, what[0]));
         else { var m = t.gameObject.AddComponent<UIButtonMessage>(); m.target = prefab; m.functionName = what[0]; }

@@ -9,6 +9,7 @@ using Assets.Script.LuaSupport;
 using Assets.Script.Logic.Models;
 using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
+using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;
@@ -17,6 +18,7 @@ using Assets.Script.UIView;
 using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Activity;
 using Assets.Script.UIView.Popup;
+using Assets.Script.UIView.CopyScene;
 using Assets.Script.UIView.Society;
 using Assets.Script.UIView.VIP;
 using UnityEngine;
@@ -41,9 +43,7 @@ namespace Game.Tests
             while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "GameLogic"))) d = d.Parent;
             Application.streamingAssetsPath = Path.Combine(d.FullName, "StreamingAssets");
             StreamAssetHelper.WWWAssetPath = Application.streamingAssetsPath + "/";
-            var scripts = typeof(NGUI2DRootPanel).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
-            var index = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIScriptIndex.idx")).Select(l => l.Split(' ')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
-            EngineLoop.PrefabScript = n => index.TryGetValue(n, out var s) && scripts.TryGetValue(s, out var t) ? t : null;
+            Program.Indexes();     // the prefabs as the start makes them
             Clear();
             if (!LuaDataTableProxy.Loaded) LuaDataTableProxy.Begining();
             UIResourceManager.LoadAtlasPacket();
@@ -121,18 +121,6 @@ namespace Game.Tests
             for (int i = 0; i < 20; i++) { Thread.Sleep(5); EngineLoop.RunFrame(); mLogic.UpdateImpl(); }
         }
 
-        /// <summary>Puts each part in a blank group of its own, as the screen's layout holds it (the placeholder has no layout),
-        /// so that the screen's showing and hiding of a part's group (part.transform.parent) leaves the screen be.</summary>
-        static void InGroups(params Component[] parts)
-        {
-            foreach (var p in parts)
-            {
-                var g = new GameObject(p.name + "组");
-                g.transform.SetParent(p.transform.parent, false);
-                p.transform.SetParent(g.transform, false);
-            }
-        }
-
         PopupDialogView Popup() { return mRoot.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
 
         [Fact]
@@ -150,7 +138,6 @@ namespace Game.Tests
         public void TheRankingAsksForThePageOfItsTabAndShowsThePageOfTheAnswer()
         {
             var view = SharedUIViewData.LoadUIViewRes<RankingView>(界面类型.排行榜界面);
-            InGroups(view.红包图标, view.可赞次数, view.我的排名);
             Frames(10);
             UICamera.Tap(view.战力页签.gameObject);
             Frames(2);
@@ -181,7 +168,6 @@ namespace Game.Tests
             Action<Stream> vitality(params int[] taken) => s => { s.Write(45); s.Write((byte)0); s.Write((byte)taken.Length); foreach (var v in taken) s.Write(v); };
             Answer(2500, vitality(20));
             var view = SharedUIViewData.LoadUIViewRes<Day2DayView>(界面类型.日常界面);
-            InGroups(view.指引箭头, view.还差活跃度);
             Frames(10);
             UICamera.Tap(view.活跃度页签.gameObject);
             Assert.True(view.活跃度页.activeSelf);
@@ -200,7 +186,6 @@ namespace Game.Tests
             SingletonT<SharedServerList>.Create(new[] { new GameServerInfo { serverId = 1, serverName = "一区" } }).Selected = SingletonT<SharedServerList>.Inst[0];
             new GameObject("PlatformSDKInterface").AddComponent<PlatformSDKInterface>();    // as the scene holds it
             var view = SharedUIViewData.LoadUIViewRes<VIPRechargeView>(界面类型.VIP充值界面);
-            InGroups(view.充值文本, view.已充值文本);
             Frames(15);
             var rows = view.滚动视图_充值.Rows.Select(r => r.GetComponent<VIPRechargeItem>()).ToList();
             Assert.Equal(SharedShowStrings.仅需 + "6" + SharedShowStrings.元, rows[0].需要人民币.text);
@@ -213,6 +198,45 @@ namespace Game.Tests
             Assert.Equal(0, AutoSingleT<SharedVipInfo>.Inst.VipLv);
             Assert.Equal(SharedVipInfo.VIP0Yellow, view.当前VIP等级.spriteName);
             Assert.StartsWith("0/", view.VIP进度文本.text);
+        }
+    
+        [Fact]
+        public void CreatingAMultiPlayerRoomSendsItsRequestAndTheRoomsUpdateShowsItsMembers()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
+            var view = SharedUIViewData.LoadUIViewRes<MultiCopySceneView>(界面类型.多人副本界面);
+            Frames(15);
+            UICamera.Tap(view.精英副本页.gameObject);
+            Frames(2);
+            Assert.Equal("妖洞深处", view.副本列表.Rows.Single().GetComponent<MultiCopySceneItem>().副本名称.text);
+            Assert.Equal(new[] { 1003 }, Sent().Select(m => m.Key));    // the chosen chapter's rooms
+
+            UICamera.Tap(view.创建房间按钮.gameObject);
+            var create = Assert.IsType<Input1Btn2Dialog>(Popup());
+            Frames(10);
+            UICamera.Type(create.输入框.gameObject, "123", false);
+            UICamera.Tap(create.确认按钮.gameObject);
+            var ask = Assert.Single(Sent());
+            Assert.Equal(1004, ask.Key);
+            Assert.Equal(3, ask.Value.Read(out int inst));
+            Assert.Equal("123", ask.Value.Read(out string psd));
+
+            Answer(1004, s =>
+            {
+                s.Write("房间1"); s.Write(7); s.Write(0); s.Write(3); s.Write("123"); s.Write((byte)0);
+                s.Write((byte)2);
+                foreach (var p in new[] { "悟空", "八戒" })
+                {
+                    s.Write((byte)(p == "悟空" ? 0 : 1)); s.Write(p); s.Write((short)30); s.Write((byte)0); s.Write((byte)0); s.Write(900); s.Write((byte)0); s.Write((byte)0);
+                }
+            });
+            Frames(15);
+            var room = UISingleViewFadePanel<CopySceneRoomView>.Inst;
+            Assert.Equal("7", room.房间编号.text);
+            Assert.Equal("妖洞深处", room.副本名称.text);
+            var members = room.GetComponentsInChildren<MultiRoomMansterItem>().OrderBy(m => m.玩家UI序号).ToList();
+            Assert.Equal(new[] { "悟空", "八戒" }, members.Where(m => m.玩家名字.gameObject.activeSelf).Select(m => m.玩家名字.text));
+            Assert.True(room.开始按钮.activeSelf);
         }
     }
 }
