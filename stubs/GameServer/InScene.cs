@@ -25,6 +25,8 @@ namespace GameServer
                 case 发送消息类型.生物移动: Move(p.Int(), Float(p), Float(p), p.Double()); break;
                 case 发送消息类型.生物跳跃: Jump(Float(p), Float(p), p.Int()); break;
                 case 发送消息类型.生物攻击: Attack(p.Int(), p.Int(), p.Int()); break;
+                case 发送消息类型.托管: Hosting(p.Int()); break;
+                case 发送消息类型.信息查询: ViewInfo(p.Str()); break;
                 case 发送消息类型.发起聊天: Chat(p); break;
                 case 发送消息类型.使用物品: UseItem((short)p.Int()); break;
                 case 发送消息类型.出售物品: SellItem((short)p.Int(), p.Int()); break;
@@ -82,8 +84,23 @@ namespace GameServer
                 .Byte(0).Double(0).Byte(0)                      // 飞行, 垂直速度, 移动
                 .Int(ch.HP).Int(ch.MaxHP).Int(ch.Energy).Int(ch.MaxEnergy).Byte((byte)(ch.HP > 0 ? 0 : 1)).Byte(0)
                 .Byte(0)                                        // 武器镶嵌属性数
-                .Double(0.3).Int(FightValue(ch)).Long(0).Byte(0).Byte(0)  // 移动速度, 战斗力, 总伤害, 托管, VIP等级
+                .Double(0.3).Int(FightValue(ch)).Long(0).Byte((byte)(ch.托管 ? 1 : 0)).Byte(ch.VipLevel)  // 移动速度, 战斗力, 总伤害, 托管, VIP等级
                 .Byte(0).Byte(0).Int(0);                        // 摄魂数, 摆擂, 擂台胜场
+        }
+
+        /// <summary>
+        /// PlayerCombatInfo
+        /// </summary>
+        static PacketWriter CombatInfo(PacketWriter w, Character ch)
+        {
+            w.Int(ch.MaxHP).Int(ch.MaxEnergy)
+                .Int(10 * ch.Level).Int(15 * ch.Level).Int(5 * ch.Level)        // 攻击, 防御
+                .Int(100).Int(10).Int(0).Double(0.05).Int(0).Double(1.5).Double(0); // 命中, 闪避, 致命, 暴击率, 暴击等级, 暴击强度, 吸血率
+            for (int i = 0; i < 9; i++)
+                w.Int(0);               // 水火雷 攻击与抗性
+            for (int i = 0; i < 8; i++)
+                w.Double(0);            // 击飞、减速、灼烧、致盲 触发与抵抗
+            return w.Double(0.3).Int(FightValue(ch));
         }
 
         /// <summary>
@@ -110,6 +127,7 @@ namespace GameServer
             SendBag();
             SendSkills();
             SendTasks();
+            SendItemCD();
 
             List<Monster> ms = SceneMonsters(ch.SceneID).Where(m => m.HP > 0).ToList();
             List<Character> others = Others().ToList();
@@ -180,6 +198,33 @@ namespace GameServer
             mChara.X = x;
             mChara.Y = y;
             Broadcast(new PacketWriter(接收消息类型.生物跳跃).Str(mChara.ActorID).Double(x).Double(y).Int(step));
+        }
+
+        /// <summary>
+        /// 野外挂机的开始/停止，同场景的人都看到
+        /// </summary>
+        void Hosting(int mode)
+        {
+            mChara.托管 = mode == (int)HostingMode.Start;
+            Broadcast(new PacketWriter(接收消息类型.托管).Str(mChara.ActorID).Int(mode), true);
+        }
+
+        /// <summary>
+        /// 查看在线玩家的信息：等级、经验、战斗属性与身上的装备
+        /// </summary>
+        void ViewInfo(string actorId)
+        {
+            Character c = mServer.在线.Keys.FirstOrDefault(k => k.ActorID == actorId);
+            if (null == c)
+            {
+                Prompt("对方不在线");
+                return;
+            }
+            PacketWriter w = CombatInfo(new PacketWriter(接收消息类型.信息查询).Str(c.Name).Int(c.Level).Byte((byte)c.Job).Long(c.Exp)
+                .Int(c.SkillExp).Int(c.擂台胜场).Str(""), c).Short((short)c.Equips.Count);
+            foreach (var kv in c.Equips)
+                ItemInfo(w, kv.Key, kv.Value);
+            Send(w);
         }
 
         /// <summary>
@@ -334,7 +379,7 @@ namespace GameServer
 
             Character ch = mChara;
             PacketWriter w = new PacketWriter(接收消息类型.接收聊天).Byte((byte)channel).Str(ch.ActorID).Str(ch.Name).Str(target)
-                .Byte((byte)ch.Job).Byte(0).Str(msg).Str(face).Short((short)items.Count);
+                .Byte((byte)ch.Job).Byte(ch.VipLevel).Str(msg).Str(face).Short((short)items.Count);
             foreach (物品 it in items)
                 ItemInfo(w, (short)items.IndexOf(it), it);
             switch (channel)

@@ -156,6 +156,17 @@ namespace GameServer
                 Prompt("等级不足");
                 return;
             }
+            DateTime cd;
+            if (mChara.ItemCD.TryGetValue(it.ID, out cd) && cd > DateTime.UtcNow)
+            {
+                Prompt("物品冷却中");
+                return;
+            }
+            if (it.Row.I(11) > 0)
+            {
+                mChara.ItemCD[it.ID] = DateTime.UtcNow.AddSeconds(it.Row.I(11));
+                SendItemCD();
+            }
             switch (it.Row.I(4))
             {
                 case 0: ChangeEquip((int)装备穿戴类型.穿上, index); return;
@@ -196,6 +207,18 @@ namespace GameServer
                     return;
             }
             RemoveItem(index, 1);
+        }
+
+        /// <summary>
+        /// 冷却中的物品：物品ID, 剩余毫秒
+        /// </summary>
+        void SendItemCD()
+        {
+            var cds = mChara.ItemCD.Where(kv => kv.Value > DateTime.UtcNow).ToList();
+            PacketWriter w = new PacketWriter(接收消息类型.更新道具CD).Int(cds.Count);
+            foreach (var kv in cds)
+                w.Int(kv.Key).Int((int)(kv.Value - DateTime.UtcNow).TotalMilliseconds);
+            Send(w);
         }
 
         void SellItem(short index, int num)

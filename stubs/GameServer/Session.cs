@@ -184,19 +184,12 @@ namespace GameServer
             Send(new PacketWriter(接收消息类型.更新消耗性数值).Int(ch.Level).Long(ch.Exp).Int(ch.Gold).Long(ch.Money)
                 .Int(ch.SkillExp).Int(0).Byte(0).Int(0));
             // PlayerCombatInfo
-            PacketWriter w = new PacketWriter(接收消息类型.更新战斗属性).Int(ch.MaxHP).Int(ch.MaxEnergy)
-                .Int(10 * ch.Level).Int(15 * ch.Level).Int(5 * ch.Level)        // 攻击, 防御
-                .Int(100).Int(10).Int(0).Double(0.05).Int(0).Double(1.5).Double(0); // 命中, 闪避, 致命, 暴击率, 暴击等级, 暴击强度, 吸血率
-            for (int i = 0; i < 9; i++)
-                w.Int(0);               // 水火雷 攻击与抗性
-            for (int i = 0; i < 8; i++)
-                w.Double(0);            // 击飞、减速、灼烧、致盲 触发与抵抗
-            Send(w.Double(0.3).Int(FightValue(ch)));
+            Send(CombatInfo(new PacketWriter(接收消息类型.更新战斗属性), ch));
             // 背包与装备栏
             Send(new PacketWriter(接收消息类型.刷新背包).Byte(0).Short(60).Short(0));
             Send(new PacketWriter(接收消息类型.刷新背包).Byte(2).Short(0).Short(0));
             // 技能
-            w = new PacketWriter(接收消息类型.更新技能信息).Int(ch.Skills.Count);
+            PacketWriter w = new PacketWriter(接收消息类型.更新技能信息).Int(ch.Skills.Count);
             foreach (int id in ch.Skills)
                 w.Int(id).Int(ch.Level).Int(ch.Level).Int(0);
             Send(w);

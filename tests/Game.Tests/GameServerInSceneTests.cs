@@ -134,7 +134,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MovesAndJumpsReachTheOthersInTheSceneAndLeavingIsSeen()
+        public void MovesJumpsAndHostingReachTheOthersInTheSceneWhoCanBeViewedAndSeenLeaving()
         {
             var bob = Bob();
             var bobInfo = Wait<S2C_CharacterEnterScene>().Players.Single();
@@ -151,6 +151,14 @@ namespace Game.Tests
             Assert.Equal(bobInfo.actorId, jump.ActorID);
             Assert.True(jump.SecondJump);
             Assert.Equal((float)SharedGlobalParams.PixelUnit2U3D(450), jump.Position.x, 3);
+
+            Net.SendMessage(C2S_LocalPlayerHosting.Create(true));
+            Assert.True(Wait<S2C_LocalPlayerHosting>().IsStart);
+            Assert.Equal(mHero.ActorID, Until(bob, 接收消息类型.托管).Str());
+
+            Net.SendMessage(C2S_ViewPlayerInfo.Create(bobInfo.actorId));
+            Wait<S2C_ViewPlayerInfo>();
+            Assert.Equal("bob", AutoSingleT<SharedPlayerInfo>.Inst.LastPlayerInfo.Name);
 
             bob.Close();
             Assert.Equal(bobInfo.actorId, Wait<S2C_CharacterLeaveScene>().actorId);
@@ -227,7 +235,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BagBuysUsesSellsEquipsAndUnequips()
+        public void BagBuysUsesWithCooldownSellsEquipsAndUnequips()
         {
             var bag = AutoSingleT<SharedItemBag>.Inst;
             Set(h => h.Money = 50);
@@ -240,9 +248,12 @@ namespace Game.Tests
 
             Set(h => h.HP = 1);
             Net.SendMessage(C2S_UseItem.Create(0));
+            Assert.Equal(4001, Wait<S2C_UpdateItemCD>().cds.Single().First);
             Assert.Equal(mHero.MaxHP, Wait<S2C_UpdateCharacterDynamicInfo>().HP);
             Wait<S2C_UpdateItemGrid>();
             Assert.Equal(1, bag[(short)0].count);
+            Net.SendMessage(C2S_UseItem.Create(0));
+            Assert.Equal("物品冷却中", Wait<S2C_Prompt>().Hints);
             Net.SendMessage(C2S_SellItem.Create(0, 1));
             Wait<S2C_DeleteItem>();
             Assert.Null(bag[(short)0]);
