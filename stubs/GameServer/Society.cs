@@ -107,6 +107,7 @@ namespace GameServer
             guides.ForEach(g => w.Int(g));
             Send(w);
             SendDay2Day();
+            SendChapters();
         }
 
         /// <summary>

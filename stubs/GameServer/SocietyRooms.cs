@@ -6,6 +6,7 @@ using System.Linq;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.Messages;
 using Assets.Script.Shared;
+using Assets.Script.Text;
 using MoonSharp.Interpreter;
 
 namespace GameServer
@@ -26,7 +27,8 @@ namespace GameServer
     {
         public Room 房间, 房间邀请;
         public int 副本ID, 副本关卡, 返回场景 = Server.出生场景;
-        public readonly Dictionary<int, int> 副本次数 = new Dictionary<int, int>();
+        public readonly Dictionary<int, int> 副本次数 = new Dictionary<int, int>(), 购买次数 = new Dictionary<int, int>();
+        public readonly List<int> 完成副本 = new List<int>();
         public DateTime 次数日期 = DateTime.UtcNow.Date;
         public bool 摆擂;
         public int 擂台元宝, 擂台胜场, 荣誉;
@@ -41,6 +43,7 @@ namespace GameServer
             if (次数日期 != DateTime.UtcNow.Date)
             {
                 副本次数.Clear();
+                购买次数.Clear();
                 次数日期 = DateTime.UtcNow.Date;
             }
             return 副本次数.ContainsKey(instId) ? 副本次数[instId] : 0;
@@ -64,6 +67,7 @@ namespace GameServer
             {
                 case 发送消息类型.创建单人副本: EnterCopyScene(p.Int()); break;
                 case 发送消息类型.退出副本: LeaveCopyScene(); break;
+                case 发送消息类型.购买副本次数: BuyTimes(p.Int()); break;
                 case 发送消息类型.通关进传送阵: EnterTransPoint(); break;
                 case 发送消息类型.查看副本房间列表: RoomList(p.Int()); break;
                 case 发送消息类型.创建多人房间: CreateRoom(p.Int(), p.Str()); break;
@@ -193,7 +197,7 @@ namespace GameServer
                 return "副本不存在";
             if (ch.Level < SocietyTables.Int(row, 7))
                 return "等级不足" + SocietyTables.Int(row, 7) + "级";
-            if (ch.TimesToday(instId) >= SocietyTables.Int(row, 8))
+            if (ch.TimesToday(instId) >= SocietyTables.Int(row, 8) + (ch.购买次数.ContainsKey(instId) ? ch.购买次数[instId] : 0))
                 return "今日进入次数已满";
             return null;
         }
@@ -212,6 +216,58 @@ namespace GameServer
             mChara.副本ID = instId;
             mChara.副本关卡 = 0;
             ChangeScene(InstanceScene(instId, 0), instId, InstanceType(instId));
+            SendChapters();
+        }
+
+        /// <summary>
+        /// 副本进度：按章节表开放的普通、精英、试炼章节（已通关到第几个副本），今日次数与购买次数
+        /// </summary>
+        void SendChapters()
+        {
+            Character ch = mChara;
+            ch.TimesToday(0);
+            PacketWriter w = new PacketWriter(接收消息类型.副本进度信息);
+            foreach (副本类型 t in new[] { 副本类型.普通副本, 副本类型.精英副本, 副本类型.试炼副本 })
+            {
+                List<Table> chaps = SocietyTables.Rows("Chapter").FindAll(r => SocietyTables.Int(r, 5) == (int)t && (3 == SocietyTables.Int(r, 4) || ch.Job == SocietyTables.Int(r, 4))
+                    && ch.Level >= SocietyTables.Int(r, 8) && r.Get(6).Table.Values.All(v => ch.完成副本.Contains((int)v.Number)));
+                w.Short((short)chaps.Count);
+                foreach (Table r in chaps)
+                    w.Int(SocietyTables.Int(r, 1)).Int(r.Get(9).Table.Values.TakeWhile(v => ch.完成副本.Contains((int)v.Number)).Count());
+            }
+            foreach (Dictionary<int, int> times in new[] { ch.副本次数, ch.购买次数 })
+            {
+                w.Short((short)times.Count);
+                foreach (var kv in times)
+                    w.Int(kv.Key).Int(kv.Value);
+            }
+            Send(w.Int((int)(DateTime.UtcNow.Date.AddDays(1) - DateTime.UtcNow).TotalSeconds));    // 试炼重置倒计时
+        }
+
+        /// <summary>
+        /// 购买副本次数：VIP表里该类副本按已购次数的价格（次:元宝）
+        /// </summary>
+        void BuyTimes(int instId)
+        {
+            Table row = Instance(instId), vip = SocietyTables.Row("VIP", mChara.VipLevel);
+            场景类型 st = InstanceType(instId);
+            int col = 9 + (int)(场景类型.无尽挑战 == st ? VIP特权购买类型.无尽挑战 : 场景类型.天降财神 == st ? VIP特权购买类型.天降财神
+                : null != row && (int)副本类型.精英副本 == SocietyTables.Int(row, 5) ? VIP特权购买类型.精英副本 : VIP特权购买类型.试炼副本);
+            mChara.TimesToday(instId);
+            int bought = mChara.购买次数.ContainsKey(instId) ? mChara.购买次数[instId] : 0;
+            string price = null == row || null == vip ? null : vip.Get(col).Table.Values.Select(v => v.String.Split(':'))
+                .Where(a => int.Parse(a[0]) == bought + 1).Select(a => a[1]).FirstOrDefault();
+            if (null == price || (int)副本类型.普通副本 == SocietyTables.Int(row, 5) && 场景类型.副本 == st)
+                Prompt("今日可购买次数已经耗尽");
+            else if (int.Parse(price) > mChara.Gold)
+                Prompt("元宝不足");
+            else
+            {
+                mChara.Gold -= int.Parse(price);
+                mChara.购买次数[instId] = bought + 1;
+                SendConsume();
+                SendChapters();
+            }
         }
 
         static int InstanceScene(int instId, int step)
@@ -236,8 +292,11 @@ namespace GameServer
             int next = 0 == mChara.副本ID ? -1 : InstanceScene(mChara.副本ID, mChara.副本关卡 + 1);
             if (next < 0)
             {
+                if (0 != mChara.副本ID && !mChara.完成副本.Contains(mChara.副本ID))
+                    mChara.完成副本.Add(mChara.副本ID);
                 mChara.副本ID = 0;
                 ChangeScene(mChara.返回场景, 0, 场景类型.城镇);
+                SendChapters();
                 return;
             }
             mChara.副本关卡++;

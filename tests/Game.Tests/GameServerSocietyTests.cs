@@ -291,10 +291,14 @@ namespace Game.Tests
             Assert.Equal(1, scene.InInstID);
             Assert.Equal(场景类型.副本, scene.SceneType);
             Assert.Equal(1, ann.TimesToday(1));
-            Net.SendMessage(C2S_Msg_LockScreen<C2S_EnterTransPoint>.Create());    // 只有一个场景：回城
+            Assert.Equal(1, Await<S2C_CopySceneChapsInfo>() != null ? SharedCopyScenesInfo.Inst.SceneChaps.GetTimes(1) : 0);
+            Assert.Empty(SharedCopyScenesInfo.Inst.CompleteCopySceneID);
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_EnterTransPoint>.Create());    // 只有一个场景：通关回城
             scene = Await<S2C_ChangeScene>();
             Assert.Equal(0, scene.InInstID);
             Assert.Equal(场景类型.城镇, scene.SceneType);
+            Await<S2C_CopySceneChapsInfo>();
+            Assert.Equal(new[] { 1 }, SharedCopyScenesInfo.Inst.CompleteCopySceneID);
         }
 
         [Fact]
@@ -374,7 +378,7 @@ namespace Game.Tests
         [Fact]
         public void ActivityListUnlocksTheScreenAndItsLinkEntersTheActivity()
         {
-            Play("ann", 10);
+            var ann = Play("ann", 10);
             Net.SendMessage(C2S_Msg_LockScreen<C2S_GetActivityList>.Create());
             Assert.True(Net.NetMsgScreenLocked);
             Await<S2C_ActivityList>();
@@ -392,6 +396,17 @@ namespace Game.Tests
             Assert.Equal(场景类型.无尽挑战, Await<S2C_ChangeScene>().SceneType);
             Net.SendMessage(C2S_Msg_NoLock<C2S_SendLinkCommand>.Create(new object[] { 901, 0 }));
             Assert.Equal("今日进入次数已满", AwaitPrompt());
+
+            Net.SendMessage(C2S_Msg_NoLock<C2S_BuyCopySceneTimes>.Create(901));         // VIP0 不能买
+            Assert.Equal("今日可购买次数已经耗尽", AwaitPrompt());
+            ann.VipLevel = 1;
+            ann.Gold = 10;
+            Net.SendMessage(C2S_Msg_NoLock<C2S_BuyCopySceneTimes>.Create(901));         // VIP1 第1次 10元宝
+            Await<S2C_CopySceneChapsInfo>();
+            Assert.Equal(1, SharedCopyScenesInfo.Inst.SceneChaps.GetABTimes(901));
+            Assert.Equal(0, ann.Gold);
+            Net.SendMessage(C2S_Msg_NoLock<C2S_SendLinkCommand>.Create(new object[] { 901, 0 }));
+            Assert.Equal(901, Await<S2C_ChangeScene>().InInstID);
         }
 
         [Fact]
