@@ -19,8 +19,9 @@ namespace GameServer
         public long Date;
         public int Gold, RentGold;
         public long Silver, RentSilver;
+        public readonly List<物品> Items = new List<物品>();
 
-        public bool HasAttach { get { return Gold > 0 || Silver > 0; } }
+        public bool HasAttach { get { return Gold > 0 || Silver > 0 || Items.Count > 0; } }
     }
 
     public partial class Character
@@ -259,8 +260,11 @@ namespace GameServer
         #region 邮件
         static PacketWriter MailInfo(PacketWriter w, Mail m)
         {
-            return w.Int(m.ID).Byte((byte)m.分类).Str(m.Title).Str(m.Msg).Byte((byte)(m.Read ? 1 : 0)).Str(m.SenderName).Long(m.Date)
-                .Int(m.Gold).Long(m.Silver).Int(m.RentGold).Long(m.RentSilver).Long(-1).Short(0);   // 无时限, 无附件物品
+            w.Int(m.ID).Byte((byte)m.分类).Str(m.Title).Str(m.Msg).Byte((byte)(m.Read ? 1 : 0)).Str(m.SenderName).Long(m.Date)
+                .Int(m.Gold).Long(m.Silver).Int(m.RentGold).Long(m.RentSilver).Long(-1).Short((short)m.Items.Count);   // 无时限
+            for (int i = 0; i < m.Items.Count; i++)
+                ItemInfo(w, (short)i, m.Items[i]);
+            return w;
         }
 
         void SendMails(邮件更新模式 mode, params Mail[] mails)
@@ -285,25 +289,35 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 写邮件：附带的元宝、银两从发件人扣除；结果0为成功
+        /// 写邮件：附带的元宝、银两和背包物品（格子, 数量）从发件人扣除；结果0为成功
         /// </summary>
         void WriteMail(PacketReader p)
         {
             Character to = FindChara(p.Str());
             Mail m = new Mail() { 分类 = 邮件分类.玩家, Title = p.Str(), Msg = p.Str(), Gold = p.Int(), Silver = p.Long(), RentGold = p.Int(), RentSilver = p.Long(), Sender = mChara, SenderName = mChara.Name };
-            int items = p.Int(), error = 0;
+            int[][] items = new int[p.Int()][];
+            for (int i = 0; i < items.Length; i++)
+                items[i] = new[] { p.Int(), p.Int() };
+            int error = 0;
             if (mChara.Level < SocietyTables.Const("WRITE_MAIL_LEVEL"))
                 error = 1;
             else if (null == to || to == mChara)
                 error = 2;
             else if (m.Gold < 0 || m.Silver < 0 || m.Gold > mChara.Gold || m.Silver > mChara.Money)
                 error = 3;
-            else if (items > 0)
-                error = 4;              // 附件物品：背包物品不在此处
+            else if (items.Any(a => !mChara.Bag.ContainsKey((short)a[0]) || a[1] <= 0 || a[1] > mChara.Bag[(short)a[0]].Count)
+                || items.Select(a => a[0]).Distinct().Count() < items.Length)
+                error = 4;
             if (0 == error)
             {
                 mChara.Gold -= m.Gold;
                 mChara.Money -= m.Silver;
+                foreach (int[] a in items)
+                {
+                    物品 it = mChara.Bag[(short)a[0]];
+                    m.Items.Add(a[1] == it.Count ? it : new 物品() { ID = it.ID, Count = a[1] });
+                    RemoveItem((short)a[0], a[1]);
+                }
                 if (m.HasAttach)
                     SendConsume();
                 Deliver(to, m);
@@ -330,6 +344,7 @@ namespace GameServer
                     }
                     mChara.Gold += m.Gold - m.RentGold;
                     mChara.Money += m.Silver - m.RentSilver;
+                    m.Items.RemoveAll(it => AddItem(it.ID, it.Count));     // 背包放不下的留在邮件里
                     if (null != m.Sender && (m.RentGold > 0 || m.RentSilver > 0))
                         Deliver(m.Sender, new Mail() { 分类 = 邮件分类.系统, Title = "付费邮件", Msg = mChara.Name + "提取了附件", SenderName = "系统", Gold = m.RentGold, Silver = m.RentSilver });
                     m.Gold = m.RentGold = 0;
@@ -343,7 +358,11 @@ namespace GameServer
                     SendMails(邮件更新模式.删除, m);
                     // 未提取附件的玩家邮件退回发件人
                     if (null != m.Sender && m.HasAttach)
-                        Deliver(m.Sender, new Mail() { 分类 = 邮件分类.玩家, Title = "退信：" + m.Title, Msg = m.Msg, SenderName = mChara.Name, Sender = null, Gold = m.Gold, Silver = m.Silver });
+                    {
+                        Mail back = new Mail() { 分类 = 邮件分类.玩家, Title = "退信：" + m.Title, Msg = m.Msg, SenderName = mChara.Name, Gold = m.Gold, Silver = m.Silver };
+                        back.Items.AddRange(m.Items);
+                        Deliver(m.Sender, back);
+                    }
                     break;
             }
         }

@@ -36,7 +36,11 @@ namespace GameServer
                     {
                         int day = p.Int();
                         if (NotRewardedDays().Contains(day))
+                        {
                             mChara.已领登录奖励.Add(day);
+                            foreach (DynValue v in SocietyTables.Row("D2DLoginGift", day).Get(2 + mChara.Job).Table.Values)
+                                AddItem((int)v.Table.Get(1).Number, (int)v.Table.Get(2).Number);    // 本职业的礼品
+                        }
                         else
                             Prompt("不能领取该奖励");
                         SendDay2Day();
@@ -45,8 +49,13 @@ namespace GameServer
                 case 发送消息类型.领取活跃度奖励:
                     {
                         int vit = p.Int();
-                        if (null != SocietyTables.Row("VitalityGift", vit) && vit <= mChara.活跃度 && !mChara.已领活跃度奖励.Contains(vit))
+                        Table gift = SocietyTables.Row("VitalityGift", vit);
+                        if (null != gift && vit <= mChara.活跃度 && !mChara.已领活跃度奖励.Contains(vit))
+                        {
                             mChara.已领活跃度奖励.Add(vit);
+                            foreach (DynValue v in gift.Get(2).Table.Values)
+                                AddItem((int)v.Number, 1);
+                        }
                         else
                             Prompt("活跃度不足");
                         SendDay2Day();

@@ -161,18 +161,23 @@ namespace GameServer
         }
 
         /// <summary>
-        /// S2C_ChangeScene：进入场景（副本ID为0时不在副本）
+        /// S2C_ChangeScene：离开当前场景，进入新场景（副本ID为0时不在副本）
         /// </summary>
         void ChangeScene(int scene, int inst, 场景类型 t)
         {
             Character ch = mChara;
+            LeaveScene();
             ch.SceneID = scene;
             ch.X = Server.出生X;
             ch.Y = Server.出生Y;
-            Send(new PacketWriter(接收消息类型.切换场景).Int(scene).Int(inst).Int(0).Int(ch.Line).Double(ch.X).Double(ch.Y)
-                .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1))
-                .Int(0)                 // 怪物出生点数
-                .Byte((byte)t).Int(ch.擂台胜场).Int(0));
+            int[][] bps;
+            if (!Server.场景刷怪.TryGetValue(scene, out bps))
+                bps = new int[0][];
+            PacketWriter w = new PacketWriter(接收消息类型.切换场景).Int(scene).Int(inst).Int(0).Int(ch.Line).Double(ch.X).Double(ch.Y)
+                .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1)).Int(bps.Length);
+            for (int i = 0; i < bps.Length; i++)
+                w.Int(i).Int(bps[i][1]).Int(bps[i][2]);     // 怪物出生点
+            Send(w.Byte((byte)t).Int(ch.擂台胜场).Int(0));
         }
 
         #region 副本

@@ -218,39 +218,43 @@ namespace Game.Tests
             Assert.Empty(ann.好友);
         }
 
+        /// <summary>
+        /// 写信附元宝和背包物品，对方删信退回，收信人阅读、提取附件、删除
+        /// </summary>
         [Fact]
-        public void MailWriteReadTakeAttachmentAndDeleteReturnsIt()
+        public void MailWriteReturnReadTakeAttachmentAndDelete()
         {
             var ann = Play("ann", 10, 100);
-            var bob = Other("bob", 10, 50);
-            string bobId = mServer.Characters["bob"].ActorID;
+            var bob = Other("bob", 10);
+            ann.Bag[0] = new GS.物品() { ID = 4001, Count = 5 };
 
-            Net.SendMessage(C2S_WriteMail.Create(bobId, "你好", "送你元宝", 30, 0L, 0, 0L));
+            Net.SendMessage(C2S_WriteMail.Create(mServer.Characters["bob"].ActorID, "你好", "送你", 30, 0L, 0, 0L,
+                new List<TwoData<short, byte>> { new TwoData<short, byte>(0, 2) }));
             Assert.True(Await<S2C_WriteMailResult>().Sucessed);
             Assert.Equal(70, ann.Gold);
+            Assert.Equal(3, ann.Bag[0].Count);
             var got = Expect(bob, 接收消息类型.邮件列表);
             Assert.Equal((byte)邮件更新模式.新邮件, got.Byte());
+            got.Int();
+            int sent = got.Int();
+            Send(bob, 发送消息类型.邮件操作, w => w.Int(sent).Int((int)邮操作类型.删除));   // 未提取的附件退回
 
-            for (int i = 0; i < 2; i++)
-                Send(bob, 发送消息类型.写邮件, w => w.Str(ann.ActorID).Str("回信").Str("还你").Int(5).Long(0).Int(0).Long(0).Int(0));
-            var m1 = Await<S2C_MailList>(m => m.Mode == 邮件更新模式.新邮件).UpdateIDs[0];
-            var m2 = Await<S2C_MailList>(m => m.Mode == 邮件更新模式.新邮件).UpdateIDs[0];
-            Assert.Equal(5, SharedMailInfo.Inst[m1].Gold);
-
-            Net.SendMessage(C2S_ReadMail.Create(m1, (int)邮操作类型.阅读));
+            var back = Await<S2C_MailList>(m => m.Mode == 邮件更新模式.新邮件).UpdateIDs[0];
+            Assert.Equal("退信：你好", SharedMailInfo.Inst[back].Title);
+            Assert.Equal(2, SharedMailInfo.Inst[back][0].count);
+            Net.SendMessage(C2S_ReadMail.Create(back, (int)邮操作类型.阅读));
             Await<S2C_MailList>(m => m.Mode == 邮件更新模式.更新信息);
-            Assert.True(SharedMailInfo.Inst[m1].Readed);
-            Net.SendMessage(C2S_ReadMail.Create(m1, (int)邮操作类型.提取附件));
+            Assert.True(SharedMailInfo.Inst[back].Readed);
+            Net.SendMessage(C2S_ReadMail.Create(back, (int)邮操作类型.提取附件));
             Await<S2C_MailList>(m => m.Mode == 邮件更新模式.更新信息);
-            Assert.False(SharedMailInfo.Inst[m1].HasAttach);
-            Assert.Equal(75, ann.Gold);
+            Assert.False(SharedMailInfo.Inst[back].HasAttach);
+            Assert.Equal(100, ann.Gold);
+            Assert.Equal(5, ann.Bag[0].Count);
 
-            Net.SendMessage(C2S_ReadMail.Create(m2, (int)邮操作类型.删除));     // 未提取的附件退回发件人
+            Net.SendMessage(C2S_ReadMail.Create(back, (int)邮操作类型.删除));
             Await<S2C_MailList>(m => m.Mode == 邮件更新模式.删除);
-            Assert.Null(SharedMailInfo.Inst[m2]);
-            var back = Expect(bob, 接收消息类型.邮件列表);
-            back.Byte(); back.Int(); back.Int(); back.Byte();
-            Assert.Equal("退信：回信", back.Str());
+            Assert.Null(SharedMailInfo.Inst[back]);
+            Assert.Empty(ann.邮件);
         }
 
         [Fact]
@@ -412,7 +416,7 @@ namespace Game.Tests
         [Fact]
         public void DayToDayGiftVitalityAndUnpaidRechargeKeepsVip()
         {
-            Play("ann");
+            var ann = Play("ann");
             Assert.Equal(1, SharedDay2DayInfo.Inst.AlreadyLoginDays);
             Assert.Equal(new[] { 1 }, SharedDay2DayInfo.Inst.D2DNotRewardDays);
             Assert.Equal(new[] { 1, 2 }, SharedDay2DayInfo.Inst.Vitalitys.TaskList.Keys.OrderBy(k => k));
@@ -421,11 +425,17 @@ namespace Game.Tests
             Await<S2C_UpdateD2DLoginInfo>();
             Assert.Null(SharedDay2DayInfo.Inst.D2DNotRewardDays);
             Assert.False(Net.NetMsgScreenLocked);
+            Assert.Equal(5, ann.Bag.Values.Single(it => it.ID == 4001).Count);      // 第1天孙悟空的礼品
 
             Net.SendMessage(C2S_Msg_LockScreen<C2S_GetVitalityAward>.Create(20));
             Assert.Equal("活跃度不足", AwaitPrompt());
             Await<S2C_UpdateVitalityInfo>();
             Assert.Null(SharedDay2DayInfo.Inst.Vitalitys.Rewardeds);
+            ann.活跃度 = 20;
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_GetVitalityAward>.Create(20));
+            Await<S2C_UpdateVitalityInfo>();
+            Assert.Equal(new[] { 20 }, SharedDay2DayInfo.Inst.Vitalitys.Rewardeds);
+            Assert.Contains(ann.Bag.Values, it => it.ID == 5001);
 
             Net.SendMessage(C2S_Msg_LockScreen<C2S_GetPayOrderNumber>.Create());
             Assert.False(string.IsNullOrEmpty(Await<S2C_GetPayOrderNumber>().sid));
