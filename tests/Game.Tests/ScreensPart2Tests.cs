@@ -238,5 +238,25 @@ namespace Game.Tests
             Assert.Equal(new[] { "悟空", "八戒" }, members.Where(m => m.玩家名字.gameObject.activeSelf).Select(m => m.玩家名字.text));
             Assert.True(room.开始按钮.activeSelf);
         }
+    
+        [Fact]
+        public void TheFriendsScreenShowsEachPageOfTheFriendListAndAnUpdateMovesAFriendToTheBlackList()
+        {
+            Action<Stream> friend(好友类型 t, string id, string name) => s => { s.Write((byte)t); s.Write(id); s.Write(name); s.Write(20); s.Write((byte)0); s.Write(100); s.Write((byte)1); s.Write((byte)0); };
+            Answer(700, s => { s.Write(3); friend(好友类型.好友, "a1", "甲")(s); friend(好友类型.好友, "a2", "乙")(s); friend(好友类型.黑名单, "a3", "丙")(s); });
+            var view = SharedUIViewData.LoadUIViewRes<FriendView>(界面类型.好友界面);
+            Frames(10);
+            string[] shown() => view.列表.Rows.Where(r => r.activeSelf).Select(r => r.GetComponent<FriendItemTemplate>().玩家名.text).OrderBy(n => n).ToArray();
+            UICamera.Tap(view.我的好友页签.gameObject);
+            Assert.Equal(new[] { "乙", "甲" }, shown());
+            Assert.Equal("2", view.好友数量.text);
+            Assert.Equal("(3/50)", view.联系人数量.text);
+            UICamera.Tap(view.黑名单页签.gameObject);
+            Assert.Equal(new[] { "丙" }, shown());
+
+            Answer(704, s => { s.Write((int)好友类型.黑名单); s.Write("a2"); s.Write("乙"); s.Write(20); s.Write((byte)0); s.Write(100); s.Write((byte)1); s.Write((byte)0); });
+            Assert.Equal(new[] { "丙", "乙" }, shown());
+            Assert.Equal("2", view.黑名单数量.text);
+        }
     }
 }
