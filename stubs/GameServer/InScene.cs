@@ -94,13 +94,25 @@ namespace GameServer
         static PacketWriter CombatInfo(PacketWriter w, Character ch)
         {
             w.Int(ch.MaxHP).Int(ch.MaxEnergy)
-                .Int(10 * ch.Level).Int(15 * ch.Level).Int(5 * ch.Level)        // 攻击, 防御
+                .Int(Attr(ch, 5, 10)).Int(Attr(ch, 6, 15)).Int(Attr(ch, 8, 5))   // 攻击, 防御
                 .Int(100).Int(10).Int(0).Double(0.05).Int(0).Double(1.5).Double(0); // 命中, 闪避, 致命, 暴击率, 暴击等级, 暴击强度, 吸血率
             for (int i = 0; i < 9; i++)
                 w.Int(0);               // 水火雷 攻击与抗性
             for (int i = 0; i < 8; i++)
                 w.Double(0);            // 击飞、减速、灼烧、致盲 触发与抵抗
             return w.Double(0.3).Int(FightValue(ch));
+        }
+
+        /// <summary>
+        /// 属性：每级的基础值加身上装备的该项（装备表的列，按强化等级的提升比例）
+        /// </summary>
+        static int Attr(Character ch, int col, int perLevel)
+        {
+            return perLevel * ch.Level + (int)ch.Equips.Values.Sum(it =>
+            {
+                var up = SocietyTables.Rows("EquipUpgrade").Find(r => r.I(1) == it.ID && r.I(2) == it.Strong);
+                return SocietyTables.Row("Equip", it.ID).Get(col).Number * (1 + (null == up ? 0 : up.Get(3).Number));
+            });
         }
 
         /// <summary>
@@ -255,7 +267,11 @@ namespace GameServer
         {
             Character ch = mChara;
             int lv = 0;
-            bool ok = ch.HP > 0 && (0 == skillId || ch.SkillLv.TryGetValue(skillId, out lv));
+            DateTime cd;
+            bool ok = ch.HP > 0 && (0 == skillId || (ch.SkillLv.TryGetValue(skillId, out lv)
+                && !(ch.SkillCD.TryGetValue(skillId, out cd) && cd > DateTime.UtcNow)));
+            if (ok && 0 != skillId)
+                ch.SkillCD[skillId] = DateTime.UtcNow.AddSeconds(SocietyTables.Row("Skill", skillId).I(20));
             Send(new PacketWriter(接收消息类型.攻击反馈).Int(code).Byte((byte)(ok ? 1 : 0)));
             if (!ok)
                 return;
@@ -268,7 +284,7 @@ namespace GameServer
                 double dx = m.X - ch.X;
                 if (m.HP <= 0 || Math.Abs(dx) > 攻击距离 || Math.Abs(m.Y - ch.Y) > 攻击高度 || (right ? dx < 0 : dx > 0))
                     continue;
-                int dmg = mServer.Rand.Next(10 * ch.Level, 15 * ch.Level + 1) * (10 + lv) / 10;   // 攻击力, 技能每级加一成
+                int dmg = mServer.Rand.Next(Attr(ch, 5, 10), Attr(ch, 6, 15) + 1) * (10 + lv) / 10;   // 攻击力, 技能每级加一成
                 int lost = Math.Min(m.HP, dmg), now = m.HP -= lost;
                 events.Add(战斗事件.掉血, m.ActorID, w => w.Byte(0).Byte(0).Int(lost).Int(now).Str(ch.ActorID)
                     .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(dmg).Short(1));

@@ -295,6 +295,7 @@ namespace GameServer
                 ch.Equips[part] = it;
                 SendGrid(BagType.bag, (short)index, false);
                 SendGrid(BagType.equip, part, false);
+                Send(CombatInfo(new PacketWriter(接收消息类型.更新战斗属性), ch));
             }
             else
             {
@@ -311,6 +312,7 @@ namespace GameServer
                 ch.Bag[free] = it;
                 SendGrid(BagType.equip, (short)index, false);
                 SendGrid(BagType.bag, free, true);
+                Send(CombatInfo(new PacketWriter(接收消息类型.更新战斗属性), ch));
             }
         }
 
@@ -328,6 +330,8 @@ namespace GameServer
         {
             SendGrid(bag == 装备背包类型.身上 ? BagType.equip : BagType.bag, (short)index, false);
             SendConsume();
+            if (bag == 装备背包类型.身上)
+                Send(CombatInfo(new PacketWriter(接收消息类型.更新战斗属性), mChara));
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace GameServer
     {
         public int BagSize = 60;
         public bool 托管;
-        public readonly Dictionary<int, DateTime> ItemCD = new Dictionary<int, DateTime>();        // 物品ID -> 冷却结束
+        public readonly Dictionary<int, DateTime> ItemCD = new Dictionary<int, DateTime>(), SkillCD = new Dictionary<int, DateTime>();   // ID -> 冷却结束
         public readonly SortedDictionary<short, 物品> Bag = new SortedDictionary<short, 物品>();
         public readonly SortedDictionary<byte, 物品> Equips = new SortedDictionary<byte, 物品>();   // 按装备类型
         public readonly Dictionary<int, int> SkillLv = new Dictionary<int, int>();

@@ -105,7 +105,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 收集道具按背包里的数量算
+        /// 收集道具按背包里的数量算，等级达成按等级
         /// </summary>
         bool TaskDone(int id)
         {
@@ -113,6 +113,8 @@ namespace GameServer
             for (int i = 0; i < conds.Length; i++)
                 if (conds[i][0] == (int)事件类型.收集道具)
                     mChara.TaskTimes[id][i] = Math.Min(conds[i][2], CountItem(conds[i][1]));
+                else if (conds[i][0] == (int)事件类型.等级达成)
+                    mChara.TaskTimes[id][i] = Math.Min(conds[i][2], mChara.Level);
             return Enumerable.Range(0, conds.Length).All(i => mChara.TaskTimes[id][i] >= conds[i][2]);
         }
 

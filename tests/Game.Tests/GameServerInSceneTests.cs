@@ -165,7 +165,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AttacksHurtAndKillAMonsterWhoseDropGoesToTheBag()
+        public void AttacksHurtAndKillAMonsterWhoseDropGoesToTheBagAndSkillsWaitTheirCooldown()
         {
             Net.SendMessage(C2S_Chat.Create((int)聊天频道.当前, "", "", "@g 101", "", null));
             Assert.Equal(101, Wait<S2C_ChangeScene>().InSceneID);
@@ -190,6 +190,12 @@ namespace Game.Tests
             var drop = events.OfType<ItemGottaFightEvent>().Single();
             Assert.Equal(mHero.ActorID, drop.actorID);
             Assert.Equal(drop.itemId, AutoSingleT<SharedItemBag>.Inst[(short)0].id);
+
+            Set(h => h.SkillLv[102] = 1);                                       // 筋斗云 冷却5秒
+            Net.SendMessage(C2S_LocalPlayerAttack.Create((int)ActorFaceRight.Right, 102, 100));
+            Assert.True(Wait<S2C_LocalPlayerAttackResult>().Successed);
+            Net.SendMessage(C2S_LocalPlayerAttack.Create((int)ActorFaceRight.Right, 102, 101));
+            Assert.False(Wait<S2C_LocalPlayerAttackResult>().Successed);
         }
 
         [Fact]
@@ -263,6 +269,7 @@ namespace Game.Tests
             Net.SendMessage(C2S_EnOrUnEquip.Create(装备穿戴类型.穿上, 3));
             Assert.Equal(1001, Wait<S2C_UpdateItemGrid>(g => g.Item is EquipItemData).Item.id);
             Assert.Equal(1001, bag[装备物品类型.武器].id);
+            Assert.Equal(10 + 10, Wait<S2C_UpdatePlayerCombatInfo>().CombatInfo.MinATK);    // 金箍棒的最小攻击
             Net.SendMessage(C2S_EnOrUnEquip.Create(装备穿戴类型.卸下, 0));
             Assert.Equal(BagType.equip, Wait<S2C_DeleteItem>().Bag);
             Wait<S2C_UpdateItemGrid>();
