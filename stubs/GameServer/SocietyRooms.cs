@@ -31,8 +31,8 @@ namespace GameServer
         public readonly List<int> 完成副本 = new List<int>();
         public DateTime 次数日期 = DateTime.UtcNow.Date;
         public bool 摆擂;
-        public int 擂台元宝, 擂台胜场, 荣誉;
-        public long 擂台银两;
+        public int 擂台元宝, 擂台银两, 擂台胜场, 荣誉;
+        public string 擂台宣言;
         public Character 切磋邀请;
         public DateTime 竞技场CD = DateTime.MinValue;
         public int 清除CD次数;
@@ -115,6 +115,7 @@ namespace GameServer
                 case 发送消息类型.取消摆擂:
                     mChara.摆擂 = false;
                     Send(new PacketWriter(接收消息类型.自己取消摆擂));
+                    Broadcast(ActorInfo(new PacketWriter(接收消息类型.进入场景).Int(1), mChara));
                     break;
                 case 发送消息类型.挑战擂台:
                     {
@@ -459,9 +460,10 @@ namespace GameServer
                 ch.摆擂 = true;
                 ch.擂台元宝 = gold;
                 ch.擂台银两 = money;
-            }
-            if (ch.摆擂)
+                ch.擂台宣言 = tips;
                 Send(new PacketWriter(接收消息类型.自己摆擂成功));
+                Broadcast(ActorInfo(new PacketWriter(接收消息类型.进入场景).Int(1), ch));     // 场景里的人看到擂台
+            }
         }
 
         /// <summary>
