@@ -24,6 +24,7 @@ namespace GameServer
             {
                 case 发送消息类型.生物移动: Move(p.Int(), Float(p), Float(p), p.Double()); break;
                 case 发送消息类型.生物跳跃: Jump(Float(p), Float(p), p.Int()); break;
+                case 发送消息类型.寻路: FindWay(p.Int(), p.Int()); break;
                 case 发送消息类型.生物攻击: Attack(p.Int(), p.Int(), p.Int()); break;
                 case 发送消息类型.托管: Hosting(p.Int()); break;
                 case 发送消息类型.信息查询: ViewInfo(p.Str()); break;
@@ -198,11 +199,20 @@ namespace GameServer
         #endregion
 
         #region 移动与战斗
-        void Move(int dir, float x, float y, double speed)
+        void Move(int dir, float x, float y, double speed, bool self = false)
         {
             mChara.X = x;
             mChara.Y = y;
-            Broadcast(new PacketWriter(接收消息类型.生物移动).Str(mChara.ActorID).Int(dir).Double(x).Double(y).Double(speed));
+            Broadcast(new PacketWriter(接收消息类型.生物移动).Str(mChara.ActorID).Int(dir).Double(x).Double(y).Double(speed), self);
+        }
+
+        /// <summary>
+        /// 寻路：走到目标点（向目标的方向移动，到达后停下），自己和同场景的人都看到
+        /// </summary>
+        void FindWay(int x, int y)
+        {
+            Move(x < mChara.X ? 1 : 2, x, y, 0, true);
+            Move(0, x, y, 0, true);
         }
 
         void Jump(float x, float y, int step)

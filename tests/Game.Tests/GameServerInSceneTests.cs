@@ -152,6 +152,11 @@ namespace Game.Tests
             Assert.True(jump.SecondJump);
             Assert.Equal((float)SharedGlobalParams.PixelUnit2U3D(450), jump.Position.x, 3);
 
+            Net.SendMessage(C2S_FindWayPoint.Create(new Vector3(8f, -6f, 0f)));    // 寻路：走到那里停下
+            Assert.Equal(mHero.ActorID, Until(bob, 接收消息类型.生物移动).Str());
+            var stop = Wait<S2C_CharacterMove>(m => m.MoveDir == ActorMoveDir.stop);
+            Assert.Equal(8f, stop.Position.x, 2);
+
             Net.SendMessage(C2S_LocalPlayerHosting.Create(true));
             Assert.True(Wait<S2C_LocalPlayerHosting>().IsStart);
             Assert.Equal(mHero.ActorID, Until(bob, 接收消息类型.托管).Str());
