@@ -50,17 +50,20 @@ public static class Program
     /// <summary>The prefabs as the editor made them: the script indexes and the editor index under Application.streamingAssetsPath.</summary>
     public static void Indexes()
     {
-        // the script indexes: a prefab placeholder carries the script that UIScriptIndex.idx (screens) or ModelMonoIndex.idx (models) names for it
-        scripts = typeof(LoginLogicModel).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
-        var index = new[] { "UIScriptIndex.idx", "ModelMonoIndex.idx" }.SelectMany(f => File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, f)))
+        // the script indexes: a prefab placeholder carries the script that UIScriptIndex.idx (screens), ModelMonoIndex.idx (models) or ResourcesScriptIndex.idx (Resources.Load's prefabs) names for it
+        scripts = typeof(LoginLogicModel).Assembly.GetTypes().Concat(typeof(Camera).Assembly.GetTypes()).Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
+        var index = new[] { "UIScriptIndex.idx", "ModelMonoIndex.idx", "ResourcesScriptIndex.idx" }.SelectMany(f => File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, f)))
             .Select(l => l.Split(' ')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
         EngineLoop.PrefabScript = n => index.TryGetValue(n, out var s) && scripts.TryGetValue(s, out var t) ? t : null;
         // what the editor set on the prefabs beyond their script (UIEditorIndex.idx, a line each): "PREFAB/FIELD N [COMPONENT...]" gives an array field
         // N blank elements FIELD0.. carrying the element type (and the components named); "PREFAB/PATH METHOD" sends the click of the object at PATH
         // (a toggle: its change) to METHOD of the prefab's script, the object made blank where the script names no field for it; "PREFAB/PATH
         // COMPONENT [FIELD=VALUE...]" gives the prefab a part at PATH that its script names no field for, carrying COMPONENT with those values;
-        // "PREFAB/PATH grouped" puts the object at PATH in a blank group of its own, as the prefab's layout holds it (the screen shows and hides the group)
-        var edits = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIEditorIndex.idx")).Select(l => l.Split(' ')).Where(p => p.Length >= 2).ToList();
+        // "PREFAB/PATH grouped" puts the object at PATH in a blank group of its own, as the prefab's layout holds it (the screen shows and hides the group);
+        // "PREFAB/PATH" alone a blank part that the script finds by its name (a name may hold spaces inside brackets); "PREFAB/ tagged TAG" the prefab's tag
+        var edits = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIEditorIndex.idx"))
+            .Select(l => System.Text.RegularExpressions.Regex.Match(l.Trim(), @"^((?:[^ (]|\([^)]*\))+) ?(.*)$")).Where(m => m.Success)
+            .Select(m => new[] { m.Groups[1].Value }.Concat(m.Groups[2].Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).ToArray()).ToList();
         EngineLoop.PrefabMade = g => { foreach (var e in edits.Where(e => e[0].StartsWith(g.name + "/"))) EditorSet(g, e[0].Substring(g.name.Length + 1), e.Skip(1).ToArray()); };
     }
 
@@ -104,8 +107,8 @@ public static class Program
 
     static void EditorSet(GameObject prefab, string path, string[] what)
     {
-        var script = (MonoBehaviour)prefab.GetComponent(EngineLoop.PrefabScript(prefab.name));
-        if (int.TryParse(what[0], out int n))
+        var script = prefab.GetComponent(EngineLoop.PrefabScript(prefab.name) ?? typeof(Transform)) as MonoBehaviour;
+        if (what.Length > 0 && int.TryParse(what[0], out int n))
         {
             var f = script.GetType().GetField(path);
             var a = Array.CreateInstance(f.FieldType.GetElementType(), n);
@@ -119,8 +122,9 @@ public static class Program
             f.SetValue(script, a);
             return;
         }
-        var t = prefab.transform.Find(path);
-        if (t == null) { t = new GameObject(path).transform; t.SetParent(prefab.transform, false); }
+        var t = Part(prefab.transform, path);
+        if (what.Length == 0) return;
+        if (what[0] == "tagged") { t.gameObject.tag = what[1]; return; }
         if (what[0] == "grouped")
         {
             var g = new GameObject(t.name + "组").transform;
@@ -141,6 +145,18 @@ public static class Program
         else { var m = t.gameObject.AddComponent<UIButtonMessage>(); m.target = prefab; m.functionName = what[0]; }
     }
 
+    // the part at the path under t, made blank where it isn't there
+    static Transform Part(Transform t, string path)
+    {
+        foreach (var n in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            var c = t.Find(n);
+            if (c == null) { c = new GameObject(n).transform; c.SetParent(t, false); }
+            t = c;
+        }
+        return t;
+    }
+
     static GameObject Find(string path) => GameObject.Find(path);
 
     static void Screens()
@@ -154,6 +170,11 @@ public static class Program
                 .Select(l => PathOf(l.transform, root.transform) + "=\"" + l.text + "\"");
             Console.WriteLine("screen " + t.name + ": " + string.Join(", ", texts));
         }
+        // the characters' head texts in the scene (name, level)
+        var heads = GameObject.Find("CharaRootNode");
+        if (heads != null)
+            foreach (Transform h in heads.transform)
+                Console.WriteLine("head " + h.name + ": " + string.Join(", ", h.GetComponentsInChildren<TextMesh>().Select(m => "\"" + m.text + "\"")));
     }
 
     static string PathOf(Transform t, Transform top) => t.parent == null || t.parent == top ? t.name : PathOf(t.parent, top) + "/" + t.name;

@@ -9,7 +9,8 @@ public class UIAtlas : MonoBehaviour
 
     public List<UISpriteData> spriteList { get { return mSprites; } set { mSprites = value ?? new List<UISpriteData>(); } }
     public Material spriteMaterial { get { return mMaterial; } set { mMaterial = value; } }
-    public Texture texture { get { return mMaterial != null ? mMaterial.mainTexture : null; } }
+    /// <summary>The atlas texture; a blank atlas (placeholder art) has a blank one of its name.</summary>
+    public Texture texture { get { if (mMaterial == null && mSprites.Count == 0) mMaterial = new Material { mainTexture = new Texture2D(2, 2) { name = name } }; return mMaterial != null ? mMaterial.mainTexture : null; } }
 
     public UISpriteData GetSprite(string name)
     {
@@ -19,9 +20,10 @@ public class UIAtlas : MonoBehaviour
         return null;
     }
 
-    /// <summary>The sprite at the given place in the list, or null.</summary>
+    /// <summary>The sprite at the given place in the list, or null; a blank atlas (placeholder art, no list) has a blank sprite at every place.</summary>
     public UISpriteData FindSpriteData(int index)
     {
+        if (mSprites.Count == 0 && index >= 0) return new UISpriteData { name = index.ToString() };
         return index >= 0 && index < mSprites.Count ? mSprites[index] : null;
     }
 

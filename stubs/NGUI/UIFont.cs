@@ -5,5 +5,6 @@ public class UIFont : MonoBehaviour
 {
     [SerializeField] Font mDynamicFont;
 
-    public Font dynamicFont { get { return mDynamicFont; } set { mDynamicFont = value; } }
+    /// <summary>The dynamic font; a blank font asset (placeholder) hands out a blank font of its name.</summary>
+    public Font dynamicFont { get { return mDynamicFont ?? (mDynamicFont = new Font { name = name }); } set { mDynamicFont = value; } }
 }

@@ -387,6 +387,7 @@ namespace UnityEngine
                 var g = new GameObject(name);
                 var script = PrefabScript?.Invoke(name);
                 if (script != null) FillEditorFields(g.AddComponent(script), name);
+                for (int n = 1; script != null && PrefabScript(name + "#" + n) is Type more; n++) if (g.GetComponent(more) == null) g.AddComponent(more);
                 PrefabMade?.Invoke(g);
                 return g;
             }
