@@ -60,9 +60,9 @@ public static class Program
         // (a toggle: its change) to METHOD of the prefab's script, the object made blank where the script names no field for it; "PREFAB/PATH
         // COMPONENT [FIELD=VALUE...]" gives the prefab a part at PATH that its script names no field for, carrying COMPONENT with those values;
         // "PREFAB/PATH grouped" puts the object at PATH in a blank group of its own, as the prefab's layout holds it (the screen shows and hides the group);
-        // "PREFAB/PATH" alone a blank part that the script finds by its name (a name may hold spaces inside brackets); "PREFAB/ tagged TAG" the prefab's tag
+        // "PREFAB/PATH" alone a blank part that the script finds by its name (a name may hold a bracketed part after a space); "PREFAB/ tagged TAG" the prefab's tag
         var edits = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIEditorIndex.idx"))
-            .Select(l => System.Text.RegularExpressions.Regex.Match(l.Trim(), @"^((?:[^ (]|\([^)]*\))+) ?(.*)$")).Where(m => m.Success)
+            .Select(l => System.Text.RegularExpressions.Regex.Match(l.Trim(), @"^((?:[^ (]| ?\([^)]*\))+) ?(.*)$")).Where(m => m.Success)
             .Select(m => new[] { m.Groups[1].Value }.Concat(m.Groups[2].Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).ToArray()).ToList();
         EngineLoop.PrefabMade = g => { foreach (var e in edits.Where(e => e[0].StartsWith(g.name + "/"))) EditorSet(g, e[0].Substring(g.name.Length + 1), e.Skip(1).ToArray()); };
     }
