@@ -19,6 +19,7 @@ using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Activity;
 using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.CopyScene;
+using Assets.Script.UIView.PVP;
 using Assets.Script.UIView.Society;
 using Assets.Script.UIView.VIP;
 using UnityEngine;
@@ -257,6 +258,38 @@ namespace Game.Tests
             Answer(704, s => { s.Write((int)好友类型.黑名单); s.Write("a2"); s.Write("乙"); s.Write(20); s.Write((byte)0); s.Write(100); s.Write((byte)1); s.Write((byte)0); });
             Assert.Equal(new[] { "丙", "乙" }, shown());
             Assert.Equal("2", view.黑名单数量.text);
+        }
+    
+        [Fact]
+        public void SettingUpARingOpensTheRingRoomWithTheOwnersInfoAndCancellingItClosesIt()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空" };
+            LocalPlayer.Inst.ConsumeInfo = new PlayerConsumeInfo { Level = 10 };
+            LocalPlayer.Inst.CombatInfo = new PlayerCombatInfo(new MemoryStream(new byte[1024]));     // all zero, as a new character's
+            LocalPlayer.Inst.Controller = new GameObject("本地玩家");     // the player's object in the scene
+            var setting = Assert.IsType<RingSettingDialog>(PopupDialogView.Popup(弹框类型.擂台设置));
+            Frames(10);
+            UICamera.Type(setting.元宝数量.gameObject, "100", false);
+            UICamera.Tap(setting.transform.Find("开始按钮").gameObject);
+            var ask = Assert.Single(Sent());
+            Assert.Equal(2700, ask.Key);
+            Assert.Equal(100, ask.Value.Read(out int gold));
+
+            Answer(2700, s => { });
+            var room = UISingleViewFadePanel<RingRoomView>.Inst;
+            Frames(10);
+            Assert.Equal("悟空\n10" + SharedShowStrings.级, room.玩家名.text);
+            Assert.True(room.取消摆擂按钮.gameObject.activeSelf);
+            Assert.False(room.开始打擂按钮.gameObject.activeSelf);
+            Assert.False(room.私聊按钮.isEnabled);
+            Assert.True(setting == null);
+
+            UICamera.Tap(room.取消摆擂按钮.gameObject);
+            Frames(10);
+            UICamera.Tap(Popup().确认按钮.gameObject);
+            Assert.Equal(new[] { 2701 }, Sent().Select(m => m.Key));
+            Answer(2701, s => { });
+            Assert.True(room == null);
         }
     }
 }
