@@ -121,6 +121,7 @@ namespace GameServer
                 if (null == mChara || !mServer.在线.ContainsKey(mChara) || mServer.在线[mChara] != this)
                     return;
                 LeaveRoom();
+                LeaveSettlement();
                 mServer.竞技场队列.Remove(mChara);
                 mServer.在线.Remove(mChara);
                 mChara.下线时间 = DateTime.UtcNow;

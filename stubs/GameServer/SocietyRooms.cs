@@ -143,7 +143,7 @@ namespace GameServer
                     SendArena();
                     break;
                 default:
-                    return false;
+                    return HandleAssign(p);
             }
             return true;
         }
@@ -218,6 +218,7 @@ namespace GameServer
             }
             if (0 == mChara.副本ID)
                 mChara.返回场景 = mChara.SceneID;
+            LeaveSettlement();
             mChara.副本次数[instId] = mChara.TimesToday(instId) + 1;
             mChara.副本ID = instId;
             mChara.副本关卡 = 0;
@@ -284,6 +285,7 @@ namespace GameServer
 
         void LeaveCopyScene()
         {
+            LeaveSettlement();
             if (0 == mChara.副本ID)
                 return;
             mChara.副本ID = 0;
@@ -399,8 +401,9 @@ namespace GameServer
             switch (t)
             {
                 case 房间参数类型.队长更新分配模式:
+                    // 请求不带模式，游戏只在选了另一种模式时发送：换成另一种
                     if (leader)
-                        r.Mode = (byte)param;
+                        r.Mode = (byte)(分配模式.掷点分配 == (分配模式)r.Mode ? 分配模式.队长分配 : 分配模式.掷点分配);
                     break;
                 case 房间参数类型.队长踢出:
                     if (!leader || param <= 0 || param >= r.Players.Count)
@@ -428,6 +431,7 @@ namespace GameServer
                     {
                         c.房间 = null;
                         With(c, s => s.EnterCopyScene(r.InstID));
+                        c.队伍 = r;
                     }
                     return;
                 case 房间参数类型.离开:

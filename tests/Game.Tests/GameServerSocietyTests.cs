@@ -305,6 +305,30 @@ namespace Game.Tests
             Assert.Equal(new[] { 1 }, SharedCopyScenesInfo.Inst.CompleteCopySceneID);
         }
 
+        /// <summary>
+        /// 副本场景加载完毕时没有怪物即通关：最后一关结算，副本表的产出按掷点分配，离开副本回城
+        /// </summary>
+        [Fact]
+        public void ClearedCopySettlesItsOutputByDice()
+        {
+            var ann = Play("ann");
+            Net.SendMessage(C2S_Msg_LockScreen<C2S_CreateCopyScene>.Create(new object[] { 1 }));
+            Await<S2C_ChangeScene>();
+            Net.SendMessage(C2S_Msg_NoLock<C2S_SceneReady>.Create());
+            Await<S2C_CastDictBalanceAssign>();
+            var assets = SharedCopyScenesAssetsInfo.Inst;
+            Assert.Equal(3001, assets.Items.Single().id);          // 城外小径的产出：玄铁
+            Assert.Equal(new[] { ann.ActorID }, assets.CastDictItems[0].CanCastPlayerIDs);
+
+            Net.SendMessage(C2S_Msg_NoLock<C2S_CastDiceAssigned>.Create((short)0, 掷点选择模式.投掷));
+            Await<S2C_CastDictBalanceAssign>();
+            Assert.Equal("ann", assets.CastDictItems[0].OwnerName);
+            Assert.Contains(ann.Bag.Values, it => it.ID == 3001);
+            Net.SendMessage(C2S_Msg_NoLock<C2S_LeaveCopyScene>.Create());
+            Assert.Equal(场景类型.城镇, Await<S2C_ChangeScene>().SceneType);
+            Assert.Null(ann.结算);
+        }
+
         [Fact]
         public void RoomCreateInviteReadyStartAndLeave()
         {

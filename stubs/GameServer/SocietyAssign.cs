@@ -1,0 +1,185 @@
+// Stands in for the game's server: a copy scene's stage clear and its settlement, the items of the instance table assigned by dice or by the leader.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Script.Network.Messages;
+using Assets.Script.Shared;
+using Assets.Script.Text;
+using MoonSharp.Interpreter;
+
+namespace GameServer
+{
+    /// <summary>
+    /// 副本结算：队伍、副本产出的物品、每件物品的归属与掷点
+    /// </summary>
+    public class Settlement
+    {
+        public int InstID;
+        public 分配模式 Mode;
+        public Character Leader;
+        public DateTime Start = DateTime.UtcNow;
+        public readonly List<Character> Players = new List<Character>();
+        public readonly List<物品> Items = new List<物品>();
+        public readonly Dictionary<int, Character> Owners = new Dictionary<int, Character>();
+        public readonly Dictionary<int, Dictionary<Character, byte>> Points = new Dictionary<int, Dictionary<Character, byte>>();   // 0为放弃
+    }
+
+    public partial class Character
+    {
+        public Room 队伍;               // 从房间开始的副本
+        public Settlement 结算;
+    }
+
+    public partial class Server
+    {
+        public const int 分配时间 = 30000, 离开时间 = 60000;    // 毫秒
+    }
+
+    public partial class Session
+    {
+        bool HandleAssign(PacketReader p)
+        {
+            Settlement st = mChara.结算;
+            switch ((发送消息类型)p.MessageID)
+            {
+                case 发送消息类型.分配掷点:
+                    {
+                        short idx = p.Short();
+                        掷点选择模式 mode = (掷点选择模式)p.Byte();
+                        if (null == st || 分配模式.掷点分配 != st.Mode || idx < 0 || idx >= st.Items.Count || st.Points[idx].ContainsKey(mChara))
+                            return true;
+                        st.Points[idx][mChara] = (byte)(掷点选择模式.投掷 == mode ? mServer.Rand.Next(1, 101) : 0);
+                        Resolve(st);
+                        return true;
+                    }
+                case 发送消息类型.分配物品:
+                    {
+                        short idx = p.Short();
+                        Character to = null == st ? null : st.Players.Find(c => c.ActorID == p.Str());
+                        if (null == to || st.Leader != mChara || idx < 0 || idx >= st.Items.Count || st.Owners.ContainsKey(idx))
+                            return true;
+                        Give(st, idx, to);
+                        SendSettlement(st);
+                        return true;
+                    }
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// 副本场景加载完毕：场景里没有活着的怪物即为通关，有下一关时显示传送阵，最后一关结算
+        /// </summary>
+        void CopyStageReady()
+        {
+            Character ch = mChara;
+            if (null == ch || 0 == ch.副本ID || SceneMonsters(ch.SceneID).Any(m => m.HP > 0))
+                return;
+            if (InstanceScene(ch.副本ID, ch.副本关卡 + 1) >= 0)
+                Send(new PacketWriter(接收消息类型.通关后显示传送阵));
+            else
+                Settle();
+        }
+
+        /// <summary>
+        /// 结算：队伍里还在这个副本的人通关，副本表的产出（物品名）按房间的分配模式分配
+        /// </summary>
+        void Settle()
+        {
+            Character ch = mChara;
+            List<Character> team = null == ch.队伍 ? new List<Character> { ch }
+                : ch.队伍.Players.Where(c => c.副本ID == ch.副本ID && mServer.在线.ContainsKey(c)).ToList();
+            if (team.Any(c => null != c.结算 && c.结算.InstID == ch.副本ID))
+                return;
+            Settlement st = new Settlement() { InstID = ch.副本ID, Leader = team[0], Mode = null == ch.队伍 ? 分配模式.掷点分配 : (分配模式)ch.队伍.Mode };
+            st.Players.AddRange(team);
+            foreach (string name in SocietyTables.Str(Instance(ch.副本ID), 15).Split('、'))
+            {
+                Table item = SocietyTables.Rows("Item").Find(r => SocietyTables.Str(r, 2) == name);
+                if (null == item)
+                    continue;
+                st.Points[st.Items.Count] = new Dictionary<Character, byte>();
+                st.Items.Add(new 物品() { ID = SocietyTables.Int(item, 1), Count = 1 });
+            }
+            foreach (Character c in team)
+            {
+                c.结算 = st;
+                if (!c.完成副本.Contains(st.InstID))
+                    c.完成副本.Add(st.InstID);
+                With(c, s => s.SendChapters());
+            }
+            SendSettlement(st);
+        }
+
+        void Give(Settlement st, int idx, Character to)
+        {
+            st.Owners[idx] = to;
+            With(to, s => s.AddItem(st.Items[idx].ID, st.Items[idx].Count));
+        }
+
+        /// <summary>
+        /// 掷点：还在结算里的人都掷过或放弃后，点数最高的人得到物品
+        /// </summary>
+        void Resolve(Settlement st)
+        {
+            for (int i = 0; i < st.Items.Count; i++)
+            {
+                var pts = st.Points[i];
+                if (分配模式.掷点分配 != st.Mode || st.Owners.ContainsKey(i) || st.Players.Any(c => !pts.ContainsKey(c)))
+                    continue;
+                var best = pts.Where(kv => kv.Value > 0 && st.Players.Contains(kv.Key)).OrderByDescending(kv => kv.Value).FirstOrDefault();
+                if (null != best.Key)
+                    Give(st, i, best.Key);
+            }
+            SendSettlement(st);
+        }
+
+        /// <summary>
+        /// 离开副本时退出结算（没掷的物品不再等他）
+        /// </summary>
+        void LeaveSettlement()
+        {
+            Settlement st = mChara.结算;
+            mChara.结算 = null;
+            mChara.队伍 = null;
+            if (null != st && st.Players.Remove(mChara) && st.Players.Count > 0)
+                Resolve(st);
+        }
+
+        /// <summary>
+        /// S2C_CastDictBalanceAssign／S2C_LeaderBalanceAssign：倒计时、胜利、队长、队员、物品、每件物品的归属（与掷点）
+        /// </summary>
+        void SendSettlement(Settlement st)
+        {
+            int passed = (int)(DateTime.UtcNow - st.Start).TotalMilliseconds;
+            bool dice = 分配模式.掷点分配 == st.Mode;
+            PacketWriter w = new PacketWriter(dice ? 接收消息类型.结算掷点分配 : 接收消息类型.结算队长分配)
+                .Int(Math.Max(0, Server.分配时间 - passed)).Int(Math.Max(0, Server.离开时间 - passed)).Byte(1).Str(st.Leader.ActorID).Byte((byte)st.Players.Count);
+            foreach (Character c in st.Players)
+            {
+                w.Str(c.ActorID).Str(c.Name);
+                if (!dice)
+                    w.Long(0);          // 伤害
+            }
+            w.Short((short)st.Items.Count);
+            for (int i = 0; i < st.Items.Count; i++)
+                ItemInfo(w, (short)i, st.Items[i]);
+            w.Short((short)st.Items.Count);
+            for (int i = 0; i < st.Items.Count; i++)
+            {
+                w.Short((short)i).Byte((byte)(st.Owners.ContainsKey(i) ? 1 : 0)).Str(st.Owners.ContainsKey(i) ? st.Owners[i].Name : "");
+                if (!dice)
+                    continue;
+                var pts = st.Points[i];
+                List<Character> can = st.Owners.ContainsKey(i) ? new List<Character>() : st.Players.Where(c => !pts.ContainsKey(c)).ToList();
+                w.Byte((byte)can.Count);
+                can.ForEach(c => w.Str(c.ActorID));
+                w.Byte((byte)pts.Count);
+                foreach (var kv in pts)
+                    w.Str(kv.Key.Name).Byte(kv.Value);
+            }
+            foreach (Character c in st.Players.ToList())
+                SendTo(c, w);
+        }
+    }
+}
