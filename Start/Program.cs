@@ -35,11 +35,11 @@ public static class Program
         string[] hp = setting.Split(':');
         SharedGlobalParams.LoginHost = hp[0];
         SharedGlobalParams.LoginPort = hp.Length > 1 ? int.Parse(hp[1]) : server::GameServer.Server.默认登陆端口;
-        LoginUIView.更新服地址 = "http://" + SharedGlobalParams.LoginHost + ":" + SharedGlobalParams.LoginPort + "/";
+        LoginUIView.更新服地址 = "http://" + SharedGlobalParams.LoginHost + ":" + (SharedGlobalParams.LoginPort + 2) + "/";
         if (!Listening(SharedGlobalParams.LoginHost, SharedGlobalParams.LoginPort))
         {
             new server::GameServer.Server().Start(SharedGlobalParams.LoginPort, SharedGlobalParams.LoginPort + 1);
-            Console.WriteLine("started the stand-in server on " + SharedGlobalParams.LoginPort + "/" + (SharedGlobalParams.LoginPort + 1));
+            Console.WriteLine("started the stand-in server on " + SharedGlobalParams.LoginPort + "/" + (SharedGlobalParams.LoginPort + 1) + " (update server on " + (SharedGlobalParams.LoginPort + 2) + ")");
         }
 
         Indexes();
@@ -134,7 +134,7 @@ public static class Program
         }
         if (scripts.TryGetValue(what[0], out var partType))
         {
-            var part = t.gameObject.AddComponent(partType);
+            var part = t.gameObject.GetComponent(partType) ?? t.gameObject.AddComponent(partType);
             foreach (var v in what.Skip(1).Select(w => w.Split('=')))
                 partType.GetField(v[0]).SetValue(part, Convert.ChangeType(v[1], partType.GetField(v[0]).FieldType));
             EngineLoop.FillEditorFields(part, prefab.name + "/" + path);

@@ -63,6 +63,7 @@ namespace GameServer
         {
             mLogin = Listen(loginPort);
             mGame = Listen(gamePort);
+            Update = new UpdateHttp(this, loginPort == 0 ? 0 : loginPort + 2);
         }
 
         public void Stop()
