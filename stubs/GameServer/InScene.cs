@@ -130,7 +130,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 场景加载完毕后：互相通知进入；刷怪，送上背包、技能和任务
+        /// 场景加载完毕后：互相通知进入；刷怪，送上背包、技能、任务、物品冷却和商城
         /// </summary>
         void EnterScene()
         {
@@ -141,6 +141,7 @@ namespace GameServer
             SendSkills();
             SendTasks();
             SendItemCD();
+            SendMall();
 
             List<Monster> ms = SceneMonsters(ch.SceneID).Where(m => m.HP > 0).ToList();
             List<Character> others = Others().ToList();

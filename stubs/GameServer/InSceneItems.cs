@@ -235,6 +235,21 @@ namespace GameServer
         }
 
         /// <summary>
+        /// 商城的商品：商店表的每一行（名称与描述取物品表），没有折扣
+        /// </summary>
+        void SendMall()
+        {
+            var rows = SocietyTables.Rows("Shop");
+            PacketWriter w = new PacketWriter(接收消息类型.刷新商城物品).Int(rows.Count);
+            foreach (var row in rows)
+            {
+                var item = SocietyTables.Row("Item", row.I(6));
+                w.Int(row.I(1)).Str(item.S(2)).Str(item.S(3)).Int(row.I(6)).Int(row.I(7)).Int(row.I(5)).Int(row.I(8)).Double(0).Int(0);
+            }
+            Send(w);
+        }
+
+        /// <summary>
         /// 商城购买：按商店表的货币与价格，赠送时放进在线好友的背包
         /// </summary>
         void BuyItem(int goodsId, int num, string friendId)

@@ -249,6 +249,7 @@ namespace Game.Tests
         public void BagBuysUsesWithCooldownSellsEquipsAndUnequips()
         {
             var bag = AutoSingleT<SharedItemBag>.Inst;
+            Assert.Equal(new[] { 1, 2, 3 }, AutoSingleT<SharedShopBag>.Inst.ItemMallList.Select(g => g.GoodsID));   // 商店表
             Set(h => h.Money = 50);
             Net.SendMessage(C2S_BuyItemMall.Create(1, 2, ""));      // 金创药 20铜钱一个
             Wait<S2C_UpdateItemGrid>();
