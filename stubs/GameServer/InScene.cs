@@ -130,7 +130,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 场景加载完毕后：互相通知进入；刷怪，送上背包、技能、任务、物品冷却和商城
+        /// 场景加载完毕后：互相通知进入；刷怪，送上背包、技能、物品冷却、商城和任务
         /// </summary>
         void EnterScene()
         {
@@ -139,9 +139,9 @@ namespace GameServer
             AcceptTasks();
             SendBag();
             SendSkills();
-            SendTasks();
             SendItemCD();
             SendMall();
+            SendTasks();
 
             List<Monster> ms = SceneMonsters(ch.SceneID).Where(m => m.HP > 0).ToList();
             List<Character> others = Others().ToList();
