@@ -55,7 +55,8 @@ namespace GameServer
                 case 发送消息类型.分配物品:
                     {
                         short idx = p.Short();
-                        Character to = null == st ? null : st.Players.Find(c => c.ActorID == p.Str());
+                        string id = p.Str();
+                        Character to = null == st ? null : st.Players.Find(c => c.ActorID == id);
                         if (null == to || st.Leader != mChara || idx < 0 || idx >= st.Items.Count || st.Owners.ContainsKey(idx))
                             return true;
                         Give(st, idx, to);

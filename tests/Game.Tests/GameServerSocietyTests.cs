@@ -330,7 +330,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RoomCreateInviteReadyStartAndLeave()
+        public void RoomCreateInviteReadyStartAndTheLeaderAssigns()
         {
             Play("ann");
             var bob = Other("bob");
@@ -351,12 +351,24 @@ namespace Game.Tests
             Send(bob, 发送消息类型.房间操作, w => w.Int((int)房间参数类型.队员准备).Int(0));
             Await<S2C_EnterCopySceneRoom>();
             Assert.True(SharedCopyScenesInfo.Inst.MyRoomData.Players[1].Ready);
+            Net.SendMessage(C2S_Msg_NoLock<C2S_ChangeRoomParam>.Create(房间参数类型.队长更新分配模式, 分配模式.队长分配));
+            Await<S2C_EnterCopySceneRoom>();
+            Assert.Equal(分配模式.队长分配, SharedCopyScenesInfo.Inst.MyRoomData.Mode);
             Net.SendMessage(C2S_Msg_NoLock<C2S_ChangeRoomParam>.Create(房间参数类型.队长开始));
             Assert.Equal(1, Await<S2C_ChangeScene>().InInstID);
             var bobScene = Expect(bob, 接收消息类型.切换场景);
             bobScene.Int();
             Assert.Equal(1, bobScene.Int());
             Assert.Empty(mServer.房间);
+
+            Net.SendMessage(C2S_Msg_NoLock<C2S_SceneReady>.Create());        // 通关：队长分配副本产出
+            Await<S2C_LeaderBalanceAssign>();
+            Expect(bob, 接收消息类型.结算队长分配);
+            Assert.Equal(2, SharedCopyScenesAssetsInfo.Inst.Players.Length);
+            Net.SendMessage(C2S_Msg_NoLock<C2S_LeaderAssigned>.Create((short)0, mServer.Characters["bob"].ActorID));
+            Await<S2C_LeaderBalanceAssign>();
+            Assert.Equal("bob", SharedCopyScenesAssetsInfo.Inst.LeaderItems[0].OwnerName);
+            Assert.Contains(mServer.Characters["bob"].Bag.Values, it => it.ID == 3001);
         }
 
         [Fact]
