@@ -372,7 +372,7 @@ namespace GameServer
 
         #region 聊天
         /// <summary>
-        /// 聊天：世界发给所有在线的人，当前发给同场景的人，私聊发给对方和自己；"@g 场景ID"切换场景
+        /// 聊天：世界发给所有在线的人，当前发给同场景的人，组队发给同房间的人，私聊发给对方和自己；"@g 场景ID"切换场景
         /// </summary>
         void Chat(PacketReader p)
         {
@@ -430,7 +430,12 @@ namespace GameServer
                         Send(w);
                     break;
                 case 聊天频道.帮派: Prompt("你还没有加入帮派"); break;
-                case 聊天频道.组队: Prompt("你还没有队伍"); break;
+                case 聊天频道.组队:
+                    if (null == ch.房间)
+                        Prompt("你还没有队伍");
+                    else
+                        ch.房间.Players.ForEach(c => SendTo(c, w));
+                    break;
                 default: Prompt("不能在该频道发言"); break;
             }
         }

@@ -224,7 +224,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChatGoesToTheWorldAndPrivatelyToTheNamedPlayerOnly()
+        public void ChatGoesToTheWorldTheRoomAndPrivatelyToTheNamedPlayerOnly()
         {
             var bob = Bob();
             Net.SendMessage(C2S_Chat.Create((int)聊天频道.世界, "", "", "大家好", "", null));
@@ -243,6 +243,13 @@ namespace Game.Tests
 
             Net.SendMessage(C2S_Chat.Create((int)聊天频道.私聊, "", "nobody", "在吗", "", null));
             Assert.Equal("nobody不在线", Wait<S2C_Prompt>().Hints);
+
+            Net.SendMessage(C2S_Chat.Create((int)聊天频道.组队, "", "", "出发", "", null));
+            Assert.Equal("你还没有队伍", Wait<S2C_Prompt>().Hints);
+            Set(h => { h.房间 = new S.Room(); h.房间.Players.Add(h); h.房间.Players.Add(mServer.Characters["bob"]); });
+            Net.SendMessage(C2S_Chat.Create((int)聊天频道.组队, "", "", "出发", "", null));
+            Assert.Equal((byte)聊天频道.私聊, Until(bob, 接收消息类型.接收聊天).Byte());       // bob 自己悄悄话的回显
+            Assert.Equal((byte)聊天频道.组队, Until(bob, 接收消息类型.接收聊天).Byte());
         }
 
         [Fact]
