@@ -80,7 +80,7 @@ public static class Program
                 switch (w[0])
                 {
                     case "quit": return;
-                    case "frames": for (int i = int.Parse(w[1]); i > 0; i--) { EngineLoop.RunFrame(); System.Threading.Thread.Sleep(10); } break;
+                    case "frames": for (int i = int.Parse(w[1]); i > 0; i--) { EngineLoop.RunFrame(); System.Threading.Thread.Sleep(2); } break;
                     case "tap": Console.WriteLine(UICamera.Tap(Find(w[1])) ? "tapped" : "not there: " + w[1]); break;
                     case "type":
                         Console.WriteLine(UICamera.Type(Find(w[1]), w.Length > 2 ? w[2] : "", false) ? "typed" : "not there: " + w[1]); break;
