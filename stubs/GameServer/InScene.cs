@@ -25,6 +25,7 @@ namespace GameServer
                 case 发送消息类型.生物移动: Move(p.Int(), Float(p), Float(p), p.Double()); break;
                 case 发送消息类型.生物跳跃: Jump(Float(p), Float(p), p.Int()); break;
                 case 发送消息类型.寻路: FindWay(p.Int(), p.Int()); break;
+                case 发送消息类型.强制拉回: break;             // 客户端被拉回后的通知，位置以服务器为准
                 case 发送消息类型.生物攻击: Attack(p.Int(), p.Int(), p.Int()); break;
                 case 发送消息类型.托管: Hosting(p.Int()); break;
                 case 发送消息类型.信息查询: ViewInfo(p.Str()); break;
