@@ -59,7 +59,8 @@ public static class Program
         // N blank elements FIELD0.. carrying the element type (and the components named); "PREFAB/PATH METHOD" sends the click of the object at PATH
         // (a toggle: its change) to METHOD of the prefab's script, the object made blank where the script names no field for it; "PREFAB/PATH
         // COMPONENT [FIELD=VALUE...]" gives the prefab a part at PATH that its script names no field for, carrying COMPONENT with those values;
-        // "PREFAB/PATH grouped" puts the object at PATH in a blank group of its own, as the prefab's layout holds it (the screen shows and hides the group);
+        // "PREFAB/PATH grouped [COMPONENT]" puts the object at PATH in a blank group of its own (carrying COMPONENT, a widget for a widget's
+        // parent), as the prefab's layout holds it (the screen shows and hides the group);
         // "PREFAB/PATH" alone a blank part that the script finds by its name (a name may hold a bracketed part after a space); "PREFAB/ tagged TAG" the prefab's tag
         var edits = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIEditorIndex.idx"))
             .Select(l => System.Text.RegularExpressions.Regex.Match(l.Trim(), @"^((?:[^ (]| ?\([^)]*\))+) ?(.*)$")).Where(m => m.Success)
@@ -128,6 +129,7 @@ public static class Program
         if (what[0] == "grouped")
         {
             var g = new GameObject(t.name + "组").transform;
+            foreach (var c in what.Skip(1)) g.gameObject.AddComponent(scripts[c]);
             g.SetParent(t.parent, false);
             t.SetParent(g, false);
             return;
@@ -140,9 +142,13 @@ public static class Program
             EngineLoop.FillEditorFields(part, prefab.name + "/" + path);
             return;
         }
+        // the script that takes it: the nearest one up from PATH that has METHOD (a list row's own), else the prefab's
+        var owner = script;
+        for (var up = t; up != null && owner == script; up = up.parent)
+            owner = up.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().GetMethod(what[0], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null) ?? script;
         var toggle = t.GetComponent<UIToggle>();
-        if (toggle != null) EventDelegate.Add(toggle.onChange, new EventDelegate(script, what[0]));
-        else { var m = t.gameObject.AddComponent<UIButtonMessage>(); m.target = prefab; m.functionName = what[0]; }
+        if (toggle != null) EventDelegate.Add(toggle.onChange, new EventDelegate(owner, what[0]));
+        else { var m = t.gameObject.AddComponent<UIButtonMessage>(); m.target = owner.gameObject; m.functionName = what[0]; }
     }
 
     // the part at the path under t, made blank where it isn't there

@@ -357,7 +357,8 @@ namespace UnityEngine
         /// <summary>Gives each editor-set field of c (public or [SerializeField], of a GameObject or Component type) that is
         /// still null a blank child object carrying that component, as the scene or prefab would have. Under a prefab's path, a
         /// child whose path (prefab/field/field) PrefabScript names carries that script too (further ones named path#1, path#2),
-        /// and its components' fields are filled the same way: the prefab's nested parts, such as a list's row template.</summary>
+        /// and its components' fields are filled the same way: the prefab's nested parts, such as a list's row template (a field of
+        /// a type that the part itself carries is that component, such as a row's own toggle).</summary>
         public static void FillEditorFields(Component c, string path = null)
         {
             foreach (var f in Fields(c.GetType()))
@@ -365,6 +366,8 @@ namespace UnityEngine
                 if (!Serialized(f) || f.GetValue(c) != null) continue;
                 var t = f.FieldType;
                 if (t != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)) continue;
+                var own = path != null && path.Contains("/") && t != typeof(GameObject) ? c.GetComponent(t) : null;
+                if (own != null && own != c) { f.SetValue(c, own); continue; }
                 var child = new GameObject(f.Name);
                 child.transform.SetParent(c.transform, false);
                 f.SetValue(c, t == typeof(GameObject) ? (object)child : child.GetComponent(t) ?? child.AddComponent(t));

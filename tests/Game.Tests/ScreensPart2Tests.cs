@@ -291,5 +291,24 @@ namespace Game.Tests
             Answer(2701, s => { });
             Assert.True(room == null);
         }
+    
+        [Fact]
+        public void TheSingleCopySceneShowsTheChaptersOfItsEntryAndEnteringAStageSendsItsRequest()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30, Job = 0 };
+            Answer(1000, s => { s.Write((short)2); s.Write(1); s.Write(0); s.Write(11); s.Write(1); s.Write((short)0); s.Write((short)0); s.Write((short)0); s.Write((short)0); s.Write(0); });
+            var view = SharedUIViewData.LoadUIViewRes<SingledCopySceneView>(界面类型.单人副本界面);
+            view.章节入口ID = 1;
+            Frames(15);
+            var chapter = view.章节列表.Rows.Single().GetComponent<SingledChapterItem>();
+            Assert.Equal(11, chapter.章节ID);
+            var stages = view.副本列表.Rows.Select(r => r.GetComponent<SingledChapterClipItem>()).ToList();
+            Assert.Equal(new[] { "城外密林", "密林深处" }, stages.Select(c => c.副本名.text));
+
+            UICamera.Tap(stages[1].进入按钮.gameObject);
+            var ask = Assert.Single(Sent());
+            Assert.Equal(1001, ask.Key);
+            Assert.Equal(5, ask.Value.Read(out int inst));
+        }
     }
 }

@@ -119,6 +119,7 @@ namespace Assets.Script.UIView
             {
                 Debug.LogError("界面[" + name + "]初始化失败");
             }
+            mReadyShowing = true;
         }
 
         protected override void Update()
