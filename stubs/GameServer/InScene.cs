@@ -1,7 +1,6 @@
 // Stands in for the game's server: the answers inside a map scene (moving, fighting, drops, NPCs, tasks, chat, bag, equipment, skills).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.Messages;
@@ -13,8 +12,6 @@ namespace GameServer
     public partial class Session
     {
         public const double 攻击距离 = 200, 攻击高度 = 100;
-
-        public Character Chara { get { return mChara; } }
 
         bool HandleInScene(PacketReader p)
         {
