@@ -101,6 +101,11 @@ frames 150";
             // the name and level over the player, as the town shows them
             var head = GameObject.Find("CharaRootNode").transform.Find(chara.Name);
             Assert.Equal(new[] { chara.Name, "1" }, head.GetComponentsInChildren<TextMesh>().Select(t => t.text).ToArray());
+
+            // the main screen's character button: the character screen with the name, level and HP
+            Run("tap 非战斗主界面/角色按钮\nframes 60");
+            Func<string, string> label = path => GameObject.Find("人物属性界面/" + path).GetComponent<UILabel>().text;
+            Assert.Equal(new[] { chara.Name, "1", chara.MaxHP.ToString() }, new[] { label("属性面板/名字"), label("等级"), label("属性面板/生命") });
         }
 
         [Fact]
