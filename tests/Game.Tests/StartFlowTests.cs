@@ -34,6 +34,8 @@ type 注册账号/密码输入框 secret
 type 注册账号/重复密码输入框 secret
 tap 注册账号/确认按钮
 frames 60
+tap 服务器选择界面/列表/表格/0
+frames 10
 tap 服务器选择界面/进入按钮
 frames 60
 frames 30
