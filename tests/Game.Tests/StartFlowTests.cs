@@ -37,8 +37,7 @@ frames 60
 tap 服务器选择界面/列表/表格/0
 frames 10
 tap 服务器选择界面/进入按钮
-frames 60
-frames 30
+frames 90
 tap 创建角色界面/角色1
 tap 创建角色界面/创建按钮
 frames 150
