@@ -58,6 +58,7 @@ namespace Game.Tests
         {
             foreach (var g in new[] { "LoginLogicModel", "InSceneLogicModel", "NGUI2DRootPanel", "SceneLoader" })
                 for (var o = GameObject.Find(g); o != null; o = GameObject.Find(g)) UnityEngine.Object.DestroyImmediate(o);
+            foreach (var v in UnityEngine.Object.FindObjectsOfType<UIBaseView>()) if (null != v) UnityEngine.Object.DestroyImmediate(v.transform.root.gameObject);
             EngineLoop.RunFrame();
         }
 
