@@ -35,7 +35,6 @@ public static class Program
         string[] hp = setting.Split(':');
         SharedGlobalParams.LoginHost = hp[0];
         SharedGlobalParams.LoginPort = hp.Length > 1 ? int.Parse(hp[1]) : server::GameServer.Server.默认登陆端口;
-        LoginUIView.更新服地址 = "http://" + SharedGlobalParams.LoginHost + ":" + (SharedGlobalParams.LoginPort + 2) + "/";
         if (!Listening(SharedGlobalParams.LoginHost, SharedGlobalParams.LoginPort))
         {
             new server::GameServer.Server().Start(SharedGlobalParams.LoginPort, SharedGlobalParams.LoginPort + 1);
@@ -50,6 +49,8 @@ public static class Program
     /// <summary>The prefabs as the editor made them: the script indexes and the editor index under Application.streamingAssetsPath.</summary>
     public static void Indexes()
     {
+        // the login prefab runs its update check (更新流程): the update server is the setting's, never the address that the code names
+        LoginUIView.更新服地址 = "http://" + SharedGlobalParams.LoginHost + ":" + (SharedGlobalParams.LoginPort + 2) + "/";
         // the script indexes: a prefab placeholder carries the script that UIScriptIndex.idx (screens), ModelMonoIndex.idx (models) or ResourcesScriptIndex.idx (Resources.Load's prefabs) names for it
         scripts = typeof(LoginLogicModel).Assembly.GetTypes().Concat(typeof(Camera).Assembly.GetTypes()).Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
         var index = new[] { "UIScriptIndex.idx", "ModelMonoIndex.idx", "ResourcesScriptIndex.idx" }.SelectMany(f => File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, f)))
