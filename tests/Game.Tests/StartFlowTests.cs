@@ -139,5 +139,19 @@ frames 150";
             Assert.NotNull(GameObject.Find("公告"));
             Assert.Equal(mServer.LoginPort, SharedGlobalParams.LoginPort);
         }
+
+        [Fact]
+        public void WithTheUpdateServerDownTheLoginStaysOnTheUpdatePanel()
+        {
+            int closed = 41000;
+            while (!Free(closed)) closed++;
+            LoginUIView.更新服地址 = "http://127.0.0.1:" + closed + "/";
+
+            Run("frames 150");
+
+            var login = UISingleViewFadePanel<LoginUIView>.Inst;
+            Assert.False(login.Updated);
+            Assert.False(login.登陆面板.gameObject.activeSelf);
+        }
     }
 }
