@@ -310,5 +310,30 @@ namespace Game.Tests
             Assert.Equal(1001, ask.Key);
             Assert.Equal(5, ask.Value.Read(out int inst));
         }
+    
+        [Fact]
+        public void ADailyActivityAsksForItsDetailShowsItAndGoesToItsRoomScreen()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
+            Answer(3600, s => { s.Write(1); s.Write(1); s.Write("无尽挑战"); s.Write((byte)活动类型.每日); s.Write(""); s.Write(""); s.Write(""); s.Write(""); s.Write((byte)0); });
+            var view = SharedUIViewData.LoadUIViewRes<ActivityView>(界面类型.活动界面);
+            Frames(10);
+            UICamera.Tap(view.每日活动页签.gameObject);
+            var row = view.每日列表.Rows.Single().GetComponent<ActivityD2DItem>();
+            Assert.Equal("无尽挑战", row.活动名.text);
+            var ask = Assert.Single(Sent());
+            Assert.Equal(3601, ask.Key);
+            Assert.Equal(1, ask.Value.Read(out int id));
+
+            Answer(3601, s => { s.Write(1); s.Write("无尽挑战"); s.Write("一直打下去"); s.Write((byte)活动类型.每日); s.Write(10); s.Write((byte)1); s.Write((byte)1); s.Write((byte)3); s.Write(""); s.Write("无尽"); s.Write((byte)活动绑定功能类型.无尽挑战); });
+            Assert.Equal("一直打下去", row.活动简介.text);
+            Assert.Equal("2", row.可前往次数.text);
+            Assert.True(row.前往按钮.isEnabled);
+
+            UICamera.Tap(row.前往按钮.gameObject);
+            var rooms = UISingleViewFadePanel<MultiActivityCopySceneView>.Inst;
+            Assert.Equal(901, rooms.副本ID);
+            Assert.Equal(活动绑定功能类型.无尽挑战, rooms.类型);
+        }
     }
 }
