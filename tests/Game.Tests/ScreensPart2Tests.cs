@@ -36,6 +36,8 @@ namespace Game.Tests
         readonly Socket mServer;
         readonly NGUI2DRootPanel mRoot;
         readonly InSceneLogicModel mLogic;
+        readonly List<int> mGot = new List<int>();
+        readonly Seen mSeen;
         static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
 
         public ScreensPart2Tests()
@@ -55,6 +57,7 @@ namespace Game.Tests
             mLogic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
             mLogic.enabled = false;     // takes the messages (Answer runs its update); the scene it would load is not part of these screens
             mLogic.Loading = false;
+            Net.RegisterRecvDelegate(mSeen = new Seen(mGot));
             _ = TcpIPPacketQueue.Inst;     // the frame's packet queue, as the login logic makes it
             mRoot = SingletonMBT<NGUI2DRootPanel>.Inst;
             mListener.Start();
@@ -64,6 +67,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            Net.UnRegisterRecvDelegate(mSeen);
             Net.Close();
             mServer.Close();
             mListener.Stop();
@@ -118,8 +122,20 @@ namespace Game.Tests
             fields(pkt);
             pkt.Position = 0;
             pkt.Write((int)pkt.Length - 4);
+            int got = mGot.Count;
             mServer.Send(pkt.ToArray());
-            for (int i = 0; i < 20; i++) { Thread.Sleep(5); EngineLoop.RunFrame(); mLogic.UpdateImpl(); }
+            for (int i = 0; i < 400 && mGot.Count == got; i++) { Thread.Sleep(2); EngineLoop.RunFrame(); }
+            Assert.Equal(id, mGot.Last());
+            for (int i = 0; i < 5; i++) { mLogic.UpdateImpl(); EngineLoop.RunFrame(); }
+        }
+
+        /// <summary>Notes each message that the game's network hands to its logics.</summary>
+        class Seen : ILogicModel
+        {
+            readonly List<int> mIds;
+            public Seen(List<int> ids) { mIds = ids; }
+            public bool HandleMessage(IS2C_Msg msg) { mIds.Add(msg.MessageID); return true; }
+            public void ActiveLogic() { }
         }
 
         PopupDialogView Popup() { return mRoot.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
@@ -289,6 +305,7 @@ namespace Game.Tests
             UICamera.Tap(Popup().确认按钮.gameObject);
             Assert.Equal(new[] { 2701 }, Sent().Select(m => m.Key));
             Answer(2701, s => { });
+            Frames(20);
             Assert.True(room == null);
         }
     
