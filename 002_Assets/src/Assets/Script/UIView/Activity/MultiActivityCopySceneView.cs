@@ -38,6 +38,8 @@ namespace Assets.Script.UIView.Activity
                 return false;
             }
             this.房间列表.OnItemOpt += new ScrollTableView.ItemOptEvent(this.OnRoomItemOpt);
+            EventDelegate.Add(this.快速加入按钮.onClick, this.OnFastJoinRoom);
+            EventDelegate.Add(this.创建房间按钮.onClick, this.OnCreateRoom);
             AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_LockScreen<C2S_ViewCopySceneListInRoom>.Create(new object[] { this.副本ID }));
             return true;
         }
@@ -61,7 +63,7 @@ namespace Assets.Script.UIView.Activity
             if ((this.类型 > 活动绑定功能类型.无) && (this.类型 < 活动绑定功能类型.max))
             {
                 this.简介.Clear();
-                this.简介.地址 = "Activity/AT" + this.类型.ToString("D4") + "_Desc.html";
+                this.简介.地址 = "Activity/AT" + ((int)this.类型).ToString("D4") + "_Desc.html";
                 this.简介.重新解析 = true;
             }
         }
