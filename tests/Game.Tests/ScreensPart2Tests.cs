@@ -150,7 +150,33 @@ namespace Game.Tests
             Assert.Equal(SharedShowStrings.选择收件人后才能发送邮件.ToString(), Popup().内容.内容);
             Assert.Empty(Sent());
         }
-    
+
+        [Fact]
+        public void TheInboxListsTheMailsAndReadingOneShowsItAndReportsItRead()
+        {
+            Action<Stream> mails(邮件更新模式 mode, byte read) => s =>
+            {
+                s.Write((byte)mode); s.Write(2);
+                s.Write(1); s.Write((byte)邮件分类.玩家); s.Write("问候"); s.Write("师兄好"); s.Write(read); s.Write("八戒"); s.Write(0L); s.Write(0); s.Write(0L); s.Write(0); s.Write(0L); s.Write(-1L); s.Write((short)0);
+                s.Write(2); s.Write((byte)邮件分类.系统); s.Write("公告"); s.Write("维护"); s.Write((byte)1); s.Write(""); s.Write(0L); s.Write(0); s.Write(0L); s.Write(0); s.Write(0L); s.Write(-1L); s.Write((short)0);
+            };
+            var view = SharedUIViewData.LoadUIViewRes<MailView>(界面类型.邮件界面);
+            Frames(10);
+            Answer(2200, mails(邮件更新模式.初始化, 0));
+            var rows = view.邮件列表.Rows.Select(r => r.GetComponent<MailItemTemplate>()).ToList();
+            Assert.Equal(new[] { "公告", "问候" }, rows.Select(r => r.标题.text));
+            Assert.Equal("1", view.未读数量.text);
+
+            UICamera.Tap(rows[1].gameObject);
+            Assert.Equal("师兄好", view.邮件内容.text);
+            var ask = Assert.Single(Sent());
+            Assert.Equal(2201, ask.Key);
+            Assert.Equal(1, ask.Value.Read(out int id));
+            Assert.Equal((int)邮操作类型.阅读, ask.Value.Read(out int mode));
+            Answer(2200, mails(邮件更新模式.更新信息, 1));
+            Assert.Equal("0", view.未读数量.text);
+        }
+
         [Fact]
         public void TheRankingAsksForThePageOfItsTabAndShowsThePageOfTheAnswer()
         {

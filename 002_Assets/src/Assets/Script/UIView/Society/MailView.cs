@@ -10,7 +10,7 @@ using UnityEngine;
 namespace Assets.Script.UIView.Society
 {
 	/// <summary>
-	/// 邮件界面: 收件箱数目与写邮件(收件人, 标题, 内容)
+	/// 邮件界面: 收件箱(邮件列表, 选中一封即显示其内容并报阅读)与写邮件(收件人, 标题, 内容)
 	/// </summary>
 	public class MailView : UISingleViewFadePanel<MailView>
 	{
@@ -21,10 +21,14 @@ namespace Assets.Script.UIView.Society
 		public UILabel 未读数量;
 		public UILabel 元宝数量;
 		public UILabel 铜钱数量;
+		public Scrolling.ScrollTableView 邮件列表;
+		public UILabel 邮件内容;
 
 		// 收件人的角色ID
 		private string mTargetID = string.Empty;
 		private bool mUpdatePrices = true;
+		// 正在阅读的邮件ID
+		private int mReadingID = -1;
 
 		protected override bool InitView()
 		{
@@ -34,6 +38,7 @@ namespace Assets.Script.UIView.Society
 			}
 
 			EventDelegate.Add(发送按钮.onClick, OnSendMail);
+			邮件列表.OnItemOpt += OnMailItemOpt;
 			OnUpdateMail(邮件更新模式.全部更新, 0, null);
 			return true;
 		}
@@ -71,6 +76,45 @@ namespace Assets.Script.UIView.Society
 		public void OnUpdateMail(邮件更新模式 mode, int id, MailInfo mi)
 		{
 			未读数量.text = AutoSingleT<SharedMailInfo>.Inst.NoReadableCount.ToString();
+			邮件列表.ClearItem();
+			for (邮件分类 t = 邮件分类.系统; t < 邮件分类.max; ++t)
+			{
+				foreach (var mail in AutoSingleT<SharedMailInfo>.Inst[t])
+				{
+					邮件列表.AddItem(t, mail.Key, mail.Value);
+				}
+			}
+			if (id == mReadingID && null != mi)
+			{
+				邮件内容.text = mi.Message;
+			}
+		}
+
+		void OnMailItemOpt(int index, Scrolling.TableItemOpt opt, GameObject item, params object[] ps)
+		{
+			if (opt == Scrolling.TableItemOpt.add || opt == Scrolling.TableItemOpt.insert)
+			{
+				item.GetComponent<MailItemTemplate>().SetParams(index, (邮件分类)ps[0], (int)ps[1], ps[2] as MailInfo);
+			}
+		}
+
+		/// <summary>
+		/// 选中一封邮件: 显示其内容, 未读的向服务器报阅读
+		/// </summary>
+		public void OnSelectMail()
+		{
+			if (!UIToggle.current.value)
+			{
+				return;
+			}
+			var tpl = UIToggle.current.GetComponent<MailItemTemplate>();
+			MailInfo mi = AutoSingleT<SharedMailInfo>.Inst[tpl.MailID];
+			mReadingID = tpl.MailID;
+			邮件内容.text = mi.Message;
+			if (!mi.Readed)
+			{
+				AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_NoLock<C2S_ReadMail>.Create(tpl.MailID, (int)邮操作类型.阅读));
+			}
 		}
 
 		public void OnUpdatePrices()
