@@ -280,6 +280,13 @@ namespace Game.Tests
             var members = room.GetComponentsInChildren<MultiRoomMansterItem>().OrderBy(m => m.玩家UI序号).ToList();
             Assert.Equal(new[] { "悟空", "八戒" }, members.Where(m => m.玩家名字.gameObject.activeSelf).Select(m => m.玩家名字.text));
             Assert.True(room.开始按钮.activeSelf);
+
+            UICamera.Tap(room.开始按钮);    // two of three: the owner confirms starting anyway
+            Frames(10);
+            UICamera.Tap(Popup().确认按钮.gameObject);
+            var start = Assert.Single(Sent());
+            Assert.Equal(1005, start.Key);
+            Assert.Equal((int)房间参数类型.队长开始, start.Value.Read(out int param));
         }
     
         [Fact]
