@@ -139,7 +139,10 @@ public static class Program
         {
             var part = t.gameObject.GetComponent(partType) ?? t.gameObject.AddComponent(partType);
             foreach (var v in what.Skip(1).Select(w => w.Split('=')))
-                partType.GetField(v[0]).SetValue(part, Convert.ChangeType(v[1], partType.GetField(v[0]).FieldType));
+            {
+                var ft = partType.GetField(v[0]).FieldType;
+                partType.GetField(v[0]).SetValue(part, ft.IsEnum ? Enum.Parse(ft, v[1]) : Convert.ChangeType(v[1], ft));
+            }
             EngineLoop.FillEditorFields(part, prefab.name + "/" + path);
             return;
         }

@@ -19,6 +19,7 @@ using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Objects.Characters;
 using Assets.Script.UIView.Main;
+using Assets.Script.UIView.Template;
 using Assets.Script.LuaSupport;
 using UnityEngine;
 using Xunit;
@@ -28,35 +29,40 @@ namespace Game.Tests
     [Collection("Engine")]
     public class ScreensPart1Tests : IDisposable
     {
-        static TcpListener sListener;
+        // The game as it opens these screens: the shipped StreamingAssets and the prefabs as the start makes them, the screen
+        // root under an in-scene logic that takes the server's messages, and the game's network connected to a test listener.
+        readonly TcpListener mListener = new TcpListener(IPAddress.Loopback, 0);
+        readonly List<int> mGot = new List<int>();
+        readonly Seen mSeen;
         Socket mServer;
+        InSceneLogicModel mLogic;
         static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
 
-        // the shipped StreamingAssets and the script index, as the start sets them
         public ScreensPart1Tests()
         {
             var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(d.FullName, "StreamingAssets", "UIScriptIndex.idx"))) d = d.Parent;
+            while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "GameLogic"))) d = d.Parent;
             Application.streamingAssetsPath = Path.Combine(d.FullName, "StreamingAssets");
             StreamAssetHelper.WWWAssetPath = Application.streamingAssetsPath + "/";
-            var scripts = typeof(LoginLogicModel).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
-            var index = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIScriptIndex.idx")).Select(l => l.Split(' ')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
-            EngineLoop.PrefabScript = n => index.TryGetValue(n, out var s) && scripts.TryGetValue(s, out var t) ? t : null;
+            Program.Indexes();
             Clear();
-            if (null == sListener) { sListener = new TcpListener(IPAddress.Loopback, 0); sListener.Start(); }
+            mListener.Start();
+            Net.RegisterRecvDelegate(mSeen = new Seen(mGot));
         }
 
         public void Dispose()
         {
+            Net.UnRegisterRecvDelegate(mSeen);
             Net.Close();
             if (null != mServer) mServer.Close();
+            mListener.Stop();
             PopupDialogView.CloseDialogs();
             Clear();
         }
 
         static void Clear()
         {
-            foreach (var g in new[] { "LoginLogicModel", "InSceneLogicModel", "NGUI2DRootPanel", "SceneLoader" })
+            foreach (var g in new[] { "LoginLogicModel", "InSceneLogicModel", "NGUI2DRootPanel", "UIResourceManager" })
                 for (var o = GameObject.Find(g); o != null; o = GameObject.Find(g)) UnityEngine.Object.DestroyImmediate(o);
             foreach (var v in UnityEngine.Object.FindObjectsOfType<UIBaseView>()) if (null != v) UnityEngine.Object.DestroyImmediate(v.transform.root.gameObject);
             EngineLoop.RunFrame();
@@ -73,30 +79,31 @@ namespace Game.Tests
             return UISingleViewFadePanel<LoginUIView>.Inst;
         }
 
-        // the game server's connection to the test listener
-        void Connect(bool gameServer)
+        void Accept()
         {
-            int port = ((IPEndPoint)sListener.LocalEndpoint).Port;
-            Assert.True(gameServer ? Net.ConnectGameServer("127.0.0.1", port) : Net.ConnectLoginServer("127.0.0.1", port));
-            mServer = sListener.AcceptSocket();
+            for (int i = 0; i < 100 && !mListener.Pending(); i++) Thread.Sleep(10);
+            Assert.True(mListener.Pending());
+            mServer = mListener.AcceptSocket();
         }
 
-        // the in-scene logic (as the login logic makes it on entering a scene) under which the screens open, connected to the game server
+        // the screens' root under the in-scene logic, which takes the messages of the game server (the test listener); the map it would load is not part of these screens
         NGUI2DRootPanel InScene()
         {
-            if (!LuaDataTableProxy.Loaded) LoginScene();
-            LogicModelBase<LogicModel>.ApplicationFocusFirst = false;
+            if (!LuaDataTableProxy.Loaded) LuaDataTableProxy.Begining();
             UIResourceManager.LoadAtlasPacket();
             UIResourceManager.LoadUIPacket();
-            var logic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
-            for (int i = 0; i < 300 && null == GameObject.Find("SceneLoader"); i++) EngineLoop.RunFrame();
-            // the map's own data is not here (its loader stops): the logic takes its messages as once the map has loaded
-            logic.Loading = false;
-            Connect(true);
+            for (int i = 0; i < 400 && !(LuaDataTableProxy.Loaded && SingletonMBT<UIResourceManager>.Inst.UIPacketLoaded); i++) EngineLoop.RunFrame();
+            LogicModelBase<LogicModel>.ApplicationFocusFirst = false;
+            mLogic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
+            mLogic.enabled = false;
+            mLogic.Loading = false;
+            _ = TcpIPPacketQueue.Inst;
+            Assert.True(Net.ConnectGameServer("127.0.0.1", ((IPEndPoint)mListener.LocalEndpoint).Port));
+            Accept();
             return SingletonMBT<NGUI2DRootPanel>.Inst;
         }
 
-        // an S2C frame: length, not packed, message ID and fields; then frames until the game has taken it
+        // an S2C frame (length, not packed, message ID, fields); frames until the game's network has handed it to the logic, which handles it
         void Feed(接收消息类型 id, Action<Stream> fields)
         {
             var body = new MemoryStream();
@@ -104,8 +111,11 @@ namespace Game.Tests
             fields(body);
             body.Position = 0;
             body.Write((int)body.Length - 4);
+            int got = mGot.Count;
             mServer.Send(body.ToArray());
-            for (int i = 0; i < 20; i++) { Thread.Sleep(5); EngineLoop.RunFrame(); }
+            for (int i = 0; i < 400 && mGot.Count == got; i++) { Thread.Sleep(2); EngineLoop.RunFrame(); }
+            Assert.Equal((int)id, mGot.Last());
+            for (int i = 0; i < 5; i++) { mLogic.UpdateImpl(); EngineLoop.RunFrame(); }
         }
 
         // the next C2S message that the game sent: its ID, then its fields to read
@@ -122,10 +132,46 @@ namespace Game.Tests
             return s;
         }
 
-        bool NothingSent() { return 0 == mServer.Available; }
+        bool NothingSent() { Thread.Sleep(20); return 0 == mServer.Available; }
+
+        class Seen : ILogicModel
+        {
+            readonly List<int> mIds;
+            public Seen(List<int> ids) { mIds = ids; }
+            public bool HandleMessage(IS2C_Msg msg) { mIds.Add(msg.MessageID); return true; }
+            public void ActiveLogic() { }
+        }
+
+        PopupDialogView LastPopup() { return SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
 
         [Fact]
-        public void BagShowsTheItemsOfABagUpdate()
+        public void RegisteringWithUnlikePasswordsShowsTheErrorAndSendsNothingElseSendsTheAccount()
+        {
+            LoginScene();
+            SharedGlobalParams.LoginHost = "127.0.0.1";
+            SharedGlobalParams.LoginPort = ((IPEndPoint)mListener.LocalEndpoint).Port;
+            PopupDialogView.CloseDialogs();
+            var dialog = (RegisterPopupDialog)PopupDialogView.Popup(弹框类型.注册账号);
+            Frames(10);
+            UICamera.Type(dialog.账号输入框.gameObject, "悟空", false);
+            UICamera.Type(dialog.密码输入框.gameObject, "123456", false);
+            UICamera.Type(dialog.重复密码输入框.gameObject, "654321", false);
+            UICamera.Tap(dialog.确认按钮.gameObject);
+            Assert.Equal(SharedShowStrings.两次输入的密码不同.ToString(), LastPopup().内容.内容);
+            Assert.False(mListener.Pending());
+
+            dialog.重复密码输入框.value = "";
+            UICamera.Type(dialog.重复密码输入框.gameObject, "123456", false);
+            UICamera.Tap(dialog.确认按钮.gameObject);
+            Accept();
+            var sent = Sent(out int id);
+            Assert.Equal(100, id);
+            Assert.Equal("悟空", sent.Read(out string account));
+            Assert.Equal("123456", sent.Read(out string password));
+        }
+
+        [Fact]
+        public void BagShowsTheItemsOfABagUpdateAndUsingOneSendsIt()
         {
             InScene();
             var bag = SharedUIViewData.LoadUIViewRes<CharacterBagView>(界面类型.人物背包界面);
@@ -136,36 +182,18 @@ namespace Game.Tests
                 s.Write((short)3); s.Write(4001); s.Write((short)5); s.Write((byte)0); s.Write((byte)0);
             });
             Assert.Equal("1/30", bag.数量.text);
-        }
+            var grid = ItemGridsViewPanel.Inst;
+            UICamera.Tap(grid.标签页[(int)背包筛选类型.消耗品].gameObject);
+            Frames(5);
+            var icon = Assert.Single(grid.格子.GetComponentsInChildren<IconViewDynamicItem>());
+            Assert.Equal(4001, icon.ItemData.id);
+            Assert.Equal(5, icon.ItemCount);
 
-        PopupDialogView LastPopup() { return SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
-
-        [Fact]
-        public void RegisteringWithUnlikePasswordsShowsTheErrorAndSendsNothingElseSendsTheAccount()
-        {
-            LoginScene();
-            SharedGlobalParams.LoginHost = "127.0.0.1";
-            SharedGlobalParams.LoginPort = ((IPEndPoint)sListener.LocalEndpoint).Port;
-            PopupDialogView.CloseDialogs();
-            var dialog = (RegisterPopupDialog)PopupDialogView.Popup(弹框类型.注册账号);
+            UICamera.Tap(icon.gameObject);
             Frames(10);
-            UICamera.Type(dialog.账号输入框.gameObject, "悟空", false);
-            UICamera.Type(dialog.密码输入框.gameObject, "123456", false);
-            UICamera.Type(dialog.重复密码输入框.gameObject, "654321", false);
-            UICamera.Tap(dialog.确认按钮.gameObject);
-            Assert.Equal(SharedShowStrings.两次输入的密码不同.ToString(), LastPopup().内容.内容);
-            Assert.False(sListener.Pending());
-
-            dialog.重复密码输入框.value = "";
-            UICamera.Type(dialog.重复密码输入框.gameObject, "123456", false);
-            UICamera.Tap(dialog.确认按钮.gameObject);
-            for (int i = 0; i < 100 && !sListener.Pending(); i++) Thread.Sleep(10);
-            Assert.True(sListener.Pending());
-            mServer = sListener.AcceptSocket();
-            var sent = Sent(out int id);
-            Assert.Equal(100, id);
-            Assert.Equal("悟空", sent.Read(out string account));
-            Assert.Equal("123456", sent.Read(out string password));
+            UICamera.Tap(UISingleViewFadePanel<BagItemPresentView>.Inst.使用按钮.gameObject);
+            Assert.Equal(3, Sent(out int id).Read(out int index));
+            Assert.Equal(501, id);
         }
     }
 }
