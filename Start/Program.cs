@@ -160,7 +160,7 @@ public static class Program
     {
         foreach (var n in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
         {
-            var c = t.Find(n);
+            var c = t.Find(n) ?? t.Find(n + "组/" + n);     // a grouped part sits in its group
             if (c == null) { c = new GameObject(n).transform; c.SetParent(t, false); }
             t = c;
         }
