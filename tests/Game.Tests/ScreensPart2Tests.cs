@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Assets.Script.LuaSupport;
+using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Logic.Models;
 using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
@@ -384,6 +385,35 @@ namespace Game.Tests
             var rooms = UISingleViewFadePanel<MultiActivityCopySceneView>.Inst;
             Assert.Equal(901, rooms.副本ID);
             Assert.Equal(活动绑定功能类型.无尽挑战, rooms.类型);
+        }
+    
+        [Fact]
+        public void TheCopySceneSettlementOpensTheDiceWhereTheLocalPlayerCastsAndTheWinnerIsShown()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { actorId = "p1", Name = "悟空", Lv = 30 };
+            mLogic.SceneType = 场景类型.副本;     // as the copy scene's map set it
+            Action<Stream> dice(params string[] casts) => s =>
+            {
+                s.Write(30000); s.Write(60000); s.Write((byte)1); s.Write("p1");
+                s.Write((byte)2); s.Write("p1"); s.Write("悟空"); s.Write("p2"); s.Write("八戒");
+                s.Write((short)1); s.Write((short)0); s.Write(4001); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
+                s.Write((short)1); s.Write((short)0); s.Write((byte)0); s.Write("");
+                s.Write((byte)1); s.Write("p1");
+                s.Write((byte)casts.Length); foreach (var c in casts) { s.Write(c.Split(' ')[0]); s.Write(byte.Parse(c.Split(' ')[1])); }
+            };
+            Answer(1012, dice());
+            var view = UISingleViewFadePanel<ItemAssigningCastDiceView>.Inst;
+            Frames(10);
+            var row = view.表格.Rows.Single().GetComponent<ItemAssigningCastItem>();
+            Assert.True(row.关联按钮1.gameObject.activeSelf);
+            UICamera.Tap(row.关联按钮1.gameObject);
+            var cast = Assert.Single(Sent());
+            Assert.Equal(1014, cast.Key);
+            Assert.Equal((short)0, cast.Value.Read(out short idx));
+
+            Answer(1012, dice("悟空 80"));
+            Assert.Equal("悟空 80", row.玩家1信息.text);
+            Assert.Equal(new[] { "悟空", SharedShowStrings.获得了.ToString(), "金创药" }, view.分配结果.Units.OfType<UILabel>().Select(l => l.text));
         }
     }
 }
