@@ -387,20 +387,38 @@ namespace Game.Tests
             Assert.Equal(活动绑定功能类型.无尽挑战, rooms.类型);
         }
     
+        /// <summary>A copy scene's settlement by dice: victory, the first of the players (of 悟空 p1, 八戒 p2) leads, one 金创药 to cast for.</summary>
+        static Action<Stream> Settlement(int players, params string[] casts) => s =>
+        {
+            s.Write(30000); s.Write(60000); s.Write((byte)1); s.Write("p1");
+            s.Write((byte)players); s.Write("p1"); s.Write("悟空"); if (players > 1) { s.Write("p2"); s.Write("八戒"); }
+            s.Write((short)1); s.Write((short)0); s.Write(4001); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
+            s.Write((short)1); s.Write((short)0); s.Write((byte)0); s.Write("");
+            s.Write((byte)1); s.Write("p1");
+            s.Write((byte)casts.Length); foreach (var c in casts) { s.Write(c.Split(' ')[0]); s.Write(byte.Parse(c.Split(' ')[1])); }
+        };
+
+        [Fact]
+        public void AOnePlayerSettlementShowsTheVictoryAndLeavingSendsTheLeaveRequest()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { actorId = "p1", Name = "悟空", Lv = 30 };
+            mLogic.SceneType = 场景类型.副本;
+            Answer(1012, Settlement(1));
+            var view = UISingleViewFadePanel<SingledCSWinnerView>.Inst;
+            Frames(10);
+            Assert.Equal("战斗胜利文字", view.标题.spriteName);
+            Assert.False(view.失败提示.activeSelf);
+            Assert.Equal("01:00", view.倒计时.text);
+            UICamera.Tap(view.transform.Find("关闭按钮").gameObject);
+            Assert.Equal(new[] { 1002 }, Sent().Select(m => m.Key));
+        }
+
         [Fact]
         public void TheCopySceneSettlementOpensTheDiceWhereTheLocalPlayerCastsAndTheWinnerIsShown()
         {
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { actorId = "p1", Name = "悟空", Lv = 30 };
             mLogic.SceneType = 场景类型.副本;     // as the copy scene's map set it
-            Action<Stream> dice(params string[] casts) => s =>
-            {
-                s.Write(30000); s.Write(60000); s.Write((byte)1); s.Write("p1");
-                s.Write((byte)2); s.Write("p1"); s.Write("悟空"); s.Write("p2"); s.Write("八戒");
-                s.Write((short)1); s.Write((short)0); s.Write(4001); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
-                s.Write((short)1); s.Write((short)0); s.Write((byte)0); s.Write("");
-                s.Write((byte)1); s.Write("p1");
-                s.Write((byte)casts.Length); foreach (var c in casts) { s.Write(c.Split(' ')[0]); s.Write(byte.Parse(c.Split(' ')[1])); }
-            };
+            Action<Stream> dice(params string[] casts) => Settlement(2, casts);
             Answer(1012, dice());
             var view = UISingleViewFadePanel<ItemAssigningCastDiceView>.Inst;
             Frames(10);
