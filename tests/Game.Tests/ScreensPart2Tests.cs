@@ -433,5 +433,38 @@ namespace Game.Tests
             Assert.Equal("悟空 80", row.玩家1信息.text);
             Assert.Equal(new[] { "悟空", SharedShowStrings.获得了.ToString(), "金创药" }, view.分配结果.Units.OfType<UILabel>().Select(l => l.text));
         }
+    
+        [Fact]
+        public void TheLeaderAssignsAnItemToThePlayerHeChoosesAndTheOwnerIsShown()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { actorId = "p1", Name = "悟空", Lv = 30 };
+            mLogic.SceneType = 场景类型.副本;
+            Action<Stream> leader(string owner) => s =>
+            {
+                s.Write(30000); s.Write(60000); s.Write((byte)1); s.Write("p1");
+                s.Write((byte)2); s.Write("p1"); s.Write("悟空"); s.Write(300L); s.Write("p2"); s.Write("八戒"); s.Write(100L);
+                s.Write((short)1); s.Write((short)0); s.Write(4001); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
+                s.Write((short)1); s.Write((short)0); s.Write((byte)(owner == "" ? 0 : 1)); s.Write(owner);
+            };
+            Answer(1013, leader(""));
+            var view = UISingleViewFadePanel<ItemAssigningLeaderView>.Inst;
+            Frames(10);
+            var row = view.列表.Rows.Single().GetComponent<ItemAssigningLeaderItem>();
+            UICamera.Tap(row.分配按钮);
+            var choose = Assert.IsType<LeaderAssignDialog>(Popup());
+            Frames(10);
+            Assert.Equal(new[] { "悟空", "八戒" }, choose.玩家名.Take(2).Select(l => l.text));
+            Assert.Equal(new[] { "75%", "25%" }, choose.伤害输出.Take(2).Select(l => l.text));
+            Assert.False(choose.玩家名[2].transform.parent.gameObject.activeSelf);
+            UICamera.Tap(choose.transform.Find("选择2").gameObject);
+            var assign = Assert.Single(Sent());
+            Assert.Equal(1015, assign.Key);
+            Assert.Equal((short)0, assign.Value.Read(out short idx));
+            Assert.Equal("p2", assign.Value.Read(out string to));
+
+            Answer(1013, leader("八戒"));
+            Assert.Equal("八戒", row.玩家名字.text);
+            Assert.False(row.分配按钮.activeSelf);
+        }
     }
 }
