@@ -112,16 +112,21 @@ public static class Program
         var script = prefab.GetComponent(EngineLoop.PrefabScript(prefab.name) ?? typeof(Transform)) as MonoBehaviour;
         if (what.Length > 0 && int.TryParse(what[0], out int n))
         {
-            var f = script.GetType().GetField(path);
+            // the array field of the prefab's script, or of a nested part's (PART/FIELD, such as a list row's)
+            int cut = path.LastIndexOf('/');
+            var holderT = cut < 0 ? prefab.transform : Part(prefab.transform, path.Substring(0, cut));
+            string name = path.Substring(cut + 1);
+            var holder = cut < 0 ? script : holderT.GetComponents<MonoBehaviour>().First(c => c.GetType().GetField(name) != null);
+            var f = holder.GetType().GetField(name);
             var a = Array.CreateInstance(f.FieldType.GetElementType(), n);
             for (int i = 0; i < n; i++)
             {
-                var child = new GameObject(path + i);
-                child.transform.SetParent(prefab.transform, false);
+                var child = new GameObject(name + i);
+                child.transform.SetParent(holderT, false);
                 foreach (var c in what.Skip(1)) child.AddComponent(scripts[c]);
                 a.SetValue(f.FieldType.GetElementType() == typeof(GameObject) ? (object)child : child.GetComponent(f.FieldType.GetElementType()) ?? child.AddComponent(f.FieldType.GetElementType()), i);
             }
-            f.SetValue(script, a);
+            f.SetValue(holder, a);
             return;
         }
         var t = Part(prefab.transform, path);

@@ -225,6 +225,27 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void ADueLoginGiftIsOfferedAndTakingItAsksTheServerWhoseUpdateWithdrawsIt()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
+            Action<Stream> login(params int[] due) => s => { s.Write(1); s.Write(due.Length); foreach (var d in due) s.Write(d); };
+            Answer(2600, login(1));
+            var view = SharedUIViewData.LoadUIViewRes<Day2DayView>(界面类型.日常界面);
+            Frames(10);
+            UICamera.Tap(view.累计登陆页签.gameObject);
+            D2DLoginItem[] rows() => view.累计登录列表.Rows.Where(r => r.activeSelf).Select(r => r.GetComponent<D2DLoginItem>()).ToArray();
+            Assert.Equal(new[] { "1" + SharedShowStrings.天, "2" + SharedShowStrings.天 }, rows().Select(r => r.天数.text));
+            Assert.Equal(new[] { true, false }, rows().Select(r => r.领取按钮.isEnabled));
+            UICamera.Tap(rows()[0].领取按钮.gameObject);
+            var take = Assert.Single(Sent());
+            Assert.Equal(2601, take.Key);
+            Assert.Equal(1, take.Value.Read(out int day));
+
+            Answer(2600, login());
+            Assert.Equal(new[] { "2" + SharedShowStrings.天 }, rows().Select(r => r.天数.text));
+        }
+
+        [Fact]
         public void ARechargeAsksForAnOrderAndThePaymentLeavesItUnpaidWithTheVipLevelAsItWas()
         {
             SingletonT<SharedServerList>.Create(new[] { new GameServerInfo { serverId = 1, serverName = "一区" } }).Selected = SingletonT<SharedServerList>.Inst[0];
