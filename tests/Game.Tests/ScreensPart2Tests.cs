@@ -266,6 +266,33 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void AListedRoomShowsItsMembersAndTappingItAsksToJoinIt()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
+            var view = SharedUIViewData.LoadUIViewRes<MultiCopySceneView>(界面类型.多人副本界面);
+            Frames(15);
+            UICamera.Tap(view.精英副本页.gameObject);
+            Frames(2);
+            Assert.Equal(new[] { 1003 }, Sent().Select(m => m.Key));
+            Answer(1003, s =>
+            {
+                s.Write(3); s.Write((short)1); s.Write("房间9"); s.Write(9); s.Write(0); s.Write((byte)0); s.Write((byte)0);
+                s.Write((byte)1); s.Write((byte)0); s.Write("八戒"); s.Write((short)30); s.Write((byte)1); s.Write((byte)0); s.Write(900); s.Write((byte)0);
+            });
+            var row = view.房间列表.Rows.Single().GetComponent<Assets.Script.Logic.ViewModels.MultiCopySceneRoomItem>();
+            Assert.Equal("9", row.房间序号.text);
+            Assert.Equal("八戒", row.名字[0].text);
+            Assert.Equal(new[] { true, false, false }, row.有人信息.Select(g => g.activeSelf));
+            Assert.False(view.暂无房间标签.gameObject.activeSelf);
+
+            UICamera.Tap(row.gameObject);
+            var join = Assert.Single(Sent());
+            Assert.Equal(1006, join.Key);
+            Assert.Equal(3, join.Value.Read(out int inst));
+            Assert.Equal("房间9", join.Value.Read(out string room));
+        }
+
+        [Fact]
         public void CreatingAMultiPlayerRoomSendsItsRequestAndTheRoomsUpdateShowsItsMembers()
         {
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
