@@ -330,6 +330,15 @@ namespace Game.Tests
             Assert.Equal(new[] { "悟空", "八戒" }, members.Where(m => m.玩家名字.gameObject.activeSelf).Select(m => m.玩家名字.text));
             Assert.True(room.开始按钮.activeSelf);
 
+            UICamera.Tap(room.transform.Find("分配模式按钮").gameObject);    // the owner switches to the leader's assigning
+            var mode = Assert.IsType<AssignModeDialog>(Popup());
+            Frames(10);
+            UICamera.Tap(mode.队长分配按钮.gameObject);
+            var change = Assert.Single(Sent());
+            Assert.Equal(1005, change.Key);
+            Assert.Equal((int)房间参数类型.队长更新分配模式, change.Value.Read(out int what));
+            Frames(10);
+
             UICamera.Tap(room.开始按钮);    // two of three: the owner confirms starting anyway
             Frames(10);
             UICamera.Tap(Popup().确认按钮.gameObject);
