@@ -523,5 +523,23 @@ namespace Game.Tests
             Assert.Equal("八戒", row.玩家名字.text);
             Assert.False(row.分配按钮.activeSelf);
         }
+    
+        [Fact]
+        public void SigningUpForTheArenaQueuesAndTheAnswerTurnsTheButtonToCancel()
+        {
+            SharedArenaInfo.LastSignedInQueue = false;
+            var view = SharedUIViewData.LoadUIViewRes<ArenaMainView>(界面类型.竞技场界面);
+            Frames(10);
+            Assert.True(view.报名按钮.gameObject.activeSelf);
+            UICamera.Tap(view.报名按钮.gameObject);
+            var ask = Assert.Single(Sent());
+            Assert.Equal(1401, ask.Key);
+            Assert.Equal((int)ArenaSignup.Start, ask.Value.Read(out int mode));
+
+            Answer(1401, s => { s.Write((int)ArenaSignup.Start); s.Write(0); s.Write(2); });
+            Assert.False(view.报名按钮.gameObject.activeSelf);
+            Assert.True(view.取消报名按钮.gameObject.activeSelf);
+            Assert.Equal("2", view.清除冷却次数.text);
+        }
     }
 }

@@ -1,3 +1,5 @@
+using Assets.Script.Network.Messages;
+using Assets.Script.Network.TcpIP;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Text;
@@ -7,7 +9,7 @@ using UnityEngine;
 namespace Assets.Script.UIView.PVP
 {
 	/// <summary>
-	/// 竞技场主界面: 开启状态, 荣誉, 倒计时与历史记录
+	/// 竞技场主界面: 开启状态, 荣誉, 倒计时与历史记录; 报名排队, 取消报名与清除报名冷却
 	/// </summary>
 	public class ArenaMainView : UISingleViewFadePanel<ArenaMainView>
 	{
@@ -21,6 +23,9 @@ namespace Assets.Script.UIView.PVP
 		public UILabel 清除冷却次数;
 		public UILabel 我的排名;
 		public UILabel 排行页数;
+		public UIButton 报名按钮;
+		public UIButton 取消报名按钮;
+		public UIButton 清除冷却按钮;
 
 		protected override bool InitView()
 		{
@@ -29,6 +34,9 @@ namespace Assets.Script.UIView.PVP
 				return false;
 			}
 
+			EventDelegate.Add(报名按钮.onClick, OnSignup);
+			EventDelegate.Add(取消报名按钮.onClick, OnCancelSignup);
+			EventDelegate.Add(清除冷却按钮.onClick, OnClearCD);
 			OnUpdateHonnerValue();
 			OnUpdateOpened();
 			UpdateArenaInfo();
@@ -58,6 +66,23 @@ namespace Assets.Script.UIView.PVP
 		public void UpdateArenaInfo()
 		{
 			清除冷却次数.text = AutoSingleT<SharedArenaInfo>.Inst.ClearCDTimes.ToString();
+			报名按钮.gameObject.SetActive(!SharedArenaInfo.LastSignedInQueue);
+			取消报名按钮.gameObject.SetActive(SharedArenaInfo.LastSignedInQueue);
+		}
+
+		void OnSignup()
+		{
+			AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_LockScreen<C2S_ArenaSignup>.Create(true));
+		}
+
+		void OnCancelSignup()
+		{
+			AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_LockScreen<C2S_ArenaSignup>.Create(false));
+		}
+
+		void OnClearCD()
+		{
+			AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_LockScreen<C2S_ClearArenaCD>.Create());
 		}
 
 		public void UpdateArenaTimer()
