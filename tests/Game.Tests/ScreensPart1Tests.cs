@@ -20,6 +20,7 @@ using Assets.Script.Text;
 using Assets.Script.Objects.Characters;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Template;
+using Assets.Script.UIView.Skill;
 using Assets.Script.LuaSupport;
 using UnityEngine;
 using Xunit;
@@ -194,6 +195,34 @@ namespace Game.Tests
             UICamera.Tap(UISingleViewFadePanel<BagItemPresentView>.Inst.使用按钮.gameObject);
             Assert.Equal(3, Sent(out int id).Read(out int index));
             Assert.Equal(501, id);
+        }
+
+        // the player's consume info (level, experience, gold, money, skill experience, skill points, upgrade points, honour)
+        static void Consume(Stream s) { s.Write(1); s.Write(0L); s.Write(100); s.Write(5000L); s.Write(500); s.Write(0); s.Write((byte)0); s.Write(0); }
+
+        [Fact]
+        public void TheSkillScreenUpgradesASkillAndShowsTheLevelOfTheUpdate()
+        {
+            InScene();
+            Feed(接收消息类型.更新消耗性数值, Consume);
+            Action<Stream> skills(int lv) => s => { s.Write(1); s.Write(101); s.Write(lv); s.Write(lv); s.Write(0); };
+            Feed(接收消息类型.更新技能信息, skills(1));
+            var view = SharedUIViewData.LoadUIViewRes<SkillUIView>(界面类型.技能界面);
+            Frames(10);
+            var attack = view.主动技能格[0];
+            Assert.Equal("棍击", attack.技能名.text);
+            Assert.Equal("1", attack.技能等级.text);
+
+            UICamera.Tap(attack.选中按钮.gameObject);
+            UICamera.Tap(view.主动技能升级需求.按钮.gameObject);
+            var sent = Sent(out int id);
+            Assert.Equal(902, id);
+            Assert.Equal((int)技能强化类型.升级, sent.Read(out int mode));
+            Assert.Equal(101, sent.Read(out int skill));
+
+            Feed(接收消息类型.更新技能信息, skills(2));
+            Frames(2);
+            Assert.Equal("2", attack.技能等级.text);
         }
     }
 }
