@@ -58,7 +58,7 @@ public static class Program
         EngineLoop.PrefabScript = n => index.TryGetValue(n, out var s) && scripts.TryGetValue(s, out var t) ? t : null;
         // what the editor set on the prefabs beyond their script (UIEditorIndex.idx, a line each): "PREFAB/FIELD N [COMPONENT...]" gives an array field
         // N blank elements FIELD0.. carrying the element type (and the components named); "PREFAB/PATH METHOD" sends the click of the object at PATH
-        // (a toggle: its change) to METHOD of the prefab's script, the object made blank where the script names no field for it; "PREFAB/PATH
+        // (a toggle, an input: its change) to METHOD of the prefab's script, the object made blank where the script names no field for it; "PREFAB/PATH
         // COMPONENT [FIELD=VALUE...]" gives the prefab a part at PATH that its script names no field for, carrying COMPONENT with those values;
         // "PREFAB/PATH grouped [COMPONENT]" puts the object at PATH in a blank group of its own (carrying COMPONENT, a widget for a widget's
         // parent), as the prefab's layout holds it (the screen shows and hides the group);
@@ -154,9 +154,10 @@ public static class Program
         // the script that takes it: the nearest one up from PATH that has METHOD (a list row's own), else the prefab's
         var owner = script;
         for (var up = t; up != null && owner == script; up = up.parent)
-            owner = up.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().GetMethod(what[0], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null) ?? script;
-        var toggle = t.GetComponent<UIToggle>();
-        if (toggle != null) EventDelegate.Add(toggle.onChange, new EventDelegate(owner, what[0]));
+            owner = up.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().GetMember(what[0], System.Reflection.MemberTypes.Method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Length > 0) ?? script;
+        // a toggle's or an input's change, else the part's click
+        var handlers = t.GetComponent<UIToggle>()?.onChange ?? t.GetComponent<UIInput>()?.onChange;
+        if (handlers != null) EventDelegate.Add(handlers, new EventDelegate(owner, what[0]));
         else { var m = t.gameObject.AddComponent<UIButtonMessage>(); m.target = owner.gameObject; m.functionName = what[0]; }
     }
 

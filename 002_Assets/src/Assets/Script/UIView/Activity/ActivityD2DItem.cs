@@ -39,7 +39,6 @@ namespace Assets.Script.UIView.Activity
         public void SetParam(ActivityInfo info)
         {
             mInfo = info;
-            EventDelegate.Add(前往按钮.onClick, OnGoTo);
             switch (mInfo.FuncType)
             {
                 case 活动绑定功能类型.无尽挑战:

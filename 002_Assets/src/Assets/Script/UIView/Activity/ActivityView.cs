@@ -55,7 +55,6 @@ namespace Assets.Script.UIView.Activity
 
             // 每日
 			每日列表.OnItemOpt += OnItemOpt;
-            foreach (UIToggle page in new[] { 每日活动页签, 限时活动页签 }) EventDelegate.Add(page.onChange, OnChangePage);
 
             //更新角标
             OnUpdateCanEnterD2DIcons(ActivityView.CanEnterD2D());

@@ -94,7 +94,6 @@ namespace Assets.Script.UIView.Activity
             this.指引箭头.transform.parent.gameObject.SetActive(false);
             this.累计登录列表.OnItemOpt += new ScrollTableView.ItemOptEvent(this.OnLoginItemOpt);
             this.活跃度列表.OnItemOpt += new ScrollTableView.ItemOptEvent(this.OnActivenessItemOpt);
-            foreach (UIToggle page in new[] { this.累计登陆页签, this.活跃度页签 }) EventDelegate.Add(page.onChange, this.OnChangePage);
             this.mVitValueMaxWidth = this.活跃度进度.foregroundWidget.width;
             this.OnUpdateCanRewardVitIcons(CanRewardVitGifts());
             this.OnUpdateCanRewardLoginIcons(CanRewardLoginGifts());

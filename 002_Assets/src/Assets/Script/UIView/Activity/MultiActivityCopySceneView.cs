@@ -38,8 +38,6 @@ namespace Assets.Script.UIView.Activity
                 return false;
             }
             this.房间列表.OnItemOpt += new ScrollTableView.ItemOptEvent(this.OnRoomItemOpt);
-            EventDelegate.Add(this.快速加入按钮.onClick, this.OnFastJoinRoom);
-            EventDelegate.Add(this.创建房间按钮.onClick, this.OnCreateRoom);
             AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_LockScreen<C2S_ViewCopySceneListInRoom>.Create(new object[] { this.副本ID }));
             return true;
         }

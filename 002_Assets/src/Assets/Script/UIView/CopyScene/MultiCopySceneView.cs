@@ -57,9 +57,6 @@ namespace Assets.Script.UIView.CopyScene
             副本列表.OnItemOpt += this.OnCSItemOpt;
             副本列表.OnItemOvered += this.OnCSListOvered;
             房间列表.OnItemOpt += this.OnRoomItemOpt;
-            foreach (UIToggle page in new[] { 精英副本页, 试炼副本页 }) EventDelegate.Add(page.onChange, OnChangePage);
-            EventDelegate.Add(快速加入按钮.onClick, OnFastJoinRoom);
-            EventDelegate.Add(创建房间按钮.onClick, OnCreateRoom);
             if (跳到试炼)
             {
                 StartCoroutine(DoWaitChangeToTrainPage());
@@ -221,7 +218,6 @@ namespace Assets.Script.UIView.CopyScene
                     if (null != csitem)
                     {
                         csitem.OnSelected += this.OnClipSelected;
-                        EventDelegate.Add(item.GetComponent<UIToggle>().onChange, csitem.OnSelection);
                         var chapItem = ChapterLuaTable.Inst[chapID];
                         if (chapItem != null)
                         {

@@ -138,7 +138,6 @@ namespace Assets.Script.UIView.CopyScene
                             {
                                 select = (this.选中章节ID == id);
                             }
-                            EventDelegate.Add(schap.选中按钮.onChange, this.OnChapterSelected);
                             schap.SetData(id, index, select);
 
                             this.mChapterIndexList.Add(index, schap);

@@ -34,9 +34,6 @@ namespace Assets.Script.UIView.PVP
 				return false;
 			}
 
-			EventDelegate.Add(报名按钮.onClick, OnSignup);
-			EventDelegate.Add(取消报名按钮.onClick, OnCancelSignup);
-			EventDelegate.Add(清除冷却按钮.onClick, OnClearCD);
 			OnUpdateHonnerValue();
 			OnUpdateOpened();
 			UpdateArenaInfo();

@@ -96,8 +96,6 @@ namespace Assets.Script.UIView.PVP
             this.模型展示视口.width = (int)(模型展示视口.height * SingletonMBT<NGUI2DRootPanel>.Inst.mUICamera.aspect);
             UIResourceManager.LoadTexture(this.展示背景文件, new UIResourceManager.TexEventHandler(this.OnImageLoaded));
             base.StartCoroutine("DoWaitPlayerInfo");
-            EventDelegate.Add(this.取消摆擂按钮.onClick, this.OnStopRing);
-            EventDelegate.Add(this.开始打擂按钮.onClick, this.OnStartFight);
             return true;
         }
 

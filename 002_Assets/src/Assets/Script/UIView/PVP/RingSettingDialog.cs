@@ -23,8 +23,6 @@ namespace Assets.Script.UIView.PVP
         {
             if (!base.InitView())
                 return false;
-            EventDelegate.Add(元宝数量.onChange, OnGoldChange);
-            EventDelegate.Add(铜钱数量.onChange, OnMoneyChange);
             string ringtips = SharedUserConfig.Inst["ringtips"] as string;
             if(!string.IsNullOrEmpty(ringtips))
             {

@@ -57,7 +57,6 @@ namespace Assets.Script.UIView.Society
 			}
 
 			列表.OnItemOpt += OnItemOpt;
-			foreach (UIToggle page in new[] { 我的好友页签, 最近联系页签, 附近页签, 黑名单页签 }) EventDelegate.Add(page.onChange, OnChangePage);
 			return true;
 		}
 

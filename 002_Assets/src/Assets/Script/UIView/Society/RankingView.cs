@@ -92,7 +92,6 @@ namespace Assets.Script.UIView.Society
 
             列表.OnItemOpt += OnItemOpt;
             列表.OnItemOvered += OnListOvered;
-            foreach (UIToggle page in new[] { 战力页签, 等级页签, 人气页签, 竞技页签, 擂台页签 }) EventDelegate.Add(page.onChange, OnChangePage);
 
             UIResourceManager.LoadTexture(展示背景文件, OnImageLoaded);
             

@@ -34,7 +34,6 @@ namespace Assets.Script.UIView.VIP
             int firstNum = Mathf.CeilToInt(glodCount * scale);//实际倍率val
             int firstGold = firstNum * LuaSupport.LuaDataTable.ConstLuaTable.Inst.IntValue(LuaSupport.LuaDataTable.ConstName.FIRST_RMB_2_GOLD_RATIO) - firstNum;//首冲val
             mIndex = idx;
-            EventDelegate.Add(GetComponent<UIButton>().onClick, OnRecharge);
             mNeedRMB = rmb;
             mGoldCount = firstNum;
             // The first-purchase row is hidden once any recharge has been recorded.
