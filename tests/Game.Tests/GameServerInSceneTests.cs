@@ -1,12 +1,8 @@
 extern alias server;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Threading;
-using Assets.Script.Logic.Models;
-using Assets.Script.LuaSupport;
 using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Shared;
@@ -15,6 +11,7 @@ using Assets.Script.Tools;
 using UnityEngine;
 using Xunit;
 using S = server::GameServer;
+using static Game.Tests.GameTestKit;
 
 namespace Game.Tests
 {
@@ -24,13 +21,6 @@ namespace Game.Tests
     [Collection("Network")]
     public class GameServerInSceneTests : IDisposable
     {
-        class Logic : ILogicModel
-        {
-            public readonly List<IS2C_Msg> Got = new List<IS2C_Msg>();
-            public bool HandleMessage(IS2C_Msg msg) { lock (Got) Got.Add(msg); return true; }
-            public void ActiveLogic() { }
-        }
-
         readonly S.Server mServer = new S.Server();
         readonly Logic mLogic = new Logic();
         readonly S.Character mHero;
@@ -38,19 +28,12 @@ namespace Game.Tests
 
         public GameServerInSceneTests()
         {
-            if (!LuaDataTableProxy.Loaded)
-            {
-                var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "GameLogic"))) d = d.Parent;
-                Application.streamingAssetsPath = Path.Combine(d.FullName, "StreamingAssets");
-                LuaDataTableProxy.Begining();
-                for (int i = 0; i < 100 && !LuaDataTableProxy.Loaded; i++) EngineLoop.RunFrame();
-            }
+            Tables();
             mServer.Start(0, 0);
             Net.RegisterRecvDelegate(mLogic);
             _ = TcpIPPacketQueue.Inst;
 
-            var info = Keys("hero");
+            var info = Register(mServer.LoginPort, "hero");
             Assert.True(Net.ConnectGameServer("127.0.0.1", mServer.GamePort));
             Net.SendMessage(C2S_CreateChara.Create("hero", 0, info, 0));
             Wait<S2C_CharacterList>();
@@ -69,64 +52,22 @@ namespace Game.Tests
             mServer.Stop();
         }
 
-        /// <summary>登陆服务器给的凭证</summary>
-        CharaLoginInfo Keys(string name)
-        {
-            var k = Ask(new TcpClient("127.0.0.1", mServer.LoginPort).GetStream(), 发送消息类型.注册账号, w => w.Str(name).Str("secret1"));
-            string sys = k.Str();
-            long time = k.Long();
-            return new CharaLoginInfo { SystemKey = sys, TStamp = time, UserID = k.Str(), SignKeys = k.Str() };
-        }
-
-        static S.PacketReader Ask(NetworkStream s, 发送消息类型 id, Func<S.PacketWriter, S.PacketWriter> fields)
-        {
-            Tell(s, id, fields);
-            return new S.PacketReader(S.PacketReader.ReadFrame(s), 1);
-        }
-
-        static void Tell(NetworkStream s, 发送消息类型 id, Func<S.PacketWriter, S.PacketWriter> fields)
-        {
-            byte[] frame = fields(new S.PacketWriter((int)id, false)).ToFrame();
-            s.Write(frame, 0, frame.Length);
-        }
-
-        /// <summary>裸连接读到指定消息为止</summary>
-        static S.PacketReader Until(NetworkStream s, 接收消息类型 id)
-        {
-            s.ReadTimeout = 5000;
-            for (;;)
-            {
-                var r = new S.PacketReader(S.PacketReader.ReadFrame(s), 1);
-                if (r.MessageID == (int)id) return r;
-            }
-        }
-
         /// <summary>bob 用裸连接建角、进入游戏并进入场景</summary>
         NetworkStream Bob()
         {
-            var k = Ask(new TcpClient("127.0.0.1", mServer.LoginPort).GetStream(), 发送消息类型.注册账号, w => w.Str("bob").Str("secret1"));
-            string sys = k.Str(); long time = k.Long(); string user = k.Str(), sign = k.Str();
-            Func<S.PacketWriter, S.PacketWriter> keys = w => w.Str(user).Str(sys).Long(time).Str(sign);
-            var g = new TcpClient("127.0.0.1", mServer.GamePort).GetStream();
+            var k = Register(mServer.LoginPort, "bob");
+            Func<S.PacketWriter, S.PacketWriter> keys = w => w.Str(k.UserID).Str(k.SystemKey).Long(k.TStamp).Str(k.SignKeys);
+            var g = Connect(mServer.GamePort);
             var list = Ask(g, 发送消息类型.创建角色, w => keys(w).Str("bob").Int(1).Int(1).Int(0));
             list.Int();
             string actor = list.Str();
-            Tell(g, 发送消息类型.进入游戏, w => keys(w.Str(actor)).Int(1).Int(1).Int(0).Str(""));
-            Tell(g, 发送消息类型.场景加载完毕, w => w);
-            Until(g, 接收消息类型.刷新任务信息);
+            Send(g, 发送消息类型.进入游戏, w => keys(w.Str(actor)).Int(1).Int(1).Int(0).Str(""));
+            Send(g, 发送消息类型.场景加载完毕, w => w);
+            Expect(g, 接收消息类型.刷新任务信息);
             return g;
         }
 
-        /// <summary>跑帧直到收到匹配的消息，丢掉它和它之前的消息</summary>
-        T Wait<T>(Func<T, bool> match = null) where T : IS2C_Msg
-        {
-            T got = default(T);
-            Func<bool> done = () => { lock (mLogic.Got) got = mLogic.Got.OfType<T>().FirstOrDefault(m => null == match || match(m)); return null != got; };
-            for (int i = 0; i < 400 && !done(); ++i) { EngineLoop.RunFrame(); Thread.Sleep(5); }
-            Assert.True(done(), "没有收到 " + typeof(T).Name);
-            lock (mLogic.Got) mLogic.Got.RemoveRange(0, mLogic.Got.IndexOf(got) + 1);
-            return got;
-        }
+        T Wait<T>(Func<T, bool> match = null) where T : IS2C_Msg { return mLogic.Await(match); }
 
         void Set(Action<S.Character> change)
         {
@@ -141,25 +82,25 @@ namespace Game.Tests
             Assert.Equal("bob", bobInfo.Name);
 
             Net.SendMessage(C2S_LocalPlayerMove.Create(2, new Vector3(5f, -6f, 0f), 0f));
-            var moved = Until(bob, 接收消息类型.生物移动);
+            var moved = Expect(bob, 接收消息类型.生物移动);
             Assert.Equal(mHero.ActorID, moved.Str());
             Assert.Equal(2, moved.Int());
             Assert.Equal(SharedGlobalParams.U3DUnit2Pixel(5f), moved.Double(), 3);
 
-            Tell(bob, 发送消息类型.生物跳跃, w => w.Int(BitConverter.ToInt32(BitConverter.GetBytes(450f), 0)).Int(BitConverter.ToInt32(BitConverter.GetBytes(500f), 0)).Int(2));
+            Send(bob, 发送消息类型.生物跳跃, w => w.Int(BitConverter.ToInt32(BitConverter.GetBytes(450f), 0)).Int(BitConverter.ToInt32(BitConverter.GetBytes(500f), 0)).Int(2));
             var jump = Wait<S2C_CharacterJump>();
             Assert.Equal(bobInfo.actorId, jump.ActorID);
             Assert.True(jump.SecondJump);
             Assert.Equal((float)SharedGlobalParams.PixelUnit2U3D(450), jump.Position.x, 3);
 
             Net.SendMessage(C2S_FindWayPoint.Create(new Vector3(8f, -6f, 0f)));    // 寻路：走到那里停下
-            Assert.Equal(mHero.ActorID, Until(bob, 接收消息类型.生物移动).Str());
+            Assert.Equal(mHero.ActorID, Expect(bob, 接收消息类型.生物移动).Str());
             var stop = Wait<S2C_CharacterMove>(m => m.MoveDir == ActorMoveDir.stop);
             Assert.Equal(8f, stop.Position.x, 2);
 
             Net.SendMessage(C2S_LocalPlayerHosting.Create(true));
             Assert.True(Wait<S2C_LocalPlayerHosting>().IsStart);
-            Assert.Equal(mHero.ActorID, Until(bob, 接收消息类型.托管).Str());
+            Assert.Equal(mHero.ActorID, Expect(bob, 接收消息类型.托管).Str());
 
             Net.SendMessage(C2S_ViewPlayerInfo.Create(bobInfo.actorId));
             Wait<S2C_ViewPlayerInfo>();
@@ -228,7 +169,7 @@ namespace Game.Tests
         {
             var bob = Bob();
             Net.SendMessage(C2S_Chat.Create((int)聊天频道.世界, "", "", "大家好", "", null));
-            var heard = Until(bob, 接收消息类型.接收聊天);
+            var heard = Expect(bob, 接收消息类型.接收聊天);
             Assert.Equal((byte)聊天频道.世界, heard.Byte());
             Assert.Equal(mHero.ActorID, heard.Str());
             Assert.Equal("hero", heard.Str());
@@ -236,7 +177,7 @@ namespace Game.Tests
             Assert.Equal("大家好", heard.Str());
             Assert.Equal("大家好", Wait<S2C_Chat>().msg.msg);
 
-            Tell(bob, 发送消息类型.发起聊天, w => w.Byte((byte)聊天频道.私聊).Str(mHero.ActorID).Str("hero").Str("悄悄话").Str("").Byte(0));
+            Send(bob, 发送消息类型.发起聊天, w => w.Byte((byte)聊天频道.私聊).Str(mHero.ActorID).Str("hero").Str("悄悄话").Str("").Byte(0));
             var whisper = Wait<S2C_Chat>().msg;
             Assert.Equal("bob", whisper.name);
             Assert.Equal("悄悄话", whisper.msg);
@@ -248,8 +189,8 @@ namespace Game.Tests
             Assert.Equal("你还没有队伍", Wait<S2C_Prompt>().Hints);
             Set(h => { h.房间 = new S.Room(); h.房间.Players.Add(h); h.房间.Players.Add(mServer.Characters["bob"]); });
             Net.SendMessage(C2S_Chat.Create((int)聊天频道.组队, "", "", "出发", "", null));
-            Assert.Equal((byte)聊天频道.私聊, Until(bob, 接收消息类型.接收聊天).Byte());       // bob 自己悄悄话的回显
-            Assert.Equal((byte)聊天频道.组队, Until(bob, 接收消息类型.接收聊天).Byte());
+            Assert.Equal((byte)聊天频道.私聊, Expect(bob, 接收消息类型.接收聊天).Byte());       // bob 自己悄悄话的回显
+            Assert.Equal((byte)聊天频道.组队, Expect(bob, 接收消息类型.接收聊天).Byte());
         }
 
         [Fact]

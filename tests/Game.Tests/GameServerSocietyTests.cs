@@ -1,13 +1,10 @@
 extern alias server;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
-using Assets.Script.LuaSupport;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.Logic.Models;
 using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Shared;
@@ -17,6 +14,7 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 using GS = server::GameServer;
+using static Game.Tests.GameTestKit;
 
 // 测试集合按名字依次运行：Engine（数据表的第一次载入由LuaTests检查）在Network之前
 [assembly: TestCollectionOrderer("Game.Tests.CollectionsByName", "Game.Tests")]
@@ -37,13 +35,6 @@ namespace Game.Tests
     [Collection("Network")]
     public class GameServerSocietyTests : IDisposable
     {
-        class Logic : ILogicModel
-        {
-            public readonly List<IS2C_Msg> Got = new List<IS2C_Msg>();
-            public bool HandleMessage(IS2C_Msg msg) { lock (Got) Got.Add(msg); return true; }
-            public void ActiveLogic() { }
-        }
-
         readonly GS.Server mServer = new GS.Server();
         readonly Logic mLogic = new Logic();
         static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
@@ -51,14 +42,7 @@ namespace Game.Tests
         public GameServerSocietyTests()
         {
             mServer.Start(0, 0);
-            if (!LuaDataTableProxy.Loaded)
-            {
-                var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "GameLogic"))) d = d.Parent;
-                Application.streamingAssetsPath = Path.Combine(d.FullName, "StreamingAssets");
-                LuaDataTableProxy.Begining();
-                for (int i = 0; i < 100 && !LuaDataTableProxy.Loaded; i++) EngineLoop.RunFrame();
-            }
+            Tables();
             Net.RegisterRecvDelegate(mLogic);
             _ = TcpIPPacketQueue.Inst;
         }
@@ -71,34 +55,10 @@ namespace Game.Tests
         }
 
         #region 登陆
-        static NetworkStream Connect(int port)
-        {
-            var s = new TcpClient("127.0.0.1", port).GetStream();
-            s.ReadTimeout = 5000;
-            return s;
-        }
-
-        static void Send(NetworkStream s, 发送消息类型 id, Func<GS.PacketWriter, GS.PacketWriter> fields)
-        {
-            byte[] frame = fields(new GS.PacketWriter((int)id, false)).ToFrame();
-            s.Write(frame, 0, frame.Length);
-        }
-
-        /// <summary>裸连接上读到指定消息为止</summary>
-        static GS.PacketReader Expect(NetworkStream s, 接收消息类型 id)
-        {
-            while (true)
-            {
-                var r = new GS.PacketReader(GS.PacketReader.ReadFrame(s), 1);
-                if (r.MessageID == (int)id) return r;
-            }
-        }
-
         /// <summary>注册账号并建角，返回登陆凭证与角色ID</summary>
         CharaLoginInfo NewChara(string name, out string actor, int level, int gold)
         {
-            var k = new GS.PacketReader(Ask(Connect(mServer.LoginPort), 发送消息类型.注册账号, w => w.Str(name).Str("secret1")), 1);
-            var info = new CharaLoginInfo { SystemKey = k.Str(), TStamp = k.Long(), UserID = k.Str(), SignKeys = k.Str() };
+            var info = Register(mServer.LoginPort, name);
             var g = Connect(mServer.GamePort);
             Send(g, 发送消息类型.创建角色, w => w.Str(info.UserID).Str(info.SystemKey).Long(info.TStamp).Str(info.SignKeys).Str(name).Int(0).Int(1).Int(0));
             var list = Expect(g, 接收消息类型.角色列表);
@@ -108,12 +68,6 @@ namespace Game.Tests
             mServer.Characters[name].Level = level;
             mServer.Characters[name].Gold = gold;
             return info;
-        }
-
-        static byte[] Ask(NetworkStream s, 发送消息类型 id, Func<GS.PacketWriter, GS.PacketWriter> fields)
-        {
-            Send(s, id, fields);
-            return GS.PacketReader.ReadFrame(s);
         }
 
         /// <summary>游戏自己登入游戏服务器（C2S_EnterGame），等到切换场景</summary>
@@ -144,26 +98,7 @@ namespace Game.Tests
             return g;
         }
 
-        /// <summary>跑帧直到游戏的逻辑收到T</summary>
-        T Await<T>(Func<T, bool> match = null) where T : IS2C_Msg
-        {
-            for (int i = 0; i < 400; ++i)
-            {
-                EngineLoop.RunFrame();
-                lock (mLogic.Got)
-                {
-                    int at = mLogic.Got.FindIndex(m => m is T && (null == match || match((T)m)));
-                    if (at >= 0)
-                    {
-                        var m = (T)mLogic.Got[at];
-                        mLogic.Got.RemoveRange(0, at + 1);
-                        return m;
-                    }
-                }
-                Thread.Sleep(5);
-            }
-            throw new Xunit.Sdk.XunitException("没有收到 " + typeof(T).Name);
-        }
+        T Await<T>(Func<T, bool> match = null) where T : IS2C_Msg { return mLogic.Await(match); }
 
         string AwaitPrompt() { return Await<S2C_Prompt>().Hints; }
         #endregion

@@ -37,15 +37,12 @@ namespace Game.Tests
         readonly Socket mServer;
         readonly NGUI2DRootPanel mRoot;
         readonly InSceneLogicModel mLogic;
-        readonly List<int> mGot = new List<int>();
-        readonly Seen mSeen;
+        readonly GameTestKit.Logic mSeen = new GameTestKit.Logic();
         static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
 
         public ScreensPart2Tests()
         {
-            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "GameLogic"))) d = d.Parent;
-            Application.streamingAssetsPath = Path.Combine(d.FullName, "StreamingAssets");
+            Application.streamingAssetsPath = GameTestKit.StreamingAssets();
             StreamAssetHelper.WWWAssetPath = Application.streamingAssetsPath + "/";
             Program.Indexes();     // the prefabs as the start makes them
             Clear();
@@ -58,7 +55,7 @@ namespace Game.Tests
             mLogic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
             mLogic.enabled = false;     // takes the messages (Answer runs its update); the scene it would load is not part of these screens
             mLogic.Loading = false;
-            Net.RegisterRecvDelegate(mSeen = new Seen(mGot));
+            Net.RegisterRecvDelegate(mSeen);
             _ = TcpIPPacketQueue.Inst;     // the frame's packet queue, as the login logic makes it
             mRoot = SingletonMBT<NGUI2DRootPanel>.Inst;
             mListener.Start();
@@ -123,20 +120,11 @@ namespace Game.Tests
             fields(pkt);
             pkt.Position = 0;
             pkt.Write((int)pkt.Length - 4);
-            int got = mGot.Count;
+            int got = mSeen.Got.Count;
             mServer.Send(pkt.ToArray());
-            for (int i = 0; i < 400 && mGot.Count == got; i++) { Thread.Sleep(2); EngineLoop.RunFrame(); }
-            Assert.Equal(id, mGot.Last());
+            for (int i = 0; i < 400 && mSeen.Got.Count == got; i++) { Thread.Sleep(2); EngineLoop.RunFrame(); }
+            Assert.Equal(id, mSeen.Got.Last().MessageID);
             for (int i = 0; i < 5; i++) { mLogic.UpdateImpl(); EngineLoop.RunFrame(); }
-        }
-
-        /// <summary>Notes each message that the game's network hands to its logics.</summary>
-        class Seen : ILogicModel
-        {
-            readonly List<int> mIds;
-            public Seen(List<int> ids) { mIds = ids; }
-            public bool HandleMessage(IS2C_Msg msg) { mIds.Add(msg.MessageID); return true; }
-            public void ActiveLogic() { }
         }
 
         PopupDialogView Popup() { return mRoot.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
