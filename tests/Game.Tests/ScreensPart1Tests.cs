@@ -21,6 +21,7 @@ using Assets.Script.Objects.Characters;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Template;
 using Assets.Script.UIView.Skill;
+using Assets.Script.UIView.Task;
 using Assets.Script.LuaSupport;
 using UnityEngine;
 using Xunit;
@@ -223,6 +224,23 @@ namespace Game.Tests
             Feed(接收消息类型.更新技能信息, skills(2));
             Frames(2);
             Assert.Equal("2", attack.技能等级.text);
+        }
+
+        [Fact]
+        public void TheTaskScreenListsTheTasksOfATaskUpdate()
+        {
+            InScene();
+            Feed(接收消息类型.刷新任务信息, s =>
+            {
+                s.Write((byte)2);
+                s.Write(1); s.Write((byte)任务状态.已完成); s.Write((byte)0);
+                s.Write(2); s.Write((byte)任务状态.进行中); s.Write((byte)0);
+            });
+            var view = SharedUIViewData.LoadUIViewRes<TaskMainUIView>(界面类型.任务界面);
+            Frames(10);
+            Assert.True(view != null);
+            var tasks = view.列表.GetComponentsInChildren<TaskItemUIView>();
+            Assert.Equal(new[] { "拜见土地 已完成", "除妖 未完成" }, tasks.Select(t => t.任务名.text + " " + t.完成状态.spriteName));
         }
     }
 }

@@ -80,12 +80,16 @@ namespace Assets.Script.UIView
             }
         }
 
-        /// <summary>关闭(淡出)这些类型的界面</summary>
+        /// <summary>关闭(淡出)这些类型的界面; 正在初始化的界面是刚打开的那个(TaskMainUIView在InitView里关掉旧的任务界面), 不关</summary>
         public void CloseUI(params 界面类型[] ts)
         {
             for (int i = 0; i < ts.Length; i++)
             {
                 UIBaseView v = this[ts[i]];
+                if (null != v && v.Initializing)
+                {
+                    continue;
+                }
                 mUIViews.Remove(ts[i]);
                 if (null != v)
                 {

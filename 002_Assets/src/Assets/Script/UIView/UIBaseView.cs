@@ -21,6 +21,12 @@ namespace Assets.Script.UIView
             get { return mClosed; }
         }
 
+        /// <summary>正在初始化(InitView中)</summary>
+        public bool Initializing
+        {
+            get { return mInited && !mReadyShowing; }
+        }
+
         private UIPanel mRootPanel;
         public UIPanel RootPanel
         {
