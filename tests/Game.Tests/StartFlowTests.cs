@@ -86,9 +86,13 @@ frames 150";
 
         static void Run(string commands) { Program.Commands(new StringReader(commands)); }
 
+        // the update server answers on a thread of its own, later the busier the machine (the process's first web request is slow): frames until the check is over, within a generous bound
+        static void UntilUpdated() { for (int i = 0; i < 100 && !(UISingleViewFadePanel<LoginUIView>.Inst != null && UISingleViewFadePanel<LoginUIView>.Inst.Updated); i++) Run("frames 30"); }
+
         [Fact]
         public void TheScriptedStartReachesTheMapWithTheCreatedCharacterOnTheMainScreen()
         {
+            UntilUpdated();
             Run(Enter);
 
             var chara = mServer.Characters.Values.Single();
@@ -112,6 +116,7 @@ frames 150";
         [Fact]
         public void LeavingTheMapForTheLoginClearsTheSharedData()
         {
+            UntilUpdated();
             Run(Enter);
             var inScene = LocalPlayer.Inst;
             AutoSingleT<SharedMessageBtns>.Inst.AddWithName(消息栈类型.挑战, "1", "对手", 10);
@@ -131,7 +136,7 @@ frames 150";
         [Fact]
         public void TheUpdateCheckWithNoUpdateGoesOnToTheLogin()
         {
-            Run("frames 150");
+            UntilUpdated();
 
             var login = UISingleViewFadePanel<LoginUIView>.Inst;
             Assert.True(login.Updated);                       // the update panel is done and hidden

@@ -138,9 +138,6 @@ namespace Assets.Script.Network.TcpIP
         /// </summary>
         public void DispatchMessages()
         {
-            if (!mConnected && NetMsgScreenLocked)
-                UnLockNetMsgScreenLocked();
-
             IS2C_Msg msg;
             while (null != (msg = TcpIPMessageQueue.DequeueRecv()))
             {
@@ -149,6 +146,10 @@ namespace Assets.Script.Network.TcpIP
                 foreach (ILogicModel logic in mRecvDelegates.ToArray())
                     logic.HandleMessage(msg);
             }
+
+            // after the messages: a drop's prompt, once handed on, always finds the drop's lock gone too
+            if (!mConnected && NetMsgScreenLocked)
+                UnLockNetMsgScreenLocked();
         }
     }
 }
