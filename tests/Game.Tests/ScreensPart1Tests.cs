@@ -22,6 +22,7 @@ using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Template;
 using Assets.Script.UIView.Skill;
 using Assets.Script.UIView.Task;
+using Assets.Script.UIView.Chat;
 using Assets.Script.LuaSupport;
 using UnityEngine;
 using Xunit;
@@ -241,6 +242,23 @@ namespace Game.Tests
             Assert.True(view != null);
             var tasks = view.列表.GetComponentsInChildren<TaskItemUIView>();
             Assert.Equal(new[] { "拜见土地 已完成", "除妖 未完成" }, tasks.Select(t => t.任务名.text + " " + t.完成状态.spriteName));
+        }
+
+        [Fact]
+        public void TheChatScreenSendsALineOnItsChannel()
+        {
+            InScene();
+            var view = SharedUIViewData.LoadUIViewRes<ChatMainView>(界面类型.聊天界面);
+            Frames(10);
+            UICamera.Tap(view.transform.Find("世界频道").gameObject);
+            UICamera.Type(view.聊天输入.gameObject, "大家好", false);
+            UICamera.Tap(view.聊天输入.transform.Find("发送按钮").gameObject);
+            var sent = Sent(out int id);
+            Assert.Equal(400, id);
+            Assert.Equal((byte)SharedChatMessages.选中发言频道, sent.Read(out byte channel));
+            sent.Read(out string actor); sent.Read(out string name);
+            Assert.Equal("大家好", sent.Read(out string line));
+            Assert.Equal("", view.聊天输入.GetComponent<UIInput>().value);
         }
     }
 }
