@@ -23,6 +23,7 @@ using Assets.Script.UIView.Template;
 using Assets.Script.UIView.Skill;
 using Assets.Script.UIView.Task;
 using Assets.Script.UIView.Chat;
+using Assets.Script.UIView.Chara;
 using Assets.Script.LuaSupport;
 using UnityEngine;
 using Xunit;
@@ -259,6 +260,31 @@ namespace Game.Tests
             sent.Read(out string actor); sent.Read(out string name);
             Assert.Equal("大家好", sent.Read(out string line));
             Assert.Equal("", view.聊天输入.GetComponent<UIInput>().value);
+        }
+
+        // the combat values: HP, energy, attack, defence, hit, dodge, fatal, crit, the element attacks and defences, the effects, speed and the fight value
+        static Action<Stream> Combat(int hp, int def) => s =>
+        {
+            foreach (var v in new[] { hp, 100, 10, 20, def, 5, 5, 0 }) s.Write(v);
+            s.Write(0d); s.Write(0); s.Write(0d); s.Write(0d);
+            for (int i = 0; i < 9; i++) s.Write(0);
+            for (int i = 0; i < 9; i++) s.Write(0d);
+            s.Write(300);
+        };
+
+        [Fact]
+        public void TheCharacterScreenShowsTheCombatValuesOfAnUpdate()
+        {
+            InScene();
+            Feed(接收消息类型.更新消耗性数值, Consume);
+            Feed(接收消息类型.更新战斗属性, Combat(1000, 50));
+            var view = SharedUIViewData.LoadUIViewRes<CharacterAttributeView>(界面类型.人物属性界面);
+            Frames(20);
+            Func<string, string> label = n => view.transform.Find("属性面板/" + n).GetComponent<UILabel>().text;
+            Assert.Equal(new[] { "1000", "50" }, new[] { label("生命"), label("普通防御") });
+
+            Feed(接收消息类型.更新战斗属性, Combat(1200, 80));
+            Assert.Equal(new[] { "1200", "80" }, new[] { label("生命"), label("普通防御") });
         }
     }
 }
