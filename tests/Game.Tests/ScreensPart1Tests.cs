@@ -69,6 +69,7 @@ namespace Game.Tests
             foreach (var g in new[] { "LoginLogicModel", "InSceneLogicModel", "NGUI2DRootPanel", "UIResourceManager" })
                 for (var o = GameObject.Find(g); o != null; o = GameObject.Find(g)) UnityEngine.Object.DestroyImmediate(o);
             foreach (var v in UnityEngine.Object.FindObjectsOfType<UIBaseView>()) if (null != v) UnityEngine.Object.DestroyImmediate(v.transform.root.gameObject);
+            if (null != SingletonMBT<NGUI2DRootPanel>.Inst) UnityEngine.Object.DestroyImmediate(SingletonMBT<NGUI2DRootPanel>.Inst.transform.root.gameObject);
             EngineLoop.RunFrame();
         }
 
@@ -279,8 +280,8 @@ namespace Game.Tests
             Feed(接收消息类型.更新消耗性数值, Consume);
             Feed(接收消息类型.更新战斗属性, Combat(1000, 50));
             var view = SharedUIViewData.LoadUIViewRes<CharacterAttributeView>(界面类型.人物属性界面);
-            Frames(20);
             Func<string, string> label = n => view.transform.Find("属性面板/" + n).GetComponent<UILabel>().text;
+            for (int i = 0; i < 200 && "" == label("生命"); i++) EngineLoop.RunFrame();     // it shows them once it has faded in
             Assert.Equal(new[] { "1000", "50" }, new[] { label("生命"), label("普通防御") });
 
             Feed(接收消息类型.更新战斗属性, Combat(1200, 80));
