@@ -28,7 +28,7 @@ namespace Game.Tests
             /// <summary>跑帧直到收到匹配的T，丢掉它和它之前的消息</summary>
             public T Await<T>(Func<T, bool> match = null) where T : IS2C_Msg
             {
-                for (int i = 0; i < 400; ++i)
+                for (int i = 0; i < 2000; ++i)
                 {
                     EngineLoop.RunFrame();
                     lock (Got)

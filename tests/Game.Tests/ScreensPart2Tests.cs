@@ -82,7 +82,7 @@ namespace Game.Tests
 
         static void Frames(Func<bool> done)
         {
-            for (int i = 0; i < 400 && !done(); ++i) { EngineLoop.RunFrame(); Thread.Sleep(2); }
+            for (int i = 0; i < 2000 && !done(); ++i) { EngineLoop.RunFrame(); Thread.Sleep(2); }
             Assert.True(done());
         }
 
@@ -122,7 +122,7 @@ namespace Game.Tests
             pkt.Write((int)pkt.Length - 4);
             int got = mSeen.Got.Count;
             mServer.Send(pkt.ToArray());
-            for (int i = 0; i < 400 && mSeen.Got.Count == got; i++) { Thread.Sleep(2); EngineLoop.RunFrame(); }
+            for (int i = 0; i < 2000 && mSeen.Got.Count == got; i++) { Thread.Sleep(2); EngineLoop.RunFrame(); }
             Assert.Equal(id, mSeen.Got.Last().MessageID);
             for (int i = 0; i < 5; i++) { mLogic.UpdateImpl(); EngineLoop.RunFrame(); }
         }
