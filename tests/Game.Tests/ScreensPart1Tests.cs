@@ -24,6 +24,7 @@ using Assets.Script.UIView.Skill;
 using Assets.Script.UIView.Task;
 using Assets.Script.UIView.Chat;
 using Assets.Script.UIView.Chara;
+using Assets.Script.UIView.Setting;
 using Assets.Script.LuaSupport;
 using UnityEngine;
 using Xunit;
@@ -61,6 +62,7 @@ namespace Game.Tests
             if (null != mServer) mServer.Close();
             mListener.Stop();
             PopupDialogView.CloseDialogs();
+            LocalPlayer.Inst.BackToLogin();
             Clear();
         }
 
@@ -91,7 +93,8 @@ namespace Game.Tests
             mServer = mListener.AcceptSocket();
         }
 
-        // the screens' root under the in-scene logic, which takes the messages of the game server (the test listener); the map it would load is not part of these screens
+        // the screens' root under the in-scene logic, which takes the messages of the game server (the test listener); the map it would load is not part of
+        // these screens: the logic and the player are as once it has loaded
         NGUI2DRootPanel InScene()
         {
             if (!LuaDataTableProxy.Loaded) LuaDataTableProxy.Begining();
@@ -102,6 +105,8 @@ namespace Game.Tests
             mLogic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
             mLogic.enabled = false;
             mLogic.Loading = false;
+            LocalPlayer.Inst.InSceneID = 100;     // the town, as the server's 切换场景 names it
+            LocalPlayer.Inst.EnterScene();
             _ = TcpIPPacketQueue.Inst;
             Assert.True(Net.ConnectGameServer("127.0.0.1", ((IPEndPoint)mListener.LocalEndpoint).Port));
             Accept();
@@ -286,6 +291,25 @@ namespace Game.Tests
 
             Feed(接收消息类型.更新战斗属性, Combat(1200, 80));
             Assert.Equal(new[] { "1200", "80" }, new[] { label("生命"), label("普通防御") });
+        }
+
+        [Fact]
+        public void TheVoiceSettingsShowTheUsersChoiceAndApplyTheChangedOne()
+        {
+            var root = InScene();
+            var config = AutoSingleT<SharedUserConfig>.Inst;
+            config[UserConfigType.music] = true;
+            var system = SharedUIViewData.LoadUIViewRes<SystemMainUIView>(界面类型.系统界面);
+            Frames(10);
+            UICamera.Tap(system.transform.Find("音乐设置按钮").gameObject);
+            Frames(10);
+            var dialog = root.GetComponentInChildren<VoicesSettingDialog>();
+            Assert.True(dialog.音乐.value);
+
+            UICamera.Tap(dialog.音乐.gameObject);
+            UICamera.Tap(dialog.transform.Find("应用按钮").gameObject);
+            Assert.False((bool)config[UserConfigType.music]);
+            Assert.True(dialog.IsClosed);
         }
     }
 }
