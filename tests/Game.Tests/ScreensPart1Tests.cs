@@ -244,8 +244,11 @@ namespace Game.Tests
                 s.Write(1); s.Write((byte)任务状态.已完成); s.Write((byte)0);
                 s.Write(2); s.Write((byte)任务状态.进行中); s.Write((byte)0);
             });
-            var view = SharedUIViewData.LoadUIViewRes<TaskMainUIView>(界面类型.任务界面);
+            var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
             Frames(10);
+            UICamera.Tap(main.任务按钮);
+            Frames(10);
+            var view = UISingleViewFadePanel<TaskMainUIView>.Inst;
             Assert.True(view != null);
             var tasks = view.列表.GetComponentsInChildren<TaskItemUIView>();
             Assert.Equal(new[] { "拜见土地 已完成", "除妖 未完成" }, tasks.Select(t => t.任务名.text + " " + t.完成状态.spriteName));
