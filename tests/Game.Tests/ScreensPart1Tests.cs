@@ -244,6 +244,7 @@ namespace Game.Tests
                 s.Write(1); s.Write((byte)任务状态.已完成); s.Write((byte)0);
                 s.Write(2); s.Write((byte)任务状态.进行中); s.Write((byte)0);
             });
+            Feed(接收消息类型.更新消耗性数值, Consume);
             var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
             Frames(10);
             UICamera.Tap(main.任务按钮);
