@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -37,22 +36,19 @@ namespace Game.Tests
         // The game as it opens these screens: the shipped StreamingAssets and the prefabs as the start makes them, the screen
         // root under an in-scene logic that takes the server's messages, and the game's network connected to a test listener.
         readonly TcpListener mListener = new TcpListener(IPAddress.Loopback, 0);
-        readonly List<int> mGot = new List<int>();
-        readonly Seen mSeen;
+        readonly GameTestKit.Logic mSeen = new GameTestKit.Logic();
         Socket mServer;
         InSceneLogicModel mLogic;
         static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
 
         public ScreensPart1Tests()
         {
-            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "GameLogic"))) d = d.Parent;
-            Application.streamingAssetsPath = Path.Combine(d.FullName, "StreamingAssets");
+            Application.streamingAssetsPath = GameTestKit.StreamingAssets();
             StreamAssetHelper.WWWAssetPath = Application.streamingAssetsPath + "/";
             Program.Indexes();
             Clear();
             mListener.Start();
-            Net.RegisterRecvDelegate(mSeen = new Seen(mGot));
+            Net.RegisterRecvDelegate(mSeen);
         }
 
         public void Dispose()
@@ -97,7 +93,7 @@ namespace Game.Tests
         // these screens: the logic and the player are as once it has loaded
         NGUI2DRootPanel InScene()
         {
-            if (!LuaDataTableProxy.Loaded) LuaDataTableProxy.Begining();
+            GameTestKit.Tables();
             UIResourceManager.LoadAtlasPacket();
             UIResourceManager.LoadUIPacket();
             for (int i = 0; i < 400 && !(LuaDataTableProxy.Loaded && SingletonMBT<UIResourceManager>.Inst.UIPacketLoaded); i++) EngineLoop.RunFrame();
@@ -121,10 +117,8 @@ namespace Game.Tests
             fields(body);
             body.Position = 0;
             body.Write((int)body.Length - 4);
-            int got = mGot.Count;
             mServer.Send(body.ToArray());
-            for (int i = 0; i < 400 && mGot.Count == got; i++) { Thread.Sleep(2); EngineLoop.RunFrame(); }
-            Assert.Equal((int)id, mGot.Last());
+            mSeen.Await<IS2C_Msg>(m => m.MessageID == (int)id);
             for (int i = 0; i < 5; i++) { mLogic.UpdateImpl(); EngineLoop.RunFrame(); }
         }
 
@@ -143,14 +137,6 @@ namespace Game.Tests
         }
 
         bool NothingSent() { Thread.Sleep(20); return 0 == mServer.Available; }
-
-        class Seen : ILogicModel
-        {
-            readonly List<int> mIds;
-            public Seen(List<int> ids) { mIds = ids; }
-            public bool HandleMessage(IS2C_Msg msg) { mIds.Add(msg.MessageID); return true; }
-            public void ActiveLogic() { }
-        }
 
         PopupDialogView LastPopup() { return SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
 
