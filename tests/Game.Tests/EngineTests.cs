@@ -8,8 +8,17 @@ using Xunit;
 // The engine stand-in keeps one scene and one clock for the process, so tests that touch it must not run at once.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+namespace System.Runtime.CompilerServices { sealed class ModuleInitializerAttribute : Attribute { } }
+
 namespace Game.Tests
 {
+    static class TestSettings
+    {
+        // the tests keep their PlayerPrefs (the settings they change) in a folder of their own, not the user's
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Init() => Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GameTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
+    }
+
     /// <summary>The 001_part effect scripts and the engine order that the game's scripts rest on, run through EngineLoop's frames.</summary>
     [Collection("Engine")]
     public class EngineTests
