@@ -118,15 +118,16 @@ public static class Program
             string name = path.Substring(cut + 1);
             var holder = cut < 0 ? script : holderT.GetComponents<MonoBehaviour>().First(c => c.GetType().GetField(name) != null);
             var f = holder.GetType().GetField(name);
-            var a = Array.CreateInstance(f.FieldType.GetElementType(), n);
+            var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];     // an array or a List<T>
+            var a = Array.CreateInstance(et, n);
             for (int i = 0; i < n; i++)
             {
                 var child = new GameObject(name + i);
                 child.transform.SetParent(holderT, false);
                 foreach (var c in what.Skip(1)) child.AddComponent(scripts[c]);
-                a.SetValue(f.FieldType.GetElementType() == typeof(GameObject) ? (object)child : child.GetComponent(f.FieldType.GetElementType()) ?? child.AddComponent(f.FieldType.GetElementType()), i);
+                a.SetValue(et == typeof(GameObject) ? (object)child : child.GetComponent(et) ?? child.AddComponent(et), i);
             }
-            f.SetValue(holder, a);
+            f.SetValue(holder, f.FieldType.IsArray ? a : Activator.CreateInstance(f.FieldType, a));
             return;
         }
         var t = Part(prefab.transform, path);

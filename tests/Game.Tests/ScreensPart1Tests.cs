@@ -283,6 +283,44 @@ namespace Game.Tests
             Assert.Equal(new[] { "1200", "80" }, new[] { label("生命"), label("普通防御") });
         }
 
+        // a bag of one equipment (its level, intensify level, holes, prefixes and skills, attribute counts, inlays) and the material that intensifying it needs
+        static Action<Stream> EquipBag(int lv) => s =>
+        {
+            s.Write((byte)BagType.bag); s.Write((short)30); s.Write((short)2);
+            s.Write((short)0); s.Write(1001); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
+            s.Write(lv); s.Write(0); s.Write(0);
+            for (int i = 0; i < 7; i++) s.Write(0);
+            for (int i = 0; i < 4; i++) s.Write((byte)0);
+            s.Write((short)1); s.Write(3001); s.Write((short)5); s.Write((byte)0); s.Write((byte)0);
+        };
+
+        [Fact]
+        public void TheIntensifyScreenSendsTheEquipmentAndShowsTheLevelOfTheUpdate()
+        {
+            var root = InScene();
+            Feed(接收消息类型.更新消耗性数值, Consume);
+            Feed(接收消息类型.刷新背包, EquipBag(1));
+            NpcFunctionDialog.OnExcuteNpcFunction(Npc功能类型.装备加工);     // the smith NPC's function
+            Frames(30);
+            var view = UISingleViewFadePanel<EquipIntensifyView>.Inst;
+            var equip = view.背包面板.GetComponentsInChildren<IconViewDynamicItem>().First(i => i.ItemData.id == 1001);
+            UICamera.Tap(equip.gameObject);
+            Frames(10);
+            UICamera.Tap(root.GetComponentInChildren<EquipIntensifyMaterialDialog>().装备按钮.gameObject);
+            Frames(30);
+            Assert.Equal("+1", view.强化等级.text);
+
+            UICamera.Tap(view.强化按钮.gameObject);
+            var sent = Sent(out int id);
+            Assert.Equal(505, id);
+            Assert.Equal((int)装备背包类型.背包, sent.Read(out int bag));
+            Assert.Equal(0, sent.Read(out int index));
+
+            Feed(接收消息类型.刷新背包, EquipBag(2));
+            Frames(30);
+            Assert.Equal("+2", view.强化等级.text);
+        }
+
         [Fact]
         public void TheVoiceSettingsShowTheUsersChoiceAndApplyTheChangedOne()
         {
