@@ -2,12 +2,20 @@ extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Assets.Script.Logic.Models;
 using Assets.Script.LuaSupport;
 using Assets.Script.Network.Messages;
+using Assets.Script.Network.TcpIP;
+using Assets.Script.Objects.Characters;
 using Assets.Script.Text;
+using Assets.Script.Tools;
+using Assets.Script.UIHlp;
+using Assets.Script.UIView;
+using Assets.Script.UIView.Loader;
+using Assets.Script.UIView.Popup;
 using UnityEngine;
 using GS = server::GameServer;
 
@@ -98,6 +106,87 @@ namespace Game.Tests
         {
             var k = Ask(Connect(loginPort), 发送消息类型.注册账号, w => w.Str(name).Str("secret1"));
             return new CharaLoginInfo { SystemKey = k.Str(), TStamp = k.Long(), UserID = k.Str(), SignKeys = k.Str() };
+        }
+            /// <summary>
+        /// 游戏打开界面时的样子：启动时的预制件、在场景逻辑下的界面根（收游戏服务器的消息），游戏的网络连在测试的监听上
+        /// </summary>
+        public class InScene : IDisposable
+        {
+            readonly TcpListener mListener = new TcpListener(IPAddress.Loopback, 0);
+            readonly Logic mSeen = new Logic();
+            readonly Socket mServer;
+            public readonly InSceneLogicModel Model;
+            static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
+
+            public InScene()
+            {
+                Application.streamingAssetsPath = StreamingAssets();
+                StreamAssetHelper.WWWAssetPath = Application.streamingAssetsPath + "/";
+                Program.Indexes();
+                Clear();
+                Tables();
+                UIResourceManager.LoadAtlasPacket();
+                UIResourceManager.LoadUIPacket();
+                for (int i = 0; i < 400 && !(LuaDataTableProxy.Loaded && SingletonMBT<UIResourceManager>.Inst.UIPacketLoaded); i++) EngineLoop.RunFrame();
+                LogicModelBase<LogicModel>.ApplicationFocusFirst = false;
+                Model = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
+                Model.enabled = false;      // 它要载入的地图不在这些界面里：逻辑和玩家如地图载入之后
+                Model.Loading = false;
+                LocalPlayer.Inst.InSceneID = 100;
+                LocalPlayer.Inst.EnterScene();
+                _ = TcpIPPacketQueue.Inst;
+                Net.RegisterRecvDelegate(mSeen);
+                mListener.Start();
+                Xunit.Assert.True(Net.ConnectGameServer("127.0.0.1", ((IPEndPoint)mListener.LocalEndpoint).Port));
+                mServer = mListener.AcceptSocket();
+            }
+
+            public void Dispose()
+            {
+                Net.UnRegisterRecvDelegate(mSeen);
+                Net.Close();
+                mServer.Close();
+                mListener.Stop();
+                PopupDialogView.CloseDialogs();
+                LocalPlayer.Inst.BackToLogin();
+                Clear();
+            }
+
+            static void Clear()
+            {
+                foreach (var g in new[] { "LoginLogicModel", "InSceneLogicModel", "NGUI2DRootPanel", "UIResourceManager" })
+                    for (var o = GameObject.Find(g); o != null; o = GameObject.Find(g)) UnityEngine.Object.DestroyImmediate(o);
+                foreach (var v in UnityEngine.Object.FindObjectsOfType<UIBaseView>()) if (null != v) UnityEngine.Object.DestroyImmediate(v.transform.root.gameObject);
+                EngineLoop.RunFrame();
+            }
+
+            public static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.RunFrame(); }
+
+            /// <summary>一帧S2C（长度、不压缩、消息ID、字段），跑帧直到逻辑处理了它</summary>
+            public void Feed(接收消息类型 id, Action<Stream> fields)
+            {
+                var body = new MemoryStream();
+                body.Write(0); body.Write((byte)0); body.Write((int)id);
+                fields(body);
+                body.Position = 0;
+                body.Write((int)body.Length - 4);
+                mServer.Send(body.ToArray());
+                mSeen.Await<IS2C_Msg>(m => m.MessageID == (int)id);
+                for (int i = 0; i < 5; i++) { Model.UpdateImpl(); EngineLoop.RunFrame(); }
+            }
+
+            /// <summary>游戏发出的下一条C2S：它的ID，再读它的字段</summary>
+            public Stream Sent(out int id)
+            {
+                var b = new byte[4];
+                mServer.ReceiveTimeout = 2000;
+                for (int got = 0; got < 4; ) got += mServer.Receive(b, got, 4 - got, SocketFlags.None);
+                b = new byte[BitConverter.ToInt32(b, 0)];
+                for (int got = 0; got < b.Length; ) got += mServer.Receive(b, got, b.Length - got, SocketFlags.None);
+                var s = new MemoryStream(b);
+                s.Read(out id);
+                return s;
+            }
         }
     }
 }
