@@ -144,12 +144,12 @@ public static class Program
         if (scripts.TryGetValue(what[0], out var partType))
         {
             var part = t.gameObject.GetComponent(partType) ?? t.gameObject.AddComponent(partType);
+            EngineLoop.FillEditorFields(part, prefab.name + "/" + path);
             foreach (var v in what.Skip(1).Select(w => w.Split('=')))
             {
                 var ft = partType.GetField(v[0]).FieldType;
-                partType.GetField(v[0]).SetValue(part, ft.IsEnum ? Enum.Parse(ft, v[1]) : Convert.ChangeType(v[1], ft));
+                partType.GetField(v[0]).SetValue(part, v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : Convert.ChangeType(v[1], ft));
             }
-            EngineLoop.FillEditorFields(part, prefab.name + "/" + path);
             return;
         }
         // the script that takes it: the nearest one up from PATH that has METHOD (a list row's own), else the prefab's

@@ -283,16 +283,48 @@ namespace Game.Tests
             Assert.Equal(new[] { "1200", "80" }, new[] { label("生命"), label("普通防御") });
         }
 
-        // a bag of one equipment (its level, intensify level, holes, prefixes and skills, attribute counts, inlays) and the material that intensifying it needs
-        static Action<Stream> EquipBag(int lv) => s =>
+        // a bag of one equipment (its level, intensify level, holes, prefixes and skills, attribute counts, inlays), the material that intensifying it needs and a gem
+        static Action<Stream> EquipBag(int lv, int holes = 0) => s =>
         {
-            s.Write((byte)BagType.bag); s.Write((short)30); s.Write((short)2);
+            s.Write((byte)BagType.bag); s.Write((short)30); s.Write((short)3);
             s.Write((short)0); s.Write(1001); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
-            s.Write(lv); s.Write(0); s.Write(0);
+            s.Write(lv); s.Write(1); s.Write(holes);
             for (int i = 0; i < 7; i++) s.Write(0);
             for (int i = 0; i < 4; i++) s.Write((byte)0);
             s.Write((short)1); s.Write(3001); s.Write((short)5); s.Write((byte)0); s.Write((byte)0);
+            s.Write((short)2); s.Write(7001); s.Write((short)3); s.Write((byte)0); s.Write((byte)0);
         };
+
+        // the bag's go-to-inlay button opens the inlay screen, where the equipment is chosen
+        EquipInlayView InlayScreen(int holes)
+        {
+            Feed(接收消息类型.更新消耗性数值, Consume);
+            Feed(接收消息类型.刷新背包, EquipBag(1, holes));
+            SharedUIViewData.LoadUIViewRes<CharacterBagView>(界面类型.人物背包界面);
+            Frames(10);
+            UICamera.Tap(ItemGridsViewPanel.Inst.去镶嵌.gameObject);
+            Frames(30);
+            var view = UISingleViewFadePanel<EquipInlayView>.Inst;
+            UICamera.Tap(view.背包面板.GetComponentsInChildren<IconViewDynamicItem>().First(i => i.ItemData.id == 1001).gameObject);
+            Frames(10);
+            UICamera.Tap(SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentInChildren<EquipItemDetailDialog>().选中按钮);
+            Frames(30);
+            return view;
+        }
+
+        [Fact]
+        public void TheInlayScreenInlaysTheChosenGemInTheEquipmentsFreeHole()
+        {
+            var root = InScene();
+            var view = InlayScreen(1);
+            Assert.Equal("+1", view.强化等级.text);
+            UICamera.Tap(view.背包面板.GetComponentsInChildren<IconViewDynamicItem>().First(i => i.ItemData.id == 7001).gameObject);
+            Frames(10);
+            UICamera.Tap(root.GetComponentInChildren<InlayItemDetailDialog>().镶嵌按钮);
+            var sent = Sent(out int id);
+            Assert.Equal(507, id);
+            Assert.Equal(new[] { (int)装备背包类型.背包, 2, 0, 0 }, new[] { sent.Read(out int bag), sent.Read(out int gem), sent.Read(out int equip), sent.Read(out int hole) });
+        }
 
         [Fact]
         public void TheIntensifyScreenSendsTheEquipmentAndShowsTheLevelOfTheUpdate()
