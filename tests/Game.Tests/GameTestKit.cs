@@ -187,6 +187,12 @@ namespace Game.Tests
                 s.Read(out id);
                 return s;
             }
+
+            /// <summary>游戏发出的下一条那种C2S的字段（之前发的别的不看）</summary>
+            public Stream Sent(int want)
+            {
+                for (int id; ; ) { var s = Sent(out id); if (id == want) return s; }
+            }
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Assets.Script.Network.Messages;
+using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;
@@ -18,6 +19,8 @@ namespace Game.Tests
     {
         // the main screens as the game opens them, the game's network on a test listener
         readonly GameTestKit.InScene mScene = new GameTestKit.InScene();
+
+        public ScreensMainTests() { LocalPlayer.Inst.BaseInfo.SetLv(1); }     // the level that the main screen's experience bar reads
 
         public void Dispose() { mScene.Dispose(); }
 
@@ -42,6 +45,24 @@ namespace Game.Tests
             var sent = mScene.Sent(out id);
             Assert.Equal(319, id);
             Assert.Equal(2, sent.Read(out int line));
+        }
+            // the player in the scene with the map's camera, as once the map has loaded
+        static void Player()
+        {
+            UnityEngine.Object.Instantiate(Resources.Load("PrefabObject/Map2DMainCamera"));
+            Assert.True(LocalPlayer.Inst.BuildController());
+        }
+
+        [Fact]
+        public void PressingTheMoveStickSendsThePlayersMove()
+        {
+            Player();
+            var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
+            Frames(10);
+            var stick = main.GetComponentInChildren<MoveStackThumb>();
+            UICamera.Notify(stick.左滑动区.gameObject, "OnPress", true);
+            Frames(3);
+            Assert.Equal(1, mScene.Sent(303).Read(out int left));
         }
     }
 }
