@@ -354,6 +354,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALockedHoleOfTheInlayScreenOpensItsUnlockingAndSendsIt()
+        {
+            var root = InScene();
+            var view = InlayScreen(0);
+            UICamera.Tap(view.装备槽[0].GetComponentInChildren<EquipSlotLockButton>().gameObject);
+            Frames(10);
+            var dialog = root.GetComponentInChildren<UnlockEquipSlotDialog>();
+            Assert.Equal("100", dialog.需求游戏币.text);
+            UICamera.Tap(dialog.确定按钮.gameObject);
+            var sent = Sent(out int id);
+            Assert.Equal(511, id);
+            Assert.Equal(new[] { (int)装备背包类型.背包, 0 }, new[] { sent.Read(out int bag), sent.Read(out int equip) });
+        }
+
+        [Fact]
         public void TheVoiceSettingsShowTheUsersChoiceAndApplyTheChangedOne()
         {
             var root = InScene();
