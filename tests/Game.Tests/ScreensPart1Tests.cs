@@ -369,6 +369,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheGemComposeScreenComposesTheChosenGem()
+        {
+            var root = InScene();
+            Feed(接收消息类型.更新消耗性数值, Consume);
+            Feed(接收消息类型.刷新背包, EquipBag(1));
+            NpcFunctionDialog.OnExcuteNpcFunction(Npc功能类型.镶嵌工匠);     // the inlay craftsman NPC's function
+            Frames(30);
+            var view = UISingleViewFadePanel<GemComposeView>.Inst;
+            UICamera.Tap(ItemGridsViewPanel.Inst.标签页[(int)背包筛选类型.宝石].gameObject);
+            Frames(5);
+            UICamera.Tap(view.背包面板.GetComponentsInChildren<IconViewDynamicItem>().First(i => i.ItemData.id == 7001).gameObject);
+            Frames(10);
+            UICamera.Tap(root.GetComponentInChildren<InlayItemDetailDialog>().合成按钮);
+            Frames(30);
+            Assert.Equal("100", view.合成消耗货币.text);
+            UICamera.Tap(view.合成按钮.gameObject);
+            var sent = Sent(out int id);
+            Assert.Equal(509, id);
+            Assert.Equal(new[] { (int)宝石合成类型.单个, 7001 }, new[] { sent.Read(out int mode), sent.Read(out int gem) });
+        }
+
+        [Fact]
         public void TheVoiceSettingsShowTheUsersChoiceAndApplyTheChangedOne()
         {
             var root = InScene();
