@@ -101,6 +101,19 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>游戏在这个连接上发出的下一条C2S：它的ID，再读它的字段</summary>
+        public static Stream Sent(Socket server, out int id)
+        {
+            var b = new byte[4];
+            server.ReceiveTimeout = 2000;
+            for (int got = 0; got < 4; ) got += server.Receive(b, got, 4 - got, SocketFlags.None);
+            b = new byte[BitConverter.ToInt32(b, 0)];
+            for (int got = 0; got < b.Length; ) got += server.Receive(b, got, b.Length - got, SocketFlags.None);
+            var s = new MemoryStream(b);
+            s.Read(out id);
+            return s;
+        }
+
         /// <summary>在登陆服务器注册账号，返回它给的凭证</summary>
         public static CharaLoginInfo Register(int loginPort, string name)
         {
@@ -152,7 +165,7 @@ namespace Game.Tests
                 Clear();
             }
 
-            static void Clear()
+            public static void Clear()
             {
                 foreach (var g in new[] { "LoginLogicModel", "InSceneLogicModel", "NGUI2DRootPanel", "UIResourceManager" })
                     for (var o = GameObject.Find(g); o != null; o = GameObject.Find(g)) UnityEngine.Object.DestroyImmediate(o);
@@ -176,17 +189,7 @@ namespace Game.Tests
             }
 
             /// <summary>游戏发出的下一条C2S：它的ID，再读它的字段</summary>
-            public Stream Sent(out int id)
-            {
-                var b = new byte[4];
-                mServer.ReceiveTimeout = 2000;
-                for (int got = 0; got < 4; ) got += mServer.Receive(b, got, 4 - got, SocketFlags.None);
-                b = new byte[BitConverter.ToInt32(b, 0)];
-                for (int got = 0; got < b.Length; ) got += mServer.Receive(b, got, b.Length - got, SocketFlags.None);
-                var s = new MemoryStream(b);
-                s.Read(out id);
-                return s;
-            }
+            public Stream Sent(out int id) { return GameTestKit.Sent(mServer, out id); }
 
             /// <summary>游戏发出的下一条那种C2S的字段（之前发的别的不看）</summary>
             public Stream Sent(int want)

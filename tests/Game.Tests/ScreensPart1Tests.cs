@@ -33,49 +33,31 @@ namespace Game.Tests
     [Collection("Engine")]
     public class ScreensPart1Tests : IDisposable
     {
-        // The game as it opens these screens: the shipped StreamingAssets and the prefabs as the start makes them, the screen
-        // root under an in-scene logic that takes the server's messages, and the game's network connected to a test listener.
+        // The game as it opens these screens (GameTestKit.InScene); the register test's login server is a test listener of its own.
         readonly TcpListener mListener = new TcpListener(IPAddress.Loopback, 0);
-        readonly GameTestKit.Logic mSeen = new GameTestKit.Logic();
         Socket mServer;
-        InSceneLogicModel mLogic;
-        static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
-
-        public ScreensPart1Tests()
-        {
-            Application.streamingAssetsPath = GameTestKit.StreamingAssets();
-            StreamAssetHelper.WWWAssetPath = Application.streamingAssetsPath + "/";
-            Program.Indexes();
-            Clear();
-            mListener.Start();
-            Net.RegisterRecvDelegate(mSeen);
-        }
+        GameTestKit.InScene mScene;
 
         public void Dispose()
         {
-            Net.UnRegisterRecvDelegate(mSeen);
-            Net.Close();
+            if (null != mScene) { mScene.Dispose(); return; }
+            AutoSingleT<TcpIPNetwork>.Inst.Close();
             if (null != mServer) mServer.Close();
             mListener.Stop();
             PopupDialogView.CloseDialogs();
             LocalPlayer.Inst.BackToLogin();
-            Clear();
+            GameTestKit.InScene.Clear();
         }
 
-        static void Clear()
-        {
-            foreach (var g in new[] { "LoginLogicModel", "InSceneLogicModel", "NGUI2DRootPanel", "UIResourceManager" })
-                for (var o = GameObject.Find(g); o != null; o = GameObject.Find(g)) UnityEngine.Object.DestroyImmediate(o);
-            foreach (var v in UnityEngine.Object.FindObjectsOfType<UIBaseView>()) if (null != v) UnityEngine.Object.DestroyImmediate(v.transform.root.gameObject);
-            if (null != SingletonMBT<NGUI2DRootPanel>.Inst) UnityEngine.Object.DestroyImmediate(SingletonMBT<NGUI2DRootPanel>.Inst.transform.root.gameObject);
-            EngineLoop.RunFrame();
-        }
-
-        static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.RunFrame(); }
+        static void Frames(int n) { GameTestKit.InScene.Frames(n); }
 
         // the login scene as the start builds it: its logic loads the start's data and opens the login screen
         static LoginUIView LoginScene()
         {
+            Application.streamingAssetsPath = GameTestKit.StreamingAssets();
+            StreamAssetHelper.WWWAssetPath = Application.streamingAssetsPath + "/";
+            Program.Indexes();
+            GameTestKit.InScene.Clear();
             LogicModelBase<LogicModel>.ApplicationFocusFirst = true;
             EngineLoop.FillEditorFields(new GameObject("LoginLogicModel").AddComponent<LoginLogicModel>());
             for (int i = 0; i < 300 && !(LuaDataTableProxy.Loaded && null != UISingleViewFadePanel<LoginUIView>.Inst); i++) EngineLoop.RunFrame();
@@ -89,54 +71,15 @@ namespace Game.Tests
             mServer = mListener.AcceptSocket();
         }
 
-        // the screens' root under the in-scene logic, which takes the messages of the game server (the test listener); the map it would load is not part of
-        // these screens: the logic and the player are as once it has loaded
         NGUI2DRootPanel InScene()
         {
-            GameTestKit.Tables();
-            UIResourceManager.LoadAtlasPacket();
-            UIResourceManager.LoadUIPacket();
-            for (int i = 0; i < 400 && !(LuaDataTableProxy.Loaded && SingletonMBT<UIResourceManager>.Inst.UIPacketLoaded); i++) EngineLoop.RunFrame();
-            LogicModelBase<LogicModel>.ApplicationFocusFirst = false;
-            mLogic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
-            mLogic.enabled = false;
-            mLogic.Loading = false;
-            LocalPlayer.Inst.InSceneID = 100;     // the town, as the server's 切换场景 names it
-            LocalPlayer.Inst.EnterScene();
-            _ = TcpIPPacketQueue.Inst;
-            Assert.True(Net.ConnectGameServer("127.0.0.1", ((IPEndPoint)mListener.LocalEndpoint).Port));
-            Accept();
+            mScene = new GameTestKit.InScene();
             return SingletonMBT<NGUI2DRootPanel>.Inst;
         }
 
-        // an S2C frame (length, not packed, message ID, fields); frames until the game's network has handed it to the logic, which handles it
-        void Feed(接收消息类型 id, Action<Stream> fields)
-        {
-            var body = new MemoryStream();
-            body.Write(0); body.Write((byte)0); body.Write((int)id);
-            fields(body);
-            body.Position = 0;
-            body.Write((int)body.Length - 4);
-            mServer.Send(body.ToArray());
-            mSeen.Await<IS2C_Msg>(m => m.MessageID == (int)id);
-            for (int i = 0; i < 5; i++) { mLogic.UpdateImpl(); EngineLoop.RunFrame(); }
-        }
+        void Feed(接收消息类型 id, Action<Stream> fields) { mScene.Feed(id, fields); }
 
-        // the next C2S message that the game sent: its ID, then its fields to read
-        Stream Sent(out int id)
-        {
-            var b = new byte[4];
-            mServer.ReceiveTimeout = 2000;
-            for (int got = 0; got < 4; ) got += mServer.Receive(b, got, 4 - got, SocketFlags.None);
-            int len = BitConverter.ToInt32(b, 0);
-            b = new byte[len];
-            for (int got = 0; got < len; ) got += mServer.Receive(b, got, len - got, SocketFlags.None);
-            var s = new MemoryStream(b);
-            s.Read(out id);
-            return s;
-        }
-
-        bool NothingSent() { Thread.Sleep(20); return 0 == mServer.Available; }
+        Stream Sent(out int id) { return null != mScene ? mScene.Sent(out id) : GameTestKit.Sent(mServer, out id); }
 
         PopupDialogView LastPopup() { return SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
 
@@ -144,6 +87,7 @@ namespace Game.Tests
         public void RegisteringWithUnlikePasswordsShowsTheErrorAndSendsNothingElseSendsTheAccount()
         {
             LoginScene();
+            mListener.Start();
             SharedGlobalParams.LoginHost = "127.0.0.1";
             SharedGlobalParams.LoginPort = ((IPEndPoint)mListener.LocalEndpoint).Port;
             PopupDialogView.CloseDialogs();
@@ -295,13 +239,20 @@ namespace Game.Tests
             s.Write((short)2); s.Write(7001); s.Write((short)3); s.Write((byte)0); s.Write((byte)0);
         };
 
-        // the bag's go-to-inlay button opens the inlay screen, where the equipment is chosen
-        EquipInlayView InlayScreen(int holes)
+        // the player's money and the bag of EquipBag, then the screen that the player opens
+        T Opened<T>(int holes, Action open) where T : UISingleViewFadePanel<T>
         {
             Feed(接收消息类型.更新消耗性数值, Consume);
             Feed(接收消息类型.刷新背包, EquipBag(1, holes));
-            SharedUIViewData.LoadUIViewRes<CharacterBagView>(界面类型.人物背包界面);
-            Frames(10);
+            open();
+            Frames(30);
+            return UISingleViewFadePanel<T>.Inst;
+        }
+
+        // the bag's go-to-inlay button opens the inlay screen, where the equipment is chosen
+        EquipInlayView InlayScreen(int holes)
+        {
+            Opened<CharacterBagView>(holes, () => SharedUIViewData.LoadUIViewRes<CharacterBagView>(界面类型.人物背包界面));
             UICamera.Tap(ItemGridsViewPanel.Inst.去镶嵌.gameObject);
             Frames(30);
             var view = UISingleViewFadePanel<EquipInlayView>.Inst;
@@ -330,11 +281,7 @@ namespace Game.Tests
         public void TheIntensifyScreenSendsTheEquipmentAndShowsTheLevelOfTheUpdate()
         {
             var root = InScene();
-            Feed(接收消息类型.更新消耗性数值, Consume);
-            Feed(接收消息类型.刷新背包, EquipBag(1));
-            NpcFunctionDialog.OnExcuteNpcFunction(Npc功能类型.装备加工);     // the smith NPC's function
-            Frames(30);
-            var view = UISingleViewFadePanel<EquipIntensifyView>.Inst;
+            var view = Opened<EquipIntensifyView>(0, () => NpcFunctionDialog.OnExcuteNpcFunction(Npc功能类型.装备加工));     // the smith NPC's function
             var equip = view.背包面板.GetComponentsInChildren<IconViewDynamicItem>().First(i => i.ItemData.id == 1001);
             UICamera.Tap(equip.gameObject);
             Frames(10);
@@ -372,11 +319,7 @@ namespace Game.Tests
         public void TheGemComposeScreenComposesTheChosenGem()
         {
             var root = InScene();
-            Feed(接收消息类型.更新消耗性数值, Consume);
-            Feed(接收消息类型.刷新背包, EquipBag(1));
-            NpcFunctionDialog.OnExcuteNpcFunction(Npc功能类型.镶嵌工匠);     // the inlay craftsman NPC's function
-            Frames(30);
-            var view = UISingleViewFadePanel<GemComposeView>.Inst;
+            var view = Opened<GemComposeView>(0, () => NpcFunctionDialog.OnExcuteNpcFunction(Npc功能类型.镶嵌工匠));     // the inlay craftsman's
             UICamera.Tap(ItemGridsViewPanel.Inst.标签页[(int)背包筛选类型.宝石].gameObject);
             Frames(5);
             UICamera.Tap(view.背包面板.GetComponentsInChildren<IconViewDynamicItem>().First(i => i.ItemData.id == 7001).gameObject);
