@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Assets.Script.Controllers;
 using Assets.Script.Network.Messages;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
@@ -9,6 +10,7 @@ using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Popup;
+using Assets.Script.Tools.Maths;
 using UnityEngine;
 using Xunit;
 
@@ -22,7 +24,13 @@ namespace Game.Tests
 
         public ScreensMainTests() { LocalPlayer.Inst.BaseInfo.SetLv(1); }     // the level that the main screen's experience bar reads
 
-        public void Dispose() { mScene.Dispose(); }
+        public void Dispose()
+        {
+            AutoSingleT<NpcManager>.Inst.RemoveAllNpc();
+            LocalPlayer.Inst.DestoryController();
+            if (null != mCamera) UnityEngine.Object.DestroyImmediate(mCamera);
+            mScene.Dispose();
+        }
 
         static void Frames(int n) { GameTestKit.InScene.Frames(n); }
 
@@ -33,8 +41,7 @@ namespace Game.Tests
             Frames(10);
             UICamera.Tap(main.换线按钮.gameObject);
             Frames(10);
-            mScene.Sent(out int id);
-            Assert.Equal(318, id);
+            mScene.Sent(318);     // it asks for the lines
 
             mScene.Feed(接收消息类型.线路列表, s => { s.Write(100); s.Write(2); s.Write(2); s.Write(90); s.Write(1); s.Write(10); });
             var rows = ChangeLineListDialog.Inst.列表.GetComponentsInChildren<ChangeLineItem>();
@@ -42,14 +49,15 @@ namespace Game.Tests
             Assert.Equal(new[] { true, false }, rows.Select(r => r.流畅.activeSelf));
 
             UICamera.Tap(rows[1].gameObject);
-            var sent = mScene.Sent(out id);
-            Assert.Equal(319, id);
-            Assert.Equal(2, sent.Read(out int line));
+            Assert.Equal(2, mScene.Sent(319).Read(out int line));
         }
-            // the player in the scene with the map's camera, as once the map has loaded
-        static void Player()
+
+        // the player in the scene with the map's camera, as once the map has loaded
+        GameObject mCamera;
+
+        void Player()
         {
-            UnityEngine.Object.Instantiate(Resources.Load("PrefabObject/Map2DMainCamera"));
+            mCamera = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PrefabObject/Map2DMainCamera"));
             Assert.True(LocalPlayer.Inst.BuildController());
         }
 
@@ -63,6 +71,23 @@ namespace Game.Tests
             UICamera.Notify(stick.左滑动区.gameObject, "OnPress", true);
             Frames(3);
             Assert.Equal(1, mScene.Sent(303).Read(out int left));
+        }
+            [Fact]
+        public void TheFindWayTrackerListsTheNpcsFunctionsAndChoosingOneWalksThere()
+        {
+            Player();
+            H2DColliderController.StaticSegments = new[] { new Segment2D(new Rect(-50, 0, 50, 0)) };     // the map's ground
+            AutoSingleT<NpcManager>.Inst.NewNpc(11, true, 11, new Vector3(8, 1, 0));
+            var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
+            Frames(10);
+            UICamera.Tap(main.寻路按钮.gameObject);
+            Frames(10);
+            var row = Assert.Single(FindWayTrackerDialog.Inst.列表.GetComponentsInChildren<FindWayTrackerItem>());
+            Assert.Equal(new[] { "杂货商", Npc功能类型.黑市.ToString() }, new[] { row.Npc名.text, row.名字.text });
+
+            UICamera.Tap(row.gameObject);
+            Frames(3);
+            Assert.Equal((int)SharedGlobalParams.U3DUnit2Pixel(8), mScene.Sent(317).Read(out int x));
         }
     }
 }

@@ -200,6 +200,8 @@ namespace Scrolling
             }
         }
 
+        private bool mUnfilled;
+
         private void ShowRow(int r, int index)
         {
             GameObject row = mRows[r];
@@ -217,13 +219,19 @@ namespace Scrolling
             {
                 OnItemOpt(index, TableItemOpt.add, row, mItems[index]);
             }
+            else
+            {
+                mRowIndex[r] = -1;     // 界面的参数在InitView之前给出: 有了OnItemOpt再填这行
+                mUnfilled = true;
+            }
         }
 
         void LateUpdate()
         {
             int first = Mathf.FloorToInt(Viewport.Offset.y / Mathf.Max(1f, 元素尺寸.y)) * Cols;
-            if (first != mFirst)
+            if (first != mFirst || (mUnfilled && null != OnItemOpt))
             {
+                mUnfilled = false;
                 Bind();
             }
             if (mChanged)
