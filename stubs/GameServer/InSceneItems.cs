@@ -23,14 +23,14 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 物品格子：索引, ID, 数量, 绑定类型, 已绑定；装备再加 等级, 强化, 孔数, 前后缀与技能(7项), 基础/词缀/词条属性数, 镶嵌
+        /// 物品格子：索引, ID, 数量, 绑定类型, 已绑定；装备再加 强化, 等级, 孔数, 前后缀与技能(7项), 基础/词缀/词条属性数, 镶嵌
         /// </summary>
         static PacketWriter ItemInfo(PacketWriter w, short index, 物品 it)
         {
             w.Short(index).Int(it.ID).Short((short)it.Count).Byte(0).Byte(0);
             if (!it.IsEquip)
                 return w;
-            w.Int(it.Row.I(8)).Int(it.Strong).Int(it.Slots);
+            w.Int(it.Strong).Int(it.Row.I(8)).Int(it.Slots);
             for (int i = 0; i < 7; i++)
                 w.Int(0);
             w.Byte(0).Byte(0).Byte(0).Byte((byte)it.Inlays.Count);
@@ -350,14 +350,14 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 强化：按装备升级表的下一级，扣铜钱、物品和选中的材料装备
+        /// 强化：按装备升级表当前强化等级的一行，扣铜钱、物品和选中的材料装备
         /// </summary>
         void Intensify(int mode, int index, int[] mats)
         {
             装备背包类型 bag = (装备背包类型)mode;
             物品 it = Find(bag, index);
             var equip = null == it ? null : SocietyTables.Row("Equip", it.ID);
-            var up = null == equip ? null : SocietyTables.Rows("EquipUpgrade").Find(r => r.I(1) == it.ID && r.I(2) == it.Strong + 1);
+            var up = null == equip ? null : SocietyTables.Rows("EquipUpgrade").Find(r => r.I(1) == it.ID && r.I(2) == it.Strong);
             if (null == up || it.Strong >= equip.I(2))
             {
                 Fail("该装备不能再强化", bag, index);

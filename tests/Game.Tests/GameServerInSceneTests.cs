@@ -234,10 +234,10 @@ namespace Game.Tests
         public void EquipIsIntensifiedHoledAndInlaidAndGemsCompose()
         {
             var bag = AutoSingleT<SharedItemBag>.Inst;
-            Set(h => { h.Money = 1000; h.Equips[0] = new S.物品 { ID = 1001, Count = 1 }; h.Bag[0] = new S.物品 { ID = 3001, Count = 5 }; h.Bag[1] = new S.物品 { ID = 7001, Count = 4 }; });
+            Set(h => { h.Money = 1000; h.Equips[0] = new S.物品 { ID = 1001, Count = 1, Strong = 1 }; h.Bag[0] = new S.物品 { ID = 3001, Count = 5 }; h.Bag[1] = new S.物品 { ID = 7001, Count = 4 }; });
             Net.SendMessage(C2S_EquipIntensify.Create(装备背包类型.身上, 0, new WriteInt32List[0]));
-            Assert.Equal(1, ((EquipItemData)Wait<S2C_UpdateItemGrid>(g => g.Item is EquipItemData).Item).Strong);
-            Assert.Equal(900, Wait<S2C_UpdatePlayerConsumeInfo>().ConsumeInfo.Money);
+            Assert.Equal(2, ((EquipItemData)Wait<S2C_UpdateItemGrid>(g => g.Item is EquipItemData).Item).Lv);   // +1 强化到 +2
+            Assert.Equal(800, Wait<S2C_UpdatePlayerConsumeInfo>().ConsumeInfo.Money);
 
             Net.SendMessage(C2S_EquipInlay.Create(装备背包类型.身上, 1, 0, 0));
             Assert.Equal("不能镶嵌", Wait<S2C_Prompt>().Hints);           // 还没有开孔
