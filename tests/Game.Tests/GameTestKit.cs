@@ -120,7 +120,8 @@ namespace Game.Tests
             var k = Ask(Connect(loginPort), 发送消息类型.注册账号, w => w.Str(name).Str("secret1"));
             return new CharaLoginInfo { SystemKey = k.Str(), TStamp = k.Long(), UserID = k.Str(), SignKeys = k.Str() };
         }
-            /// <summary>
+
+        /// <summary>
         /// 游戏打开界面时的样子：启动时的预制件、在场景逻辑下的界面根（收游戏服务器的消息），游戏的网络连在测试的监听上
         /// </summary>
         public class InScene : IDisposable

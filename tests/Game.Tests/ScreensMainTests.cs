@@ -8,6 +8,7 @@ using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
+using Assets.Script.UIView;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Popup;
 using Assets.Script.Tools.Maths;
@@ -88,6 +89,30 @@ namespace Game.Tests
             UICamera.Tap(row.gameObject);
             Frames(3);
             Assert.Equal((int)SharedGlobalParams.U3DUnit2Pixel(8), mScene.Sent(317).Read(out int x));
+        }
+            [Fact]
+        public void AFriendInvitationStacksAButtonWhoseListPromptsTheAnswer()
+        {
+            var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
+            Frames(10);
+            mScene.Feed(接收消息类型.申请好友, s => { s.Write((byte)1); s.Write("p2"); s.Write("八戒"); s.Write(5); });
+            var button = Assert.Single(main.消息栈);
+            Assert.Equal(消息栈类型.好友.ToString(), button.按钮.text);
+
+            UICamera.Tap(button.gameObject);
+            Frames(5);
+            var row = UnityEngine.Object.FindObjectOfType<MorePlayerDialog>().列表.GetComponentsInChildren<UILabel>().Select(l => l.text);
+            Assert.Equal(new[] { "八戒", "5" + SharedShowStrings.级 }, row);
+
+            UICamera.Tap(UnityEngine.Object.FindObjectOfType<MorePlayerDialog>().列表.GetComponentInChildren<UILabel>().transform.parent.gameObject);
+            Frames(5);
+            var prompt = SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentsInChildren<PopupDialogView>().Last();
+            Assert.Equal("八戒" + SharedShowStrings.想添加你为好友 + "," + SharedShowStrings.是否同意 + "?", prompt.内容.内容);
+            UICamera.Tap(prompt.确认按钮.gameObject);
+            var sent = mScene.Sent(702);
+            Assert.Equal(0, sent.Read(out int refused));
+            Assert.Equal("p2", sent.Read(out string id));
+            Assert.Empty(main.消息栈);
         }
     }
 }

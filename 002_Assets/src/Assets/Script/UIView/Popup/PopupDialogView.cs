@@ -26,6 +26,7 @@ namespace Assets.Script.UIView.Popup
 
         private 弹框类型 mDialogType = 弹框类型.max;
         private ButtonEventHandler mHandler;
+        private object[] mParams = new object[0];     // 标题和内容后的参数, 按下按钮时交回给回调
 
         public 弹框类型 DialogType
         {
@@ -206,6 +207,10 @@ namespace Assets.Script.UIView.Popup
             {
                 内容.SetText(text);
             }
+            if (ps.Length > 2)
+            {
+                mParams = new List<object>(ps).GetRange(2, ps.Length - 2).ToArray();
+            }
         }
 
         protected override bool InitView()
@@ -232,7 +237,7 @@ namespace Assets.Script.UIView.Popup
         /// <summary>按下按钮t时交给回调的参数</summary>
         protected virtual object[] GetParams(弹框按钮 t)
         {
-            return new object[0];
+            return mParams;
         }
 
         protected void OnButton(弹框按钮 t)
