@@ -197,6 +197,15 @@ namespace Game.Tests
             {
                 for (int id; ; ) { var s = Sent(out id); if (id == want) return s; }
             }
+
+            /// <summary>游戏到此为止发出的每条C2S：ID和它的字段</summary>
+            public List<KeyValuePair<int, Stream>> SentSoFar()
+            {
+                var got = new List<KeyValuePair<int, Stream>>();
+                Thread.Sleep(20);
+                for (int id; mServer.Available >= 4; ) { var s = Sent(out id); got.Add(new KeyValuePair<int, Stream>(id, s)); }
+                return got;
+            }
         }
     }
 }

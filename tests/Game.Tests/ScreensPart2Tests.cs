@@ -2,21 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using Assets.Script.LuaSupport;
 using Assets.Script.LuaSupport.LuaDataTable;
-using Assets.Script.Logic.Models;
 using Assets.Script.Network.Messages;
-using Assets.Script.Network.TcpIP;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView;
-using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Activity;
 using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.CopyScene;
@@ -31,103 +24,20 @@ namespace Game.Tests
     [Collection("Engine")]
     public class ScreensPart2Tests : IDisposable
     {
-        // The game as it opens its screens: the shipped StreamingAssets (packets, script index, tables), the screen root
-        // under an in-scene logic that takes the server's messages, and the game server's connection to a test listener.
-        readonly TcpListener mListener = new TcpListener(IPAddress.Loopback, 0);
-        readonly Socket mServer;
-        readonly NGUI2DRootPanel mRoot;
-        readonly InSceneLogicModel mLogic;
-        readonly GameTestKit.Logic mSeen = new GameTestKit.Logic();
-        static TcpIPNetwork Net { get { return AutoSingleT<TcpIPNetwork>.Inst; } }
+        // The game as it opens its screens (GameTestKit.InScene): the screen root under an in-scene logic, the game server's connection to a test listener.
+        readonly GameTestKit.InScene mScene = new GameTestKit.InScene();
 
-        public ScreensPart2Tests()
-        {
-            Application.streamingAssetsPath = GameTestKit.StreamingAssets();
-            StreamAssetHelper.WWWAssetPath = Application.streamingAssetsPath + "/";
-            Program.Indexes();     // the prefabs as the start makes them
-            Clear();
-            if (!LuaDataTableProxy.Loaded) LuaDataTableProxy.Begining();
-            UIResourceManager.LoadAtlasPacket();
-            UIResourceManager.LoadUIPacket();
-            Frames(() => LuaDataTableProxy.Loaded && SingletonMBT<UIResourceManager>.Inst.UIPacketLoaded);
+        public void Dispose() { mScene.Dispose(); }
 
-            LogicModelBase<LogicModel>.ApplicationFocusFirst = false;    // the login scene loaded the start's data
-            mLogic = new GameObject("InSceneLogicModel").AddComponent<InSceneLogicModel>();
-            mLogic.enabled = false;     // takes the messages (Answer runs its update); the scene it would load is not part of these screens
-            mLogic.Loading = false;
-            Net.RegisterRecvDelegate(mSeen);
-            _ = TcpIPPacketQueue.Inst;     // the frame's packet queue, as the login logic makes it
-            mRoot = SingletonMBT<NGUI2DRootPanel>.Inst;
-            mListener.Start();
-            Assert.True(Net.ConnectGameServer("127.0.0.1", ((IPEndPoint)mListener.LocalEndpoint).Port));
-            mServer = mListener.AcceptSocket();
-        }
-
-        public void Dispose()
-        {
-            Net.UnRegisterRecvDelegate(mSeen);
-            Net.Close();
-            mServer.Close();
-            mListener.Stop();
-            PopupDialogView.CloseDialogs();
-            Clear();
-        }
-
-        static void Clear()
-        {
-            foreach (var g in new[] { "InSceneLogicModel", "NGUI2DRootPanel", "UIResourceManager" })
-                for (var o = GameObject.Find(g); o != null; o = null) UnityEngine.Object.DestroyImmediate(o);
-            EngineLoop.RunFrame();
-        }
-
-        static void Frames(Func<bool> done)
-        {
-            for (int i = 0; i < 2000 && !done(); ++i) { EngineLoop.RunFrame(); Thread.Sleep(2); }
-            Assert.True(done());
-        }
-
-        static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.RunFrame(); }
+        static void Frames(int n) { GameTestKit.InScene.Frames(n); }
 
         /// <summary>The ids of the requests that the game has sent so far, each with its fields.</summary>
-        List<KeyValuePair<int, MemoryStream>> Sent()
-        {
-            var got = new List<KeyValuePair<int, MemoryStream>>();
-            Thread.Sleep(20);
-            while (mServer.Available >= 4)
-            {
-                int len = BitConverter.ToInt32(Read(4), 0);
-                var body = new MemoryStream(Read(len));
-                body.Read(out int id);
-                got.Add(new KeyValuePair<int, MemoryStream>(id, body));
-            }
-            return got;
-        }
-
-        byte[] Read(int n)
-        {
-            var b = new byte[n];
-            for (int got = 0; got < n; ) got += mServer.Receive(b, got, n - got, SocketFlags.None);
-            return b;
-        }
+        List<KeyValuePair<int, Stream>> Sent() { return mScene.SentSoFar(); }
 
         /// <summary>Sends the game an answer (id and fields, unpacked) and runs frames until its handler has run.</summary>
-        void Answer(int id, Action<Stream> fields)
-        {
-            var pkt = new MemoryStream();
-            pkt.Write(0);
-            pkt.Write((byte)0);
-            pkt.Write(id);
-            fields(pkt);
-            pkt.Position = 0;
-            pkt.Write((int)pkt.Length - 4);
-            int got = mSeen.Got.Count;
-            mServer.Send(pkt.ToArray());
-            for (int i = 0; i < 2000 && mSeen.Got.Count == got; i++) { Thread.Sleep(2); EngineLoop.RunFrame(); }
-            Assert.Equal(id, mSeen.Got.Last().MessageID);
-            for (int i = 0; i < 5; i++) { mLogic.UpdateImpl(); EngineLoop.RunFrame(); }
-        }
+        void Answer(int id, Action<Stream> fields) { mScene.Feed((接收消息类型)id, fields); }
 
-        PopupDialogView Popup() { return mRoot.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
+        PopupDialogView Popup() { return SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
 
         [Fact]
         public void AMailWithNoReceiverShowsTheWarningAndSendsNothing()
@@ -447,7 +357,7 @@ namespace Game.Tests
         public void AOnePlayerSettlementShowsTheVictoryAndLeavingSendsTheLeaveRequest()
         {
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { actorId = "p1", Name = "悟空", Lv = 30 };
-            mLogic.SceneType = 场景类型.副本;
+            mScene.Model.SceneType = 场景类型.副本;
             Answer(1012, Settlement(1));
             var view = UISingleViewFadePanel<SingledCSWinnerView>.Inst;
             Frames(10);
@@ -462,7 +372,7 @@ namespace Game.Tests
         public void TheCopySceneSettlementOpensTheDiceWhereTheLocalPlayerCastsAndTheWinnerIsShown()
         {
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { actorId = "p1", Name = "悟空", Lv = 30 };
-            mLogic.SceneType = 场景类型.副本;     // as the copy scene's map set it
+            mScene.Model.SceneType = 场景类型.副本;     // as the copy scene's map set it
             Action<Stream> dice(params string[] casts) => Settlement(2, casts);
             Answer(1012, dice());
             var view = UISingleViewFadePanel<ItemAssigningCastDiceView>.Inst;
@@ -483,7 +393,7 @@ namespace Game.Tests
         public void TheLeaderAssignsAnItemToThePlayerHeChoosesAndTheOwnerIsShown()
         {
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { actorId = "p1", Name = "悟空", Lv = 30 };
-            mLogic.SceneType = 场景类型.副本;
+            mScene.Model.SceneType = 场景类型.副本;
             Action<Stream> leader(string owner) => s =>
             {
                 s.Write(30000); s.Write(60000); s.Write((byte)1); s.Write("p1");
