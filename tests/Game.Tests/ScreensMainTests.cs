@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Assets.Script.Controllers;
+using Assets.Script.Loader;
 using Assets.Script.Network.Messages;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
@@ -59,6 +60,12 @@ namespace Game.Tests
         void Player()
         {
             mCamera = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PrefabObject/Map2DMainCamera"));
+            var models = ModelResourceManager.FindManager();     // the models as the login's data loading reads them
+            if (!models.CharaModelLoadOvered)
+            {
+                models.Read(new MemoryStream(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "Model.list"))));
+                ModelResourceManager.OnLoadCharaModel();
+            }
             Assert.True(LocalPlayer.Inst.BuildController());
         }
 
@@ -113,6 +120,20 @@ namespace Game.Tests
             Assert.Equal(0, sent.Read(out int refused));
             Assert.Equal("p2", sent.Read(out string id));
             Assert.Empty(main.消息栈);
+        }
+
+        [Fact]
+        public void PressingTheAttackButtonSendsTheAttack()
+        {
+            mScene.Feed(接收消息类型.更新技能信息, s => { s.Write(1); s.Write(101); s.Write(1); s.Write(1); s.Write(0); });
+            Player();
+            var main = SharedUIViewData.LoadUIViewRes<FightingMainView>(界面类型.战斗主界面);
+            Frames(30);     // the model has loaded
+            UICamera.Notify(main.GetComponentInChildren<AttackBtnPressing>().gameObject, "OnPress", true);
+            Frames(3);
+            var sent = mScene.Sent(305);
+            sent.Read(out int face);
+            Assert.Equal(-1, sent.Read(out int skill));     // the normal attack
         }
     }
 }
