@@ -135,5 +135,16 @@ namespace Game.Tests
             sent.Read(out int face);
             Assert.Equal(-1, sent.Read(out int skill));     // the normal attack
         }
+
+        [Fact]
+        public void TappingTheJumpButtonSendsTheJump()
+        {
+            Player();
+            var main = SharedUIViewData.LoadUIViewRes<FightingMainView>(界面类型.战斗主界面);
+            Frames(30);
+            UICamera.Tap(main.transform.Find("跳跃按钮").gameObject);     // its view model has bound it to the player and gone
+            Frames(3);
+            mScene.Sent(304);
+        }
     }
 }
