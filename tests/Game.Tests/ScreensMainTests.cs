@@ -31,6 +31,7 @@ namespace Game.Tests
             AutoSingleT<NpcManager>.Inst.RemoveAllNpc();
             LocalPlayer.Inst.DestoryController();
             if (null != mCamera) UnityEngine.Object.DestroyImmediate(mCamera);
+            SharedCopyScenesInfo.结算类型 = 副本结算类型.max;
             mScene.Dispose();
         }
 
@@ -145,6 +146,19 @@ namespace Game.Tests
             UICamera.Tap(main.transform.Find("跳跃按钮").gameObject);     // its view model has bound it to the player and gone
             Frames(3);
             mScene.Sent(304);
+        }
+
+        [Fact]
+        public void AnItemGottenInAFightShowsInTheLootPanel()
+        {
+            Player();
+            SharedCopyScenesInfo.结算类型 = 副本结算类型.单人;     // in a single player's copy scene, as its entering sets it
+            var main = SharedUIViewData.LoadUIViewRes<FightingMainView>(界面类型.战斗主界面);
+            Frames(30);
+            mScene.Feed(接收消息类型.战斗事件, s => { s.Write((short)1); s.Write((byte)战斗事件.获得道具); s.Write(LocalPlayer.Inst.ActorID); s.Write(100); s.Write(100); s.Write(4001); s.Write(2); });
+            for (int i = 0; i < 300 && null == main.战利品面板.滚动面板.GetComponentInChildren<DropedItemView>(); i++) { mScene.Model.UpdateImpl(); EngineLoop.RunFrame(); }     // the logic drops it, it flies to the player
+            var item = main.战利品面板.滚动面板.GetComponentInChildren<DropedItemView>();
+            Assert.Equal(new[] { "金创药", "X2" }, new[] { item.名字.text, item.数量.text });
         }
     }
 }
