@@ -160,5 +160,19 @@ namespace Game.Tests
             var item = main.战利品面板.滚动面板.GetComponentInChildren<DropedItemView>();
             Assert.Equal(new[] { "金创药", "X2" }, new[] { item.名字.text, item.数量.text });
         }
+
+        [Fact]
+        public void TappingASkillButtonSendsItsSkill()
+        {
+            mScene.Feed(接收消息类型.更新技能信息, s => { s.Write(2); s.Write(101); s.Write(1); s.Write(1); s.Write(0); s.Write(102); s.Write(1); s.Write(1); s.Write(0); });
+            Player();
+            var main = SharedUIViewData.LoadUIViewRes<FightingMainView>(界面类型.战斗主界面);
+            Frames(30);
+            UICamera.Tap(main.transform.Find("技能按钮1").gameObject);
+            Frames(3);
+            var sent = mScene.Sent(305);
+            sent.Read(out int face);
+            Assert.Equal(102, sent.Read(out int skill));
+        }
     }
 }
