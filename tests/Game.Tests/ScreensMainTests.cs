@@ -174,5 +174,18 @@ namespace Game.Tests
             sent.Read(out int face);
             Assert.Equal(102, sent.Read(out int skill));
         }
+
+        [Fact]
+        public void TheRadarMapMarksTheScenesNpc()
+        {
+            Player();
+            mScene.Model.SceneEdge = new Rect(0, 0, 60, -20);     // the map's size and ground, as its loading sets them
+            mScene.Model.Grounds = new[] { new Rect(0, 0, 60, 0) };
+            AutoSingleT<NpcManager>.Inst.NewNpc(11, true, 11, new Vector3(30, 1, 0));
+            var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
+            Frames(30);
+            var radar = main.GetComponentInChildren<RadarMapView>();
+            Assert.Contains("NPC", radar.地图.GetComponentsInChildren<UISprite>().Select(sp => sp.spriteName));
+        }
     }
 }
