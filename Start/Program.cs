@@ -148,7 +148,7 @@ public static class Program
             foreach (var v in what.Skip(1).Select(w => w.Split('=')))
             {
                 var ft = partType.GetField(v[0]).FieldType;
-                partType.GetField(v[0]).SetValue(part, v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : Convert.ChangeType(v[1], ft));
+                partType.GetField(v[0]).SetValue(part, v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : ft == typeof(System.Collections.Generic.List<string>) ? new System.Collections.Generic.List<string>(v[1].Split(',')) : Convert.ChangeType(v[1], ft));
             }
             return;
         }

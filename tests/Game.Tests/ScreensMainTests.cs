@@ -187,5 +187,23 @@ namespace Game.Tests
             var radar = main.GetComponentInChildren<RadarMapView>();
             Assert.Contains("NPC", radar.地图.GetComponentsInChildren<UISprite>().Select(sp => sp.spriteName));
         }
+
+        [Fact]
+        public void TheFirstFightGuideShowsTheJobsPictureUntilTappedTwiceThenTheFightingScreenShows()
+        {
+            var guide = SharedUIViewData.LoadUIViewRes<FirstFightGuideView>(界面类型.战前指导界面);     // as a level 1 player's first fight opens them
+            var main = SharedUIViewData.LoadUIViewRes<FightingMainView>(界面类型.战斗主界面);
+            Frames(60);
+            Assert.Equal("FightGuide0.jpg", guide.指导图片.mainTexture.name);
+            Assert.Equal(0f, main.RootPanel.alpha);
+
+            UICamera.Tap(guide.指导图片.gameObject);
+            Frames(60);
+            Assert.True(guide.继续按钮.gameObject.activeSelf);
+            UICamera.Tap(guide.指导图片.gameObject);
+            Frames(90);
+            Assert.True(FirstFightGuideView.Inst == null);
+            Assert.Equal(1f, main.RootPanel.alpha);
+        }
     }
 }
