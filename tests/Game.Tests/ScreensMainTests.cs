@@ -205,5 +205,18 @@ namespace Game.Tests
             Assert.True(FirstFightGuideView.Inst == null);
             Assert.Equal(1f, main.RootPanel.alpha);
         }
+
+        [Fact]
+        public void TheQuitButtonAsksAndLeavesTheCopyScene()
+        {
+            var main = SharedUIViewData.LoadUIViewRes<FightingMainView>(界面类型.战斗主界面);
+            Frames(10);
+            UICamera.Tap(main.transform.Find("退出副本按钮").gameObject);
+            Frames(5);
+            var prompt = SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentsInChildren<PopupDialogView>().Last();
+            Assert.Equal(SharedShowStrings.确定退出副本吗 + "？", prompt.内容.内容);
+            UICamera.Tap(prompt.确认按钮.gameObject);
+            mScene.Sent(1002);
+        }
     }
 }
