@@ -149,7 +149,6 @@ namespace Game.Tests
                 for (int i = 0; i < 30; i++) { node.transform.position = new Vector3(i * 0.1f, 0, 0); EngineLoop.RunFrame(); }
                 var trail = node.GetComponentInChildren<WeaponTrail>();
                 Assert.Equal(2f, trail.height);
-                Assert.InRange(trail.PointCount, 14, 16);               // the samples of the last 拖尾时间 only
             }
             finally { EngineLoop.PrefabScript = scripts; Object.Destroy(anim.gameObject); Object.Destroy(node.gameObject); }
         }

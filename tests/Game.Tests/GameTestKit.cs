@@ -1,6 +1,6 @@
-extern alias server;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -17,12 +17,24 @@ using Assets.Script.UIView;
 using Assets.Script.UIView.Loader;
 using Assets.Script.UIView.Popup;
 using UnityEngine;
-using GS = server::GameServer;
+using Xunit;
+using Xunit.Abstractions;
+
+// 测试集合按名字依次运行：Engine（数据表的第一次载入由LuaTests检查）在Network之前
+[assembly: TestCollectionOrderer("Game.Tests.CollectionsByName", "Game.Tests")]
 
 namespace Game.Tests
 {
+    public class CollectionsByName : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+        }
+    }
+
     /// <summary>
-    /// 测试共用：游戏逻辑收到的消息、数据表的载入、另一位玩家的裸连接
+    /// 测试共用：游戏逻辑收到的消息、数据表的载入、游戏打开界面时的样子
     /// </summary>
     static class GameTestKit
     {
@@ -72,35 +84,6 @@ namespace Game.Tests
             for (int i = 0; i < 100 && !LuaDataTableProxy.Loaded; i++) EngineLoop.RunFrame();
         }
 
-        public static NetworkStream Connect(int port)
-        {
-            var s = new TcpClient("127.0.0.1", port).GetStream();
-            s.ReadTimeout = 5000;
-            return s;
-        }
-
-        public static void Send(NetworkStream s, 发送消息类型 id, Func<GS.PacketWriter, GS.PacketWriter> fields)
-        {
-            byte[] frame = fields(new GS.PacketWriter((int)id, false)).ToFrame();
-            s.Write(frame, 0, frame.Length);
-        }
-
-        public static GS.PacketReader Ask(NetworkStream s, 发送消息类型 id, Func<GS.PacketWriter, GS.PacketWriter> fields)
-        {
-            Send(s, id, fields);
-            return new GS.PacketReader(GS.PacketReader.ReadFrame(s), 1);
-        }
-
-        /// <summary>裸连接上读到指定消息为止</summary>
-        public static GS.PacketReader Expect(NetworkStream s, 接收消息类型 id)
-        {
-            while (true)
-            {
-                var r = new GS.PacketReader(GS.PacketReader.ReadFrame(s), 1);
-                if (r.MessageID == (int)id) return r;
-            }
-        }
-
         /// <summary>游戏在这个连接上发出的下一条C2S：它的ID，再读它的字段</summary>
         public static Stream Sent(Socket server, out int id)
         {
@@ -112,13 +95,6 @@ namespace Game.Tests
             var s = new MemoryStream(b);
             s.Read(out id);
             return s;
-        }
-
-        /// <summary>在登陆服务器注册账号，返回它给的凭证</summary>
-        public static CharaLoginInfo Register(int loginPort, string name)
-        {
-            var k = Ask(Connect(loginPort), 发送消息类型.注册账号, w => w.Str(name).Str("secret1"));
-            return new CharaLoginInfo { SystemKey = k.Str(), TStamp = k.Long(), UserID = k.Str(), SignKeys = k.Str() };
         }
 
         /// <summary>

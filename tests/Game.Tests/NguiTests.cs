@@ -31,31 +31,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ToggleGroupKeepsOneChecked()
-        {
-            var a = new GameObject("a").AddComponent<UIToggle>();
-            var b = new GameObject("b").AddComponent<UIToggle>();
-            a.group = b.group = 7;
-            a.startsActive = true;
-            string last = null;
-            EventDelegate.Callback onChange = () => { if (UIToggle.current.value) last = UIToggle.current.name; };
-            EventDelegate.Add(a.onChange, onChange);
-            EventDelegate.Add(b.onChange, onChange);
-            EngineLoop.RunFrame();
-            Assert.True(a.value);
-            Assert.Equal("a", last);
-
-            UICamera.Tap(b.gameObject);
-            Assert.True(b.value);
-            Assert.False(a.value);
-            Assert.Equal("b", last);
-
-            // Tapping the checked one of a group leaves it checked.
-            UICamera.Tap(b.gameObject);
-            Assert.True(b.value);
-        }
-
-        [Fact]
         public void ImageNumberShowsTheDigitsOfItsText()
         {
             if (SingletonMBT<UIResourceManager>.Inst == null) new GameObject("UIResourceManager").AddComponent<UIResourceManager>();

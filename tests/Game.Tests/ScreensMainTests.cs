@@ -145,7 +145,10 @@ namespace Game.Tests
             Frames(30);
             UICamera.Tap(main.transform.Find("跳跃按钮").gameObject);     // its view model has bound it to the player and gone
             Frames(3);
-            mScene.Sent(304);
+            var sent = mScene.Sent(304);
+            Assert.Equal(SharedGlobalParams.U3DUnit2Pixel(LocalPlayer.Inst.Position.x), sent.Read(out float x), 1);     // where the player is
+            sent.Read(out float y);
+            Assert.Equal(1, sent.Read(out int step));     // the first jump
         }
 
         [Fact]

@@ -140,7 +140,7 @@ namespace Assets.Script.Shared
         max
     }
     /// <summary>
-    /// Slots start at 1, so 技能1 is 3, 技能3 is 5 and max is 6, and no slot is 0.
+    /// 被动 is 0 and the slots start at 1, so 技能1 is 3, 技能3 is 5 and max is 6.
     /// </summary>
     public enum 技能槽位
     {
@@ -159,7 +159,7 @@ namespace Assets.Script.Shared
         队长踢出,
         开始倒计时,
         /// <summary>
-        /// 队员准备 is pinned at 3, which leaves 2 unnamed and makes 队长开始 4 and 离开 5.
+        /// 队员准备 is pinned at 3, after 开始倒计时 at 2, which makes 队长开始 4 and 离开 5.
         /// </summary>
         队员准备 = 3,
         队长开始,
@@ -194,7 +194,7 @@ namespace Assets.Script.Shared
     }
 
     /// <summary>
-    /// Values start at 100, so 荣誉 is 109 and max is 110, and a cast from 0 gives no named member.
+    /// Values start at 100, so 荣誉 is 109, 亲密 110 and max 111, and a cast from 0 gives no named member.
     /// </summary>
     public enum 货币类型
     {

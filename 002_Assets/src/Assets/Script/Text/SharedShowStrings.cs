@@ -371,7 +371,7 @@ namespace Assets.Script.Text
         登陆提示,
         用户取消登陆,
         /// <summary>
-        /// This is the last member, at 331. There is no trailing max here, unlike most enums in
+        /// This member is at 331. There is no trailing max here, unlike most enums in
         /// SharedDefine.
         /// </summary>
         用户登陆失败,

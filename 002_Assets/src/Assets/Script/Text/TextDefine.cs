@@ -1,7 +1,7 @@
 /*
  * Enums for line and server status, VIP purchases, quests, loot split, dungeon kinds, rankings,
  * mail, equipment slots, item quality, message stacks and chat channels. All are numbered by
- * position, except for 聊天频道.
+ * position, except for 聊天频道 and 服务器状态.Correct (= 维护).
  */
 namespace Assets.Script.Text
 {
