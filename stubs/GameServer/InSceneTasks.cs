@@ -17,10 +17,7 @@ namespace GameServer
         void LearnSkills()
         {
             foreach (var row in SocietyTables.Rows("Skill").Where(r => r.I(4) == mChara.Job && r.I(22) <= mChara.Level && !mChara.SkillLv.ContainsKey(r.I(1))))
-            {
                 mChara.SkillLv[row.I(1)] = 1;
-                mChara.Skills.Add(row.I(1));
-            }
         }
 
         void SendSkills()
@@ -135,10 +132,11 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 事件推进进行中任务的条件
+        /// 事件推进进行中任务的条件和活跃度任务
         /// </summary>
         void TaskEvent(事件类型 type, int param)
         {
+            VitalityEvent(type, param);
             bool changed = false;
             foreach (int id in mChara.Tasks)
             {
@@ -196,6 +194,7 @@ namespace GameServer
             AcceptTasks();
             SendTasks();
             AddExp(row.I(15));
+            VitalityEvent(事件类型.完成主线任务 + row.I(2), 0);    // 主线、支线、日常
         }
         #endregion
     }

@@ -22,7 +22,6 @@ namespace GameServer
         public int HP, Energy;
         public long Exp, Money;
         public int Gold, SkillExp;
-        public readonly List<int> Skills = new List<int>();     // 技能ID，等级见Level
         public readonly List<int> Tasks = new List<int>();      // 进行中的任务ID
 
         public int MaxHP { get { return 100 + 20 * (Level - 1); } }

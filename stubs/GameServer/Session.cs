@@ -189,12 +189,9 @@ namespace GameServer
             Send(new PacketWriter(接收消息类型.刷新背包).Byte(0).Short(60).Short(0));
             Send(new PacketWriter(接收消息类型.刷新背包).Byte(2).Short(0).Short(0));
             // 技能
-            PacketWriter w = new PacketWriter(接收消息类型.更新技能信息).Int(ch.Skills.Count);
-            foreach (int id in ch.Skills)
-                w.Int(id).Int(ch.Level).Int(ch.Level).Int(0);
-            Send(w);
+            SendSkills();
             // 任务
-            w = new PacketWriter(接收消息类型.刷新任务信息).Byte((byte)ch.Tasks.Count);
+            PacketWriter w = new PacketWriter(接收消息类型.刷新任务信息).Byte((byte)ch.Tasks.Count);
             foreach (int id in ch.Tasks)
                 w.Int(id).Byte(0).Byte(0);
             Send(w);

@@ -14,6 +14,7 @@ namespace GameServer
         public int 登录天数, 活跃度;
         public DateTime 登录日期 = DateTime.MinValue;
         public readonly List<int> 已领登录奖励 = new List<int>(), 已领活跃度奖励 = new List<int>();
+        public readonly Dictionary<int, int> 活跃度次数 = new Dictionary<int, int>();     // 活跃度任务ID -> 已完成次数
     }
 
     public partial class Session
@@ -53,8 +54,7 @@ namespace GameServer
                         if (null != gift && vit <= mChara.活跃度 && !mChara.已领活跃度奖励.Contains(vit))
                         {
                             mChara.已领活跃度奖励.Add(vit);
-                            foreach (DynValue v in gift.Get(2).Table.Values)
-                                AddItem((int)v.Number, 1);
+                            AddItem((int)gift.Get(2).Table.Get(1 + mChara.Job).Number, 1);    // 本职业的礼包
                         }
                         else
                             Prompt("活跃度不足");
@@ -125,17 +125,57 @@ namespace GameServer
             PacketWriter w = new PacketWriter(接收消息类型.连续登陆信息).Int(ch.登录天数).Int(days.Count);
             days.ForEach(d => w.Int(d));
             Send(w);
+            SendVitality();
+        }
 
-            List<Table> tasks = SocietyTables.Rows("Vitality").FindAll(r => SocietyTables.Int(r, 2) <= ch.Level);
-            w = new PacketWriter(接收消息类型.更新活跃度).Int(ch.活跃度).Byte((byte)tasks.Count);
-            foreach (Table r in tasks)
+        /// <summary>
+        /// 开放的活跃度任务，各自的事件 {事件类型, 参数, 次数}（只计次数的事件写作 事件类型:次数，参数为0）
+        /// </summary>
+        Dictionary<Table, int[]> VitalityTasks()
+        {
+            return SocietyTables.Rows("Vitality").FindAll(r => SocietyTables.Int(r, 2) <= mChara.Level).ToDictionary(r => r, r =>
             {
-                string[] ev = r.Get(5).Table.Get(1).String.Split(':');     // 事件类型:参数:次数
-                w.Int(SocietyTables.Int(r, 1)).Byte(0).Byte(1).Int(int.Parse(ev[0])).Int(0).Int(0);
+                int[] ev = r.Get(5).Table.Get(1).String.Split(':').Select(int.Parse).ToArray();
+                return new[] { ev[0], ev.Length > 2 ? ev[1] : 0, ev[ev.Length - 1] };
+            });
+        }
+
+        void SendVitality()
+        {
+            Character ch = mChara;
+            var tasks = VitalityTasks();
+            PacketWriter w = new PacketWriter(接收消息类型.更新活跃度).Int(ch.活跃度).Byte((byte)tasks.Count);
+            foreach (var t in tasks)
+            {
+                int id = SocietyTables.Int(t.Key, 1), times;
+                ch.活跃度次数.TryGetValue(id, out times);
+                w.Int(id).Byte((byte)(times >= t.Value[2] ? 1 : 0)).Byte(1).Int(t.Value[0]).Int(times).Int(t.Value[2]);
             }
             w.Byte((byte)ch.已领活跃度奖励.Count);
             ch.已领活跃度奖励.ForEach(v => w.Int(v));
             Send(w);
+        }
+
+        /// <summary>
+        /// 事件推进活跃度任务的次数，做完时加上它的活跃度
+        /// </summary>
+        void VitalityEvent(事件类型 type, int param)
+        {
+            Character ch = mChara;
+            bool changed = false;
+            foreach (var t in VitalityTasks().Where(t => t.Value[0] == (int)type && t.Value[1] == param))
+            {
+                int id = SocietyTables.Int(t.Key, 1), times;
+                ch.活跃度次数.TryGetValue(id, out times);
+                if (times >= t.Value[2])
+                    continue;
+                ch.活跃度次数[id] = ++times;
+                if (times == t.Value[2])
+                    ch.活跃度 += SocietyTables.Int(t.Key, 6);
+                changed = true;
+            }
+            if (changed)
+                SendVitality();
         }
     }
 }

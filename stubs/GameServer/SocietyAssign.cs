@@ -108,6 +108,7 @@ namespace GameServer
                 if (!c.完成副本.Contains(st.InstID))
                     c.完成副本.Add(st.InstID);
                 With(c, s => s.SendChapters());
+                With(c, s => s.VitalityEvent(Assets.Script.LuaSupport.LuaDataTable.事件类型.通关任意副本, 0));
             }
             SendSettlement(st);
         }

@@ -17,7 +17,7 @@ __ConstTable = {
     {"OEXP_MAX_HOUR",             {24}},
     {"OEXP_OPEN_LEVEL",           {10}},
     {"RECHARGE_STEP_ICON",        {"充值1", "充值2", "充值3"}},
-    {"RECHARGE_STEP_RATIO",       {"6,10", "30,11", "98,12"}},
+    {"RECHARGE_STEP_RATIO",       {"6,1", "30,1.1", "98,1.2"}},
     {"RELIFE_COST_GOLD_NUM",      {2, 5, 10}},
     {"RELIFE_COST_ITEM_ID",       {4001}},
     {"RELIFE_COST_ITEM_NUM",      {1, 2, 3}},

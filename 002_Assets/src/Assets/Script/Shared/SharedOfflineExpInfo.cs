@@ -29,7 +29,7 @@ namespace Assets.Script.Shared
         {
             if (mOfflineTime != t || mVIPOfflineTime != vt)
             {
-                if (!mUpdateed) mOfflineTime = t;
+                mOfflineTime = t;
                 mVIPOfflineTime = vt;
                 if (null != OnTimeChanged) OnTimeChanged(Time, VIPTime);
             }

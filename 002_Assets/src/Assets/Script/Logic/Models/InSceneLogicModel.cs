@@ -1956,13 +1956,13 @@ namespace Assets.Script.Logic.Models
                 #region 离线活动系统
                 case 接收消息类型.更新活跃度:
                     {
-                        bool canRewardTips = Assets.Script.UIView.Activity.Day2DayView.CanRewardVitGifts();
+                        bool vitTips = Assets.Script.UIView.Activity.Day2DayView.CanRewardVitGifts();
 
-                        canRewardTips |= Assets.Script.UIView.Activity.Day2DayView.CanRewardLoginGifts();
+                        bool canRewardTips = vitTips | Assets.Script.UIView.Activity.Day2DayView.CanRewardLoginGifts();
                         if (null != UISingleViewFadePanel<Assets.Script.UIView.Activity.Day2DayView>.Inst)
                         {
                             UISingleViewFadePanel<Assets.Script.UIView.Activity.Day2DayView>.Inst.OnUpdateVitality();
-                            UISingleViewFadePanel<Assets.Script.UIView.Activity.Day2DayView>.Inst.OnUpdateCanRewardVitIcons(canRewardTips);
+                            UISingleViewFadePanel<Assets.Script.UIView.Activity.Day2DayView>.Inst.OnUpdateCanRewardVitIcons(vitTips);
                         }
 
                         if (null != UISingleViewFadePanel<NoFightMainView>.Inst)
@@ -1974,13 +1974,13 @@ namespace Assets.Script.Logic.Models
                     return true;
                 case 接收消息类型.连续登陆信息:
                     {
-                        bool canRewardTips = Assets.Script.UIView.Activity.Day2DayView.CanRewardLoginGifts();
+                        bool loginTips = Assets.Script.UIView.Activity.Day2DayView.CanRewardLoginGifts();
 
-                        canRewardTips |= Assets.Script.UIView.Activity.Day2DayView.CanRewardVitGifts();
+                        bool canRewardTips = loginTips | Assets.Script.UIView.Activity.Day2DayView.CanRewardVitGifts();
                         if (null != UISingleViewFadePanel<Assets.Script.UIView.Activity.Day2DayView>.Inst)
                         {
                             UISingleViewFadePanel<Assets.Script.UIView.Activity.Day2DayView>.Inst.OnUpdateD2DLogin();
-                            UISingleViewFadePanel<Assets.Script.UIView.Activity.Day2DayView>.Inst.OnUpdateCanRewardLoginIcons(canRewardTips);
+                            UISingleViewFadePanel<Assets.Script.UIView.Activity.Day2DayView>.Inst.OnUpdateCanRewardLoginIcons(loginTips);
                         }
 
                         if (null != UISingleViewFadePanel<NoFightMainView>.Inst)

@@ -8,7 +8,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
     {
 		public const LuaTableType TableType = LuaTableType.LoadingTips;
         public static LoadingTipsLuaTable Inst { get{ return LuaDataTableProxy.Inst[LuaTableType.LoadingTips] as LoadingTipsLuaTable; } }
-		public string RandomTips { get{ int random = UnityEngine.Random.Range(1, mTableDatas.Count);return (this[random] as ValDesc).Context;} }
+		public string RandomTips { get{ int random = UnityEngine.Random.Range(1, mTableDatas.Count + 1);return (this[random] as ValDesc).Context;} }
         public ValDesc this[int id] { 
             get {
                 KeyDesc key = KeyDesc.GenKey(id);
