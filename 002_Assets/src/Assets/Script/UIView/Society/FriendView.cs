@@ -222,11 +222,20 @@ namespace Assets.Script.UIView.Society
 		{
 			PopupDialogView.Popup(
 				弹框类型.输入弹框,
-				OnInvited,
+				OnAddedToBlack,
 				SharedShowStrings.添加好友.ToString(),
 				SharedShowStrings.输入玩家名称.ToString(),
 				new[] { SharedShowStrings.确.ToString() + " " + SharedShowStrings.定.ToString() }
 				);
+		}
+
+		private bool OnAddedToBlack(弹框按钮 t, params object[] ps)
+		{
+			if (t == 弹框按钮.确认)
+			{
+				TcpIPNetwork.Inst.SendMessage(C2S_DragToBlack.Create(SharedFriendInfo.Inst.FindFriendID(ps[0] as string)));
+			}
+			return true;
 		}
 	}
 }
