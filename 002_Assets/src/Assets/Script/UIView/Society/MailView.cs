@@ -108,24 +108,30 @@ namespace Assets.Script.UIView.Society
 		}
 
 		/// <summary>
-		/// 背包中选中的物品加为附件(整组), 再选一次取消
+		/// 背包中选中的物品: 已是附件的取消, 否则弹出其详情, 按发送加为附件(整组)
 		/// </summary>
 		bool OnItemSelected(BagType bag, ItemBaseData item)
 		{
-			if (bag != BagType.bag)
+			IconViewDynamicItem icon = bag == BagType.bag ? mItemBag[item.index] : null;
+			if (null == icon || mAttachs.RemoveAll(a => a.First == item.index) > 0)
 			{
+				OnUpdateSelectItemEdge();
 				return false;
 			}
-			int at = mAttachs.FindIndex(a => a.First == item.index);
-			if (at >= 0)
-			{
-				mAttachs.RemoveAt(at);
-			}
-			else
+			icon.操作类型 = 物品操作类型.发送;
+			icon.OnDialogClose -= OnAttachItem;
+			icon.OnDialogClose += OnAttachItem;
+			return true;
+		}
+
+		bool OnAttachItem(弹框按钮 t, params object[] ps)
+		{
+			ItemBaseData item = System.Array.Find(ps, p => p is ItemBaseData) as ItemBaseData;
+			if (t == 弹框按钮.确认 && null != item)
 			{
 				mAttachs.Add(new TwoData<short, byte>(item.index, (byte)Mathf.Min(item.count, byte.MaxValue)));
+				OnUpdateSelectItemEdge();
 			}
-			OnUpdateSelectItemEdge();
 			return true;
 		}
 
