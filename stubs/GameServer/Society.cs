@@ -317,8 +317,10 @@ namespace GameServer
                 foreach (int[] a in items)
                 {
                     物品 it = mChara.Bag[(short)a[0]];
-                    m.Items.Add(a[1] == it.Count ? it : new 物品() { ID = it.ID, Count = a[1] });
+                    物品 sent = a[1] == it.Count ? it : new 物品() { ID = it.ID };      // 整组连同强化、镶嵌
                     RemoveItem((short)a[0], a[1]);
+                    sent.Count = a[1];
+                    m.Items.Add(sent);
                 }
                 if (m.HasAttach)
                     SendConsume();
