@@ -290,6 +290,7 @@ namespace GameServer
             Broadcast(new PacketWriter(接收消息类型.生物攻击).Str(ch.ActorID).Int(face).Int(skillId).Int(lv));
 
             bool right = face == (int)ActorFaceRight.Right;
+            HitPlayers(right, skillId, lv);
             战斗事件包 events = new 战斗事件包();
             foreach (Monster m in SceneMonsters(ch.SceneID))
             {
@@ -358,6 +359,8 @@ namespace GameServer
                 ch.Exp -= 100 * ch.Level;
                 ch.Level++;
                 ch.HP = ch.MaxHP;
+                var role = SocietyTables.Rows("Role").Find(r => r.I(1) == ch.Job && r.I(2) == ch.Level);
+                ch.进阶点 += (byte)(null == role ? 0 : role.I(8));     // 角色表的升级给予进阶点
                 int lv = ch.Level;
                 events.Add(战斗事件.升级, ch.ActorID, w => w.Int(lv));
             }

@@ -45,14 +45,16 @@ namespace GameServer
             }
             if (mode == (int)技能强化类型.进阶)
             {
-                if (row.I(23) <= 0)
+                if (row.I(23) <= 0 || 0 == mChara.进阶点)
                 {
-                    Prompt("该技能不能进阶");
+                    Prompt(0 == mChara.进阶点 ? "进阶点不足" : "该技能不能进阶");
                     return;
                 }
+                mChara.进阶点--;
                 mChara.SkillLv.Remove(skillId);
                 mChara.SkillLv[row.I(23)] = lv;
                 SendSkills();
+                SendConsume();
                 return;
             }
             var exps = row.T(26);
@@ -187,6 +189,7 @@ namespace GameServer
             ch.Money += row.I(8);
             ch.Gold += row.I(9);
             ch.SkillExp += row.I(11);
+            ch.被动技能点 += row.I(10);
             var items = row.T(12 + ch.Job);
             for (int i = 1; i <= items.Count(); i++)
             {

@@ -122,6 +122,7 @@ namespace GameServer
                     return;
                 LeaveRoom();
                 LeaveSettlement();
+                QuitMatch();
                 mServer.竞技场队列.Remove(mChara);
                 mServer.在线.Remove(mChara);
                 mChara.下线时间 = DateTime.UtcNow;
@@ -154,7 +155,7 @@ namespace GameServer
         {
             Character ch = mChara;
             Send(new PacketWriter(接收消息类型.更新消耗性数值).Int(ch.Level).Long(ch.Exp).Int(ch.Gold).Long(ch.Money)
-                .Int(ch.SkillExp).Int(0).Byte(0).Int(0));
+                .Int(ch.SkillExp).Int(ch.被动技能点).Byte(ch.进阶点).Int(ch.荣誉));
         }
 
         #region 好友

@@ -286,7 +286,7 @@ namespace GameServer
         void LeaveCopyScene()
         {
             LeaveSettlement();
-            if (0 == mChara.副本ID)
+            if (QuitMatch() || 0 == mChara.副本ID)
                 return;
             mChara.副本ID = 0;
             ChangeScene(mChara.返回场景, 0, 场景类型.城镇);
@@ -495,10 +495,7 @@ namespace GameServer
                 SendTo(c, PromptOf(mChara.Name + "拒绝了你的挑战"));
                 return;
             }
-            场景类型 t = mChara.摆擂 ? 场景类型.擂台 : 场景类型.切磋;
-            int scene = mChara.SceneID;
-            ChangeScene(scene, 0, t);
-            With(c, s => s.ChangeScene(scene, 0, t));
+            StartMatch(mChara.摆擂 ? 场景类型.擂台 : 场景类型.切磋, mChara.摆擂 ? mChara : null, mChara, c);
         }
 
         void SendArena()
@@ -525,16 +522,12 @@ namespace GameServer
                 return;
             Character[] two = { q[0], q[1] };
             q.RemoveRange(0, 2);
-            int scene = mChara.SceneID;
             foreach (Character c in two)
             {
                 c.竞技场CD = DateTime.UtcNow.AddSeconds(Server.竞技场冷却秒);
-                With(c, s =>
-                {
-                    s.Send(new PacketWriter(接收消息类型.竞技场倒计时).Int(0).Int((int)SocietyTables.Const("MAX_ARENA_DELAY")));
-                    s.ChangeScene(scene, 0, 场景类型.竞技场);
-                });
+                SendTo(c, new PacketWriter(接收消息类型.竞技场倒计时).Int(0).Int((int)SocietyTables.Const("MAX_ARENA_DELAY")));
             }
+            StartMatch(场景类型.竞技场, null, two);
         }
         #endregion
     }

@@ -2085,7 +2085,7 @@ namespace Assets.Script.Logic.Models
                     {
                         RingRoomView rrv = SharedUIViewData.LoadUIViewRes<RingRoomView>(界面类型.擂台界面, null);
                         rrv.BindPlayer(LocalPlayer.Inst);
-                        LocalPlayer.Inst.OnRingStateChanged(true);
+                        LocalPlayer.Inst.BaseInfo.InRing = true;
                         if (null != RingSettingDialog.Inst)
                         {
                             RingSettingDialog.Inst.OnClose();
@@ -2099,7 +2099,7 @@ namespace Assets.Script.Logic.Models
                         {
                             UISingleViewFadePanel<RingRoomView>.Inst.OnClose();
                         }
-                        LocalPlayer.Inst.OnRingStateChanged(false);
+                        LocalPlayer.Inst.BaseInfo.InRing = false;
                         if (null != RingSettingDialog.Inst)
                         {
                             RingSettingDialog.Inst.OnClose();

@@ -12,6 +12,11 @@ namespace Assets.Script.UIView.PVP
 		public UILabel 结算列表;
 		public UILabel 关闭倒计时;
 
+		protected override bool InitView()
+		{
+			return base.InitView() && OnRefushUI();
+		}
+
 		public override bool OnRefushUI(params object[] ps)
 		{
 			var info = AutoSingleT<SharedArenaInfo>.Inst;

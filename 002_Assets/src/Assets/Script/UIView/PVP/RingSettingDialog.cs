@@ -68,11 +68,10 @@ namespace Assets.Script.UIView.PVP
             int maxGold = ConstLuaTable.Inst.IntValue(ConstName.RING_MAX_GOLD);
 
             int num;
-            铜钱数量.value = string.Empty;
-            mMoneyNum = 0;
-
             if (int.TryParse(元宝数量.value, out num))
             {
+                铜钱数量.value = string.Empty;
+                mMoneyNum = 0;
                 mGoldNum = num;
                 if (num > maxGold)
                 {
@@ -88,10 +87,10 @@ namespace Assets.Script.UIView.PVP
             int max = ConstLuaTable.Inst.IntValue(ConstName.RING_MAX_SILVER);
 
             int num;
-            元宝数量.value = string.Empty;
-            mGoldNum = 0;
             if (int.TryParse(铜钱数量.value, out num))
             {
+                元宝数量.value = string.Empty;
+                mGoldNum = 0;
                 mMoneyNum = num;
                 if (num > max)
                 {
