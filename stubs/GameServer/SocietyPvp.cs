@@ -24,7 +24,7 @@ namespace GameServer
     public partial class Character
     {
         public Match 比赛;
-        public int 被动技能点;
+        public int 被动技能点, 竞技场胜场;
         public byte 进阶点;
     }
 
@@ -92,17 +92,20 @@ namespace GameServer
             if (场景类型.竞技场 == m.Type)
             {
                 int delay = (int)SocietyTables.Const("MAX_ARENA_DELAY");
-                foreach (Character c in m.Players)
-                    c.荣誉 += (int)SocietyTables.Const(c == winner ? "ARENA_WIN_HONOUR" : "ARENA_LOSE_HONOUR");
+                Func<Character, int> honour = c => (int)SocietyTables.Const(c == winner ? "ARENA_WIN_HONOUR" : "ARENA_LOSE_HONOUR");
+                if (null != winner)
+                    winner.竞技场胜场++;
                 foreach (Character c in m.Players)
                 {
                     PacketWriter w = new PacketWriter(接收消息类型.竞技荣誉结算).Int(delay * 1000).Int((int)(c == winner ? ArenaEndType.胜利 : ArenaEndType.失败)).Int(m.Players.Count);
                     foreach (Character o in m.Players)
                         w.Str(o.Name).Int((int)(o == winner ? HonourState.胜利 : o == quit ? HonourState.中途退出 : o.HP > 0 ? HonourState.战斗中 : HonourState.淘汰))
-                            .Long(m.Damage[o]).Int((int)SocietyTables.Const(o == winner ? "ARENA_WIN_HONOUR" : "ARENA_LOSE_HONOUR"))
+                            .Long(m.Damage[o]).Int(honour(o))
                             .Int(o == winner ? 1 : 0).Int(o == winner && null == quit ? 1 : 0);
                     SendTo(c, w);
+                    c.荣誉 += honour(c);
                     With(c, s => s.SendConsume());
+                    SendTo(c, new PacketWriter(接收消息类型.竞技场记录信息).Int(c.竞技场胜场).Int(honour(c)).Int(null == winner ? 0 : FightValue(winner)));
                 }
                 Timer back = null;
                 back = new Timer(_ =>
