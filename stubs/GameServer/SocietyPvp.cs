@@ -92,7 +92,8 @@ namespace GameServer
             if (场景类型.竞技场 == m.Type)
             {
                 int delay = (int)SocietyTables.Const("MAX_ARENA_DELAY");
-                Func<Character, int> honour = c => (int)SocietyTables.Const(c == winner ? "ARENA_WIN_HONOUR" : "ARENA_LOSE_HONOUR");
+                // 中途退出判为逃跑，不得荣誉
+                Func<Character, int> honour = c => c == quit ? 0 : (int)SocietyTables.Const(c == winner ? "ARENA_WIN_HONOUR" : "ARENA_LOSE_HONOUR");
                 if (null != winner)
                     winner.竞技场胜场++;
                 foreach (Character c in m.Players)

@@ -1,7 +1,7 @@
 -- 常量表: 常量名(ConstName) | 值
 __ConstTable = {
     {"ARENA_JOIN_LEVEL",          {20}},
-    {"ARENA_LOSE_HONOUR",         {5}},      -- 竞技场输家（淘汰、中途退出、时间到）得的荣誉（服务器用）
+    {"ARENA_LOSE_HONOUR",         {5}},      -- 竞技场输家（淘汰、时间到）得的荣誉（服务器用）
     {"ARENA_WIN_HONOUR",          {20}},     -- 竞技场赢家得的荣誉（服务器用）
     {"CRIT_BASE_PARAM",           {0.5}},
     {"CRIT_LEVEL_FIX_PARAM",      {10}},
