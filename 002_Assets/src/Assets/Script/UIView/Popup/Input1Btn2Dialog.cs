@@ -21,7 +21,10 @@ namespace Assets.Script.UIView.Popup
         {
             if (null != ps && ps.Length > 0)
             {
+                base.SetParam(ps);
                 int index = 0;
+                while (index < ps.Length && (ps[index] is string || ps[index] is string[]))  // 标题、内容和按钮名
+                    ++index;
                 if (ps.Length >= index + 1)
                 {
                     if (ps[index] is UIInput.Validation)
