@@ -370,8 +370,9 @@ namespace UnityEngine
                 if (own != null && own != c) { f.SetValue(c, own); continue; }
                 var child = new GameObject(f.Name);
                 child.transform.SetParent(c.transform, false);
-                f.SetValue(c, t == typeof(GameObject) ? (object)child : child.GetComponent(t) ?? child.AddComponent(t));
                 string at = path + "/" + f.Name;
+                var kind = path != null ? PrefabScript?.Invoke(at) : null;     // the part's script where it is of the field's type (a rich text of its own kind)
+                f.SetValue(c, t == typeof(GameObject) ? (object)child : child.GetComponent(t) ?? child.AddComponent(kind != null && t.IsAssignableFrom(kind) ? kind : t));
                 bool nested = false;
                 for (int n = 0; path != null && PrefabScript?.Invoke(n == 0 ? at : at + "#" + n) is Type script; n++, nested = true)
                     if (child.GetComponent(script) == null) child.AddComponent(script);
