@@ -64,7 +64,7 @@ namespace Game.Tests
         {
             var friends = SharedUIViewData.LoadUIViewRes<FriendView>(界面类型.好友界面);
             GameTestKit.InScene.Frames(10);
-            Tap(friends, "邀请好友按钮");
+            Tap(friends, "添加好友按钮");
 
             var input = UnityEngine.Object.FindObjectOfType<Input1Btn2Dialog>();
             Assert.Equal(SharedShowStrings.添加好友.ToString(), input.标题.text);
