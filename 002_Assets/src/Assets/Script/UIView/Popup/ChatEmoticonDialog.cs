@@ -22,6 +22,7 @@ namespace Assets.Script.UIView.Popup
             if (!base.InitView())
                 return false;
 
+            mInst = this;
             this.列表.OnItemOpt += OnItemOpt;
 
             return true;
