@@ -81,7 +81,6 @@ namespace Game.Tests
         {
             var view = SharedUIViewData.LoadUIViewRes<RankingView>(界面类型.排行榜界面);
             Frames(10);
-            UICamera.Tap(view.战力页签.gameObject);
             Frames(2);
             var ask = Assert.Single(Sent());
             Assert.Equal(800, ask.Key);
@@ -130,7 +129,6 @@ namespace Game.Tests
             Answer(2600, login(1));
             var view = SharedUIViewData.LoadUIViewRes<Day2DayView>(界面类型.日常界面);
             Frames(10);
-            UICamera.Tap(view.累计登陆页签.gameObject);
             D2DLoginItem[] rows() => view.累计登录列表.Rows.Where(r => r.activeSelf).Select(r => r.GetComponent<D2DLoginItem>()).ToArray();
             Assert.Equal(new[] { "1" + SharedShowStrings.天, "2" + SharedShowStrings.天 }, rows().Select(r => r.天数.text));
             Assert.Equal(new[] { true, false }, rows().Select(r => r.领取按钮.isEnabled));
@@ -169,7 +167,6 @@ namespace Game.Tests
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
             var view = SharedUIViewData.LoadUIViewRes<MultiCopySceneView>(界面类型.多人副本界面);
             Frames(15);
-            UICamera.Tap(view.精英副本页.gameObject);
             Frames(2);
             Assert.Equal(new[] { 1003 }, Sent().Select(m => m.Key));
             Answer(1003, s =>
@@ -196,7 +193,6 @@ namespace Game.Tests
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
             var view = SharedUIViewData.LoadUIViewRes<MultiCopySceneView>(界面类型.多人副本界面);
             Frames(15);
-            UICamera.Tap(view.精英副本页.gameObject);
             Frames(2);
             Assert.Equal("妖洞深处", view.副本列表.Rows.Single().GetComponent<MultiCopySceneItem>().副本名称.text);
             Assert.Equal(new[] { 1003 }, Sent().Select(m => m.Key));    // the chosen chapter's rooms
@@ -253,7 +249,6 @@ namespace Game.Tests
             var view = SharedUIViewData.LoadUIViewRes<FriendView>(界面类型.好友界面);
             Frames(10);
             string[] shown() => view.列表.Rows.Where(r => r.activeSelf).Select(r => r.GetComponent<FriendItemTemplate>().玩家名.text).OrderBy(n => n).ToArray();
-            UICamera.Tap(view.我的好友页签.gameObject);
             Assert.Equal(new[] { "乙", "甲" }, shown());
             Assert.Equal("2", view.好友数量.text);
             Assert.Equal("(3/50)", view.联系人数量.text);
@@ -324,7 +319,6 @@ namespace Game.Tests
             Answer(3600, s => { s.Write(1); s.Write(1); s.Write("无尽挑战"); s.Write((byte)活动类型.每日); s.Write(""); s.Write(""); s.Write(""); s.Write(""); s.Write((byte)0); });
             var view = SharedUIViewData.LoadUIViewRes<ActivityView>(界面类型.活动界面);
             Frames(10);
-            UICamera.Tap(view.每日活动页签.gameObject);
             var row = view.每日列表.Rows.Single().GetComponent<ActivityD2DItem>();
             Assert.Equal("无尽挑战", row.活动名.text);
             var ask = Assert.Single(Sent());
