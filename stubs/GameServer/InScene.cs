@@ -144,7 +144,7 @@ namespace GameServer
             SendMall();
             SendTasks();
 
-            List<Monster> ms = SceneMonsters(ch.SceneID).Where(m => m.HP > 0).ToList();
+            List<Monster> ms = SceneMonsters(ch.SceneID, true).Where(m => m.HP > 0).ToList();
             List<Character> others = Others().ToList();
             if (others.Count + ms.Count > 0)
             {
@@ -176,13 +176,13 @@ namespace GameServer
         /// <summary>
         /// 场景里的怪物，全部死亡后有人进入时重新刷出
         /// </summary>
-        List<Monster> SceneMonsters(int sceneId)
+        List<Monster> SceneMonsters(int sceneId, bool enter = false)
         {
             List<Monster> ms;
             if (!mServer.Monsters.TryGetValue(sceneId, out ms))
                 mServer.Monsters[sceneId] = ms = new List<Monster>();
             int[][] spawns;
-            if (ms.All(m => m.HP <= 0) && Server.场景刷怪.TryGetValue(sceneId, out spawns))
+            if ((enter || 0 == ms.Count) && ms.All(m => m.HP <= 0) && Server.场景刷怪.TryGetValue(sceneId, out spawns))
             {
                 ms.Clear();
                 foreach (int[] s in spawns)
@@ -298,6 +298,7 @@ namespace GameServer
                     continue;
                 int dmg = mServer.Rand.Next(Attr(ch, 5, 10), Attr(ch, 6, 15) + 1) * (10 + lv) / 10;   // 攻击力, 技能每级加一成
                 int lost = Math.Min(m.HP, dmg), now = m.HP -= lost;
+                CopyHit(m, lost);
                 events.Add(战斗事件.掉血, m.ActorID, w => w.Byte(0).Byte(0).Int(lost).Int(now).Str(ch.ActorID)
                     .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(dmg).Short(1));
                 if (0 == m.HP)
@@ -316,6 +317,7 @@ namespace GameServer
                 AddExp(20 * m.Level);
                 m.HP = -1;      // 已结算
             }
+            CopyStageReady();
         }
 
         /// <summary>

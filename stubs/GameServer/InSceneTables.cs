@@ -49,6 +49,11 @@ namespace GameServer
         public static readonly Dictionary<int, int[][]> 场景刷怪 = new Dictionary<int, int[][]>
         {
             { 101, new[] { new[] { 1, 600, 600, 1 }, new[] { 1, 800, 600, 1 }, new[] { 1, 1000, 600, 1 }, new[] { 2, 1200, 600, 1 } } },
+            { 102, new[] { new[] { 1, 550, 600, 1 }, new[] { 1, 580, 600, 1 } } },       // 副本场景
+            { 103, new[] { new[] { 2, 550, 600, 1 } } },
+            { 104, new[] { new[] { 1, 550, 600, 1 }, new[] { 2, 580, 600, 1 } } },
+            { 105, new[] { new[] { 1, 550, 600, 0 }, new[] { 1, 580, 600, 0 } } },       // 无尽挑战，每波
+            { 106, new[] { new[] { 1, 550, 600, 0 }, new[] { 1, 580, 600, 0 } } },       // 天降财神
         };
 
         public readonly Dictionary<int, List<Monster>> Monsters = new Dictionary<int, List<Monster>>();

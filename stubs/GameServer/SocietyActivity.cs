@@ -68,11 +68,25 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 活动：副本表里不属于系列（系列ID为0）的副本，每日开放
+        /// 活动：副本表里不属于系列（系列ID为0）的副本，开放时间、类型与奖励见活动表
         /// </summary>
         static List<Table> Activities()
         {
             return SocietyTables.Rows("Instance").FindAll(r => 0 == SocietyTables.Int(r, 9));
+        }
+
+        /// <summary>活动表里该活动的行</summary>
+        static Table ActivityRow(int id) { return SocietyTables.Row("Activity", id); }
+
+        /// <summary>
+        /// 开放中：今天在开始、结束日期之间（日期为空即每天），此刻在开始、结束时间之间
+        /// </summary>
+        static bool ActivityOpen(Table a)
+        {
+            DateTime now = DateTime.Now;
+            string d = now.ToString("yyyy/MM/dd"), t = now.ToString("HH:mm");
+            return (a.S(3) == "" || string.CompareOrdinal(a.S(3), d) <= 0) && (a.S(4) == "" || string.CompareOrdinal(d, a.S(4)) <= 0)
+                && string.CompareOrdinal(a.S(5), t) <= 0 && string.CompareOrdinal(t, a.S(6)) < 0;
         }
 
         void ActivityList()
@@ -81,7 +95,11 @@ namespace GameServer
             string today = DateTime.Now.ToString("yyyy/MM/dd ");
             PacketWriter w = new PacketWriter(接收消息类型.获取活动列表).Int(acts.Count);
             foreach (Table r in acts)
-                w.Int(SocietyTables.Int(r, 1)).Str(SocietyTables.Str(r, 2)).Byte((byte)活动类型.每日).Str(today).Str(today).Str("00:00").Str("24:00").Byte(0);
+            {
+                Table a = ActivityRow(SocietyTables.Int(r, 1));
+                w.Int(SocietyTables.Int(r, 1)).Str(SocietyTables.Str(r, 2)).Byte((byte)a.I(2))
+                    .Str(a.S(3) == "" ? today : a.S(3) + " ").Str(a.S(4) == "" ? today : a.S(4) + " ").Str(a.S(5)).Str(a.S(6)).Byte(0);
+            }
             Send(w);
         }
 
@@ -95,10 +113,11 @@ namespace GameServer
             }
             场景类型 t = InstanceType(id);
             活动绑定功能类型 func = 场景类型.无尽挑战 == t ? 活动绑定功能类型.无尽挑战 : 场景类型.天降财神 == t ? 活动绑定功能类型.天降财神 : 活动绑定功能类型.无;
-            Send(new PacketWriter(接收消息类型.获取活动信息).Int(id).Str(SocietyTables.Str(r, 2)).Str(SocietyTables.Str(r, 14)).Byte((byte)活动类型.每日)
-                .Int(SocietyTables.Int(r, 7)).Byte((byte)(mChara.Level >= SocietyTables.Int(r, 7) ? 1 : 0))
+            Table a = ActivityRow(id);
+            Send(new PacketWriter(接收消息类型.获取活动信息).Int(id).Str(SocietyTables.Str(r, 2)).Str(SocietyTables.Str(r, 14)).Byte((byte)a.I(2))
+                .Int(SocietyTables.Int(r, 7)).Byte((byte)(mChara.Level >= SocietyTables.Int(r, 7) && ActivityOpen(a) ? 1 : 0))
                 .Byte((byte)mChara.TimesToday(id)).Byte((byte)SocietyTables.Int(r, 8))
-                .Str("").Str(SocietyTables.Str(r, 13)).Byte((byte)func));    // 奖励物品, 图片, 绑定功能
+                .Str(a.S(7)).Str(SocietyTables.Str(r, 13)).Byte((byte)func));    // 奖励物品, 图片, 绑定功能
         }
 
         /// <summary>

@@ -1,7 +1,8 @@
-// Stands in for the game's server: a copy scene's stage clear and its settlement, the items of the instance table assigned by dice or by the leader.
+// Stands in for the game's server: a copy scene's stage clear and its settlement, the items of the instance table assigned by dice or by the leader (a single player gets them all), the activity copies' waves and results.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.Messages;
 using Assets.Script.Shared;
 using Assets.Script.Text;
@@ -15,6 +16,7 @@ namespace GameServer
     public class Settlement
     {
         public int InstID;
+        public bool Victory;
         public 分配模式 Mode;
         public Character Leader;
         public DateTime Start = DateTime.UtcNow;
@@ -28,11 +30,15 @@ namespace GameServer
     {
         public Room 队伍;               // 从房间开始的副本
         public Settlement 结算;
+        public long 副本伤害;           // 这次副本里造成的伤害
+        public int 副本击杀, 副本经验, 副本铜钱, 无尽波数;
+        public DateTime 副本开始;
     }
 
     public partial class Server
     {
         public const int 分配时间 = 30000, 离开时间 = 60000;    // 毫秒
+        public const int 无尽挑战波数 = 3, 财神铜钱 = 100;      // 天降财神每只怪按等级给的铜钱
     }
 
     public partial class Session
@@ -69,32 +75,125 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 副本场景加载完毕：场景里没有活着的怪物即为通关，有下一关时显示传送阵，最后一关结算
+        /// 副本场景加载完毕或打死怪物后：场景里没有活着的怪物即为通关，有下一关时同场景的人看到传送阵，最后一关结算；
+        /// 无尽挑战打完一波刷下一波，打完最后一波与天降财神一样先送活动结果再结算
         /// </summary>
         void CopyStageReady()
         {
             Character ch = mChara;
-            if (null == ch || 0 == ch.副本ID || SceneMonsters(ch.SceneID).Any(m => m.HP > 0))
+            if (null == ch || 0 == ch.副本ID || SceneMonsters(ch.SceneID).Any(m => m.HP > 0) || null != ch.结算 && ch.结算.InstID == ch.副本ID)
                 return;
-            if (InstanceScene(ch.副本ID, ch.副本关卡 + 1) >= 0)
-                Send(new PacketWriter(接收消息类型.通关后显示传送阵));
+            场景类型 t = InstanceType(ch.副本ID);
+            if (场景类型.无尽挑战 == t && ++ch.无尽波数 < Server.无尽挑战波数)
+                NextWave();
+            else if (场景类型.副本 == t && InstanceScene(ch.副本ID, ch.副本关卡 + 1) >= 0)
+                Broadcast(new PacketWriter(接收消息类型.通关后显示传送阵), true);
             else
-                Settle();
+            {
+                if (场景类型.副本 != t)
+                    ActivityResults(t);
+                Settle(true);
+            }
         }
 
         /// <summary>
-        /// 结算：队伍里还在这个副本的人通关，副本表的产出（物品名）按房间的分配模式分配
+        /// 进入副本时清零这次副本的记录
         /// </summary>
-        void Settle()
+        void CopyStart()
         {
             Character ch = mChara;
-            List<Character> team = null == ch.队伍 ? new List<Character> { ch }
+            ch.副本伤害 = 0;
+            ch.副本击杀 = ch.副本经验 = ch.副本铜钱 = ch.无尽波数 = 0;
+            ch.副本开始 = DateTime.UtcNow;
+        }
+
+        /// <summary>
+        /// 副本里打中怪物：记下伤害；打死时记下击杀和经验（同击杀给的经验），天降财神里按怪物等级得到铜钱
+        /// </summary>
+        void CopyHit(Monster m, int lost)
+        {
+            Character ch = mChara;
+            if (0 == ch.副本ID)
+                return;
+            ch.副本伤害 += lost;
+            if (0 != m.HP)
+                return;
+            ch.副本击杀++;
+            ch.副本经验 += 20 * m.Level;
+            if (场景类型.天降财神 == InstanceType(ch.副本ID))
+            {
+                ch.副本铜钱 += Server.财神铜钱 * m.Level;
+                ch.Money += Server.财神铜钱 * m.Level;
+            }
+        }
+
+        /// <summary>
+        /// 副本里的玩家死亡：队伍里在这个副本的人都死了即失败，失败的结算没有物品
+        /// </summary>
+        public void CopyDeath()
+        {
+            Character ch = mChara;
+            if (null != ch && 0 != ch.副本ID && Team(ch).All(c => c.HP <= 0))
+                Settle(false);
+        }
+
+        /// <summary>
+        /// 队伍里还在这个副本的在线的人（单人副本只有自己）
+        /// </summary>
+        List<Character> Team(Character ch)
+        {
+            return null == ch.队伍 ? new List<Character> { ch }
                 : ch.队伍.Players.Where(c => c.副本ID == ch.副本ID && mServer.在线.ContainsKey(c)).ToList();
+        }
+
+        /// <summary>
+        /// 无尽挑战的下一波：刷出场景的怪物，同场景的人看到怪物进入和波数
+        /// </summary>
+        void NextWave()
+        {
+            Character ch = mChara;
+            List<Monster> ms = SceneMonsters(ch.SceneID, true);
+            PacketWriter w = new PacketWriter(接收消息类型.进入场景).Int(ms.Count);
+            ms.ForEach(m => ActorInfo(w, m));
+            Broadcast(w, true);
+            Team(ch).ForEach(c => c.无尽波数 = ch.无尽波数);
+            Broadcast(new PacketWriter(接收消息类型.无尽挑战波数).Int(ch.无尽波数 + 1), true);
+        }
+
+        /// <summary>
+        /// 活动结果：无尽挑战（波数，每人的击杀、经验、伤害），天降财神（每人得到的元宝、铜钱、用时秒数、各类掉落）
+        /// </summary>
+        void ActivityResults(场景类型 t)
+        {
+            List<Character> team = Team(mChara);
+            PacketWriter w = new PacketWriter(场景类型.无尽挑战 == t ? 接收消息类型.无尽挑战结算 : 接收消息类型.天降财神结算).Byte((byte)team.Count);
+            foreach (Character c in team)
+            {
+                if (场景类型.无尽挑战 == t)
+                    w.Str(c.Name).Int(c.副本击杀).Int(c.副本经验).Long(c.副本伤害);
+                else
+                    w.Str(c.Name).Int(0).Int(c.副本铜钱).Int((int)(DateTime.UtcNow - c.副本开始).TotalSeconds).Byte(0);
+            }
+            foreach (Character c in team)
+            {
+                if (场景类型.无尽挑战 == t)
+                    SendTo(c, new PacketWriter(接收消息类型.无尽挑战波数).Int(mChara.无尽波数));
+                SendTo(c, w);
+            }
+        }
+
+        /// <summary>
+        /// 结算：队伍里还在这个副本的人通关（或失败），通关时副本表的产出（物品名）按房间的分配模式分配，一个人时都归他
+        /// </summary>
+        void Settle(bool victory)
+        {
+            Character ch = mChara;
+            List<Character> team = Team(ch);
             if (team.Any(c => null != c.结算 && c.结算.InstID == ch.副本ID))
                 return;
-            Settlement st = new Settlement() { InstID = ch.副本ID, Leader = team[0], Mode = null == ch.队伍 ? 分配模式.掷点分配 : (分配模式)ch.队伍.Mode };
+            Settlement st = new Settlement() { InstID = ch.副本ID, Victory = victory, Leader = team[0], Mode = null == ch.队伍 ? 分配模式.掷点分配 : (分配模式)ch.队伍.Mode };
             st.Players.AddRange(team);
-            foreach (string name in SocietyTables.Str(Instance(ch.副本ID), 15).Split('、'))
+            foreach (string name in victory ? SocietyTables.Str(Instance(ch.副本ID), 15).Split('、') : new string[0])
             {
                 Table item = SocietyTables.Rows("Item").Find(r => SocietyTables.Str(r, 2) == name);
                 if (null == item)
@@ -102,10 +201,12 @@ namespace GameServer
                 st.Points[st.Items.Count] = new Dictionary<Character, byte>();
                 st.Items.Add(new 物品() { ID = SocietyTables.Int(item, 1), Count = 1 });
             }
+            for (int i = 0; 1 == team.Count && i < st.Items.Count; i++)
+                Give(st, i, ch);
             foreach (Character c in team)
             {
                 c.结算 = st;
-                if (!c.完成副本.Contains(st.InstID))
+                if (victory && !c.完成副本.Contains(st.InstID))
                     c.完成副本.Add(st.InstID);
                 With(c, s => s.SendChapters());
             }
@@ -155,12 +256,12 @@ namespace GameServer
             int passed = (int)(DateTime.UtcNow - st.Start).TotalMilliseconds;
             bool dice = 分配模式.掷点分配 == st.Mode;
             PacketWriter w = new PacketWriter(dice ? 接收消息类型.结算掷点分配 : 接收消息类型.结算队长分配)
-                .Int(Math.Max(0, Server.分配时间 - passed)).Int(Math.Max(0, Server.离开时间 - passed)).Byte(1).Str(st.Leader.ActorID).Byte((byte)st.Players.Count);
+                .Int(Math.Max(0, Server.分配时间 - passed)).Int(Math.Max(0, Server.离开时间 - passed)).Byte((byte)(st.Victory ? 1 : 0)).Str(st.Leader.ActorID).Byte((byte)st.Players.Count);
             foreach (Character c in st.Players)
             {
                 w.Str(c.ActorID).Str(c.Name);
                 if (!dice)
-                    w.Long(0);          // 伤害
+                    w.Long(c.副本伤害);
             }
             w.Short((short)st.Items.Count);
             for (int i = 0; i < st.Items.Count; i++)

@@ -75,9 +75,13 @@ namespace GameServer
                     {
                         int inst = p.Int();
                         string id = p.Str(), psd = p.Str();
-                        Room r = mServer.房间.Find(x => x.ID == id && x.InstID == inst);
+                        Room r = string.IsNullOrEmpty(id)     // 快速加入：没有密码、没满的房间，没有时创建一个
+                            ? mServer.房间.Find(x => x.InstID == inst && string.IsNullOrEmpty(x.Password) && x.Players.Count < Server.房间人数)
+                            : mServer.房间.Find(x => x.ID == id && x.InstID == inst);
                         if (null != r && !string.IsNullOrEmpty(r.Password) && r.Password != psd)
                             Prompt("房间密码错误");
+                        else if (null == r && string.IsNullOrEmpty(id))
+                            CreateRoom(inst, "");
                         else
                             JoinRoom(r);
                         break;
@@ -97,7 +101,7 @@ namespace GameServer
                         else
                         {
                             c.房间邀请 = mChara.房间;
-                            SendTo(c, new PacketWriter(接收消息类型.邀请进房间).Str(mChara.Name).Int(mChara.房间.InstID));
+                            SendTo(c, new PacketWriter(接收消息类型.邀请进房间).Str(mChara.Name).Int(mChara.房间.InstID).Int(mChara.Level));
                         }
                         break;
                     }
@@ -222,6 +226,7 @@ namespace GameServer
             mChara.副本次数[instId] = mChara.TimesToday(instId) + 1;
             mChara.副本ID = instId;
             mChara.副本关卡 = 0;
+            CopyStart();
             ChangeScene(InstanceScene(instId, 0), instId, InstanceType(instId));
             SendChapters();
         }

@@ -46,6 +46,7 @@ namespace UnityEngine
                     if (Call(b, "Start", null, false, out _) is IEnumerator r) StartCoroutine(b, r, "Start");
                 }
             Broadcast("FixedUpdate");
+            Triggers.Step();
             Resume(w => w is WaitForFixedUpdate);
             Broadcast("Update");
             foreach (var i in invokes.ToArray())

@@ -1,6 +1,40 @@
-// Stand-in for the Unity engine: physics types; colliders and bodies keep what the game sets, and nothing is simulated or hit.
+// Stand-in for the Unity engine: physics types; colliders and bodies keep what the game sets, and nothing is simulated or hit but triggers: box colliders whose bounds come to overlap (one a trigger, one with a body) get OnTriggerEnter, and OnTriggerExit when they part.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
+    static class Triggers
+    {
+        static readonly HashSet<KeyValuePair<BoxCollider, BoxCollider>> touching = new HashSet<KeyValuePair<BoxCollider, BoxCollider>>();
+
+        /// <summary>Once a frame after FixedUpdate, as Unity reports trigger contacts.</summary>
+        internal static void Step()
+        {
+            var boxes = EngineLoop.SceneObjects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.GetComponents<BoxCollider>()).Where(c => c.enabled).ToList();
+            var now = new HashSet<KeyValuePair<BoxCollider, BoxCollider>>();
+            for (int i = 0; i < boxes.Count; i++)
+                for (int j = i + 1; j < boxes.Count; j++)
+                {
+                    BoxCollider a = boxes[i], b = boxes[j];
+                    if ((a.isTrigger || b.isTrigger) && (null != a.attachedRigidbody || null != b.attachedRigidbody) && a.bounds.Intersects(b.bounds))
+                        now.Add(new KeyValuePair<BoxCollider, BoxCollider>(a, b));
+                }
+            foreach (var p in now.Where(p => !touching.Contains(p)).ToList())
+                Tell(p, "OnTriggerEnter");
+            foreach (var p in touching.Where(p => !now.Contains(p)).ToList())
+                if (null != p.Key && null != p.Value) Tell(p, "OnTriggerExit");
+            touching.Clear();
+            touching.UnionWith(now);
+        }
+
+        static void Tell(KeyValuePair<BoxCollider, BoxCollider> p, string message)
+        {
+            p.Key.gameObject.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver);
+            if (null != p.Value) p.Value.gameObject.SendMessage(message, p.Key, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;

@@ -39,6 +39,11 @@ namespace Game.Tests
             Console.SetOut(log);
             try
             {
+                foreach (LuaTableType t in Enum.GetValues(typeof(LuaTableType)))      // as at the start, whichever test loaded them before
+                    LuaDataTableProxy.Inst?[t]?.GetType().GetMethod("OnDestroy").Invoke(LuaDataTableProxy.Inst[t], null);
+                Assets.Script.LuaSupport.LuaGameLogic.LuaGameLogicMain.Destroy();
+                LuaDataTableProxy.Loader = null;
+                LuaDataTableProxy.Loaded = false;
                 LuaDataTableProxy.Begining();
                 for (int i = 0; i < 100 && !LuaDataTableProxy.Loaded; i++) EngineLoop.RunFrame();
             }

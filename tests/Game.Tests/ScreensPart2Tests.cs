@@ -306,8 +306,9 @@ namespace Game.Tests
             var view = SharedUIViewData.LoadUIViewRes<SingledCopySceneView>(界面类型.单人副本界面);
             view.章节入口ID = 1;
             Frames(15);
-            var chapter = view.章节列表.Rows.Single().GetComponent<SingledChapterItem>();
-            Assert.Equal(11, chapter.章节ID);
+            var chapters = view.章节列表.Rows.Select(r => r.GetComponent<SingledChapterItem>()).ToList();
+            Assert.Equal(new[] { 1, 11 }, chapters.Select(c => c.章节ID));     // the chapter open to every job, and the job's own
+            UICamera.Tap(chapters[1].gameObject);
             var stages = view.副本列表.Rows.Select(r => r.GetComponent<SingledChapterClipItem>()).ToList();
             Assert.Equal(new[] { "城外密林", "密林深处" }, stages.Select(c => c.副本名.text));
 

@@ -85,9 +85,10 @@ namespace Assets.Script.Network.Messages
 		public static IS2C_Msg Builder(Stream buffer)
 		{
 			S2C_InviteJoinTheysRoom msg = new S2C_InviteJoinTheysRoom();
-			// Reads name before insId; the payload must carry them in that order.
+			// Reads name, insId and lv; the payload must carry them in that order.
 			StreamUtils.Read(buffer, out msg.name);
 			StreamUtils.Read(buffer, out msg.insId);
+			StreamUtils.Read(buffer, out msg.lv);
 			return msg;
 		}
 	}

@@ -22,7 +22,7 @@ namespace Assets.Script.UIView.Activity
                 case 活动绑定功能类型.天降财神:
                     文本1.text = ps[0] as string;
                     float time = (float)ps[1];
-                    文本2.text = string.Format("{0}{1}{2}{3}", Mathf.CeilToInt(time / 60.0f), SharedShowStrings.分, Mathf.CeilToInt(time % 60.0f), SharedShowStrings.秒);
+                    文本2.text = string.Format("{0}{1}{2}{3}", Mathf.FloorToInt(time / 60.0f), SharedShowStrings.分, Mathf.FloorToInt(time % 60.0f), SharedShowStrings.秒);
                     文本3.text = ((int)ps[2]).ToString();
                     文本4.text = ((int)ps[3]).ToString();
                     文本5.text = ((int)ps[4]).ToString();

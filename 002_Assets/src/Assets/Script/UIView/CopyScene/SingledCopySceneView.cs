@@ -1,7 +1,7 @@
 /*
  * Builds the chapter and stage lists for one dungeon entry. OnEnterFadeIn calls OnRefushUI, which
  * adds one item for each chapter whose EnterID matches 章节入口ID and whose NeedJob matches the
- * player's job. The scroll table calls OnChapterItemOpt for each added item, which binds it and
+ * player's job (or is 所有). The scroll table calls OnChapterItemOpt for each added item, which binds it and
  * chooses the selection. Turning a chapter toggle on runs OnChapterSelected, which fills the stage
  * list, and OnCSItemOpt binds each stage card. 选中章节ID and 选中副本索引 preselect an item once and are
  * reset to -1 after their list next changes.
@@ -51,7 +51,7 @@ namespace Assets.Script.UIView.CopyScene
                 if (desc != null)
                 {
                     if (desc.EnterID == entryID
-                        && (int)desc.NeedJob == LocalPlayer.Inst.Job)
+                        && (desc.NeedJob == 职业类型.所有 || (int)desc.NeedJob == LocalPlayer.Inst.Job))
                     {
                         // 有该入口的可用章节
                         return true;
@@ -101,7 +101,7 @@ namespace Assets.Script.UIView.CopyScene
                 if (desc != null)
                 {
                     if (desc.EnterID == this.章节入口ID
-                        && (int)desc.NeedJob == LocalPlayer.Inst.Job)
+                        && (desc.NeedJob == 职业类型.所有 || (int)desc.NeedJob == LocalPlayer.Inst.Job))
                     {
                         // 有该入口的可用章节
                         this.章节列表.AddItem(new object[] { chapIDs[i] });

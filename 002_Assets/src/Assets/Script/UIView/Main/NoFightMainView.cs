@@ -901,10 +901,16 @@ namespace Assets.Script.UIView.Main
         {
             if (t == 弹框按钮.确认)
             {
-                PopupDialogView.Popup(弹框类型.确认提示, this.gameObject, (消息栈类型) ((int) ps[0]), ps[1] as string,
-                    ps[2] as string, ps[3] as string);
-                AutoSingleT<SharedMessageBtns>.Inst.RemoveByName((消息栈类型) ((int) ps[0]), ps[3] as string);
+                PopupDialogView.Popup(弹框类型.确认提示, this.gameObject, this.OnInviteToRoomResult, SharedShowStrings.进入房间.ToString(),
+                    (ps[2] as string) + ":" + SharedShowStrings.进入房间.ToString() + "?", ps[0], ps[2]);
             }
+            return true;
+        }
+
+        private bool OnInviteToRoomResult(弹框按钮 t, params object[] ps)
+        {
+            AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_NoLock<C2S_ResponseJoinRoom>.Create(t == 弹框按钮.确认));
+            AutoSingleT<SharedMessageBtns>.Inst.RemoveByName((消息栈类型) ((int) ps[0]), ps[1] as string);
             return true;
         }
 
