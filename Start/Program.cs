@@ -147,8 +147,11 @@ public static class Program
             EngineLoop.FillEditorFields(part, prefab.name + "/" + path);
             foreach (var v in what.Skip(1).Select(w => w.Split('=')))
             {
-                var ft = partType.GetField(v[0]).FieldType;
-                partType.GetField(v[0]).SetValue(part, v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : ft == typeof(System.Collections.Generic.List<string>) ? new System.Collections.Generic.List<string>(v[1].Split(',')) : Convert.ChangeType(v[1], ft));
+                // a field (the editor's serialized private ones too), else a property such as a button's isEnabled
+                var f = partType.GetField(v[0], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                var ft = f?.FieldType ?? partType.GetProperty(v[0]).PropertyType;
+                var value = v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : ft == typeof(System.Collections.Generic.List<string>) ? new System.Collections.Generic.List<string>(v[1].Split(',')) : Convert.ChangeType(v[1], ft);
+                if (f != null) f.SetValue(part, value); else partType.GetProperty(v[0]).SetValue(part, value);
             }
             return;
         }

@@ -32,6 +32,8 @@ namespace GameServer
                 case 发送消息类型.购买商城物品: BuyItem(p.Int(), p.Int(), p.Str()); break;
                 case 发送消息类型.更换装备: ChangeEquip(p.Int(), p.Int()); break;
                 case 发送消息类型.强化装备: Intensify(p.Int(), p.Int(), Ints(p)); break;
+                case 发送消息类型.购买赌博物品: BuyGamble(p.Int()); break;
+                case 发送消息类型.装备分解: Resolve((short)p.Int()); break;
                 case 发送消息类型.装备镶嵌: Inlay(p.Int(), (short)p.Int(), p.Int(), p.Int()); break;
                 case 发送消息类型.摘除镶嵌: UnInlay(p.Int(), p.Int(), p.Int()); break;
                 case 发送消息类型.宝石合成: ComposeGem(p.Int(), p.Int()); break;
@@ -142,6 +144,7 @@ namespace GameServer
             SendSkills();
             SendItemCD();
             SendMall();
+            SendGamble();
             SendTasks();
 
             List<Monster> ms = SceneMonsters(ch.SceneID).Where(m => m.HP > 0).ToList();

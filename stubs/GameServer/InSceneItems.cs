@@ -1,9 +1,11 @@
-// Stands in for the game's server: the bag and the equipment (use, sell, buy, equip, unequip, intensify, open a hole, inlay, gem compose), by the game's item, shop, equip and inlay tables.
+// Stands in for the game's server: the bag and the equipment (use, sell, buy, the gamble shop, equip, unequip, intensify, resolve, open a hole, inlay, gem compose), by the game's item, shop, equip and inlay tables.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.Messages;
 using Assets.Script.Shared;
+using MoonSharp.Interpreter;
 
 namespace GameServer
 {
@@ -278,6 +280,61 @@ namespace GameServer
             }
             to.AddItem(row.I(6), row.I(7) * num);
             SendConsume();
+            TaskEvent(事件类型.购买商城道具, 0);
+        }
+        #endregion
+
+        #region 赌博商店
+        public const int 赌博价格倍数 = 3;
+
+        /// <summary>
+        /// 物品表里本职业能穿的某部位装备
+        /// </summary>
+        List<Table> GambleEquips(int part)
+        {
+            return SocietyTables.Rows("Item").FindAll(r => 0 == r.I(4) && part == r.I(5) && (3 == r.I(9) || mChara.Job == r.I(9)));
+        }
+
+        /// <summary>
+        /// S2C_UpdateGambleShopBag：已买次数, 商品(序号, 物品类型, 装备部位, 货币, 价格)；
+        /// 第一次时每个本职业有装备的部位一件，价格为该部位装备最高售价的倍数，铜钱
+        /// </summary>
+        void SendGamble()
+        {
+            Character ch = mChara;
+            if (!ch.赌博商品已生成)
+            {
+                ch.赌博商品已生成 = true;
+                foreach (int part in SocietyTables.Rows("Item").Where(r => 0 == r.I(4)).Select(r => r.I(5)).Distinct())
+                    if (GambleEquips(part).Count > 0)
+                        ch.赌博商品.Add(new[] { ch.赌博商品.Count, part, 赌博价格倍数 * GambleEquips(part).Max(r => r.I(13)) });
+            }
+            PacketWriter w = new PacketWriter(接收消息类型.刷新赌博商店).Int(ch.赌博次数).Int(ch.赌博商品.Count);
+            foreach (int[] g in ch.赌博商品)
+                w.Int(g[0]).Int((int)物品类型.装备).Int(g[1]).Int(铜钱).Int(g[2]);
+            Send(w);
+        }
+
+        /// <summary>
+        /// 购买赌博物品：付铜钱，随机得到一件该部位本职业能穿的装备，商品下架
+        /// </summary>
+        void BuyGamble(int index)
+        {
+            int[] g = mChara.赌博商品.Find(x => x[0] == index);
+            if (null == g || mChara.Money < g[2])
+                Prompt(null == g ? "商品不存在" : "铜钱不足");
+            else
+            {
+                var equips = GambleEquips(g[1]);
+                if (!AddItem(equips[mServer.Rand.Next(equips.Count)].I(1), 1))
+                    return;
+                Pay(铜钱, g[2]);
+                mChara.赌博商品.Remove(g);
+                mChara.赌博次数++;
+                SendConsume();
+                TaskEvent(事件类型.赌博, 0);
+            }
+            SendGamble();
         }
         #endregion
 
@@ -392,6 +449,25 @@ namespace GameServer
                 RemoveItem((short)i, 1);
             it.Strong++;
             SendEquip(bag, index);
+        }
+
+        /// <summary>
+        /// 分解背包里的装备：得到从它现在的强化等级强化所需的物品（装备升级表），镶嵌的宝石随之消失
+        /// </summary>
+        void Resolve(short index)
+        {
+            物品 it = Find(装备背包类型.背包, index);
+            if (null == it || !it.IsEquip)
+            {
+                Prompt("该物品不能分解");
+                return;
+            }
+            var up = SocietyTables.Rows("EquipUpgrade").Find(r => r.I(1) == it.ID && r.I(2) == it.Strong);
+            RemoveItem(index, it.Count);
+            var items = null == up ? null : up.T(6);
+            for (int i = 1; null != items && i <= items.Count(); i++)
+                AddItem(items.T(i).I(1), items.T(i).I(2));
+            TaskEvent(事件类型.分解指定品质装备, it.Row.I(7));
         }
 
         /// <summary>

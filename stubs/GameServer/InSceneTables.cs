@@ -41,6 +41,9 @@ namespace GameServer
         public readonly Dictionary<int, int> SkillLv = new Dictionary<int, int>();
         public readonly Dictionary<int, int[]> TaskTimes = new Dictionary<int, int[]>();           // 进行中任务每个条件已完成的次数
         public readonly List<int> DoneTasks = new List<int>();
+        public readonly List<int[]> 赌博商品 = new List<int[]>();      // {序号, 装备部位, 价格}
+        public bool 赌博商品已生成;
+        public int 赌博次数;
     }
 
     public partial class Server

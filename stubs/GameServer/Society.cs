@@ -84,7 +84,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 进入游戏后：好友、邮件、VIP、离线经验、引导、天天福利与活跃度
+        /// 进入游戏后：好友、邮件、VIP、离线经验、引导、天天福利与活跃度、在线礼包
         /// </summary>
         void Entered()
         {
@@ -108,6 +108,7 @@ namespace GameServer
             guides.ForEach(g => w.Int(g));
             Send(w);
             SendDay2Day();
+            OnlineGift(true);
             SendChapters();
         }
 

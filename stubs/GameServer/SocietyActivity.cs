@@ -1,4 +1,4 @@
-// Stands in for the game's server: activities (the activity copy scenes of the instance table), day-to-day login gifts and vitality.
+// Stands in for the game's server: activities (the activity copy scenes of the instance table), day-to-day login gifts, vitality and the online gifts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +15,14 @@ namespace GameServer
         public DateTime 登录日期 = DateTime.MinValue;
         public readonly List<int> 已领登录奖励 = new List<int>(), 已领活跃度奖励 = new List<int>();
         public readonly Dictionary<int, int> 活跃度次数 = new Dictionary<int, int>();     // 活跃度任务ID -> 已完成次数
+        public int 在线礼包序号;
+        public DateTime 在线礼包时间;     // 下一个在线礼包可领的时间
+    }
+
+    public partial class Server
+    {
+        /// <summary>在线礼包：依次在线多少秒后可领的礼包 {秒数, 物品ID}（进入游戏时重新计时）</summary>
+        public static readonly int[][] 在线礼包 = { new[] { 10, 4001 }, new[] { 30, 5001 } };
     }
 
     public partial class Session
@@ -47,6 +55,18 @@ namespace GameServer
                         SendDay2Day();
                         break;
                     }
+                case 发送消息类型.领取在线礼包:
+                    if (mChara.在线礼包序号 < Server.在线礼包.Length && DateTime.UtcNow >= mChara.在线礼包时间)
+                    {
+                        AddItem(Server.在线礼包[mChara.在线礼包序号++][1], 1);
+                        OnlineGift(true);
+                    }
+                    else
+                    {
+                        Prompt("还不能领取在线礼包");
+                        OnlineGift(false);
+                    }
+                    break;
                 case 发送消息类型.领取活跃度奖励:
                     {
                         int vit = p.Int();
@@ -99,6 +119,19 @@ namespace GameServer
                 .Int(SocietyTables.Int(r, 7)).Byte((byte)(mChara.Level >= SocietyTables.Int(r, 7) ? 1 : 0))
                 .Byte((byte)mChara.TimesToday(id)).Byte((byte)SocietyTables.Int(r, 8))
                 .Str("").Str(SocietyTables.Str(r, 13)).Byte((byte)func));    // 奖励物品, 图片, 绑定功能
+        }
+
+        /// <summary>
+        /// S2C_UpdateOnlineGift：下一个在线礼包的物品ID（领完为-1）和还要等的毫秒数；restart时从现在起计时
+        /// </summary>
+        void OnlineGift(bool restart)
+        {
+            Character ch = mChara;
+            bool more = ch.在线礼包序号 < Server.在线礼包.Length;
+            if (restart && more)
+                ch.在线礼包时间 = DateTime.UtcNow.AddSeconds(Server.在线礼包[ch.在线礼包序号][0]);
+            Send(new PacketWriter(接收消息类型.更新在线礼包).Int(more ? Server.在线礼包[ch.在线礼包序号][1] : -1)
+                .Int(more ? (int)Math.Max(0, (ch.在线礼包时间 - DateTime.UtcNow).TotalMilliseconds) : 0));
         }
 
         /// <summary>
