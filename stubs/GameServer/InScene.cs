@@ -273,23 +273,23 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 攻击：确认（攻击反馈），广播攻击动作，打中面前攻击距离内的怪物；怪物死亡时给经验、掉落并推进击杀任务
+        /// 攻击（普通攻击的技能ID为-1）：确认（攻击反馈），广播攻击动作，打中面前攻击距离内的怪物；怪物死亡时给经验、掉落并推进击杀任务
         /// </summary>
         void Attack(int face, int skillId, int code)
         {
             Character ch = mChara;
             int lv = 0;
             DateTime cd;
-            bool ok = ch.HP > 0 && (0 == skillId || (ch.SkillLv.TryGetValue(skillId, out lv)
+            bool ok = ch.HP > 0 && (skillId <= 0 || (ch.SkillLv.TryGetValue(skillId, out lv)
                 && !(ch.SkillCD.TryGetValue(skillId, out cd) && cd > DateTime.UtcNow)));
-            if (ok && 0 != skillId)
+            if (ok && skillId > 0)
                 ch.SkillCD[skillId] = DateTime.UtcNow.AddSeconds(SocietyTables.Row("Skill", skillId).I(20));
             Send(new PacketWriter(接收消息类型.攻击反馈).Int(code).Byte((byte)(ok ? 1 : 0)));
             if (!ok)
                 return;
             Broadcast(new PacketWriter(接收消息类型.生物攻击).Str(ch.ActorID).Int(face).Int(skillId).Int(lv));
 
-            bool right = face == (int)ActorFaceRight.Right;
+            bool right = 1 != face;     // 方向同移动：1左 2右（客户端的技能方向默认2）
             战斗事件包 events = new 战斗事件包();
             foreach (Monster m in SceneMonsters(ch.SceneID))
             {
@@ -316,8 +316,8 @@ namespace GameServer
             {
                 AddExp(20 * m.Level);
                 m.HP = -1;      // 已结算
+                CopyStageReady();
             }
-            CopyStageReady();
         }
 
         /// <summary>
