@@ -289,7 +289,7 @@ namespace GameServer
                 return;
             Broadcast(new PacketWriter(接收消息类型.生物攻击).Str(ch.ActorID).Int(face).Int(skillId).Int(lv));
 
-            bool right = 1 != face;     // 方向同移动：1左 2右（客户端的技能方向默认2）
+            bool right = face != (int)ActorFaceRight.Left;     // 客户端的技能方向默认2，向右
             战斗事件包 events = new 战斗事件包();
             foreach (Monster m in SceneMonsters(ch.SceneID))
             {
