@@ -7,7 +7,7 @@ public class UIButton : UIButtonColor
     public static UIButton current;
 
     public List<EventDelegate> onClick = new List<EventDelegate>();
-    bool mIsEnabled = true;
+    [SerializeField] bool mIsEnabled = true;      // as the prefab holds it
     string mNormalSprite, mHoverSprite, mPressedSprite, mDisabledSprite;
 
     /// <summary>The sprites that the target shows in each state; an unset one shows the normal sprite.</summary>

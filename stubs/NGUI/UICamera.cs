@@ -78,6 +78,8 @@ public class UICamera : MonoBehaviour
     public static bool Tap(GameObject go)
     {
         if (go == null || !go.activeInHierarchy) return false;
+        UIButton button = go.GetComponent<UIButton>();
+        if (button != null && !button.isEnabled) return true;      // a disabled button's collider takes no touch
         BeginTouch(go, lastTouchPosition);
         EndTouch(go);
         return true;

@@ -4,10 +4,7 @@ using Assets.Script.Objects.Characters;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView;
 using Assets.Script.UIView.Activity;
-using Assets.Script.UIView.Item;
 using Assets.Script.UIView.Main;
-using Assets.Script.UIView.Popup;
-using Assets.Script.Text;
 using Assets.Script.Tools;
 using Xunit;
 
