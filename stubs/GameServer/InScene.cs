@@ -59,11 +59,11 @@ namespace GameServer
 
         #region 场景里的人
         /// <summary>
-        /// 同一场景同一线路的其他在线角色
+        /// 同一场景同一线路的其他在线角色（场景已载入完毕的）
         /// </summary>
         IEnumerable<Character> Others()
         {
-            return mServer.在线.Keys.Where(c => c != mChara && c.SceneID == mChara.SceneID && c.Line == mChara.Line).ToList();
+            return mServer.在线.Keys.Where(c => c != mChara && c.SceneID == mChara.SceneID && c.Line == mChara.Line && c.场景就绪).ToList();
         }
 
         void Broadcast(PacketWriter w, bool self = false)

@@ -214,6 +214,7 @@ namespace GameServer
             if (null == mChara)
                 return;
             Character ch = mChara;
+            ch.场景就绪 = true;
             Send(new PacketWriter(接收消息类型.场景加载完毕).Int(0));
             Send(ActorInfo(new PacketWriter(接收消息类型.进入场景).Int(1), ch));
             EnterScene();

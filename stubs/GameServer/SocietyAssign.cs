@@ -33,6 +33,7 @@ namespace GameServer
         public long 副本伤害;           // 这次副本里造成的伤害
         public int 副本击杀, 副本经验, 副本铜钱, 无尽波数;
         public DateTime 副本开始;
+        public bool 场景就绪;             // 切换场景后，客户端报告载入完毕之前不在场景里
     }
 
     public partial class Server

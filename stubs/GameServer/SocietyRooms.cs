@@ -172,6 +172,7 @@ namespace GameServer
         {
             Character ch = mChara;
             LeaveScene();
+            ch.场景就绪 = false;
             ch.SceneID = scene;
             ch.X = Server.出生X;
             ch.Y = Server.出生Y;
