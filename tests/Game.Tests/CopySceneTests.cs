@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.Messages;
+using Assets.Script.Objects;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
 using Assets.Script.Text;
@@ -40,6 +41,18 @@ namespace Game.Tests
             s.Write((byte)1); s.Write("p1"); s.Write("悟空");
             s.Write((short)1); s.Write((short)0); s.Write(4001); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
             s.Write((short)1); s.Write((short)0); s.Write((byte)1); s.Write("悟空"); s.Write((byte)0); s.Write((byte)0);
+        }
+
+        [Fact]
+        public void AClearedStageShowsItsHiddenTransPoint()
+        {
+            var point = new GameObject("传送阵").AddComponent<SceneTransPoint>();     // as the stage's map makes it: hidden until cleared
+            point.章节关卡传送 = true;
+            point.gameObject.SetActive(false);
+            mScene.Model.AddTransPoint(传送点类型.副本内, point);
+            Answer(1010, s => { });
+            Assert.True(point.gameObject.activeSelf);
+            Assert.Empty(mScene.SentSoFar());
         }
 
         [Fact]
