@@ -725,7 +725,7 @@ namespace Assets.Script.Controllers
             {
                 if (null == FindWayTransPoint)  //需要弹对话框
                 {
-                    if (mFindWayEndFunc >= 0 && mFindWayEndFunc < Npc功能类型.max)
+                    if (mFindWayEndFunc >= 0 && mFindWayEndFunc < Npc功能类型.任务对话)
                     {
                         NpcFunctionDialog.OnExcuteNpcFunction(mFindWayEndFunc);
                     }
