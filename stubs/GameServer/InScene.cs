@@ -24,6 +24,7 @@ namespace GameServer
                 case 发送消息类型.寻路: FindWay(p.Int(), p.Int()); break;
                 case 发送消息类型.强制拉回: break;             // 客户端被拉回后的通知，位置以服务器为准
                 case 发送消息类型.生物攻击: Attack(p.Int(), p.Int(), p.Int()); break;
+                case 发送消息类型.副本复活: Relife(); break;
                 case 发送消息类型.托管: Hosting(p.Int()); break;
                 case 发送消息类型.信息查询: ViewInfo(p.Str()); break;
                 case 发送消息类型.发起聊天: Chat(p); break;
@@ -280,26 +281,28 @@ namespace GameServer
             Character ch = mChara;
             int lv = 0;
             DateTime cd;
-            bool ok = ch.HP > 0 && (0 == skillId || (ch.SkillLv.TryGetValue(skillId, out lv)
+            bool ok = ch.HP > 0 && (skillId <= 0 || (ch.SkillLv.TryGetValue(skillId, out lv)
                 && !(ch.SkillCD.TryGetValue(skillId, out cd) && cd > DateTime.UtcNow)));
-            if (ok && 0 != skillId)
+            if (ok && skillId > 0)
                 ch.SkillCD[skillId] = DateTime.UtcNow.AddSeconds(SocietyTables.Row("Skill", skillId).I(20));
             Send(new PacketWriter(接收消息类型.攻击反馈).Int(code).Byte((byte)(ok ? 1 : 0)));
             if (!ok)
                 return;
-            Broadcast(new PacketWriter(接收消息类型.生物攻击).Str(ch.ActorID).Int(face).Int(skillId).Int(lv));
+            Broadcast(new PacketWriter(接收消息类型.生物攻击).Str(ch.ActorID).Int(face).Int(Math.Max(0, skillId)).Int(lv));   // 普通攻击(-1)广播为0
 
             bool right = face == (int)ActorFaceRight.Right;
             战斗事件包 events = new 战斗事件包();
-            foreach (Monster m in SceneMonsters(ch.SceneID))
+            List<Monster> ms = SceneMonsters(ch.SceneID).ToList();
+            foreach (Monster m in ms)
             {
                 double dx = m.X - ch.X;
                 if (m.HP <= 0 || Math.Abs(dx) > 攻击距离 || Math.Abs(m.Y - ch.Y) > 攻击高度 || (right ? dx < 0 : dx > 0))
                     continue;
                 int dmg = mServer.Rand.Next(Attr(ch, 5, 10), Attr(ch, 6, 15) + 1) * (10 + lv) / 10;   // 攻击力, 技能每级加一成
                 int lost = Math.Min(m.HP, dmg), now = m.HP -= lost;
+                long total = ch.总伤害 += lost;
                 events.Add(战斗事件.掉血, m.ActorID, w => w.Byte(0).Byte(0).Int(lost).Int(now).Str(ch.ActorID)
-                    .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(dmg).Short(1));
+                    .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(total).Short(1));   // 累计伤害
                 if (0 == m.HP)
                 {
                     events.Add(战斗事件.生物死亡, m.ActorID, w => w.Int(1).Int(0).Str(ch.ActorID));
@@ -311,11 +314,14 @@ namespace GameServer
             }
             if (events.Count > 0)
                 Broadcast(events.ToPacket(), true);
-            foreach (Monster m in SceneMonsters(ch.SceneID).Where(m => 0 == m.HP).ToList())
+            foreach (Monster m in ms.Where(m => 0 == m.HP))
             {
                 AddExp(20 * m.Level);
                 m.HP = -1;      // 已结算
+                Broadcast(new PacketWriter(接收消息类型.离开场景).Str(m.ActorID), true);
             }
+            if (ms.Count > 0 && ms.All(m => m.HP < 0))
+                SendWave();
         }
 
         /// <summary>
@@ -346,16 +352,16 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 加经验，满100×等级升一级（升级事件，生命回满）
+        /// 加经验，满角色表该等级的升级所需经验升一级（升级事件，生命回满，重发战斗属性）；角色表没有下一级时不再升级
         /// </summary>
         void AddExp(long exp)
         {
             Character ch = mChara;
             ch.Exp += exp;
             战斗事件包 events = new 战斗事件包();
-            while (ch.Exp >= 100 * ch.Level)
+            while (null != RoleRow(ch.Job, ch.Level + 1) && ch.Exp >= RoleRow(ch.Job, ch.Level).I(10))
             {
-                ch.Exp -= 100 * ch.Level;
+                ch.Exp -= RoleRow(ch.Job, ch.Level).I(10);
                 ch.Level++;
                 ch.HP = ch.MaxHP;
                 int lv = ch.Level;
@@ -366,6 +372,7 @@ namespace GameServer
                 Broadcast(events.ToPacket(), true);
                 LearnSkills();
                 SendSkills();
+                Send(CombatInfo(new PacketWriter(接收消息类型.更新战斗属性), ch));
             }
             SendConsume();
         }
@@ -400,7 +407,7 @@ namespace GameServer
                 else
                 {
                     LeaveScene();
-                    ChangeScene(sceneId, 0, 场景类型.城镇);
+                    ChangeScene(sceneId, 0, SceneType(sceneId));
                 }
                 return;
             }

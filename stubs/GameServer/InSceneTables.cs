@@ -28,6 +28,7 @@ namespace GameServer
     {
         public string ActorID, Name;
         public int EnemyID, Level, HP, MaxHP, DropRule;
+        public long 总伤害;
         public double X, Y, Speed;
     }
 

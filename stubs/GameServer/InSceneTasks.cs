@@ -27,7 +27,7 @@ namespace GameServer
         {
             PacketWriter w = new PacketWriter(接收消息类型.更新技能信息).Int(mChara.SkillLv.Count);
             foreach (var kv in mChara.SkillLv)
-                w.Int(kv.Key).Int(kv.Value).Int(kv.Value).Int(0);
+                w.Int(kv.Key).Int(kv.Value).Int(kv.Value).Int(SocietyTables.Row("Skill", kv.Key).I(20) * 1000);   // 冷却(毫秒)
             Send(w);
         }
 

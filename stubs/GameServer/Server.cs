@@ -64,12 +64,14 @@ namespace GameServer
             mLogin = Listen(loginPort);
             mGame = Listen(gamePort);
             Update = new UpdateHttp(this, loginPort == 0 ? 0 : loginPort + 2);
+            StartMonsters();
         }
 
         public void Stop()
         {
             mLogin.Stop();
             mGame.Stop();
+            mMonsterTimer.Dispose();
         }
 
         TcpListener Listen(int port)

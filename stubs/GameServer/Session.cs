@@ -179,7 +179,7 @@ namespace GameServer
             Send(new PacketWriter(接收消息类型.切换场景).Int(ch.SceneID).Int(0).Int(0).Int(ch.Line).Double(ch.X).Double(ch.Y)
                 .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1))
                 .Int(0)                 // 怪物出生点数
-                .Byte((byte)场景类型.城镇).Int(0).Int(0)); // 擂台胜场, 离线修炼时间
+                .Byte((byte)SceneType(ch.SceneID)).Int(0).Int(0)); // 擂台胜场, 离线修炼时间
             // PlayerConsumeInfo
             Send(new PacketWriter(接收消息类型.更新消耗性数值).Int(ch.Level).Long(ch.Exp).Int(ch.Gold).Long(ch.Money)
                 .Int(ch.SkillExp).Int(0).Byte(0).Int(0));

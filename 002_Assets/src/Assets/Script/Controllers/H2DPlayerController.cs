@@ -48,6 +48,14 @@ namespace Assets.Script.Controllers
         }
 
         /// <summary>
+        /// 可移动的边界：场景的边界
+        /// </summary>
+        public override Rect InSceneRect
+        {
+            get { return null == Assets.Script.Logic.Models.InSceneLogicModel.Inst ? new Rect() : Assets.Script.Logic.Models.InSceneLogicModel.Inst.SceneEdge; }
+        }
+
+        /// <summary>
         /// 场景尺寸
         /// </summary>
         public virtual Vector2 InSceneSize

@@ -401,6 +401,8 @@ namespace Assets.Script.Objects.Characters
 
             //朝向
             Vector3 vDir = Camera.main.transform.TransformDirection(Vector3.right);
+            NowSkillDir = (int)(Controller.GetComponent<H2DLocalPlayerController>().FaceRight ? ActorFaceRight.Right : ActorFaceRight.Left);
+            mSkillStartPos = Controller.transform.localPosition;    // 技能失败时拉回起点
 
             //通知服务器在线玩家动作
             if (sendMsg)
@@ -420,6 +422,8 @@ namespace Assets.Script.Objects.Characters
 
             //朝向
             Vector3 vDir = Camera.main.transform.TransformDirection(Vector3.right);
+            NowSkillDir = (int)(Controller.GetComponent<H2DLocalPlayerController>().FaceRight ? ActorFaceRight.Right : ActorFaceRight.Left);
+            mSkillStartPos = Controller.transform.localPosition;    // 技能失败时拉回起点
 
             //通知服务器在线玩家动作
             if (sendMsg)

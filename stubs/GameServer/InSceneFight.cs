@@ -1,0 +1,126 @@
+// Stands in for the game's server: the fight in a scene beside the player's attack (the scene's type, the monsters' attacks, death and relife, a new wave, the role table's level-up experience).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Assets.Script.LuaSupport.LuaDataTable;
+using Assets.Script.Network.Messages;
+using MoonSharp.Interpreter;
+
+namespace GameServer
+{
+    public partial class Character
+    {
+        public long 总伤害;        // 累计造成的伤害，战斗界面显示
+        public int 死亡次数;
+    }
+
+    public partial class Server
+    {
+        public const int 怪物攻击间隔 = 1000;    // 毫秒
+        Timer mMonsterTimer;
+
+        /// <summary>
+        /// 每隔一段时间，在线玩家身边的怪物攻击他
+        /// </summary>
+        void StartMonsters()
+        {
+            mMonsterTimer = new Timer(_ =>
+            {
+                lock (Lock)
+                    foreach (var kv in 在线.ToList())
+                        kv.Value.MonstersAttack();
+            }, null, 怪物攻击间隔, 怪物攻击间隔);
+        }
+    }
+
+    public partial class Session
+    {
+        /// <summary>
+        /// 场景类型：场景表没有类型一列，刷怪的场景是战斗场景，其余是城镇
+        /// </summary>
+        static 场景类型 SceneType(int sceneId)
+        {
+            return Server.场景刷怪.ContainsKey(sceneId) ? 场景类型.副本 : 场景类型.城镇;
+        }
+
+        static Table RoleRow(int job, int level)
+        {
+            return SocietyTables.Rows("Role").Find(r => r.I(1) == job && r.I(2) == level);
+        }
+
+        /// <summary>
+        /// 一波怪物全部死亡后刷出的新一波，场景里的人都看到
+        /// </summary>
+        void SendWave()
+        {
+            List<Monster> ms = SceneMonsters(mChara.SceneID).Where(m => m.HP > 0).ToList();
+            if (0 == ms.Count)
+                return;
+            PacketWriter w = new PacketWriter(接收消息类型.进入场景).Int(ms.Count);
+            ms.ForEach(m => ActorInfo(w, m));
+            Broadcast(w, true);
+        }
+
+        /// <summary>
+        /// 攻击距离内活着的怪物打玩家（怪物表的普通攻击技能），生命为0时死亡
+        /// </summary>
+        public void MonstersAttack()
+        {
+            Character ch = mChara;
+            List<Monster> ms;
+            if (null == ch || ch.HP <= 0 || !mServer.Monsters.TryGetValue(ch.SceneID, out ms))
+                return;
+            战斗事件包 events = new 战斗事件包();
+            try
+            {
+                foreach (Monster m in ms.Where(m => m.HP > 0 && Math.Abs(m.X - ch.X) <= 攻击距离 && Math.Abs(m.Y - ch.Y) <= 攻击高度 && ch.HP > 0))
+                {
+                    int skillId = SocietyTables.Row("Enemy", m.EnemyID).T(15).I(1);
+                    Broadcast(new PacketWriter(接收消息类型.生物攻击).Str(m.ActorID).Int((int)(m.X < ch.X ? ActorFaceRight.Right : ActorFaceRight.Left))
+                        .Int(skillId).Int(1), true);
+                    int lost = Math.Min(ch.HP, Math.Max(1, 15 * m.Level - Attr(ch, 8, 5) / 2)), now = ch.HP -= lost;
+                    long total = m.总伤害 += lost;
+                    events.Add(战斗事件.掉血, ch.ActorID, w => w.Byte(0).Byte(0).Int(lost).Int(now).Str(m.ActorID)
+                        .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(total).Short(1));
+                    if (0 == ch.HP)
+                    {
+                        int times = ++ch.死亡次数;
+                        events.Add(战斗事件.生物死亡, ch.ActorID, w => w.Int(times).Int(0).Str(m.Name));
+                    }
+                }
+                if (events.Count > 0)
+                    Broadcast(events.ToPacket(), true);
+            }
+            catch (IOException) { }
+            catch (ObjectDisposedException) { }
+        }
+
+        /// <summary>
+        /// 复活：按死亡次数扣复活道具（常量表），不够时扣元宝；生命回满，场景里的人看到复活
+        /// </summary>
+        void Relife()
+        {
+            Character ch = mChara;
+            if (ch.HP > 0)
+                return;
+            int n = Math.Max(1, ch.死亡次数);
+            var items = SocietyTables.Rows("Const").Find(r => r.S(1) == "RELIFE_COST_ITEM_NUM").T(2);
+            var golds = SocietyTables.Rows("Const").Find(r => r.S(1) == "RELIFE_COST_GOLD_NUM").T(2);
+            if (!TakeItems((int)SocietyTables.Const("RELIFE_COST_ITEM_ID"), items.I(Math.Min(n, items.Count())))
+                && !Pay(元宝, golds.I(Math.Min(n, golds.Count()))))
+            {
+                Prompt("复活道具和元宝都不足");
+                Send(new 战斗事件包().ToPacket());      // 解除锁屏
+                return;
+            }
+            ch.HP = ch.MaxHP;
+            战斗事件包 events = new 战斗事件包();
+            events.Add(战斗事件.复活, ch.ActorID, w => w);
+            events.Add(战斗事件.生命变化, ch.ActorID, w => w.Int(ch.HP).Int(ch.MaxHP));
+            Broadcast(events.ToPacket(), true);
+            SendConsume();
+        }
+    }
+}
