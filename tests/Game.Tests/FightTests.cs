@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using Assets.Script.Controllers;
+using Assets.Script.Loader;
+using Assets.Script.Network.Messages;
+using Assets.Script.Objects.Characters;
+using Assets.Script.Tools;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Fights in a scene: the attack's facing and start place, the characters' movable bounds.</summary>
+    [Collection("Engine")]
+    public class FightInSceneTests : IDisposable
+    {
+        readonly GameTestKit.InScene mScene = new GameTestKit.InScene();
+        GameObject mCamera;
+
+        public FightInSceneTests() { LocalPlayer.Inst.BaseInfo.SetLv(1); }
+
+        public void Dispose()
+        {
+            LocalPlayer.Inst.DestoryController();
+            if (null != mCamera) UnityEngine.Object.DestroyImmediate(mCamera);
+            mScene.Dispose();
+        }
+
+        void Player()
+        {
+            mCamera = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PrefabObject/Map2DMainCamera"));
+            var models = ModelResourceManager.FindManager();
+            if (!models.CharaModelLoadOvered)
+            {
+                models.Read(new MemoryStream(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "Model.list"))));
+                ModelResourceManager.OnLoadCharaModel();
+            }
+            Assert.True(LocalPlayer.Inst.BuildController());
+            GameTestKit.InScene.Frames(3);
+        }
+
+        [Fact]
+        public void AnAttackSendsThePlayersFacingAndARefusalKeepsHimWhereHeStood()
+        {
+            Player();
+            var at = LocalPlayer.Inst.Controller.transform.localPosition;
+            LocalPlayer.Inst.OnAttackOperate(true);
+            Assert.Equal((int)ActorFaceRight.Right, mScene.Sent(305).Read(out int face));
+
+            mScene.Feed(接收消息类型.攻击反馈, s => { s.Write(LocalPlayer.Inst.NowSkillCode); s.Write((byte)0); });
+            Assert.True(Vector3.Distance(at, LocalPlayer.Inst.Controller.transform.localPosition) < 0.5f);     // not pulled to (0,0,0)
+        }
+
+        [Fact]
+        public void AnotherCharactersMovableBoundsAreTheScenesEdge()
+        {
+            mScene.Model.SceneEdge = new Rect(0, 0, 40, -10);
+            var other = new GameObject("other").AddComponent<H2DPlayerController>();
+            var edge = other.InSceneRect;
+            UnityEngine.Object.DestroyImmediate(other.gameObject);
+            Assert.Equal(mScene.Model.SceneEdge, edge);
+        }
+    }
+}
