@@ -152,6 +152,20 @@ namespace Game.Tests
 
             public static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.RunFrame(); }
 
+            /// <summary>场景里的玩家和地图的相机，如地图载入之后；返回相机</summary>
+            public static GameObject Player()
+            {
+                var camera = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PrefabObject/Map2DMainCamera"));
+                var models = Assets.Script.Loader.ModelResourceManager.FindManager();     // 登录时读数据那样读的模型
+                if (!models.CharaModelLoadOvered)
+                {
+                    models.Read(new MemoryStream(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "Model.list"))));
+                    Assets.Script.Loader.ModelResourceManager.OnLoadCharaModel();
+                }
+                Xunit.Assert.True(LocalPlayer.Inst.BuildController());
+                return camera;
+            }
+
             /// <summary>一帧S2C（长度、不压缩、消息ID、字段），跑帧直到逻辑处理了它</summary>
             public void Feed(接收消息类型 id, Action<Stream> fields)
             {

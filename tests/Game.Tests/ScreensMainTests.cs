@@ -58,17 +58,7 @@ namespace Game.Tests
         // the player in the scene with the map's camera, as once the map has loaded
         GameObject mCamera;
 
-        void Player()
-        {
-            mCamera = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PrefabObject/Map2DMainCamera"));
-            var models = ModelResourceManager.FindManager();     // the models as the login's data loading reads them
-            if (!models.CharaModelLoadOvered)
-            {
-                models.Read(new MemoryStream(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "Model.list"))));
-                ModelResourceManager.OnLoadCharaModel();
-            }
-            Assert.True(LocalPlayer.Inst.BuildController());
-        }
+        void Player() { mCamera = GameTestKit.InScene.Player(); }
 
         [Fact]
         public void PressingTheMoveStickSendsThePlayersMove()
