@@ -187,12 +187,14 @@ namespace UnityEngine
             return Directory.Exists(parent) ? Directory.GetFiles(parent, Path.GetFileName(full) + ".*").FirstOrDefault() : null;
         }
 
-        /// <summary>A file StreamingAssets/Resources/path.* is a TextAsset; other paths give a blank placeholder of the asked type
-        /// (a prefab placeholder when no type is asked).</summary>
+        /// <summary>A file StreamingAssets/Resources/path.* is a TextAsset, or a blank asset of the engine type that its extension
+        /// names (RT_CharacterBG.Mesh); other paths give a blank placeholder of the asked type (a prefab placeholder when no type is asked).</summary>
         public static Object Load(string path) => Load(path, null);
         public static Object Load(string path, Type type)
         {
             var file = FileOf(path);
+            var named = file == null ? null : EngineLoop.FindType(Path.GetExtension(file).TrimStart('.'));
+            if (named != null && typeof(Object).IsAssignableFrom(named)) return type == null || type.IsAssignableFrom(named) ? Blank(Path.GetFileName(path), named, null) : null;
             if (file != null && (type == null || type == typeof(TextAsset) || type == typeof(Object))) return new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
             if (type == typeof(TextAsset)) return null;
             return Blank(Path.GetFileName(path), type == null || type == typeof(Object) ? typeof(GameObject) : type, null);

@@ -359,9 +359,14 @@ namespace UnityEngine
         /// still null a blank child object carrying that component, as the scene or prefab would have. Under a prefab's path, a
         /// child whose path (prefab/field/field) PrefabScript names carries that script too (further ones named path#1, path#2),
         /// and its components' fields are filled the same way: the prefab's nested parts, such as a list's row template (a field of
-        /// a type that the part itself carries is that component, such as a row's own toggle).</summary>
-        public static void FillEditorFields(Component c, string path = null)
+        /// a type that the part itself carries is that component, such as a row's own toggle). A blank part carrying a game's own
+        /// script (one in a namespace; NGUI's widgets are in none) gets its fields the same way, as the editor set them: all of
+        /// them are in place before the prefab's copy wakes.</summary>
+        public static void FillEditorFields(Component c, string path = null) => Fill(c, path, new List<Type>());
+
+        static void Fill(Component c, string path, List<Type> filling)
         {
+            filling.Add(c.GetType());
             foreach (var f in Fields(c.GetType()))
             {
                 if (!Serialized(f) || f.GetValue(c) != null) continue;
@@ -374,13 +379,14 @@ namespace UnityEngine
                 string at = path + "/" + f.Name;
                 var kind = path != null ? PrefabScript?.Invoke(at) : null;     // the part's script where it is of the field's type (a rich text of its own kind)
                 f.SetValue(c, t == typeof(GameObject) ? (object)child : child.GetComponent(t) ?? child.AddComponent(kind != null && t.IsAssignableFrom(kind) ? kind : t));
-                bool nested = false;
+                bool nested = typeof(MonoBehaviour).IsAssignableFrom(t) && t.Namespace != null && t.Assembly != typeof(Object).Assembly && !filling.Contains(t);
                 for (int n = 0; path != null && PrefabScript?.Invoke(n == 0 ? at : at + "#" + n) is Type script; n++, nested = true)
                     if (child.GetComponent(script) == null) child.AddComponent(script);
                 if (nested)
                     foreach (var part in child.GetComponents<Component>())
-                        if (!(part is Transform)) FillEditorFields(part, at);
+                        if (!(part is Transform)) Fill(part, at, filling);
             }
+            filling.RemoveAt(filling.Count - 1);
         }
 
         /// <summary>A prefab placeholder: a GameObject outside the scene carrying the script that PrefabScript names for it.</summary>
