@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using Assets.Script.Network.Messages;
+using Assets.Script.Objects.Characters;
+using Assets.Script.Shared;
+using Assets.Script.Text;
+using Assets.Script.Tools;
+using Assets.Script.UIHlp;
+using Assets.Script.UIView.Main;
+using Assets.Script.UIView.Skill;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Prefabs as the editor left them: nested parts have their fields before they wake, a template stays hidden until a copy shows.</summary>
+    [Collection("Engine")]
+    public class ScreenFaultsTests : IDisposable
+    {
+        readonly GameTestKit.InScene mScene = new GameTestKit.InScene();
+
+        public ScreenFaultsTests() { LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 1 }; }
+
+        public void Dispose() { mScene.Dispose(); }
+
+        [Fact]
+        public void TheSkillScreensRequirementPartsWakeWithTheirEditorSetFields()
+        {
+            var log = new StringWriter();
+            var was = Console.Out;
+            Console.SetOut(log);
+            try { SharedUIViewData.LoadUIViewRes<SkillUIView>(界面类型.技能界面); GameTestKit.InScene.Frames(10); }
+            finally { Console.SetOut(was); }
+            Assert.DoesNotContain("[Exception]", log.ToString());
+        }
+
+        [Fact]
+        public void TheMessageStacksTemplateStaysHiddenUntilAMessageIsStacked()
+        {
+            var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
+            GameTestKit.InScene.Frames(10);
+            Assert.False(main.消息栈模板.activeSelf);
+
+            AutoSingleT<SharedMessageBtns>.Inst.AddWithName(消息栈类型.挑战, "1", "对手", 10);
+            NoFightMainView.OnUpdateMessageBtn(消息栈类型.挑战, 1, main.消息栈, main.消息栈模板);     // as the invitation's handler does
+            GameTestKit.InScene.Frames(5);
+            Assert.True(main.消息栈[0].gameObject.activeInHierarchy);
+            Assert.False(main.消息栈模板.activeSelf);
+        }
+    }
+}
