@@ -20,7 +20,7 @@ namespace Game.Tests
 
         public ScreenFaultsTests() { LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 1 }; }
 
-        public void Dispose() { mScene.Dispose(); }
+        public void Dispose() { AutoSingleT<SharedMessageBtns>.Inst.Clear(); mScene.Dispose(); }
 
         [Fact]
         public void TheSkillScreensRequirementPartsWakeWithTheirEditorSetFields()

@@ -14,7 +14,10 @@ namespace Assets.Script.Shared
         public static string LoginHost = "127.0.0.1";
         public static int LoginPort = 7000;
 
-        public static string BundleVersion = string.Empty;
+        /// <summary>
+        /// 程序版本号（应用的版本），更新信息里的版本会覆盖它
+        /// </summary>
+        public static string BundleVersion = Application.version;
         public static int AssetsVersion = 0;
         /// <summary>
         /// 更新包文件名

@@ -224,6 +224,8 @@ namespace Assets.Script.Logic.Models
             AutoSingleT<PlayerManager>.Inst.OnObjectChanged -= OnPlayerObjChanged;
             //怪物事件
             AutoSingleT<MonsterManager>.Inst.OnObjectChanged -= OnMonsterObjChanged;
+            //角色根节点随场景逻辑一起销毁
+            if (null != mCharaRoot) GameObject.Destroy(mCharaRoot);
 
             mInstance = null;
         }
