@@ -40,14 +40,24 @@ namespace Game.Tests
         PopupDialogView Popup() { return SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentsInChildren<PopupDialogView>().LastOrDefault(); }
 
         [Fact]
-        public void AMailWithNoReceiverShowsTheWarningAndSendsNothing()
+        public void AMailWithNoReceiverShowsTheWarningAndSendsNothingAndATappedFriendRowIsTheReceiver()
         {
+            Answer(700, s => { s.Write(2); foreach (var id in new[] { "a1", "a2" }) { s.Write((byte)好友类型.好友); s.Write(id); s.Write(id); s.Write(20); s.Write((byte)0); s.Write(100); s.Write((byte)1); s.Write((byte)0); } });
             var mail = SharedUIViewData.LoadUIViewRes<MailView>(界面类型.邮件界面);
             Frames(10);
             UICamera.Type(mail.标题.gameObject, "你好", false);
             UICamera.Tap(mail.发送按钮.gameObject);
             Assert.Equal(SharedShowStrings.选择收件人后才能发送邮件.ToString(), Popup().内容.内容);
             Assert.Empty(Sent());
+
+            var rows = mail.好友列表.Rows.Select(r => r.GetComponent<SendMailFriendItemList>()).ToList();
+            UICamera.Tap(rows[0].gameObject);
+            UICamera.Tap(rows[1].gameObject);
+            Assert.True(rows[0].选中状态.activeSelf);
+            Assert.True(rows[1].取消状态.activeSelf);
+            UICamera.Tap(mail.发送按钮.gameObject);
+            var send = Assert.Single(Sent());
+            Assert.Equal("a2", send.Value.Read(out string to));
         }
 
         [Fact]

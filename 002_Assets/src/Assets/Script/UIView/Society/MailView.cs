@@ -95,11 +95,11 @@ namespace Assets.Script.UIView.Society
 		}
 
 		/// <summary>
-		/// 好友列表中选中一位好友为收件人
+		/// 好友列表中选中一位好友为收件人 (行的选中按钮)
 		/// </summary>
 		public void OnSelectFriend()
 		{
-			var row = UIToggle.current.GetComponent<SendMailFriendItemList>();
+			var row = UIToggle.current.GetComponentInParent<SendMailFriendItemList>();
 			row.OnSelect(UIToggle.current.value);
 			if (UIToggle.current.value)
 			{
