@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Assets.Script.Network.Messages;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Shared;
@@ -7,6 +8,7 @@ using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Main;
+using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.Skill;
 using Xunit;
 
@@ -45,6 +47,35 @@ namespace Game.Tests
             GameTestKit.InScene.Frames(5);
             Assert.True(main.消息栈[0].gameObject.activeInHierarchy);
             Assert.False(main.消息栈模板.activeSelf);
+        }
+    }
+
+    /// <summary>The town and going back to the login as the start builds them, against the stand-in server.</summary>
+    [Collection("Engine")]
+    public class StartFaultsTests : IDisposable
+    {
+        readonly StartFlowTests mStart = new StartFlowTests();
+
+        public void Dispose() { mStart.Dispose(); }
+
+        [Fact]
+        public void TheTownHoldsTheTablesNpcsAndItsTransPointSoTheFindWayTrackerListsThem()
+        {
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.Enter + "\ntap 非战斗主界面/寻路按钮\nframes 30");
+            var rows = FindWayTrackerDialog.Inst.列表.GetComponentsInChildren<FindWayTrackerItem>().Select(r => r.Npc名.text);
+            Assert.Subset(rows.ToHashSet(), new[] { "土地公", "铁匠", SharedShowStrings.传送.ToString() }.ToHashSet());     // 土地公: the first main task's
+        }
+
+        [Fact]
+        public void EnteringAgainAfterTheLoginHoldsOneCharacterRootWithTheNewPlayersHead()
+        {
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.Enter + "\n" + StartFlowTests.Back);
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.Enter.Replace("tester", "tester2"));
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>(), t => t.name == "CharaRootNode");
+            Assert.NotNull(UnityEngine.GameObject.Find("CharaRootNode").transform.Find(LocalPlayer.Inst.ActorName));
         }
     }
 }

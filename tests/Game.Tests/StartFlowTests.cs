@@ -24,7 +24,7 @@ namespace Game.Tests
     public class StartFlowTests : IDisposable
     {
         // the README's example: register, choose the server, create a character, enter the map
-        const string Enter = @"frames 150
+        internal const string Enter = @"frames 150
 tap 公告/确认按钮
 frames 30
 popup 注册账号
@@ -44,7 +44,7 @@ frames 150
 tap 欢迎/确认按钮
 frames 30";
 
-        const string Back = @"tap 非战斗主界面/系统按钮
+        internal const string Back = @"tap 非战斗主界面/系统按钮
 frames 30
 tap 系统界面/重新登陆按钮
 frames 30
@@ -84,10 +84,10 @@ frames 150";
             catch (SocketException) { return false; }
         }
 
-        static void Run(string commands) { Program.Commands(new StringReader(commands)); }
+        internal static void Run(string commands) { Program.Commands(new StringReader(commands)); }
 
         // the update server answers on a thread of its own, later the busier the machine (the process's first web request is slow): frames until the check is over, within a generous bound
-        static void UntilUpdated() { for (int i = 0; i < 100 && !(UISingleViewFadePanel<LoginUIView>.Inst != null && UISingleViewFadePanel<LoginUIView>.Inst.Updated); i++) Run("frames 30"); }
+        internal static void UntilUpdated() { for (int i = 0; i < 100 && !(UISingleViewFadePanel<LoginUIView>.Inst != null && UISingleViewFadePanel<LoginUIView>.Inst.Updated); i++) Run("frames 30"); }
 
         [Fact]
         public void TheScriptedStartReachesTheMapWithTheCreatedCharacterOnTheMainScreen()
