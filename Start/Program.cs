@@ -153,7 +153,11 @@ public static class Program
                 // a field (the editor's serialized private ones too), else a property such as a button's isEnabled
                 var f = partType.GetField(v[0], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                 var ft = f?.FieldType ?? partType.GetProperty(v[0]).PropertyType;
-                var value = v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : ft == typeof(System.Collections.Generic.List<string>) ? new System.Collections.Generic.List<string>(v[1].Split(',')) : Convert.ChangeType(v[1], ft);
+                var value = v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : ft == typeof(System.Collections.Generic.List<string>) ? new System.Collections.Generic.List<string>(v[1].Split(','))
+                    : ft == typeof(Vector2[]) ? v[1].Split(';').Select(p => p.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).Select(p => new Vector2(p[0], p[1])).ToArray()     // positions x,y;x,y
+                    : Convert.ChangeType(v[1], ft);
+                // a field the editor left unset has no part: the blank one that the fill gave it goes
+                if (value == null && f?.GetValue(part) is Component blank && blank.name == v[0]) UnityEngine.Object.DestroyImmediate(blank.gameObject);
                 if (f != null) f.SetValue(part, value); else partType.GetProperty(v[0]).SetValue(part, value);
             }
             return;

@@ -397,8 +397,12 @@ namespace GameServer
             List<Character> rows = all.Skip((page - 1) * Server.排行每页).Take(Server.排行每页).ToList();
             PacketWriter w = new PacketWriter(接收消息类型.获取排行).Int((int)t).Int(all.IndexOf(mChara) + 1).Int(page).Int(maxPage).Int(rows.Count);
             foreach (Character c in rows)
+            {
                 w.Int(all.IndexOf(c) + 1).Str(c.ActorID).Str(c.Name).Byte((byte)c.Job).Int(c.Level).Int(FightValue(c)).Long(RankValue(c, t))
-                    .Str("").Short(0);  // 帮派名, 装备数
+                    .Str("").Short((short)c.Equips.Count);  // 帮派名, 穿着的装备
+                foreach (var kv in c.Equips)
+                    ItemInfo(w, kv.Key, kv.Value);
+            }
             Send(w);
         }
         #endregion
