@@ -9,13 +9,14 @@ using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView.Chara;
 using Assets.Script.UIView.Item;
+using Assets.Script.UIView.Society;
 using Assets.Script.UIView.Template;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>编辑器给的部件：背包里的新物品标记，物品图标不带滚动相机</summary>
+    /// <summary>编辑器给的部件：排行榜的装备格，背包里的新物品标记，物品图标不带滚动相机</summary>
     [Collection("Engine")]
     public class PartsTests : IDisposable
     {
@@ -54,6 +55,26 @@ namespace Game.Tests
             Assert.Equal(4001, icon.ItemData.id);
             Assert.True(icon.IsNewItem);
             Assert.True(((UISpriteEx)icon.新物品).NeedMakePixelPerfect);
+        }
+
+        [Fact]
+        public void ASelectedRankingRowShowsThePlayersWornEquipmentInItsCells()
+        {
+            var view = SharedUIViewData.LoadUIViewRes<RankingView>(界面类型.排行榜界面);
+            GameTestKit.InScene.Frames(10);
+            mScene.Feed(接收消息类型.获取排行, s =>
+            {
+                s.Write((int)排行榜分类.战力); s.Write(1); s.Write(1); s.Write(1); s.Write(1);
+                s.Write(1); s.Write("id八戒"); s.Write("八戒"); s.Write((byte)1); s.Write(3); s.Write(150); s.Write(150L); s.Write(""); s.Write((short)1);
+                // 穿着的九齿钉耙：格子，ID，数量，绑定；强化，等级，孔数，前后缀与技能，属性数，镶嵌数
+                s.Write((short)装备物品类型.武器); s.Write(1002); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
+                s.Write(0); s.Write(1); s.Write(0); for (int i = 0; i < 7; i++) s.Write(0); s.Write((byte)0); s.Write((byte)0); s.Write((byte)0); s.Write((byte)0);
+            });
+            UICamera.Tap(view.列表.Rows.First());
+            GameTestKit.InScene.Frames(20);
+            Assert.Equal("八戒\n3" + SharedShowStrings.级, view.选中玩家名字等级.text);
+            Assert.Equal(1002, view.装备格[(int)装备物品类型.武器].GetComponentInChildren<IconViewDynamicItem>().ItemData.id);
+            Assert.Null(view.装备格[(int)装备物品类型.头部].GetComponentInChildren<IconViewDynamicItem>());
         }
     }
 }
