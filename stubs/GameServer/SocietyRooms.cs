@@ -289,12 +289,17 @@ namespace GameServer
             return step < scenes.Length ? (int)scenes.Get(step + 1).Number : -1;
         }
 
+        /// <summary>
+        /// 退出副本（副本外的战斗场景也一样）回城；死亡状态退出的人回城时复活
+        /// </summary>
         void LeaveCopyScene()
         {
             LeaveSettlement();
-            if (QuitMatch() || 0 == mChara.副本ID)
+            if (QuitMatch() || (0 == mChara.副本ID && SceneType(mChara.SceneID) == 场景类型.城镇))
                 return;
             mChara.副本ID = 0;
+            if (mChara.HP <= 0)
+                mChara.HP = mChara.MaxHP;
             ChangeScene(mChara.返回场景, 0, 场景类型.城镇);
         }
 
