@@ -1,4 +1,4 @@
-// Stands in for the game's server: the fight in a scene beside the player's attack (the scene's type, the monsters' attacks, death and relife, a new wave, the role table's level-up experience).
+// Stands in for the game's server: the fight in a scene beside the player's attack (the scene's type, the monsters' attacks, death and relife, the items' buffs, a new wave, the role table's level-up experience).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +14,7 @@ namespace GameServer
     {
         public long 总伤害;        // 累计造成的伤害，战斗界面显示
         public int 死亡次数;
+        public readonly Dictionary<int, DateTime> Buffs = new Dictionary<int, DateTime>();    // 状态ID -> 结束时间
     }
 
     public partial class Server
@@ -30,7 +31,10 @@ namespace GameServer
             {
                 lock (Lock)
                     foreach (var kv in 在线.ToList())
+                    {
                         kv.Value.MonstersAttack();
+                        kv.Value.EndBuffs();
+                    }
             }, null, 怪物攻击间隔, 怪物攻击间隔);
         }
     }
@@ -94,6 +98,50 @@ namespace GameServer
                     Broadcast(events.ToPacket(), true);
                 if (0 == ch.HP)
                     CopyDeath();    // 副本里全队死亡即失败
+            }
+            catch (IOException) { }
+            catch (ObjectDisposedException) { }
+        }
+
+        /// <summary>
+        /// 物品的使用脚本 addBuffD(状态ID, 叠加, 秒)：使用者得到状态（已有的同一状态重新计时），场景里的人看到；没有这样的脚本时返回false
+        /// </summary>
+        bool AddBuffs(物品 it)
+        {
+            var scripts = it.Row.T(10);
+            战斗事件包 events = new 战斗事件包();
+            for (int i = 1; i <= scripts.Count(); i++)
+            {
+                if (!scripts.S(i).StartsWith("addBuffD("))
+                    continue;
+                int[] args = ScriptArgs(scripts.S(i));
+                mChara.Buffs[args[0]] = DateTime.UtcNow.AddSeconds(args[2]);
+                events.Add(战斗事件.增加buff, mChara.ActorID, w => w.Int(args[0]).Long(args[2] * 1000L));
+            }
+            if (0 == events.Count)
+                return false;
+            Broadcast(events.ToPacket(), true);
+            return true;
+        }
+
+        /// <summary>
+        /// 到时的状态消失，场景里的人看到
+        /// </summary>
+        public void EndBuffs()
+        {
+            Character ch = mChara;
+            if (null == ch)
+                return;
+            战斗事件包 events = new 战斗事件包();
+            foreach (var kv in ch.Buffs.Where(kv => kv.Value <= DateTime.UtcNow).ToList())
+            {
+                ch.Buffs.Remove(kv.Key);
+                events.Add(战斗事件.移除buff, ch.ActorID, w => w.Int(kv.Key));
+            }
+            try
+            {
+                if (events.Count > 0)
+                    Broadcast(events.ToPacket(), true);
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }

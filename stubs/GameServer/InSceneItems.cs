@@ -143,7 +143,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 使用：恢复品回满生命，礼包执行使用脚本（ai 给物品, addMoney 给钱, drop 按掉落规则），装备穿上
+        /// 使用：恢复品回满生命（有状态脚本 addBuffD 的加上状态），礼包执行使用脚本（ai 给物品, addMoney 给钱, drop 按掉落规则），装备穿上
         /// </summary>
         void UseItem(short index)
         {
@@ -173,6 +173,8 @@ namespace GameServer
             {
                 case 0: ChangeEquip((int)装备穿戴类型.穿上, index); return;
                 case 3:
+                    if (AddBuffs(it))
+                        break;
                     mChara.HP = mChara.MaxHP;
                     Broadcast(new PacketWriter(接收消息类型.更新实时数值).Str(mChara.ActorID).Int(mChara.Energy).Int(mChara.HP), true);
                     break;
@@ -183,7 +185,7 @@ namespace GameServer
                         for (int i = 1; i <= scripts.Count(); i++)
                         {
                             string s = scripts.S(i);
-                            int[] args = s.Substring(s.IndexOf('(') + 1).TrimEnd(')').Split(',').Select(a => int.Parse(a.Trim())).ToArray();
+                            int[] args = ScriptArgs(s);
                             switch (s.Substring(0, s.IndexOf('(')))
                             {
                                 case "ai": got.Add(args); break;
@@ -209,6 +211,14 @@ namespace GameServer
                     return;
             }
             RemoveItem(index, 1);
+        }
+
+        /// <summary>
+        /// 使用脚本的参数：ai(3001,2) -> {3001, 2}
+        /// </summary>
+        static int[] ScriptArgs(string s)
+        {
+            return s.Substring(s.IndexOf('(') + 1).TrimEnd(')').Split(',').Select(a => int.Parse(a.Trim())).ToArray();
         }
 
         /// <summary>
