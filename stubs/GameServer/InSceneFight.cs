@@ -161,7 +161,7 @@ namespace GameServer
             if (!TakeItems((int)SocietyTables.Const("RELIFE_COST_ITEM_ID"), items.I(Math.Min(n, items.Count())))
                 && !Pay(元宝, golds.I(Math.Min(n, golds.Count()))))
             {
-                Prompt("复活道具和元宝都不足");
+                Prompt("你的" + SocietyTables.Row("Prop", 元宝).S(2) + "不足");     // 游戏自己的说法（SharedShowStrings.你的 + 货币名 + 不足）
                 Send(new 战斗事件包().ToPacket());      // 解除锁屏
                 return;
             }
