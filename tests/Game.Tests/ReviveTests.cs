@@ -28,6 +28,7 @@ namespace Game.Tests
         public void Dispose()
         {
             LocalPlayer.Inst.BaseInfo.actorId = mActorId;
+            LocalPlayer.Inst.Alive = true;
             LocalPlayer.Inst.DestoryController();
             UnityEngine.Object.DestroyImmediate(mCamera);
             mScene.Dispose();
