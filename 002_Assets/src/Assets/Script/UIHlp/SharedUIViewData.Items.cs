@@ -2,6 +2,7 @@
  * 界面的公用操作(物品): 物品图标(静态: 按物品ID; 动态: 按背包里的物品数据; 镶嵌格), 强化特效,
  * 以及挂在界面里的模板面板(物品栏模板, 聊天框模板).
  */
+using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;
@@ -14,10 +15,11 @@ namespace Assets.Script.UIHlp
 {
     public static partial class SharedUIViewData
     {
-        /// <summary>按物品ID的图标, 数量count</summary>
+        /// <summary>按物品ID的图标, 数量count; showName时显示物品表的名字</summary>
         public static IconViewStaticItem AddStaticItemIcon(int itemID, int count, GameObject parent, UIPanel panel = null, bool showName = false, int fontSize = 17, int offsetX = 0, int offsetY = 0)
         {
-            IconViewStaticItem icon = AddIcon<IconViewStaticItem>(parent, panel, showName ? " " : string.Empty, fontSize);
+            ItemLuaTable.ValDesc val = showName ? ItemLuaTable.Inst[itemID] : null;
+            IconViewStaticItem icon = AddIcon<IconViewStaticItem>(parent, panel, showName ? (null != val ? val.Name : " ") : string.Empty, fontSize);
             if (null != icon)
             {
                 icon.SetData(itemID, count, new Vector3(offsetX, offsetY), true, false);
