@@ -75,7 +75,7 @@ namespace Assets.Script.UIHlp
         /// <summary>在parent下加一个图包at里的图片; 宽高为0时按图片原尺寸</summary>
         public static UISprite AddUISprite(GameObject parent, UI图包类型 at, string spriteName, UIPanel panel, UIBasicSprite.Type type, int w = 0, int h = 0)
         {
-            UISprite sp = NGUITools.AddWidget<UISprite>(parent);
+            UISprite sp = NGUITools.AddWidget<UISpriteEx>(parent);
             sp.name = spriteName;
             UIResourceManager mgr = SingletonMBT<UIResourceManager>.Inst;
             if (null != mgr)
