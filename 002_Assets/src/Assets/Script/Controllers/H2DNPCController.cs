@@ -8,6 +8,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Assets.Script.LuaSupport.LuaDataTable;
+using Assets.Script.Objects.Characters;
+using Assets.Script.UIView;
+using Assets.Script.UIView.Main;
+using Assets.Script.UIView.Popup;
 
 namespace Assets.Script.Controllers
 {
@@ -238,5 +242,18 @@ namespace Assets.Script.Controllers
             get { return false; }
         }
         public bool Moving { get { return false; } }
+
+        /// <summary>
+        /// A tap on the NPC's collider opens the scene object list at the NPC; choosing him there
+        /// opens his function list.
+        /// </summary>
+        void OnClick()
+        {
+            if (NPC != null && null != UISingleViewFadePanel<NoFightMainView>.Inst)
+            {
+                PopupDialogView.Popup(弹框类型.场景对象列表, UISingleViewFadePanel<NoFightMainView>.Inst.gameObject,
+                    CacheTrans.position, new List<Npc> { NPC }, new List<Player>());
+            }
+        }
     }
 }
