@@ -103,7 +103,7 @@ namespace GameServer
         void CopyStart()
         {
             Character ch = mChara;
-            ch.副本伤害 = 0;
+            ch.副本伤害 = ch.总伤害 = 0;
             ch.副本击杀 = ch.副本经验 = ch.副本铜钱 = ch.无尽波数 = 0;
             ch.副本开始 = DateTime.UtcNow;
         }

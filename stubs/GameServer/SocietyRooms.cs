@@ -176,6 +176,8 @@ namespace GameServer
             ch.SceneID = scene;
             ch.X = Server.出生X;
             ch.Y = Server.出生Y;
+            if (0 == inst)
+                ch.总伤害 = 0;      // 战斗界面的输出伤害从进入场景算起（进入信息的总伤害为0）
             int[][] bps;
             if (!Server.场景刷怪.TryGetValue(scene, out bps))
                 bps = new int[0][];
