@@ -63,7 +63,8 @@ public static class Program
         // "PREFAB/PATH grouped [COMPONENT]" puts the object at PATH in a blank group of its own (carrying COMPONENT, a widget for a widget's
         // parent), as the prefab's layout holds it (the screen shows and hides the group);
         // "PREFAB/PATH" alone a blank part that the script finds by its name (a name may hold a bracketed part after a space); "PREFAB/ tagged TAG" the prefab's tag;
-        // "PREFAB/PATH hidden" a part that the editor left inactive (a template until the screen shows a copy)
+        // "PREFAB/PATH hidden" a part that the editor left inactive (a template until the screen shows a copy); "PREFAB/PATH under PART" a part
+        // that the prefab holds inside another (it shows and hides with it)
         var edits = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "UIEditorIndex.idx"))
             .Select(l => System.Text.RegularExpressions.Regex.Match(l.Trim(), @"^((?:[^ (]| ?\([^)]*\))+) ?(.*)$")).Where(m => m.Success)
             .Select(m => new[] { m.Groups[1].Value }.Concat(m.Groups[2].Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).ToArray()).ToList();
@@ -136,6 +137,7 @@ public static class Program
         if (what.Length == 0) return;
         if (what[0] == "tagged") { t.gameObject.tag = what[1]; return; }
         if (what[0] == "hidden") { t.gameObject.SetActive(false); return; }
+        if (what[0] == "under") { t.SetParent(Part(prefab.transform, what[1]), false); return; }
         if (what[0] == "grouped")
         {
             var g = new GameObject(t.name + "组").transform;
