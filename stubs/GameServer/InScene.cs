@@ -86,7 +86,7 @@ namespace GameServer
                 .Byte(0).Double(0).Byte(0)                      // 飞行, 垂直速度, 移动
                 .Int(ch.HP).Int(ch.MaxHP).Int(ch.Energy).Int(ch.MaxEnergy).Byte((byte)(ch.HP > 0 ? 0 : 1)).Byte(0)
                 .Byte(0)                                        // 武器镶嵌属性数
-                .Double(0.3).Int(FightValue(ch)).Long(0).Byte((byte)(ch.托管 ? 1 : 0)).Byte(ch.VipLevel)  // 移动速度, 战斗力, 总伤害, 托管, VIP等级
+                .Double(0.3).Int(FightValue(ch)).Long(ch.总伤害).Byte((byte)(ch.托管 ? 1 : 0)).Byte(ch.VipLevel)  // 移动速度, 战斗力, 总伤害, 托管, VIP等级
                 .Byte(0).Byte((byte)(ch.摆擂 ? 1 : 0));         // 摄魂数, 摆擂
             if (ch.摆擂)
                 w.Int(ch.擂台元宝).Int(ch.擂台银两).Str(ch.擂台宣言 ?? string.Empty);
