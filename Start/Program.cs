@@ -186,7 +186,16 @@ public static class Program
         return t;
     }
 
-    static GameObject Find(string path) => GameObject.Find(path);
+    // a step NAME#N is the N-th (from 0) of the parts so named under the one before, as the rows that one template makes
+    static GameObject Find(string path)
+    {
+        int cut = path.LastIndexOf('/', Math.Max(0, path.IndexOf('#')));
+        if (!path.Contains("#") || cut < 0) return GameObject.Find(path);
+        Transform t = GameObject.Find(path.Substring(0, cut))?.transform;
+        foreach (string[] step in path.Substring(cut + 1).Split('/').Select(p => p.Split('#')))
+            t = t?.Cast<Transform>().Where(c => c.name == step[0]).ElementAtOrDefault(step.Length > 1 ? int.Parse(step[1]) : 0);
+        return t?.gameObject;
+    }
 
     static void Screens()
     {
@@ -206,7 +215,14 @@ public static class Program
                 Console.WriteLine("head " + h.name + ": " + string.Join(", ", h.GetComponentsInChildren<TextMesh>().Select(m => "\"" + m.text + "\"")));
     }
 
-    static string PathOf(Transform t, Transform top) => t.parent == null || t.parent == top ? t.name : PathOf(t.parent, top) + "/" + t.name;
+    static string PathOf(Transform t, Transform top) => (t.parent == null || t.parent == top ? "" : PathOf(t.parent, top) + "/") + t.name + Nth(t);
+
+    // "#N" after the N-th (from 0, N > 0) of the parts so named under one parent, as Find takes it
+    static string Nth(Transform t)
+    {
+        int n = t.parent == null ? 0 : t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList().IndexOf(t);
+        return n > 0 ? "#" + n : "";
+    }
 
     static bool Listening(string host, int port)
     {
