@@ -154,7 +154,7 @@ public static class Program
                 var f = partType.GetField(v[0], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                 var ft = f?.FieldType ?? partType.GetProperty(v[0]).PropertyType;
                 var value = v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : ft == typeof(System.Collections.Generic.List<string>) ? new System.Collections.Generic.List<string>(v[1].Split(','))
-                    : ft == typeof(Vector2[]) ? v[1].Split(';').Select(p => p.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).Select(p => new Vector2(p[0], p[1])).ToArray()     // positions x,y;x,y
+                    : ft.IsArray ? Values(ft.GetElementType(), v[1].Split(';'))     // values a;b;c, positions x,y;x,y or x,y,z;x,y,z
                     : Convert.ChangeType(v[1], ft);
                 // a field the editor left unset has no part: the blank one that the fill gave it goes
                 if (value == null && f?.GetValue(part) is Component blank && blank.name == v[0]) UnityEngine.Object.DestroyImmediate(blank.gameObject);
@@ -170,6 +170,17 @@ public static class Program
         var handlers = t.GetComponent<UIToggle>()?.onChange ?? t.GetComponent<UIInput>()?.onChange;
         if (handlers != null) EventDelegate.Add(handlers, new EventDelegate(owner, what[0]));
         else { var m = t.gameObject.AddComponent<UIButtonMessage>(); m.target = owner.gameObject; m.functionName = what[0]; }
+    }
+
+    static Array Values(Type et, string[] items)
+    {
+        var a = Array.CreateInstance(et, items.Length);
+        for (int i = 0; i < items.Length; i++)
+        {
+            var n = items[i].Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            a.SetValue(et == typeof(Vector2) ? new Vector2(n[0], n[1]) : et == typeof(Vector3) ? new Vector3(n[0], n[1], n[2]) : Convert.ChangeType(n[0], et), i);
+        }
+        return a;
     }
 
     // the part at the path under t, made blank where it isn't there
