@@ -57,6 +57,14 @@ namespace UnityEngine
             }
             Resume(w => !(w is WaitForFixedUpdate) && !(w is WaitForEndOfFrame));
             Broadcast("LateUpdate");
+            // the enabled cameras render (nothing is drawn): their live scripts get OnPreRender and OnRenderImage(target, null)
+            foreach (var cam in Camera.allCameras)
+                foreach (var b in cam.GetComponents<MonoBehaviour>().Where(c => c.live && c.started && !c.destroyed))
+                {
+                    Call(b, "OnPreRender", null, false, out _);
+                    try { b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null)?.Invoke(b, new object[] { cam.targetTexture, null }); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                }
             Resume(w => w is WaitForEndOfFrame);
 
             foreach (var d in doomed.ToArray())
