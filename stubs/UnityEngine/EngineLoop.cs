@@ -67,8 +67,9 @@ namespace UnityEngine
                 }
             Resume(w => w is WaitForEndOfFrame);
 
-            foreach (var d in doomed.ToArray())
-                if (d.Value <= Time.time) { doomed.Remove(d); DestroyNow(d.Key); }
+            // a Destroy asked for by an OnDestroy of this pass is done in the same pass, as in Unity
+            for (var due = doomed.Where(d => d.Value <= Time.time).ToArray(); due.Length > 0; due = doomed.Where(d => d.Value <= Time.time).ToArray())
+                foreach (var d in due) { doomed.Remove(d); DestroyNow(d.Key); }
             if (pendingLevel != null)
             {   // an async load waits at 0.9 until its scene may be activated, as in Unity
                 if (pendingLevelOp != null && !pendingLevelOp.allowSceneActivation) pendingLevelOp.progress = 0.9f;
