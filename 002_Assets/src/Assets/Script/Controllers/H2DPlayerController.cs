@@ -1,7 +1,12 @@
 using UnityEngine;
+using System.Collections.Generic;
 using Assets.Script.Events;
 using Assets.Script.LuaSupport.LuaDataTable;
+using Assets.Script.Objects.Characters;
 using Assets.Script.Objects.Movables;
+using Assets.Script.UIView;
+using Assets.Script.UIView.Main;
+using Assets.Script.UIView.Popup;
 
 namespace Assets.Script.Controllers
 {
@@ -346,6 +351,19 @@ namespace Assets.Script.Controllers
                 }
             }
             return base.UpdateImpl();
+        }
+
+        /// <summary>
+        /// 点击其他玩家：在他的位置打开场景对象列表，选中他打开玩家功能列表
+        /// </summary>
+        void OnClick()
+        {
+            Player player = Actor as Player;
+            if (null != player && !(player is LocalPlayer) && null != UISingleViewFadePanel<NoFightMainView>.Inst)
+            {
+                PopupDialogView.Popup(弹框类型.场景对象列表, UISingleViewFadePanel<NoFightMainView>.Inst.gameObject,
+                    CacheTrans.position, new List<Npc>(), new List<Player> { player });
+            }
         }
     }
 }
