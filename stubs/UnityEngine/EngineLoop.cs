@@ -57,10 +57,19 @@ namespace UnityEngine
             }
             Resume(w => !(w is WaitForFixedUpdate) && !(w is WaitForEndOfFrame));
             Broadcast("LateUpdate");
+            // the enabled cameras render (nothing is drawn): their live scripts get OnPreRender and OnRenderImage(target, null)
+            foreach (var cam in Camera.allCameras)
+                foreach (var b in cam.GetComponents<MonoBehaviour>().Where(c => c.live && c.started && !c.destroyed))
+                {
+                    Call(b, "OnPreRender", null, false, out _);
+                    try { b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null)?.Invoke(b, new object[] { cam.targetTexture, null }); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                }
             Resume(w => w is WaitForEndOfFrame);
 
-            foreach (var d in doomed.ToArray())
-                if (d.Value <= Time.time) { doomed.Remove(d); DestroyNow(d.Key); }
+            // a Destroy asked for by an OnDestroy of this pass is done in the same pass, as in Unity
+            for (var due = doomed.Where(d => d.Value <= Time.time).ToArray(); due.Length > 0; due = doomed.Where(d => d.Value <= Time.time).ToArray())
+                foreach (var d in due) { doomed.Remove(d); DestroyNow(d.Key); }
             if (pendingLevel != null)
             {   // an async load waits at 0.9 until its scene may be activated, as in Unity
                 if (pendingLevelOp != null && !pendingLevelOp.allowSceneActivation) pendingLevelOp.progress = 0.9f;
