@@ -157,6 +157,7 @@ public static class Program
                 var ft = f?.FieldType ?? partType.GetProperty(v[0]).PropertyType;
                 var value = v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : ft == typeof(System.Collections.Generic.List<string>) ? new System.Collections.Generic.List<string>(v[1].Split(','))
                     : ft.IsArray ? Values(ft.GetElementType(), v[1].Split(';'))     // values a;b;c, positions x,y;x,y or x,y,z;x,y,z
+                    : ft == typeof(Vector2) || ft == typeof(Vector3) ? Values(ft, new[] { v[1] }).GetValue(0)     // a position x,y or x,y,z
                     : Convert.ChangeType(v[1], ft);
                 // a field the editor left unset has no part: the blank one that the fill gave it goes
                 if (value == null && f?.GetValue(part) is Component blank && blank.name == v[0]) UnityEngine.Object.DestroyImmediate(blank.gameObject);

@@ -346,8 +346,9 @@ namespace Assets.Script.UIView.Control
                 }
                 if (n == 0)
                 {
-                    if (mNowLineUnits.Count == 0 && mNowWritePos.x <= 0f)
+                    if (mNowLineUnits.Count == 0)
                     {
+                        // 空行至少放一个字(定位标签可把书写位置放在视图宽之外)
                         n = 1;
                     }
                     else
