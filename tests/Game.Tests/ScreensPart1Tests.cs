@@ -183,6 +183,12 @@ namespace Game.Tests
             Assert.True(view != null);
             var tasks = view.列表.GetComponentsInChildren<TaskItemUIView>();
             Assert.Equal(new[] { "拜见土地 已完成", "除妖 未完成" }, tasks.Select(t => t.任务名.text + " " + t.完成状态.spriteName));
+
+            // a chosen task's content: its name, description and rewards, as the task template lays them out
+            UICamera.Tap(tasks[1].gameObject);
+            Frames(3);
+            var shown = view.任务内容.GetComponentsInChildren<UILabel>().Select(l => l.text).ToList();
+            Assert.Equal(new[] { "除妖", "奖励经验" }, shown.Where(t => t == "除妖" || t == "奖励经验"));
         }
 
         [Fact]
