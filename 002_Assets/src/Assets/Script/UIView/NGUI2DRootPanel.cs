@@ -98,12 +98,13 @@ namespace Assets.Script.UIView
             }
         }
 
-        /// <summary>关闭所有界面, 留下指定类型的</summary>
+        /// <summary>关闭所有界面(留下指定类型的)与弹框</summary>
         public void ClearUI(params 界面类型[] excepts)
         {
             List<界面类型> ts = new List<界面类型>(mUIViews.Keys);
             ts.RemoveAll(t => System.Array.IndexOf(excepts, t) >= 0);
             CloseUI(ts.ToArray());
+            PopupDialogView.CloseDialogs();
         }
 
         /// <summary>立即销毁该类型的界面, 不淡出</summary>
