@@ -23,7 +23,7 @@ public static class Program
         Environment.Exit(0);
     }
 
-    /// <summary>The engine's part: StreamingAssets, the server setting (and the stand-in server), the script index, the login scene.</summary>
+    /// <summary>The engine's part: StreamingAssets, the server setting (and the stand-in server), the platform's user, the script index, the login scene.</summary>
     public static void Setup(string[] args)
     {
         string top = FindTop();
@@ -35,6 +35,8 @@ public static class Program
         string[] hp = setting.Split(':');
         SharedGlobalParams.LoginHost = hp[0];
         SharedGlobalParams.LoginPort = hp.Length > 1 ? int.Parse(hp[1]) : server::GameServer.Server.默认登陆端口;
+        // the platform's user that its sign-in signs in (args' second, else START_USER; none: the sign-in is cancelled)
+        AndroidJavaObject.PlatformUser = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("START_USER");
         if (!Listening(SharedGlobalParams.LoginHost, SharedGlobalParams.LoginPort))
         {
             new server::GameServer.Server().Start(SharedGlobalParams.LoginPort, SharedGlobalParams.LoginPort + 1);

@@ -47,6 +47,7 @@ namespace GameServer
 
         public readonly object Lock = new object();
         public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+        public readonly Dictionary<string, Account> PlatformAccounts = new Dictionary<string, Account>();  // 按SDK编号#平台用户ID
         public readonly Dictionary<string, Character> Characters = new Dictionary<string, Character>();   // 按角色名
         public readonly Dictionary<string, Ticket> Tickets = new Dictionary<string, Ticket>();            // 按签名
         public int NextID = 10001;

@@ -29,6 +29,7 @@ namespace GameServer
                 {
                     case 发送消息类型.注册账号: Register(p.Str(), p.Str()); break;
                     case 发送消息类型.登陆游戏: Login(p.Str(), p.Str()); break;
+                    case 发送消息类型.登陆SDK: LoginSDK(p.Str(), p.Str(), p.Int()); break;
                     case 发送消息类型.角色列表:
                         {
                             p.Int();    // version
@@ -91,6 +92,17 @@ namespace GameServer
                 Prompt("账号或密码错误");
                 return;
             }
+            SendLogined(a);
+        }
+
+        /// <summary>
+        /// 平台登陆（用户ID、昵称、SDK编号）：平台用户的账号，第一次登陆时建立
+        /// </summary>
+        void LoginSDK(string userID, string nickname, int sdk)
+        {
+            Account a;
+            if (!mServer.PlatformAccounts.TryGetValue(sdk + "#" + userID, out a))
+                mServer.PlatformAccounts.Add(sdk + "#" + userID, a = new Account() { Name = nickname, UserID = (mServer.NextID++).ToString() });
             SendLogined(a);
         }
 

@@ -48,6 +48,7 @@ namespace UnityEngine
             Broadcast("FixedUpdate");
             Triggers.Step();
             Resume(w => w is WaitForFixedUpdate);
+            foreach (var m in deviceMessages.ToArray()) { deviceMessages.Remove(m); GameObject.Find(m[0])?.SendMessage(m[1], m[2]); }
             Broadcast("Update");
             foreach (var i in invokes.ToArray())
             {
@@ -77,6 +78,10 @@ namespace UnityEngine
             }
             Input.EndFrame();
         }
+
+        static readonly List<string[]> deviceMessages = new List<string[]>();
+        /// <summary>The device's UnitySendMessage: the GameObject so named gets the message on the frame loop, before the next Update.</summary>
+        internal static void UnitySendMessage(string objectName, string methodName, string message) => deviceMessages.Add(new[] { objectName, methodName, message });
 
         static void Broadcast(string message)
         {

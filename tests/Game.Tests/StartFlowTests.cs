@@ -67,6 +67,7 @@ frames 150";
 
         public void Dispose()
         {
+            AndroidJavaObject.PlatformUser = null;
             AutoSingleT<TcpIPNetwork>.Inst.Close(false);
             mServer.Stop();
             PopupDialogView.CloseDialogs();
@@ -131,6 +132,30 @@ frames 150";
             Assert.Equal(-1, LocalPlayer.Inst.InSceneID);
             Assert.Empty(AutoSingleT<SharedMessageBtns>.Inst[消息栈类型.挑战]);
             Assert.Empty(AutoSingleT<SharedGuideList>.Inst.GuideList);
+        }
+
+        [Fact]
+        public void APlatformUserSignsInAndAfterARelogInEntersWithTheSameCharacter()
+        {
+            const string signIn = "frames 150\ntap 公告/确认按钮\nframes 90\n";
+            AndroidJavaObject.PlatformUser = "alice";      // as the start's second argument or START_USER sets it
+            UntilUpdated();
+            Run(signIn);
+            var account = mServer.PlatformAccounts.Values.Single();     // the platform's sign-in reached the server (102)
+            Assert.Equal("alice", account.Name);
+            Assert.True(UISingleViewFadePanel<ServerListUIView>.Inst.gameObject.activeInHierarchy);
+            Run(Enter.Substring(Enter.IndexOf("tap 服务器选择界面")));
+            var chara = account.Characters.Single();
+            Assert.Equal(chara.Name, LocalPlayer.Inst.ActorName);
+
+            Run(Back);
+            UntilUpdated();
+            Run(signIn + "tap 服务器选择界面/列表/表格/0\nframes 10\ntap 服务器选择界面/进入按钮\nframes 150");
+
+            Assert.Same(account, mServer.PlatformAccounts.Values.Single());
+            Assert.Same(chara, account.Characters.Single());
+            Assert.Equal(chara.Name, LocalPlayer.Inst.ActorName);
+            Assert.Equal(100, LocalPlayer.Inst.InSceneID);
         }
 
         [Fact]
