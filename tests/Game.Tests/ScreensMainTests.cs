@@ -63,8 +63,8 @@ namespace Game.Tests
         [Fact]
         public void PressingTheMoveStickSendsThePlayersMove()
         {
-            Player();
             var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
+            Player();     // the player's controller after the screen, as on entering a scene (InSceneLogicModel.OnSceneLoaded)
             Frames(10);
             var stick = main.GetComponentInChildren<MoveStackThumb>();
             UICamera.Notify(stick.左滑动区.gameObject, "OnPress", true);

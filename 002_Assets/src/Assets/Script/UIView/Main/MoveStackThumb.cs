@@ -25,10 +25,10 @@ namespace Assets.Script.UIView.Main
 
       var screenPos = rootPanel.mUICamera.WorldToScreenPoint(左滑动区.transform.position);
       screenPos.x += 左滑动区.width * 0.5f;
-      var ctrl = H2DLocalPlayerController.LocalPlayerController;
 
       EventDelegate.Add(滑杆.onChange, delegate {
         if (mPressed) {
+          var ctrl = H2DLocalPlayerController.LocalPlayerController;
           if (null != ctrl) {
             ctrl.OnMoveStackChanged();
           }
@@ -50,6 +50,7 @@ namespace Assets.Script.UIView.Main
 
         var evt = UIEventListener.Get(左滑动区.gameObject);
         evt.onPress += delegate (GameObject go, bool state) {
+          var ctrl = H2DLocalPlayerController.LocalPlayerController;
           mPressed = state;
           if (!state) {
             if (null != ctrl) {
@@ -79,6 +80,7 @@ namespace Assets.Script.UIView.Main
 
         evt = UIEventListener.Get(右滑动区.gameObject);
         evt.onPress += delegate (GameObject go, bool state) {
+          var ctrl = H2DLocalPlayerController.LocalPlayerController;
           mPressed = state;
           if (!state) {
             if (null != ctrl) {
