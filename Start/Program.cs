@@ -89,10 +89,13 @@ public static class Program
                     case "hold": UICamera.Notify(Find(w[1]), "OnPress", true); for (int i = int.Parse(w[2]); i > 0; i--) { EngineLoop.RunFrame(); System.Threading.Thread.Sleep(2); } UICamera.Notify(Find(w[1]), "OnPress", false); break;
                     case "type":
                         Console.WriteLine(UICamera.Type(Find(w[1]), w.Length > 2 ? w[2] : "", false) ? "typed" : "not there: " + w[1]); break;
-                    case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
+                    case "key":
+                        var key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
+                        if (w.Length < 3) { Input.PressKey(key); break; }
+                        Input.HoldKey(key, true); for (int i = int.Parse(w[2]); i > 0; i--) { EngineLoop.RunFrame(); System.Threading.Thread.Sleep(2); } Input.HoldKey(key, false); break;
                     case "popup": Console.WriteLine(PopupDialogView.Popup((弹框类型)Enum.Parse(typeof(弹框类型), w[1])) != null ? "popped" : "no popup: " + w[1]); break;
                     case "screens": Screens(); break;
-                    default: Console.WriteLine("commands: frames N | tap PATH | hold PATH N | type PATH TEXT | key NAME | popup NAME | screens | quit"); break;
+                    default: Console.WriteLine("commands: frames N | tap PATH | hold PATH N | type PATH TEXT | key NAME [N] | popup NAME | screens | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }

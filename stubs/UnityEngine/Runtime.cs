@@ -182,15 +182,17 @@ namespace UnityEngine
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
-    /// <summary>The device's keys and touches; the start feeds them (PressKey, SetAxis, Touch) and each frame ends their one-frame states.</summary>
     /// <summary>A GUI input event; the stand-in raises none.</summary>
     public class Event { }
 
+    /// <summary>The device's keys and touches; the start feeds the keys (PressKey, HoldKey) and each frame ends their one-frame states.
+    /// The axes and buttons answer from the keys as Unity's default input settings map them.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly HashSet<string> buttons = new HashSet<string>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), kept = new HashSet<KeyCode>();
+        // Unity's default input settings: an axis's negative and positive keys, a button's keys
+        static readonly Dictionary<string, KeyCode[]> negative = new Dictionary<string, KeyCode[]> { { "Horizontal", new[] { KeyCode.LeftArrow, KeyCode.A } } },
+            positive = new Dictionary<string, KeyCode[]> { { "Horizontal", new[] { KeyCode.RightArrow, KeyCode.D } }, { "Jump", new[] { KeyCode.Space } } };
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; }
         public static bool anyKey => held.Count > 0;
@@ -201,17 +203,22 @@ namespace UnityEngine
 
         /// <summary>The key goes down for the next frame and up after it.</summary>
         public static void PressKey(KeyCode key) { down.Add(key); held.Add(key); }
-        public static void PressButton(string name) => buttons.Add(name);
-        public static void SetAxis(string name, float value) => axes[name] = value;
+        /// <summary>The key goes down for the next frame and stays held until it is let go (false), then goes up.</summary>
+        public static void HoldKey(KeyCode key, bool hold)
+        {
+            if (hold) { PressKey(key); kept.Add(key); }
+            else if (kept.Remove(key)) { held.Remove(key); up.Add(key); }
+        }
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetButtonDown(string name) => buttons.Contains(name);
-        public static bool GetButton(string name) => buttons.Contains(name);
-        public static bool GetButtonUp(string name) => false;
+        public static bool GetButtonDown(string name) => Keys(positive, name).Any(GetKeyDown);
+        public static bool GetButton(string name) => Keys(positive, name).Any(GetKey);
+        public static bool GetButtonUp(string name) => Keys(positive, name).Any(GetKeyUp);
         public static float GetAxis(string name) => GetAxisRaw(name);
-        public static float GetAxisRaw(string name) => axes.TryGetValue(name, out var v) ? v : 0;
+        public static float GetAxisRaw(string name) => (Keys(positive, name).Any(GetKey) ? 1 : 0) - (Keys(negative, name).Any(GetKey) ? 1 : 0);
+        static KeyCode[] Keys(Dictionary<string, KeyCode[]> map, string name) => map.TryGetValue(name, out var keys) ? keys : new KeyCode[0];
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
@@ -219,9 +226,8 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             up.Clear();
-            foreach (var k in down) { held.Remove(k); up.Add(k); }
+            foreach (var k in down.Where(k => !kept.Contains(k))) { held.Remove(k); up.Add(k); }
             down.Clear();
-            buttons.Clear();
         }
     }
 
