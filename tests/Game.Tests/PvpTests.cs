@@ -59,6 +59,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADuelsCountdownRunsTheFightsFullTimeFromTheScenesLoading()
+        {
+            EngineLoop.FrameStep = 180f; Frames(1); EngineLoop.FrameStep = 1f / 30f;     // minutes after the start
+            mScene.Model.SceneType = 场景类型.切磋;
+            var camera = GameTestKit.InScene.Player();
+            var platform = new GameObject("PlatformSDKInterface").AddComponent<PlatformSDKInterface>();    // as the scene holds it
+            mScene.Model.CameraController = camera.GetComponent<H2DCameraBoundsController>();
+            mScene.Model.OnSceneLoaded();     // the duel's map has loaded
+            Frames(10);
+            Assert.Equal("04:58", UISingleViewFadePanel<FightingMainView>.Inst.副本倒计时.text);     // MAX_ARENA_DELAY's five minutes, less the loading's second
+            LocalPlayer.Inst.DestoryController();
+            UnityEngine.Object.DestroyImmediate(camera);
+            UnityEngine.Object.DestroyImmediate(platform.gameObject);
+        }
+
+        [Fact]
         public void TheArenasEndShowsEachPlayersHonourUntilItsDelayIsOver()
         {
             mScene.Model.SceneType = 场景类型.竞技场;

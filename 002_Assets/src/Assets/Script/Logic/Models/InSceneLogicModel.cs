@@ -429,6 +429,7 @@ namespace Assets.Script.Logic.Models
         public void OnSceneLoaded()
         {
             Time.timeScale = 1f;
+            FightingMainView.RecordLastLoadingTime(LOADSCENE_TIME);
 
             CameraController.gameObject.SetActive(true);
 
