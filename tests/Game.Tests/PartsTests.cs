@@ -76,5 +76,27 @@ namespace Game.Tests
             Assert.Equal(1002, view.装备格[(int)装备物品类型.武器].GetComponentInChildren<IconViewDynamicItem>().ItemData.id);
             Assert.Null(view.装备格[(int)装备物品类型.头部].GetComponentInChildren<IconViewDynamicItem>());
         }
+
+        [Fact]
+        public void ChoosingARankingRowThenAnotherJobsRowShowsTheirModelsWithoutAFault()
+        {
+            var camera = GameTestKit.InScene.Player();     // the models read, as at the login
+            var view = SharedUIViewData.LoadUIViewRes<RankingView>(界面类型.排行榜界面);
+            GameTestKit.InScene.Frames(10);
+            mScene.Feed(接收消息类型.获取排行, s =>
+            {
+                s.Write((int)排行榜分类.战力); s.Write(1); s.Write(1); s.Write(1); s.Write(2);
+                s.Write(1); s.Write("id悟空"); s.Write("悟空"); s.Write((byte)0); s.Write(3); s.Write(150); s.Write(150L); s.Write(""); s.Write((short)0);
+                s.Write(2); s.Write("id八戒"); s.Write("八戒"); s.Write((byte)1); s.Write(3); s.Write(140); s.Write(140L); s.Write(""); s.Write((short)0);
+            });
+            var log = new StringWriter();
+            var was = Console.Out;
+            Console.SetOut(log);
+            try { foreach (var row in view.列表.Rows.Take(2)) { UICamera.Tap(row); GameTestKit.InScene.Frames(20); } }     // the preview's model of each job
+            finally { Console.SetOut(was); }
+            Assert.DoesNotContain("[Exception]", log.ToString());
+            LocalPlayer.Inst.DestoryController();
+            UnityEngine.Object.DestroyImmediate(camera);
+        }
     }
 }

@@ -107,6 +107,8 @@ namespace Assets.Script.Controllers
 
         protected override bool UpdateBefore()
         {
+            if (null == mSceneObject)     // 只为载入模型的控制器（预览）不控制场景对象
+                return false;
             float dt = Time.deltaTime;
             if (mBeAttackLockedTimer > 0f)
             {
