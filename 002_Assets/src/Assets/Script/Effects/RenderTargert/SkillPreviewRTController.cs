@@ -145,6 +145,7 @@ namespace Assets.Script.Effects.RenderTargert
                     AutoSingleT<HideWeaponManager>.Inst.Delete(key);
             }
 
+            gameObject.SetActive(false);   // 预览场景已清除：帧末销毁之前不再Update
             Destroy(gameObject);
         }
 
