@@ -233,6 +233,24 @@ namespace Game.Tests
             Assert.Equal(new[] { "1200", "80" }, new[] { label("生命"), label("普通防御") });
         }
 
+        [Fact]
+        public void AnotherPlayersWeaponGridShowsHisWeapon()
+        {
+            InScene();
+            Feed(接收消息类型.信息查询, s =>     // the player viewed (玩家功能列表/查看): his name, level, job, experiences, ring wins, guild, combat values and 九齿钉耙
+            {
+                s.Write("八戒"); s.Write(3); s.Write((byte)1); s.Write(0L); s.Write(0); s.Write(0); s.Write("");
+                Combat(100, 5)(s); s.Write((short)1);
+                // his worn weapon: its grid, ID, count, binding; intensify level, level, holes, prefixes and skills, attribute and inlay counts
+                s.Write((short)装备物品类型.武器); s.Write(1002); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
+                s.Write(0); s.Write(1); s.Write(0); for (int i = 0; i < 7; i++) s.Write(0); for (int i = 0; i < 4; i++) s.Write((byte)0);
+            });
+            Frames(60);
+            UICamera.Tap(UISingleViewFadePanel<CharacterAttributeView>.Inst.transform.Find("武器格").gameObject);
+            Frames(10);
+            Assert.EndsWith("九齿钉耙", ((EquipItemDetailDialog)LastPopup()).标题面板.装备名.text);     // in its quality colour
+        }
+
         // a bag of one equipment (its level, intensify level, holes, prefixes and skills, attribute counts, inlays), the material that intensifying it needs and a gem
         static Action<Stream> EquipBag(int lv, int holes = 0) => s =>
         {

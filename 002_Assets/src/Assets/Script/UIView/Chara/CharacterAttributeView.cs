@@ -577,7 +577,7 @@ namespace Assets.Script.UIView.Chara
 
         private void OnEquipGridCkicked(装备物品类型 etype)
         {
-            EquipItemData ed = AutoSingleT<SharedItemBag>.Inst[etype];
+            EquipItemData ed = 查看其他玩家 ? SharedPlayerInfo.Inst.LastPlayerInfo[etype] : AutoSingleT<SharedItemBag>.Inst[etype];
             if (ed != null)
             {
                 if (查看其他玩家)
