@@ -156,6 +156,7 @@ public static class Program
                 var f = partType.GetField(v[0], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                 var ft = f?.FieldType ?? partType.GetProperty(v[0]).PropertyType;
                 var value = v[1] == "null" ? null : ft.IsEnum ? Enum.Parse(ft, v[1]) : ft == typeof(System.Collections.Generic.List<string>) ? new System.Collections.Generic.List<string>(v[1].Split(','))
+                    : ft == typeof(System.Collections.Generic.List<UISpriteData>) ? v[1].Split(',').Select(n => new UISpriteData { name = n }).ToList()     // an atlas's sprites by name
                     : ft.IsArray ? Values(ft.GetElementType(), v[1].Split(';'))     // values a;b;c, positions x,y;x,y or x,y,z;x,y,z
                     : ft == typeof(Vector2) || ft == typeof(Vector3) ? Values(ft, new[] { v[1] }).GetValue(0)     // a position x,y or x,y,z
                     : Convert.ChangeType(v[1], ft);
@@ -220,11 +221,13 @@ public static class Program
                 .Select(l => PathOf(l.transform, root.transform) + "=\"" + l.text + "\"");
             Console.WriteLine("screen " + t.name + ": " + string.Join(", ", texts));
         }
-        // the characters' head texts in the scene (name, level)
+        // the characters' head texts in the scene (name, level) and the floating texts over them (an image number's characters, a text)
         var heads = GameObject.Find("CharaRootNode");
         if (heads != null)
             foreach (Transform h in heads.transform)
-                Console.WriteLine("head " + h.name + ": " + string.Join(", ", h.GetComponentsInChildren<TextMesh>().Select(m => "\"" + m.text + "\"")));
+                if (h.GetComponent<Assets.Script.Events.FloatingTextEffect>() is Assets.Script.Events.FloatingTextEffect f)
+                    Console.WriteLine("float over " + f.挂载对象?.Controller?.name + ": \"" + string.Concat(h.GetComponentsInChildren<SpriteRenderer>().Select(s => s.name).Concat(h.GetComponentsInChildren<TextMesh>().Select(m => m.text))) + "\"");
+                else Console.WriteLine("head " + h.name + ": " + string.Join(", ", h.GetComponentsInChildren<TextMesh>().Select(m => "\"" + m.text + "\"")));
     }
 
     static string PathOf(Transform t, Transform top) => (t.parent == null || t.parent == top ? "" : PathOf(t.parent, top) + "/") + t.name + Nth(t);

@@ -9,8 +9,8 @@ public class UIAtlas : MonoBehaviour
 
     public List<UISpriteData> spriteList { get { return mSprites; } set { mSprites = value ?? new List<UISpriteData>(); } }
     public Material spriteMaterial { get { return mMaterial; } set { mMaterial = value; } }
-    /// <summary>The atlas texture; a blank atlas (placeholder art) has a blank one of its name.</summary>
-    public Texture texture { get { if (mMaterial == null && mSprites.Count == 0) mMaterial = new Material { mainTexture = new Texture2D(2, 2) { name = name } }; return mMaterial != null ? mMaterial.mainTexture : null; } }
+    /// <summary>The atlas texture; an atlas without its material (placeholder art) has a blank one of its name.</summary>
+    public Texture texture { get { if (mMaterial == null) mMaterial = new Material { mainTexture = new Texture2D(2, 2) { name = name } }; return mMaterial != null ? mMaterial.mainTexture : null; } }
 
     public UISpriteData GetSprite(string name)
     {

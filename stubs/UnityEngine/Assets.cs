@@ -171,7 +171,7 @@ namespace UnityEngine
         {
             if (type == typeof(GameObject)) return EngineLoop.MakePrefab(name);
             if (type == typeof(TextAsset)) return new TextAsset(name, data ?? new byte[0]);
-            if (typeof(Component).IsAssignableFrom(type)) return EngineLoop.MakePrefab(name).AddComponent(type);
+            if (typeof(Component).IsAssignableFrom(type)) { var g = EngineLoop.MakePrefab(name); return g.GetComponent(type) ?? g.AddComponent(type); }     // the prefab's own (as the editor set it), else a blank one
             if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) type = typeof(Object);
             var o = (Object)Activator.CreateInstance(type);
             o.name = name;
