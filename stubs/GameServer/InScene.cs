@@ -315,6 +315,8 @@ namespace GameServer
                         if (AddItem(drop[0], drop[1]))
                             events.Add(战斗事件.获得道具, ch.ActorID, w => w.Int((int)m.X).Int((int)m.Y).Int(drop[0]).Int(drop[1]));
                     TaskEvent(事件类型.击杀怪物, m.EnemyID);
+                    if (0 != ch.副本ID)
+                        TaskEvent(事件类型.指定副本内杀指定怪次数, ch.副本ID, m.EnemyID);
                 }
             }
             if (events.Count > 0)

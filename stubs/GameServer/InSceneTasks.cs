@@ -77,7 +77,7 @@ namespace GameServer
 
         #region 任务
         /// <summary>
-        /// 完成条件 "事件类型:参数:次数"
+        /// 完成条件 "事件类型:参数:次数"（指定副本内的: "事件类型:副本ID:参数:次数"），次数在最后
         /// </summary>
         static int[][] Conditions(int taskId)
         {
@@ -114,7 +114,7 @@ namespace GameServer
                     mChara.TaskTimes[id][i] = Math.Min(conds[i][2], CountItem(conds[i][1]));
                 else if (conds[i][0] == (int)事件类型.等级达成)
                     mChara.TaskTimes[id][i] = Math.Min(conds[i][2], mChara.Level);
-            return Enumerable.Range(0, conds.Length).All(i => mChara.TaskTimes[id][i] >= conds[i][2]);
+            return Enumerable.Range(0, conds.Length).All(i => mChara.TaskTimes[id][i] >= conds[i].Last());
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace GameServer
                 int[][] conds = Conditions(id);
                 w.Int(id).Byte((byte)(TaskDone(id) ? 任务状态.已完成 : 任务状态.进行中)).Byte((byte)conds.Length);
                 for (int i = 0; i < conds.Length; i++)
-                    w.Int(conds[i][0]).Int(mChara.TaskTimes[id][i]).Int(conds[i][2]);
+                    w.Int(conds[i][0]).Int(mChara.TaskTimes[id][i]).Int(conds[i].Last());
             }
             Send(w);
         }
@@ -136,15 +136,15 @@ namespace GameServer
         /// <summary>
         /// 事件推进进行中任务的条件和活跃度任务
         /// </summary>
-        void TaskEvent(事件类型 type, int param)
+        void TaskEvent(事件类型 type, params int[] ps)
         {
-            VitalityEvent(type, param);
+            VitalityEvent(type, ps[0]);
             bool changed = false;
             foreach (int id in mChara.Tasks)
             {
                 int[][] conds = Conditions(id);
                 for (int i = 0; i < conds.Length; i++)
-                    if (conds[i][0] == (int)type && conds[i][1] == param && mChara.TaskTimes[id][i] < conds[i][2])
+                    if (conds[i][0] == (int)type && conds[i].Skip(1).Take(ps.Length).SequenceEqual(ps) && mChara.TaskTimes[id][i] < conds[i].Last())
                     {
                         mChara.TaskTimes[id][i]++;
                         changed = true;
