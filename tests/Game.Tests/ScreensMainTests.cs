@@ -10,6 +10,7 @@ using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView;
+using Assets.Script.UIView.Intro;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Popup;
 using Assets.Script.Tools.Maths;
@@ -53,6 +54,21 @@ namespace Game.Tests
 
             UICamera.Tap(rows[1].gameObject);
             Assert.Equal(2, mScene.Sent(319).Read(out int line));
+        }
+
+        [Fact]
+        public void AnIntroTextShowsOnTheTemplatesPanelOfItsAreaTheCenterOneForItsTime()
+        {
+            SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
+            var panels = SharedUIViewData.AddIntroPanel().GetComponentsInChildren<IntroTextPanel>();
+            Frames(2);
+            AutoSingleT<IntroTextManager>.Inst.AddLeftIntro("任务完成");
+            AutoSingleT<IntroTextManager>.Inst.AddIntroTimer("中间提示", 1f);
+            Assert.Equal("任务完成", panels.Single(p => p.区域 == IntroPanelArea.left).文字.text);
+            var center = panels.Single(p => p.区域 == IntroPanelArea.center).文字;
+            Assert.Equal("中间提示", center.text);
+            Frames(40);
+            Assert.Equal("", center.text);
         }
 
         // the player in the scene with the map's camera, as once the map has loaded

@@ -3,7 +3,6 @@ using Assets.Script.Network.Messages;
 using Assets.Script.Objects;
 using Assets.Script.Shared;
 using Assets.Script.Tools;
-using Assets.Script.UIView.Intro;
 using UnityEngine;
 using Xunit;
 
@@ -24,31 +23,6 @@ namespace Game.Tests
             Assert.Equal(4f, back.x, 3);
             Assert.Equal(-6f, back.y, 3);
             Assert.Equal(AutoSingleT<SharedGlobalParams>.Inst.ControllerDetph, back.z);
-        }
-
-        class LeftPanel : IntroBasePanel
-        {
-            public readonly List<object[]> Shown = new List<object[]>();
-            public override void SetParams(params object[] ps) { Shown.Add(ps); }
-        }
-
-        [Fact]
-        public void AnIntroTextReachesThePanelOfItsAreaWhileThatPanelLives()
-        {
-            var go = new GameObject("左侧提示");
-            var panel = go.AddComponent<LeftPanel>();
-            panel.区域 = IntroPanelArea.left;
-            EngineLoop.RunFrame();
-
-            AutoSingleT<IntroTextManager>.Inst.AddLeftIntro("任务完成");
-            AutoSingleT<IntroTextManager>.Inst.AddIntroTimer("中间提示", 2f);
-
-            Assert.Single(panel.Shown);
-            Assert.Equal("任务完成", panel.Shown[0][0]);
-
-            Object.Destroy(go);
-            EngineLoop.RunFrame();
-            Assert.Null(AutoSingleT<IntroTextManager>.Inst[IntroPanelArea.left]);
         }
 
         class SceneObj : ISceneObject
