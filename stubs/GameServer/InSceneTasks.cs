@@ -12,11 +12,12 @@ namespace GameServer
     {
         #region 技能
         /// <summary>
-        /// 学会本职业到了等级的技能
+        /// 学会本职业到了等级的技能（进阶技能只由进阶得到，已进阶的不再学原技能）
         /// </summary>
         void LearnSkills()
         {
-            foreach (var row in SocietyTables.Rows("Skill").Where(r => r.I(4) == mChara.Job && r.I(22) <= mChara.Level && !mChara.SkillLv.ContainsKey(r.I(1))))
+            foreach (var row in SocietyTables.Rows("Skill").Where(r => r.I(4) == mChara.Job && r.I(22) <= mChara.Level && !mChara.SkillLv.ContainsKey(r.I(1))
+                && !mChara.SkillLv.ContainsKey(r.I(23)) && !SocietyTables.Rows("Skill").Any(p => p.I(23) == r.I(1))))
                 mChara.SkillLv[row.I(1)] = 1;
         }
 
@@ -29,7 +30,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 升级：按技能表扣技能经验和铜钱（按当前等级取，超出列表取最后一项）；进阶：换成进阶技能
+        /// 升级：按技能表扣技能经验和铜钱（按当前等级取，超出列表取最后一项）；进阶：按常量表SKILL_RANKUP_COST（第几次进阶）扣技能经验和铜钱，花一个进阶点，换成进阶技能
         /// </summary>
         void UpgradeSkill(int mode, int skillId)
         {
@@ -42,12 +43,17 @@ namespace GameServer
             }
             if (mode == (int)技能强化类型.进阶)
             {
-                if (row.I(23) <= 0 || 0 == mChara.进阶点)
+                var costs = SocietyTables.Rows("Const").Find(r => r.S(1) == "SKILL_RANKUP_COST").T(2);
+                int n = mChara.SkillLv.Keys.Count(id => SocietyTables.Rows("Skill").Any(p => p.I(23) == id));      // 已进阶的技能数
+                int[] cost = n < costs.Count() ? costs.S(n + 1).Split(',').Select(int.Parse).ToArray() : new[] { 0, 0 };
+                if (row.I(23) <= 0 || 0 == mChara.进阶点 || mChara.SkillExp < cost[0] || mChara.Money < cost[1])
                 {
-                    Prompt(0 == mChara.进阶点 ? "进阶点不足" : "该技能不能进阶");
+                    Prompt(0 == mChara.进阶点 ? "进阶点不足" : row.I(23) <= 0 ? "该技能不能进阶" : mChara.SkillExp < cost[0] ? "技能经验不足" : "铜钱不足");
                     return;
                 }
                 mChara.进阶点--;
+                mChara.SkillExp -= cost[0];
+                mChara.Money -= cost[1];
                 mChara.SkillLv.Remove(skillId);
                 mChara.SkillLv[row.I(23)] = lv;
                 SendSkills();

@@ -165,6 +165,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSkillScreenShowsASkillsAdvanceNeedsAndSendsTheAdvance()
+        {
+            InScene();
+            Feed(接收消息类型.更新消耗性数值, s => { s.Write(2); s.Write(0L); s.Write(0); s.Write(5000L); s.Write(500); s.Write(0); s.Write((byte)1); s.Write(0); });  // an advance point
+            Action<Stream> skill(int id) => s => { s.Write(1); s.Write(id); s.Write(1); s.Write(1); s.Write(0); };
+            Feed(接收消息类型.更新技能信息, skill(102));     // 筋斗云, whose row names its advanced skill
+            var view = SharedUIViewData.LoadUIViewRes<SkillUIView>(界面类型.技能界面);
+            Frames(10);
+            UICamera.Tap(view.主动技能格[1].选中按钮.gameObject);
+            Assert.True(view.主动技能进阶需求.gameObject.activeSelf);
+            Assert.Equal("1000", view.主动技能进阶需求.消耗铜钱.text);     // the first advance's cost (SKILL_RANKUP_COST)
+
+            UICamera.Tap(view.主动技能进阶需求.按钮.gameObject);
+            var sent = Sent(out int id);
+            Assert.Equal(902, id);
+            Assert.Equal((int)技能强化类型.进阶, sent.Read(out int mode));
+            Assert.Equal(102, sent.Read(out int advanced));
+
+            Feed(接收消息类型.更新技能信息, skill(104));     // the slot now holds the advanced skill
+            Frames(2);
+            UICamera.Tap(view.主动技能格[0].选中按钮.gameObject);
+            UICamera.Tap(view.主动技能格[1].选中按钮.gameObject);
+            Assert.False(view.主动技能进阶需求.gameObject.activeSelf);
+            Assert.True(view.已进阶提示.activeSelf);
+        }
+
+        [Fact]
         public void TheTaskScreenListsTheTasksOfATaskUpdate()
         {
             InScene();

@@ -29,7 +29,7 @@ __ConstTable = {
     {"RING_MIN_LEVEL",            {20}},
     {"RING_MIN_SILVER",           {1000}},
     {"RMB_2_GOLD_RATIO",          {10}},
-    {"SKILL_RANKUP_COST",         {"100,1000", "200,2000", "300,3000"}},
+    {"SKILL_RANKUP_COST",         {"10,1000", "20,2000", "30,3000"}},
     {"WEAK_BUFF_CLEAR_COST",      {5, 10}},
     {"WRITE_MAIL_LEVEL",          {10}},
 }
