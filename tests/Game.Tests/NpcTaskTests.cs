@@ -34,7 +34,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheTaskScreensGoButtonWalksToTheTasksNpcWhoseDialogueTalksToHim()
+        public void TheTaskScreensGoButtonWalksToTheTasksNpcWhoseDialogueShowsEachLineAndTalksToHim()
         {
             mCamera = GameTestKit.InScene.Player();
             H2DColliderController.StaticSegments = new[] { new Segment2D(new Rect(-50, 0, 50, 0)) };     // the map's ground
@@ -49,6 +49,9 @@ namespace Game.Tests
 
             var dialogue = UnityEngine.Object.FindObjectsOfType<NpcDialogueDialog>().Single();
             Assert.Equal("小猴子, 你来了.", dialogue.内容.内容);
+            UICamera.Tap(dialogue.翻转面板);
+            GameTestKit.InScene.Frames(2);
+            Assert.Equal("城外有妖怪作乱.", dialogue.内容.内容);     // each line once, in order; the last one's tap talks to him
             UICamera.Tap(dialogue.翻转面板);
             var sent = mScene.Sent(603);
             Assert.Equal(new[] { (int)任务事件类型.对话, 10 }, new[] { sent.Read(out int mode), sent.Read(out int npc) });

@@ -74,7 +74,7 @@ public class NpcDialogueDialog : CheckDistAndTouchDialog
                 break;
             case NPC对话类型.任务:
             case NPC对话类型.桥段:
-                for (int i = 1; i < dialogs.Length; ++i) // 显示全部，包括第0个在显示的情况，重新显示
+                for (int i = 0; i < dialogs.Length; ++i) // 显示全部，包括第0个在显示的情况，重新显示
                 {
                     mDialogs.Enqueue(dialogs[i]);
                 }
@@ -169,7 +169,8 @@ public class NpcDialogueDialog : CheckDistAndTouchDialog
             yield break;
         }
         mNextShowing = true;
-        内容.SetText(mDialogs.Dequeue());
+        mDialogs.Dequeue();
+        内容.SetText(mDialogs.Peek());
         mNextShowing = false;
     }
 
