@@ -132,6 +132,23 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void AReachedVitalityGiftsDetailsTakeItByTheirTakeButton()
+        {
+            Answer(2500, s => { s.Write(25); s.Write((byte)0); s.Write((byte)0); });
+            var view = SharedUIViewData.LoadUIViewRes<Day2DayView>(界面类型.日常界面);
+            Frames(10);
+            UICamera.Tap(view.活跃度页签.gameObject);
+            UICamera.Tap(view.GetComponentsInChildren<D2DVitalityGiftItem>().First(g => g.gameObject != view.活跃度礼包模板).gameObject);
+            Frames(5);
+            var details = (ItemDetailsPopupDialog)Popup();
+            Assert.False(details.关闭按钮.activeSelf);
+            UICamera.Tap(details.领取按钮);
+            var take = Assert.Single(Sent());
+            Assert.Equal(2501, take.Key);
+            Assert.Equal(20, take.Value.Read(out int vitality));
+        }
+
+        [Fact]
         public void ADueLoginGiftIsOfferedAndTakingItAsksTheServerWhoseUpdateWithdrawsIt()
         {
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
