@@ -189,6 +189,31 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void TheVipPageShowsAChosenLevelsPrivilegesAndItsGiftForEachJobAndOneTapGoesBack()
+        {
+            var view = SharedUIViewData.LoadUIViewRes<VIPRechargeView>(界面类型.VIP充值界面);
+            Frames(15);
+            UICamera.Tap(view.查看特权按钮);
+            Frames(5);
+            var rows = view.滚动视图_VIP.Rows.ToList();
+            foreach (int job in new[] { 0, 1, 2 })
+            {
+                LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 1, Job = job };
+                UICamera.Tap(rows[1]);
+                Frames(3);
+                Assert.Equal(5002, view.特权内容.物品ID);
+                UICamera.Tap(rows[0]);
+                Frames(3);
+                Assert.Equal(1, view.特权内容.VIP等级);
+            }
+            UICamera.Tap(rows[1]);
+            Frames(3);
+            var texts = view.特权内容.Units.OfType<UILabel>().Select(l => l.text).ToList();
+            Assert.Contains("每天可多买两次副本", texts);
+            Assert.Contains("随机获得1件:", texts);     // 宝箱's items
+        }
+
+        [Fact]
         public void AListedRoomShowsItsMembersAndTappingItAsksToJoinIt()
         {
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
