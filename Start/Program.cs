@@ -198,14 +198,16 @@ public static class Program
         return t;
     }
 
-    // a step NAME#N is the N-th (from 0) of the parts so named under the one before, as the rows that one template makes
+    // a step NAME#N is the N-th (from 0) of the parts so named under the one before, as the rows that one template makes; a step =TEXT the first part
+    // under the one before that shows a label TEXT (a row by what screens prints, where the rows' order changes)
     static GameObject Find(string path)
     {
-        int cut = path.LastIndexOf('/', Math.Max(0, path.IndexOf('#')));
-        if (!path.Contains("#") || cut < 0) return GameObject.Find(path);
+        int cut = path.LastIndexOf('/', Math.Max(0, path.IndexOfAny(new[] { '#', '=' })));
+        if (path.IndexOfAny(new[] { '#', '=' }) < 0 || cut < 0) return GameObject.Find(path);
         Transform t = GameObject.Find(path.Substring(0, cut))?.transform;
         foreach (string[] step in path.Substring(cut + 1).Split('/').Select(p => p.Split('#')))
-            t = t?.Cast<Transform>().Where(c => c.name == step[0]).ElementAtOrDefault(step.Length > 1 ? int.Parse(step[1]) : 0);
+            t = step[0].StartsWith("=") ? t?.Cast<Transform>().FirstOrDefault(c => c.GetComponentsInChildren<UILabel>().Any(l => l.text == step[0].Substring(1)))
+                : t?.Cast<Transform>().Where(c => c.name == step[0]).ElementAtOrDefault(step.Length > 1 ? int.Parse(step[1]) : 0);
         return t?.gameObject;
     }
 
