@@ -132,6 +132,23 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void AReachedVitalityGiftsDetailsTakeItByTheirTakeButton()
+        {
+            Answer(2500, s => { s.Write(25); s.Write((byte)0); s.Write((byte)0); });
+            var view = SharedUIViewData.LoadUIViewRes<Day2DayView>(界面类型.日常界面);
+            Frames(10);
+            UICamera.Tap(view.活跃度页签.gameObject);
+            UICamera.Tap(view.GetComponentsInChildren<D2DVitalityGiftItem>().First(g => g.gameObject != view.活跃度礼包模板).gameObject);
+            Frames(5);
+            var details = (ItemDetailsPopupDialog)Popup();
+            Assert.False(details.关闭按钮.activeSelf);
+            UICamera.Tap(details.领取按钮);
+            var take = Assert.Single(Sent());
+            Assert.Equal(2501, take.Key);
+            Assert.Equal(20, take.Value.Read(out int vitality));
+        }
+
+        [Fact]
         public void ADueLoginGiftIsOfferedAndTakingItAsksTheServerWhoseUpdateWithdrawsIt()
         {
             LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 30 };
@@ -171,6 +188,31 @@ namespace Game.Tests
             Assert.StartsWith("0/", view.VIP进度文本.text);
         }
     
+        [Fact]
+        public void TheVipPageShowsAChosenLevelsPrivilegesAndItsGiftForEachJobAndOneTapGoesBack()
+        {
+            var view = SharedUIViewData.LoadUIViewRes<VIPRechargeView>(界面类型.VIP充值界面);
+            Frames(15);
+            UICamera.Tap(view.查看特权按钮);
+            Frames(5);
+            var rows = view.滚动视图_VIP.Rows.ToList();
+            foreach (int job in new[] { 0, 1, 2 })
+            {
+                LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "悟空", Lv = 1, Job = job };
+                UICamera.Tap(rows[1]);
+                Frames(3);
+                Assert.Equal(5002, view.特权内容.物品ID);
+                UICamera.Tap(rows[0]);
+                Frames(3);
+                Assert.Equal(1, view.特权内容.VIP等级);
+            }
+            UICamera.Tap(rows[1]);
+            Frames(3);
+            var texts = view.特权内容.Units.OfType<UILabel>().Select(l => l.text).ToList();
+            Assert.Contains("每天可多买两次副本", texts);
+            Assert.Contains("随机获得1件:", texts);     // 宝箱's items
+        }
+
         [Fact]
         public void AListedRoomShowsItsMembersAndTappingItAsksToJoinIt()
         {
