@@ -229,7 +229,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 野外挂机的开始/停止，同场景的人都看到
+        /// 野外挂机的开始/停止，同场景的人都看到；托管中由服务器替玩家战斗（HostedFight）
         /// </summary>
         void Hosting(int mode)
         {
@@ -279,7 +279,7 @@ namespace GameServer
         /// <summary>
         /// 攻击（普通攻击的技能ID为-1）：确认（攻击反馈），广播攻击动作，打中面前攻击距离内的怪物；怪物死亡时给经验、掉落并推进击杀任务
         /// </summary>
-        void Attack(int face, int skillId, int code)
+        void Attack(int face, int skillId, int code, bool hosted = false)
         {
             Character ch = mChara;
             int lv = 0;
@@ -288,10 +288,11 @@ namespace GameServer
                 && !(ch.SkillCD.TryGetValue(skillId, out cd) && cd > DateTime.UtcNow)));
             if (ok && skillId > 0)
                 ch.SkillCD[skillId] = DateTime.UtcNow.AddSeconds(SocietyTables.Row("Skill", skillId).I(20));
-            Send(new PacketWriter(接收消息类型.攻击反馈).Int(code).Byte((byte)(ok ? 1 : 0)));
+            if (!hosted)
+                Send(new PacketWriter(接收消息类型.攻击反馈).Int(code).Byte((byte)(ok ? 1 : 0)));
             if (!ok)
                 return;
-            Broadcast(new PacketWriter(接收消息类型.生物攻击).Str(ch.ActorID).Int(face).Int(Math.Max(0, skillId)).Int(lv));   // 普通攻击(-1)广播为0
+            Broadcast(new PacketWriter(接收消息类型.生物攻击).Str(ch.ActorID).Int(face).Int(Math.Max(0, skillId)).Int(lv), hosted);   // 普通攻击(-1)广播为0；托管时替玩家出手，他自己也看到
 
             bool right = face != (int)ActorFaceRight.Left;     // 客户端的技能方向默认2，向右
             HitPlayers(right, skillId, lv);

@@ -1,4 +1,4 @@
-// Stands in for the game's server: the fight in a scene beside the player's attack (the scene's type, the monsters' attacks, death and relife, the items' buffs, a new wave, the role table's level-up experience).
+// Stands in for the game's server: the fight in a scene beside the player's attack (the scene's type, the monsters' attacks, a hosted player's fight, death and relife, the items' buffs, a new wave, the role table's level-up experience).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,10 +20,11 @@ namespace GameServer
     public partial class Server
     {
         public const int 怪物攻击间隔 = 1000;    // 毫秒
-        Timer mMonsterTimer;
+        public const int 托管攻击间隔 = 500;     // 毫秒，技能表普通攻击的持续
+        Timer mMonsterTimer, mHostingTimer;
 
         /// <summary>
-        /// 每隔一段时间，在线玩家身边的怪物攻击他
+        /// 每隔一段时间，在线玩家身边的怪物攻击他；托管的玩家按攻击的节奏出手
         /// </summary>
         void StartMonsters()
         {
@@ -36,6 +37,12 @@ namespace GameServer
                         kv.Value.EndBuffs();
                     }
             }, null, 怪物攻击间隔, 怪物攻击间隔);
+            mHostingTimer = new Timer(_ =>
+            {
+                lock (Lock)
+                    foreach (var kv in 在线.ToList())
+                        kv.Value.HostedFight();
+            }, null, 托管攻击间隔, 托管攻击间隔);
         }
     }
 
@@ -98,6 +105,32 @@ namespace GameServer
                     Broadcast(events.ToPacket(), true);
                 if (0 == ch.HP)
                     CopyDeath();    // 副本里全队死亡即失败
+            }
+            catch (IOException) { }
+            catch (ObjectDisposedException) { }
+        }
+
+        /// <summary>
+        /// 托管：走到最近的活着的怪物跟前（寻路），向它出手（冷却好的技能，否则普通攻击），如玩家自己的攻击
+        /// </summary>
+        public void HostedFight()
+        {
+            Character ch = mChara;
+            List<Monster> ms;
+            if (null == ch || !ch.托管 || ch.HP <= 0 || !ch.场景就绪 || !mServer.Monsters.TryGetValue(ch.SceneID, out ms))
+                return;
+            Monster m = ms.Where(x => x.HP > 0).OrderBy(x => Math.Abs(x.X - ch.X) + Math.Abs(x.Y - ch.Y)).FirstOrDefault();
+            if (null == m)
+                return;
+            bool right = m.X >= ch.X;
+            DateTime cd;
+            int skillId = ch.SkillLv.Keys.FirstOrDefault(id => SocietyTables.Row("Skill", id).I(20) > 0
+                && !(ch.SkillCD.TryGetValue(id, out cd) && cd > DateTime.UtcNow));
+            try
+            {
+                if (Math.Abs(m.X - ch.X) > 攻击距离 || Math.Abs(m.Y - ch.Y) > 攻击高度)
+                    FindWay((int)(m.X + (right ? -攻击距离 : 攻击距离) / 2), (int)m.Y);
+                Attack((int)(right ? ActorFaceRight.Right : ActorFaceRight.Left), skillId > 0 ? skillId : -1, 0, true);
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }

@@ -71,6 +71,7 @@ namespace GameServer
             mLogin.Stop();
             mGame.Stop();
             mMonsterTimer.Dispose();
+            mHostingTimer.Dispose();
         }
 
         TcpListener Listen(int port)

@@ -178,6 +178,8 @@ namespace GameServer
             ch.Y = Server.出生Y;
             if (0 == inst)
                 ch.总伤害 = 0;      // 战斗界面的输出伤害从进入场景算起（进入信息的总伤害为0）
+            if (t == 场景类型.城镇)
+                ch.托管 = false;    // 回到城镇取消托管，如客户端
             int[][] bps;
             if (!Server.场景刷怪.TryGetValue(scene, out bps))
                 bps = new int[0][];
