@@ -1,10 +1,14 @@
+extern alias server;
 using System;
 using System.IO;
+using System.Linq;
 using Assets.Script.Controllers;
 using Assets.Script.Loader;
 using Assets.Script.Network.Messages;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Tools;
+using Assets.Script.UIView;
+using Assets.Script.UIView.Main;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +63,46 @@ namespace Game.Tests
             var edge = other.InSceneRect;
             UnityEngine.Object.DestroyImmediate(other.gameObject);
             Assert.Equal(mScene.Model.SceneEdge, edge);
+        }
+    }
+
+    /// <summary>Hosting (托管) in scene 101 as the start reaches it: the stand-in server fights for the hosted player until he cancels.</summary>
+    [Collection("Engine")]
+    public class HostedFightTests : IDisposable
+    {
+        readonly StartFlowTests mStart = new StartFlowTests();
+
+        public void Dispose() { mStart.Dispose(); }
+
+        static int MonstersHP() { return AutoSingleT<MonsterManager>.Inst.AllObjs.Sum(m => m.BaseInfo.HP); }
+
+        [Fact]
+        public void TheServerKillsTheMonstersForAHostedPlayerUntilHeCancels()
+        {
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.Enter + @"
+tap 非战斗主界面/聊天区面板
+frames 30
+type 聊天界面/聊天输入 @g 101
+tap 聊天界面/聊天输入/发送按钮
+frames 200
+tap 战前指导界面/指导图片
+frames 40
+tap 战前指导界面/指导图片
+frames 40
+tap 战斗主界面/未托管组/未托管");
+            var monsters = AutoSingleT<MonsterManager>.Inst;
+            int count = monsters.Count;
+            for (int i = 0; i < 200 && monsters.Count == count; i++) StartFlowTests.Run("frames 10");
+            Assert.Equal(count - 1, monsters.Count);        // the nearest one died and left
+            Assert.True(UISingleViewFadePanel<FightingMainView>.Inst.经验条.value > 0);     // its experience
+
+            StartFlowTests.Run("tap 战斗主界面/托管中\nframes 60");
+            Assert.False(LocalPlayer.Inst.InAutoFight);
+            int hp = MonstersHP();
+            System.Threading.Thread.Sleep(2 * server::GameServer.Server.托管攻击间隔);
+            StartFlowTests.Run("frames 60");
+            Assert.Equal(hp, MonstersHP());
         }
     }
 }

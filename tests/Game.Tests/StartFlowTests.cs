@@ -76,6 +76,7 @@ frames 150";
             Application.LoadLevel("");     // clears the scene's objects
             EngineLoop.RunFrame();
             LocalPlayer.Inst.DoDestroy();
+            Assets.Script.Controllers.H2DColliderController.StaticSegments = null;     // the map's ground, which the game clears with the scene
         }
 
         static bool Free(int port)
