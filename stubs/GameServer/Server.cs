@@ -72,6 +72,7 @@ namespace GameServer
             mLogin.Stop();
             mGame.Stop();
             mMonsterTimer.Dispose();
+            mHostingTimer.Dispose();
         }
 
         TcpListener Listen(int port)
