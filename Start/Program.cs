@@ -225,11 +225,11 @@ public static class Program
                 .Select(l => PathOf(l.transform, root.transform) + "=\"" + l.text + "\"");
             Console.WriteLine("screen " + t.name + ": " + string.Join(", ", texts));
         }
-        // the characters' head texts in the scene (name, level)
+        // the characters' head texts in the scene (name, level) and where each head stands (x,y: it follows its character)
         var heads = GameObject.Find("CharaRootNode");
         if (heads != null)
             foreach (Transform h in heads.transform)
-                Console.WriteLine("head " + h.name + ": " + string.Join(", ", h.GetComponentsInChildren<TextMesh>().Select(m => "\"" + m.text + "\"")));
+                Console.WriteLine("head " + h.name + FormattableString.Invariant($" ({h.localPosition.x:F1},{h.localPosition.y:F1})") + ": " + string.Join(", ", h.GetComponentsInChildren<TextMesh>().Select(m => "\"" + m.text + "\"")));
     }
 
     static string PathOf(Transform t, Transform top) => (t.parent == null || t.parent == top ? "" : PathOf(t.parent, top) + "/") + t.name + Nth(t);
