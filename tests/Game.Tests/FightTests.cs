@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Fights in a scene: the attack's facing and start place, the characters' movable bounds.</summary>
+    /// <summary>Fights in a scene: the attack's facing and start place, the characters' movable bounds, another player's walk.</summary>
     [Collection("Engine")]
     public class FightInSceneTests : IDisposable
     {
@@ -59,6 +59,25 @@ namespace Game.Tests
             var edge = other.InSceneRect;
             UnityEngine.Object.DestroyImmediate(other.gameObject);
             Assert.Equal(mScene.Model.SceneEdge, edge);
+        }
+
+        [Fact]
+        public void AnotherPlayerWalksFromWhereHisMoveSaysEvenInTheFrameHeEntered()
+        {
+            mScene.Model.SceneEdge = new Rect(0, 0, 40, -10);
+            Player();
+            mScene.Queue(接收消息类型.进入场景, s =>       // as the server tells of a player: id, name, job, enemy 0, level, x, y ...
+            {
+                s.Write(1); s.Write("20001"); s.Write("他"); s.Write(1); s.Write(0); s.Write(1); s.Write(400.0); s.Write(600.0);
+                s.Write((byte)0); s.Write(0.0); s.Write((byte)0); s.Write(100); s.Write(100); s.Write(0); s.Write(0); s.Write((byte)0); s.Write((byte)0);
+                s.Write((byte)0); s.Write(0.3); s.Write(0); s.Write(0L); s.Write((byte)0); s.Write((byte)0); s.Write((byte)0); s.Write((byte)0); s.Write(0);
+            });
+            mScene.Queue(接收消息类型.生物移动, s => { s.Write("20001"); s.Write((int)ActorMoveDir.right); s.Write(500.0); s.Write(600.0); s.Write(0.0); });
+            mScene.Model.UpdateImpl();      // both in one frame: his controller starts on the next
+            var him = CharaActorManager.FindActor("20001").Controller.transform;
+            Assert.Equal(5f, him.localPosition.x, 1);
+            GameTestKit.InScene.Frames(10);
+            Assert.True(him.localPosition.x > 5.5f, "he walks right: " + him.localPosition.x);
         }
     }
 }

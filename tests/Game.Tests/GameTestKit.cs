@@ -169,6 +169,13 @@ namespace Game.Tests
             /// <summary>一帧S2C（长度、不压缩、消息ID、字段），跑帧直到逻辑处理了它</summary>
             public void Feed(接收消息类型 id, Action<Stream> fields)
             {
+                Queue(id, fields);
+                for (int i = 0; i < 5; i++) { Model.UpdateImpl(); EngineLoop.RunFrame(); }
+            }
+
+            /// <summary>一帧S2C，跑帧直到网络把它交给了场景逻辑（逻辑下一次UpdateImpl才处理，同一帧的几条一起）</summary>
+            public void Queue(接收消息类型 id, Action<Stream> fields)
+            {
                 var body = new MemoryStream();
                 body.Write(0); body.Write((byte)0); body.Write((int)id);
                 fields(body);
@@ -176,7 +183,6 @@ namespace Game.Tests
                 body.Write((int)body.Length - 4);
                 mServer.Send(body.ToArray());
                 mSeen.Await<IS2C_Msg>(m => m.MessageID == (int)id);
-                for (int i = 0; i < 5; i++) { Model.UpdateImpl(); EngineLoop.RunFrame(); }
             }
 
             /// <summary>游戏发出的下一条C2S：它的ID，再读它的字段</summary>

@@ -75,7 +75,12 @@ namespace Assets.Script.Controllers.Movables
         public float VerticalSpeed
         {
             get { return mGravityController.VerticalSpeed; }
-            set { mGravityController.VerticalSpeed = value; }
+            set
+            {
+                if (null == mGravityController)
+                    mGravityController = new H2DGravityController(ThisGrivaty);
+                mGravityController.VerticalSpeed = value;
+            }
         }
         public float 垂直速度 = 0f;
         public float 垂直初速度 = 0f;
@@ -90,7 +95,8 @@ namespace Assets.Script.Controllers.Movables
         bool IH2DCGravity<H2DGravityController>.Init()
         {
             Gravity = 重力;
-            mGravityController = new H2DGravityController(ThisGrivaty);
+            if (null == mGravityController)
+                mGravityController = new H2DGravityController(ThisGrivaty);
             return mGravityController.Init();
         }
 
