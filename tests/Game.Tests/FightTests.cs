@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using Assets.Script.Controllers;
 using Assets.Script.Loader;
 using Assets.Script.Network.Messages;
+using Assets.Script.Objects;
 using Assets.Script.Objects.Characters;
 using Assets.Script.Tools;
 using UnityEngine;
@@ -10,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Fights in a scene: the attack's facing and start place, the characters' movable bounds, another player's walk.</summary>
+    /// <summary>Fights in a scene: the attack's facing and start place, the characters' movable bounds, a walk through a trans point, another player's walk.</summary>
     [Collection("Engine")]
     public class FightInSceneTests : IDisposable
     {
@@ -59,6 +61,27 @@ namespace Game.Tests
             var edge = other.InSceneRect;
             UnityEngine.Object.DestroyImmediate(other.gameObject);
             Assert.Equal(mScene.Model.SceneEdge, edge);
+        }
+
+        [Fact]
+        public void AWalkThroughATransPointEndsWithAStopWhereThePlayerStands()
+        {
+            mScene.Model.SceneEdge = new Rect(0, 0, 40, -10);
+            Player();
+            var me = LocalPlayer.Inst.Controller.transform;
+            var point = GameObject.CreatePrimitive(PrimitiveType.Cube);      // as the map makes one: a trigger with a rigidbody
+            point.transform.localPosition = me.localPosition + new Vector3(1.5f, 0f, 0f);
+            point.AddComponent<Rigidbody>();
+            point.AddComponent<SceneTransPoint>().章节关卡传送 = true;
+            point.collider.isTrigger = true;
+            Input.HoldKey(KeyCode.RightArrow, true);
+            GameTestKit.InScene.Frames(40);
+            Input.HoldKey(KeyCode.RightArrow, false);
+            GameTestKit.InScene.Frames(3);
+            UnityEngine.Object.DestroyImmediate(point);
+            var last = mScene.SentSoFar().Last(m => m.Key == 303).Value;       // the last move the others are told of
+            Assert.Equal((int)ActorMoveDir.stop, last.Read(out int dir));
+            Assert.Equal(me.localPosition.x * 100f, last.Read(out float x), 0);
         }
 
         [Fact]

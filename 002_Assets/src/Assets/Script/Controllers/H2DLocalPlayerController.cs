@@ -537,6 +537,7 @@ namespace Assets.Script.Controllers
         public void StopMove()
         {
             LocalPlayer.Inst.OnStopMove(this.CacheTrans.localPosition, !AutoMoving);
+            mIsMoving = false;
             mLastMoveDir = ActorMoveDir.stop;
             if (null != 移动摇杆)
             {

@@ -124,6 +124,7 @@ namespace Assets.Script.Objects
                 }
                 // Halts the player where it stands before any request is sent.
                 Assets.Script.Objects.Characters.LocalPlayer.Inst.OnStopMove(Assets.Script.Objects.Characters.LocalPlayer.Inst.CtrlTrans.localPosition, true);
+                Controllers.H2DLocalPlayerController.LocalPlayerController.StopMove();
                 //通知服务器我要传送
                 if (章节关卡传送)
                 {
