@@ -228,13 +228,13 @@ public static class Program
                 .Select(l => PathOf(l.transform, root.transform) + "=\"" + l.text + "\"");
             Console.WriteLine("screen " + t.name + ": " + string.Join(", ", texts));
         }
-        // the characters' head texts in the scene (name, level) and the floating texts over them (an image number's characters, a text)
+        // the characters' head texts in the scene (name, level) with where each head stands (x,y: it follows its character), and the floating texts over them (an image number's characters, a text)
         var heads = GameObject.Find("CharaRootNode");
         if (heads != null)
             foreach (Transform h in heads.transform)
                 if (h.GetComponent<Assets.Script.Events.FloatingTextEffect>() is Assets.Script.Events.FloatingTextEffect f)
                     Console.WriteLine("float over " + f.挂载对象?.Controller?.name + ": \"" + string.Concat(h.GetComponentsInChildren<SpriteRenderer>().Select(s => s.name).Concat(h.GetComponentsInChildren<TextMesh>().Select(m => m.text))) + "\"");
-                else Console.WriteLine("head " + h.name + ": " + string.Join(", ", h.GetComponentsInChildren<TextMesh>().Select(m => "\"" + m.text + "\"")));
+                else Console.WriteLine("head " + h.name + FormattableString.Invariant($" ({h.localPosition.x:F1},{h.localPosition.y:F1})") + ": " + string.Join(", ", h.GetComponentsInChildren<TextMesh>().Select(m => "\"" + m.text + "\"")));
     }
 
     static string PathOf(Transform t, Transform top) => (t.parent == null || t.parent == top ? "" : PathOf(t.parent, top) + "/") + t.name + Nth(t);
