@@ -191,7 +191,8 @@ namespace GameServer
             Send(new PacketWriter(接收消息类型.切换场景).Int(ch.SceneID).Int(0).Int(0).Int(ch.Line).Double(ch.X).Double(ch.Y)
                 .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1))
                 .Int(0)                 // 怪物出生点数
-                .Byte((byte)SceneType(ch.SceneID)).Int(0).Int(0)); // 擂台胜场, 离线修炼时间
+                .Byte((byte)SceneType(ch.SceneID)).Int(0)       // 擂台胜场
+                .Int(DateTime.MinValue == ch.下线时间 || ch.Level < SocietyTables.Const("OEXP_OPEN_LEVEL") ? 0 : (int)(DateTime.UtcNow - ch.下线时间).TotalSeconds)); // 离线修炼时间：游戏据此领取离线经验
             SendConsume();
             // PlayerCombatInfo
             Send(CombatInfo(new PacketWriter(接收消息类型.更新战斗属性), ch));

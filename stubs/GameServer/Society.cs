@@ -433,7 +433,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 领取离线经验：0 普通（角色表的离线修为×分钟），1 VIP额外（VIP倍率，按小时花元宝）
+        /// 领取离线经验：0 普通（角色表的离线修为×分钟），1 VIP额外（VIP倍率，按小时花元宝）；经验如击杀所得，够了就升级
         /// </summary>
         void GetOfflineExp(int mode)
         {
@@ -462,8 +462,7 @@ namespace GameServer
             }
             else
                 ch.离线秒数 = 0;
-            ch.Exp += exp;
-            SendConsume();
+            AddExp(exp);
             Send(new PacketWriter(接收消息类型.离线经验信息).Int(ch.离线秒数).Int(ch.VIP离线秒数));
         }
         #endregion

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Assets.Script.Network.Messages;
+using Assets.Script.Objects.Characters;
 using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
@@ -29,6 +30,30 @@ namespace Game.Tests
             Assert.Equal("八戒" + SharedShowStrings.对你发起切磋请求 + "," + SharedShowStrings.是否同意 + "?", prompt.内容.内容);
             UICamera.Tap(prompt.确认按钮.gameObject);
             Assert.Equal((int)InterchangeMode.Accepted, mScene.Sent(1407).Read(out int mode));
+        }
+    }
+
+    /// <summary>Society's jobs through the start against the stand-in server.</summary>
+    [Collection("Engine")]
+    public class SocietyStartTests : IDisposable
+    {
+        readonly StartFlowTests mStart = new StartFlowTests();
+
+        public void Dispose() { mStart.Dispose(); }
+
+        [Fact]
+        public void TheOfflineExperienceIsTakenOnEnteringAgainAndLevelsUpAsAKillsDoes()
+        {
+            UnityEngine.AndroidJavaObject.PlatformUser = "alice";
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.SignIn + StartFlowTests.Created + "\n" + StartFlowTests.Back);
+            var chara = mStart.mServer.Characters.Values.Single();
+            chara.Level = 10;                                       // 修炼's level
+            chara.下线时间 = DateTime.UtcNow.AddMinutes(-10);       // ten minutes offline
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.SignIn + StartFlowTests.EnterAgain);
+            // ten minutes at the role table's 30 a minute at level 10: 300, to level 17 (30+33+...+48 = 273)
+            Assert.Equal(new[] { 17, 17 }, new[] { chara.Level, LocalPlayer.Inst.Lvl });
         }
     }
 }

@@ -51,7 +51,14 @@ frames 30
 tap 确认提示/确认按钮
 frames 150";
 
-        readonly server::GameServer.Server mServer = new server::GameServer.Server();
+        // signed in through the platform as a user: the notice to the server list, then a new character or, after the login, the same one
+        internal const string SignIn = "frames 150\ntap 公告/确认按钮\nframes 90\n";
+        internal static readonly string Created = Enter.Substring(Enter.IndexOf("tap 服务器选择界面"));
+        internal static readonly string SecondCreated = Created.Replace("tap 创建角色界面/创建按钮", "type 创建角色界面/名字输入框 2\ntap 创建角色界面/创建按钮");   // its proposed name may be taken
+        internal const string EnterAgain = "tap 服务器选择界面/列表/表格/0\nframes 10\ntap 服务器选择界面/进入按钮\nframes 150";
+
+        internal readonly server::GameServer.Server mServer = new server::GameServer.Server();
+        internal readonly string Setting;
 
         public StartFlowTests()
         {
@@ -62,7 +69,25 @@ frames 150";
             // the data is read once a process, as the game does; a login scene of another test may have read it
             LogicModel.mResourceScriptIndexBundle.Clear();
             LogicModelBase<LogicModel>.ApplicationFocusFirst = true;
-            Program.Setup(new[] { "127.0.0.1:" + port });
+            Program.Setup(new[] { Setting = "127.0.0.1:" + port });
+        }
+
+        /// <summary>A second start on the same setting as a second player (README), the platform's user signed in: in an application domain of its own, with its own engine and game</summary>
+        internal Second StartSecond(string user)
+        {
+            mSecond = AppDomain.CreateDomain(user, null, AppDomain.CurrentDomain.SetupInformation);
+            var second = (Second)mSecond.CreateInstanceAndUnwrap(typeof(Second).Assembly.FullName, typeof(Second).FullName);
+            second.Setup(Setting, user);
+            return second;
+        }
+
+        AppDomain mSecond;
+
+        internal class Second : MarshalByRefObject
+        {
+            public void Setup(string setting, string user) { Program.Setup(new[] { setting, user }); UntilUpdated(); }
+
+            public void Run(string commands) { StartFlowTests.Run(commands); }
         }
 
         public void Dispose()
@@ -70,6 +95,7 @@ frames 150";
             AndroidJavaObject.PlatformUser = null;
             AutoSingleT<TcpIPNetwork>.Inst.Close(false);
             mServer.Stop();
+            if (null != mSecond) AppDomain.Unload(mSecond);
             PopupDialogView.CloseDialogs();
             foreach (var g in new[] { "NGUI2DRootPanel", "UIResourceManager" })
                 for (var o = GameObject.Find(g); o != null; o = null) UnityEngine.Object.DestroyImmediate(o);
@@ -137,20 +163,19 @@ frames 150";
         [Fact]
         public void APlatformUserSignsInAndAfterARelogInEntersWithTheSameCharacter()
         {
-            const string signIn = "frames 150\ntap 公告/确认按钮\nframes 90\n";
             AndroidJavaObject.PlatformUser = "alice";      // as the start's second argument or START_USER sets it
             UntilUpdated();
-            Run(signIn);
+            Run(SignIn);
             var account = mServer.PlatformAccounts.Values.Single();     // the platform's sign-in reached the server (102)
             Assert.Equal("alice", account.Name);
             Assert.True(UISingleViewFadePanel<ServerListUIView>.Inst.gameObject.activeInHierarchy);
-            Run(Enter.Substring(Enter.IndexOf("tap 服务器选择界面")));
+            Run(Created);
             var chara = account.Characters.Single();
             Assert.Equal(chara.Name, LocalPlayer.Inst.ActorName);
 
             Run(Back);
             UntilUpdated();
-            Run(signIn + "tap 服务器选择界面/列表/表格/0\nframes 10\ntap 服务器选择界面/进入按钮\nframes 150");
+            Run(SignIn + EnterAgain);
 
             Assert.Same(account, mServer.PlatformAccounts.Values.Single());
             Assert.Same(chara, account.Characters.Single());
