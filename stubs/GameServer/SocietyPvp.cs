@@ -121,11 +121,13 @@ namespace GameServer
             Character owner = m.Owner;
             if (null != owner && null != winner)
             {
-                // 输家把擂台彩金付给赢家；擂主赢了加胜场，输了擂台关闭
-                loser.Gold -= Math.Min(loser.Gold, owner.擂台元宝);
-                loser.Money -= Math.Min(loser.Money, owner.擂台银两);
-                winner.Gold += owner.擂台元宝;
-                winner.Money += owner.擂台银两;
+                // 输家把擂台彩金（身上不够时有多少付多少）付给赢家；擂主赢了加胜场，输了擂台关闭
+                int gold = Math.Min(loser.Gold, owner.擂台元宝);
+                long money = Math.Min(loser.Money, owner.擂台银两);
+                loser.Gold -= gold;
+                loser.Money -= money;
+                winner.Gold += gold;
+                winner.Money += money;
                 if (winner == owner)
                     owner.擂台胜场++;
                 else

@@ -95,4 +95,38 @@ namespace Game.Tests
             Assert.True(end == null);
         }
     }
+
+    /// <summary>The ring through two starts against the stand-in server.</summary>
+    [Collection("Engine")]
+    public class PvpStartTests : IDisposable
+    {
+        readonly StartFlowTests mStart = new StartFlowTests();
+
+        public void Dispose() { mStart.Dispose(); }
+
+        [Fact]
+        public void TheRingsWinnerGetsWhatTheLoserPaid()
+        {
+            AndroidJavaObject.PlatformUser = "alice";
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.SignIn + StartFlowTests.Created + "\n" + StartFlowTests.Back);
+            var owner = mStart.mServer.Characters.Values.Single();
+            owner.Level = 20;                   // the ring's level
+            owner.Money = 1000;
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.SignIn + StartFlowTests.EnterAgain);
+            var second = mStart.StartSecond("bob");
+            second.Run(StartFlowTests.SignIn + StartFlowTests.SecondCreated);
+            var challenger = mStart.mServer.Characters.Values.Single(c => c != owner);
+            challenger.Money = 300;             // less than the stake
+
+            StartFlowTests.Run("tap 非战斗主界面/摆擂按钮\nframes 30\ntype 擂台设置/铜钱数量 1000\ntap 擂台设置/开始按钮\nframes 60");
+            second.Run("frames 30\ntap /" + owner.Name + "\nframes 30\ntap 场景对象列表/对象名0组\nframes 90\ntap 擂台界面/开始打擂按钮\nframes 30");
+            StartFlowTests.Run("frames 30\ntap 确认提示/确认按钮\nframes 200");
+            second.Run("frames 200");
+            StartFlowTests.Run("hold 战斗主界面/攻击按钮 200\nframes 200");
+
+            Assert.Equal(new[] { 1300L, 0L }, new[] { LocalPlayer.Inst.ConsumeInfo.Money, challenger.Money });
+        }
+    }
 }
