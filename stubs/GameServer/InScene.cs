@@ -62,11 +62,11 @@ namespace GameServer
 
         #region 场景里的人
         /// <summary>
-        /// 同一场景同一线路的其他在线角色（场景已载入完毕的）
+        /// 同一场景同一线路同一副本实例的其他在线角色（场景已载入完毕的）
         /// </summary>
         IEnumerable<Character> Others()
         {
-            return mServer.在线.Keys.Where(c => c != mChara && c.SceneID == mChara.SceneID && c.Line == mChara.Line && c.场景就绪).ToList();
+            return mServer.在线.Keys.Where(c => c != mChara && c.SceneID == mChara.SceneID && c.Line == mChara.Line && c.场景就绪 && c.副本实例 == mChara.副本实例).ToList();
         }
 
         void Broadcast(PacketWriter w, bool self = false)
@@ -178,13 +178,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 场景里的怪物，全部死亡后有人进入时重新刷出
+        /// 场景（副本里是这个副本实例）的怪物，全部死亡后有人进入时重新刷出
         /// </summary>
         List<Monster> SceneMonsters(int sceneId, bool enter = false)
         {
             List<Monster> ms;
-            if (!mServer.Monsters.TryGetValue(sceneId, out ms))
-                mServer.Monsters[sceneId] = ms = new List<Monster>();
+            if (!mServer.Monsters.TryGetValue(Tuple.Create(sceneId, mChara.副本实例), out ms))
+                mServer.Monsters[Tuple.Create(sceneId, mChara.副本实例)] = ms = new List<Monster>();
             int[][] spawns;
             if ((enter || 0 == ms.Count) && ms.All(m => m.HP <= 0) && Server.场景刷怪.TryGetValue(sceneId, out spawns))
             {

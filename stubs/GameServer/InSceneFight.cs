@@ -74,7 +74,7 @@ namespace GameServer
         {
             Character ch = mChara;
             List<Monster> ms;
-            if (null == ch || ch.HP <= 0 || !mServer.Monsters.TryGetValue(ch.SceneID, out ms))
+            if (null == ch || ch.HP <= 0 || !mServer.Monsters.TryGetValue(Tuple.Create(ch.SceneID, ch.副本实例), out ms))
                 return;
             战斗事件包 events = new 战斗事件包();
             try

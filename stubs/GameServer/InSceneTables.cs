@@ -45,6 +45,7 @@ namespace GameServer
         public readonly List<int[]> 赌博商品 = new List<int[]>();      // {序号, 装备部位, 价格}
         public bool 赌博商品已生成;
         public int 赌博次数;
+        public object 副本实例;         // 所在场景的副本实例：单人副本是自己，房间开始的副本是队伍，副本外为null
     }
 
     public partial class Server
@@ -60,7 +61,7 @@ namespace GameServer
             { 106, new[] { new[] { 1, 550, 600, 0 }, new[] { 1, 580, 600, 0 } } },       // 天降财神
         };
 
-        public readonly Dictionary<int, List<Monster>> Monsters = new Dictionary<int, List<Monster>>();
+        public readonly Dictionary<Tuple<int, object>, List<Monster>> Monsters = new Dictionary<Tuple<int, object>, List<Monster>>();   // (场景ID, 副本实例) -> 怪物
         public readonly Random Rand = new Random();
     }
 }

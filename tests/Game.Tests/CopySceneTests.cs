@@ -98,4 +98,32 @@ namespace Game.Tests
             Assert.Equal(0, mScene.Sent(1009).Read(out int refused));
         }
     }
+
+    /// <summary>Copy scenes through two starts against the stand-in server.</summary>
+    [Collection("Engine")]
+    public class CopySceneStartTests : IDisposable
+    {
+        readonly StartFlowTests mStart = new StartFlowTests();
+
+        public void Dispose() { mStart.Dispose(); }
+
+        [Fact]
+        public void TwoPlayersInTheSameSingleCopyEachFightTheirOwnMonsters()
+        {
+            const string toCopy = "\ntap 非战斗主界面/寻路按钮\nframes 30\ntap 寻路追踪/列表/表格/4\nframes 300\ntap 单人副本界面/副本列表/表格/0/进入按钮\nframes 300";
+            AndroidJavaObject.PlatformUser = "alice";
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.SignIn + StartFlowTests.Created);
+            var second = mStart.StartSecond("bob");
+            second.Run(StartFlowTests.SignIn + StartFlowTests.SecondCreated);
+            foreach (var c in mStart.mServer.Characters.Values) c.Level = 20;      // the monsters hardly hurt them
+            var bob = mStart.mServer.Characters.Values.Single(c => c.Name != LocalPlayer.Inst.ActorName);
+            StartFlowTests.Run(toCopy);
+            second.Run(toCopy + "\nhold 战斗主界面/攻击按钮 100");         // bob kills the first stage's two
+            StartFlowTests.Run("frames 30");
+
+            Assert.Equal(2, bob.副本击杀);
+            Assert.Equal(2, GameObject.Find("CharaRootNode").transform.Cast<Transform>().Count(t => t.name == "小妖"));     // alice's own two, still there
+        }
+    }
 }
