@@ -101,6 +101,7 @@ frames 150";
                 for (var o = GameObject.Find(g); o != null; o = null) UnityEngine.Object.DestroyImmediate(o);
             EngineLoop.SceneBuilder = null;
             Application.LoadLevel("");     // clears the scene's objects
+            Assets.Script.Controllers.H2DColliderController.StaticSegments = null;     // and its map's ground, as leaving a scene does
             EngineLoop.RunFrame();
             LocalPlayer.Inst.DoDestroy();
         }
