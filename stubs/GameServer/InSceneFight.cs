@@ -81,7 +81,7 @@ namespace GameServer
         {
             Character ch = mChara;
             List<Monster> ms;
-            if (null == ch || ch.HP <= 0 || !mServer.Monsters.TryGetValue(ch.SceneID, out ms))
+            if (null == ch || ch.HP <= 0 || !mServer.Monsters.TryGetValue(Tuple.Create(ch.SceneID, ch.副本实例), out ms))
                 return;
             战斗事件包 events = new 战斗事件包();
             try
@@ -117,7 +117,7 @@ namespace GameServer
         {
             Character ch = mChara;
             List<Monster> ms;
-            if (null == ch || !ch.托管 || ch.HP <= 0 || !ch.场景就绪 || !mServer.Monsters.TryGetValue(ch.SceneID, out ms))
+            if (null == ch || !ch.托管 || ch.HP <= 0 || !ch.场景就绪 || !mServer.Monsters.TryGetValue(Tuple.Create(ch.SceneID, ch.副本实例), out ms))
                 return;
             Monster m = ms.Where(x => x.HP > 0).OrderBy(x => Math.Abs(x.X - ch.X) + Math.Abs(x.Y - ch.Y)).FirstOrDefault();
             if (null == m)

@@ -191,7 +191,8 @@ namespace GameServer
             Send(new PacketWriter(接收消息类型.切换场景).Int(ch.SceneID).Int(0).Int(0).Int(ch.Line).Double(ch.X).Double(ch.Y)
                 .Int(ch.HP).Int(ch.MaxHP).Byte((byte)(ch.HP > 0 ? 0 : 1))
                 .Int(0)                 // 怪物出生点数
-                .Byte((byte)SceneType(ch.SceneID)).Int(0).Int(0)); // 擂台胜场, 离线修炼时间
+                .Byte((byte)SceneType(ch.SceneID)).Int(0)       // 擂台胜场
+                .Int(DateTime.MinValue == ch.下线时间 || ch.Level < SocietyTables.Const("OEXP_OPEN_LEVEL") ? 0 : (int)(DateTime.UtcNow - ch.下线时间).TotalSeconds)); // 离线修炼时间：游戏据此领取离线经验
             SendConsume();
             // PlayerCombatInfo
             Send(CombatInfo(new PacketWriter(接收消息类型.更新战斗属性), ch));
@@ -222,6 +223,7 @@ namespace GameServer
                 return;
             Character ch = mChara;
             ch.场景就绪 = true;
+            ch.副本实例 = 0 == ch.副本ID ? null : (object)ch.队伍 ?? ch;     // 载入完毕才进入（房间的队伍在进副本之后才记下）
             Send(new PacketWriter(接收消息类型.场景加载完毕).Int(0));
             Send(ActorInfo(new PacketWriter(接收消息类型.进入场景).Int(1), ch));
             EnterScene();
