@@ -33,6 +33,7 @@ namespace GameServer
                 case 发送消息类型.购买商城物品: BuyItem(p.Int(), p.Int(), p.Str()); break;
                 case 发送消息类型.更换装备: ChangeEquip(p.Int(), p.Int()); break;
                 case 发送消息类型.强化装备: Intensify(p.Int(), p.Int(), Ints(p)); break;
+                case 发送消息类型.洗练装备: Fail("该装备没有可洗练的词缀", (装备背包类型)p.Int(), p.Int()); break;
                 case 发送消息类型.购买赌博物品: BuyGamble(p.Int()); break;
                 case 发送消息类型.装备分解: Resolve((short)p.Int()); break;
                 case 发送消息类型.装备镶嵌: Inlay(p.Int(), (short)p.Int(), p.Int(), p.Int()); break;
@@ -109,14 +110,14 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 属性：每级的基础值加身上装备的该项（装备表的列，按强化等级的提升比例）
+        /// 属性：每级的基础值加身上装备的该项（装备表的列，按强化等级的提升比例）和镶嵌的宝石的该项
         /// </summary>
         static int Attr(Character ch, int col, int perLevel)
         {
             return perLevel * ch.Level + (int)ch.Equips.Values.Sum(it =>
             {
                 var up = SocietyTables.Rows("EquipUpgrade").Find(r => r.I(1) == it.ID && r.I(2) == it.Strong);
-                return SocietyTables.Row("Equip", it.ID).Get(col).Number * (1 + (null == up ? 0 : up.Get(3).Number));
+                return SocietyTables.Row("Equip", it.ID).Get(col).Number * (1 + (null == up ? 0 : up.Get(3).Number)) + Gems(it, col);
             });
         }
 

@@ -97,7 +97,7 @@ namespace GameServer
                 if (events.Count > 0)
                     Broadcast(events.ToPacket(), true);
                 if (0 == ch.HP)
-                    CopyDeath();    // 副本里全队死亡即失败
+                    CopyDeath();    // 副本里全队死亡且没人能复活即失败
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }
@@ -148,6 +148,24 @@ namespace GameServer
         }
 
         /// <summary>
+        /// 按死亡次数的复活花费（常量表的复活道具数或元宝数）
+        /// </summary>
+        static int RelifeCost(Character ch, string name)
+        {
+            var costs = SocietyTables.Rows("Const").Find(r => r.S(1) == name).T(2);
+            return costs.I(Math.Min(Math.Max(1, ch.死亡次数), costs.Count()));
+        }
+
+        /// <summary>
+        /// 死了的人付得起复活（复活道具或元宝）
+        /// </summary>
+        static bool CanRelife(Character ch)
+        {
+            return ch.Bag.Values.Where(it => it.ID == (int)SocietyTables.Const("RELIFE_COST_ITEM_ID")).Sum(it => it.Count) >= RelifeCost(ch, "RELIFE_COST_ITEM_NUM")
+                || ch.Gold >= RelifeCost(ch, "RELIFE_COST_GOLD_NUM");
+        }
+
+        /// <summary>
         /// 复活：按死亡次数扣复活道具（常量表），不够时扣元宝；生命回满，场景里的人看到复活
         /// </summary>
         void Relife()
@@ -155,11 +173,8 @@ namespace GameServer
             Character ch = mChara;
             if (ch.HP > 0)
                 return;
-            int n = Math.Max(1, ch.死亡次数);
-            var items = SocietyTables.Rows("Const").Find(r => r.S(1) == "RELIFE_COST_ITEM_NUM").T(2);
-            var golds = SocietyTables.Rows("Const").Find(r => r.S(1) == "RELIFE_COST_GOLD_NUM").T(2);
-            if (!TakeItems((int)SocietyTables.Const("RELIFE_COST_ITEM_ID"), items.I(Math.Min(n, items.Count())))
-                && !Pay(元宝, golds.I(Math.Min(n, golds.Count()))))
+            if (!TakeItems((int)SocietyTables.Const("RELIFE_COST_ITEM_ID"), RelifeCost(ch, "RELIFE_COST_ITEM_NUM"))
+                && !Pay(元宝, RelifeCost(ch, "RELIFE_COST_GOLD_NUM")))
             {
                 Prompt("你的" + SocietyTables.Row("Prop", 元宝).S(2) + "不足");     // 游戏自己的说法（SharedShowStrings.你的 + 货币名 + 不足）
                 Send(new 战斗事件包().ToPacket());      // 解除锁屏

@@ -102,6 +102,7 @@ namespace GameServer
                     num -= n;
                     SendGrid(BagType.bag, i, true);
                 }
+            CollectChanged(id);
             return true;
         }
 
@@ -112,6 +113,16 @@ namespace GameServer
             if (it.Count <= 0)
                 mChara.Bag.Remove(index);
             SendGrid(BagType.bag, index, false);
+            CollectChanged(it.ID);
+        }
+
+        /// <summary>
+        /// 背包里某物品的数量变了：有收集它的任务时重发任务（收集道具按背包里的数量算）
+        /// </summary>
+        void CollectChanged(int id)
+        {
+            if (mChara.Tasks.Any(t => Conditions(t).Any(c => c[0] == (int)事件类型.收集道具 && c[1] == id)))
+                SendTasks();
         }
 
         /// <summary>
@@ -331,13 +342,14 @@ namespace GameServer
         void BuyGamble(int index)
         {
             int[] g = mChara.赌博商品.Find(x => x[0] == index);
-            if (null == g || mChara.Money < g[2])
-                Prompt(null == g ? "商品不存在" : "铜钱不足");
+            bool bag = mChara.Bag.Count > 0;     // 拒绝时送回任一格子解锁
+            if (null == g || mChara.Money < g[2] || mChara.Bag.Count >= mChara.BagSize)
+                Fail(null == g ? "商品不存在" : mChara.Money < g[2] ? "铜钱不足" : "背包已满", bag ? 装备背包类型.背包 : 装备背包类型.身上,
+                    bag ? mChara.Bag.Keys.First() : mChara.Equips.Keys.FirstOrDefault());
             else
             {
                 var equips = GambleEquips(g[1]);
-                if (!AddItem(equips[mServer.Rand.Next(equips.Count)].I(1), 1))
-                    return;
+                AddItem(equips[mServer.Rand.Next(equips.Count)].I(1), 1);
                 Pay(铜钱, g[2]);
                 mChara.赌博商品.Remove(g);
                 mChara.赌博次数++;
@@ -509,6 +521,19 @@ namespace GameServer
                 TakeItems(needs.T(i).I(1), needs.T(i).I(2));
             it.Slots++;
             SendEquip(bag, index);
+        }
+
+        /// <summary>
+        /// 装备上镶嵌的宝石给装备表某一列属性（从第5列起：最小攻击 最大攻击 生命 防御）的加成：镶嵌物品表里镶在该部位上的该属性项（属性表）
+        /// </summary>
+        static double Gems(物品 it, int col)
+        {
+            int prop = SocietyTables.Rows("Prop").Find(r => r.S(2) == new[] { "最小攻击", "最大攻击", "生命", "防御" }[col - 5]).I(1);
+            return it.Inlays.Values.Sum(gem =>
+            {
+                var attrs = SocietyTables.Row("InlayItem", gem).T(9 + it.Row.I(5));
+                return Enumerable.Range(1, attrs.Count()).Where(i => attrs.T(i).I(1) == prop).Sum(i => attrs.T(i).Get(2).Number);
+            });
         }
 
         /// <summary>

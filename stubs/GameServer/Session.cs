@@ -214,6 +214,9 @@ namespace GameServer
             Send(ActorInfo(new PacketWriter(接收消息类型.进入场景).Int(1), ch));
             EnterScene();
             CopyStageReady();
+            if (null != ch.待提示)
+                Prompt(ch.待提示);
+            ch.待提示 = null;
         }
         #endregion
     }

@@ -420,11 +420,10 @@ namespace GameServer
         {
             if (line < 1 || line > Server.线路数)
             {
-                Prompt("线路不存在");
+                Stay("线路不存在");
                 return;
             }
-            mChara.Line = line;
-            ChangeScene(mChara.SceneID, 0, Assets.Script.LuaSupport.LuaDataTable.场景类型.城镇);
+            ChangeScene(mChara.SceneID, 0, Assets.Script.LuaSupport.LuaDataTable.场景类型.城镇, line);
         }
 
         void SendVip()

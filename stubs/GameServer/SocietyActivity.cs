@@ -112,13 +112,12 @@ namespace GameServer
         void ActivityList()
         {
             List<Table> acts = Activities();
-            string today = DateTime.Now.ToString("yyyy/MM/dd ");
             PacketWriter w = new PacketWriter(接收消息类型.获取活动列表).Int(acts.Count);
             foreach (Table r in acts)
             {
                 Table a = ActivityRow(SocietyTables.Int(r, 1));
                 w.Int(SocietyTables.Int(r, 1)).Str(SocietyTables.Str(r, 2)).Byte((byte)a.I(2))
-                    .Str(a.S(3) == "" ? today : a.S(3) + " ").Str(a.S(4) == "" ? today : a.S(4) + " ").Str(a.S(5)).Str(a.S(6)).Byte(0);
+                    .Str(a.S(3) == "" ? "" : a.S(3) + " ").Str(a.S(4) == "" ? "" : a.S(4) + " ").Str(a.S(5)).Str(a.S(6)).Byte(0);
             }
             Send(w);
         }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.Messages;
 using Assets.Script.Shared;
@@ -20,6 +21,8 @@ namespace GameServer
         public 分配模式 Mode;
         public Character Leader;
         public DateTime Start = DateTime.UtcNow;
+        public Timer Timer;             // 分配时间到，再到离开时间
+        public bool 分配结束;
         public readonly List<Character> Players = new List<Character>();
         public readonly List<物品> Items = new List<物品>();
         public readonly Dictionary<int, Character> Owners = new Dictionary<int, Character>();
@@ -38,7 +41,7 @@ namespace GameServer
 
     public partial class Server
     {
-        public const int 分配时间 = 30000, 离开时间 = 60000;    // 毫秒
+        public static int 分配时间 = 30000, 离开时间 = 60000;   // 毫秒
         public const int 无尽挑战波数 = 3, 财神铜钱 = 100;      // 天降财神每只怪按等级给的铜钱
     }
 
@@ -129,12 +132,12 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 副本里的玩家死亡：队伍里在这个副本的人都死了即失败，失败的结算没有物品
+        /// 副本里的玩家死亡或离开：队伍里在这个副本的人都死了、又没人付得起复活即失败，失败的结算没有物品
         /// </summary>
         public void CopyDeath()
         {
             Character ch = mChara;
-            if (null != ch && 0 != ch.副本ID && Team(ch).All(c => c.HP <= 0))
+            if (null != ch && 0 != ch.副本ID && Team(ch).All(c => c.HP <= 0 && !CanRelife(c)))
                 Settle(false);
         }
 
@@ -213,6 +216,27 @@ namespace GameServer
                 With(c, s => s.VitalityEvent(Assets.Script.LuaSupport.LuaDataTable.事件类型.通关任意副本, 0));
             }
             SendSettlement(st);
+            st.Timer = new Timer(_ => { lock (mServer.Lock) TimeUp(st); }, null, Server.分配时间, Server.离开时间 - Server.分配时间);
+        }
+
+        /// <summary>
+        /// 结算的倒计时到：分配时间到时替没掷点的人掷点、队长没分的物品随机给队伍里的一个人；离开时间到时还在结算里的人回城
+        /// </summary>
+        void TimeUp(Settlement st)
+        {
+            if (st.分配结束)
+            {
+                st.Timer.Dispose();
+                st.Players.ToList().ForEach(c => With(c, s => s.LeaveCopyScene()));
+                return;
+            }
+            st.分配结束 = true;
+            for (int i = 0; i < st.Items.Count && st.Players.Count > 0; i++)
+                if (分配模式.掷点分配 == st.Mode)
+                    st.Players.FindAll(c => !st.Points[i].ContainsKey(c)).ForEach(c => st.Points[i][c] = (byte)mServer.Rand.Next(1, 101));
+                else if (!st.Owners.ContainsKey(i))
+                    Give(st, i, st.Players[mServer.Rand.Next(st.Players.Count)]);
+            Resolve(st);
         }
 
         void Give(Settlement st, int idx, Character to)

@@ -27,6 +27,7 @@ namespace GameServer
     {
         public Room 房间, 房间邀请;
         public int 副本ID, 副本关卡, 返回场景 = Server.出生场景;
+        public string 待提示;           // 场景载入完毕后的提示
         public readonly Dictionary<int, int> 副本次数 = new Dictionary<int, int>(), 购买次数 = new Dictionary<int, int>();
         public readonly List<int> 完成副本 = new List<int>();
         public DateTime 次数日期 = DateTime.UtcNow.Date;
@@ -65,7 +66,7 @@ namespace GameServer
         {
             switch ((发送消息类型)p.MessageID)
             {
-                case 发送消息类型.创建单人副本: EnterCopyScene(p.Int()); break;
+                case 发送消息类型.创建单人副本: EnterCopyScene(p.Int(), true); break;
                 case 发送消息类型.退出副本: LeaveCopyScene(); break;
                 case 发送消息类型.购买副本次数: BuyTimes(p.Int()); break;
                 case 发送消息类型.通关进传送阵: EnterTransPoint(); break;
@@ -166,16 +167,17 @@ namespace GameServer
         }
 
         /// <summary>
-        /// S2C_ChangeScene：离开当前场景，进入新场景（副本ID为0时不在副本）
+        /// S2C_ChangeScene：离开当前场景（和线路），进入新场景的位置（副本ID为0时不在副本；线路为0时不换线）
         /// </summary>
-        void ChangeScene(int scene, int inst, 场景类型 t)
+        void ChangeScene(int scene, int inst, 场景类型 t, int line = 0, double x = Server.出生X, double y = Server.出生Y)
         {
             Character ch = mChara;
             LeaveScene();
             ch.场景就绪 = false;
             ch.SceneID = scene;
-            ch.X = Server.出生X;
-            ch.Y = Server.出生Y;
+            ch.Line = 0 == line ? ch.Line : line;
+            ch.X = x;
+            ch.Y = y;
             if (0 == inst)
                 ch.总伤害 = 0;      // 战斗界面的输出伤害从进入场景算起（进入信息的总伤害为0）
             int[][] bps;
@@ -186,6 +188,16 @@ namespace GameServer
             for (int i = 0; i < bps.Length; i++)
                 w.Int(i).Int(bps[i][1]).Int(bps[i][2]);     // 怪物出生点
             Send(w.Byte((byte)t).Int(ch.擂台胜场).Int(0));
+        }
+
+        /// <summary>
+        /// 拒绝锁屏等切换场景的请求（进副本、换线）：客户端收到切换场景才解锁，留在原地重新进入这个场景，载入完毕后提示
+        /// </summary>
+        void Stay(string hints)
+        {
+            Character ch = mChara;
+            ch.待提示 = hints;
+            ChangeScene(ch.SceneID, ch.副本ID, 0 == ch.副本ID ? SceneType(ch.SceneID) : InstanceType(ch.副本ID), 0, ch.X, ch.Y);
         }
 
         #region 副本
@@ -201,13 +213,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 进入副本的检查：副本表的限制等级与每日次数
+        /// 进入副本的检查：副本表的限制等级与每日次数，活动的开放时间（活动表）
         /// </summary>
         string CanEnter(Character ch, int instId)
         {
             Table row = Instance(instId);
             if (null == row)
                 return "副本不存在";
+            if (null != ActivityRow(instId) && !ActivityOpen(ActivityRow(instId)))
+                return "活动未开放";
             if (ch.Level < SocietyTables.Int(row, 7))
                 return "等级不足" + SocietyTables.Int(row, 7) + "级";
             if (ch.TimesToday(instId) >= SocietyTables.Int(row, 8) + (ch.购买次数.ContainsKey(instId) ? ch.购买次数[instId] : 0))
@@ -215,12 +229,16 @@ namespace GameServer
             return null;
         }
 
-        void EnterCopyScene(int instId)
+        /// <param name="locked">客户端锁屏等着切换场景</param>
+        void EnterCopyScene(int instId, bool locked = false)
         {
             string error = CanEnter(mChara, instId);
             if (null != error)
             {
-                Prompt(error);
+                if (locked)
+                    Stay(error);
+                else
+                    Prompt(error);
                 return;
             }
             if (0 == mChara.副本ID)
@@ -292,14 +310,17 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 退出副本（副本外的战斗场景也一样）回城；死亡状态退出的人回城时复活
+        /// 退出副本（副本外的战斗场景也一样）回城；死亡状态退出的人回城时复活；留下的队友再看是否全队失败
         /// </summary>
         void LeaveCopyScene()
         {
+            List<Character> rest = Team(mChara).FindAll(c => c != mChara);
             LeaveSettlement();
             if (QuitMatch() || (0 == mChara.副本ID && SceneType(mChara.SceneID) == 场景类型.城镇))
                 return;
             mChara.副本ID = 0;
+            if (rest.Count > 0)
+                With(rest[0], s => s.CopyDeath());
             if (mChara.HP <= 0)
                 mChara.HP = mChara.MaxHP;
             ChangeScene(mChara.返回场景, 0, 场景类型.城镇);
