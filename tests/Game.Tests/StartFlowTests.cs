@@ -51,7 +51,7 @@ frames 30
 tap 确认提示/确认按钮
 frames 150";
 
-        readonly server::GameServer.Server mServer = new server::GameServer.Server();
+        internal readonly server::GameServer.Server mServer = new server::GameServer.Server();
 
         public StartFlowTests()
         {

@@ -1,0 +1,225 @@
+extern alias server;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.Script.Network.Messages;
+using Assets.Script.Network.TcpIP;
+using Assets.Script.Objects.Characters;
+using Assets.Script.Shared;
+using Assets.Script.Text;
+using Assets.Script.Tools;
+using Assets.Script.UIHlp;
+using Assets.Script.UIView;
+using Assets.Script.UIView.CopyScene;
+using Assets.Script.UIView.Main;
+using Assets.Script.UIView.Popup;
+using UnityEngine;
+using Xunit;
+using S = server::GameServer;
+
+namespace Game.Tests
+{
+    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a copy's end and its countdowns, a refused locking request, a timed activity, a collecting task, an inlaid gem.</summary>
+    [Collection("Engine")]
+    public class ServerJobsTests : IDisposable
+    {
+        readonly StartFlowTests mStart = new StartFlowTests();
+        S.Server Server { get { return mStart.mServer; } }
+        S.Character Me { get { return Server.Characters[LocalPlayer.Inst.ActorName]; } }
+
+        public void Dispose()
+        {
+            S.Server.分配时间 = 30000;
+            S.Server.离开时间 = 60000;
+            mStart.Dispose();
+        }
+
+        const string OtherLine = "tap 非战斗主界面/换线按钮\nframes 30\ntap 换线列表/列表/表格/1\nframes 200\ntap 欢迎/确认按钮\nframes 10";
+        const string CopyScreen = "tap 非战斗主界面/寻路按钮\nframes 30\ntap 寻路追踪/列表/表格/3\nframes 300";
+        // 城外密林, one stage with 小妖 and 妖头目 before the player, the first fight's guide tapped away
+        const string Forest = CopyScreen + "\ntap 单人副本界面/章节列表/表格/1\nframes 20\ntap 单人副本界面/副本列表/表格/0/进入按钮\nframes 200\n"
+            + "tap 战前指导界面/指导图片\nframes 40\ntap 战前指导界面/指导图片\nframes 10";
+
+        static void Run(string commands) { StartFlowTests.Run(commands); }
+
+        void Enter()
+        {
+            StartFlowTests.UntilUpdated();
+            Run(StartFlowTests.Enter);
+        }
+
+        static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 300 && !done(); i++) Run("frames 10");
+            Assert.True(done());
+        }
+
+        /// <summary>The scene's monsters have one HP left (one hit kills them).</summary>
+        void Weaken(int scene) { lock (Server.Lock) Server.Monsters[scene].ForEach(m => m.HP = 1); }
+
+        [Fact]
+        public void ChangingLineLeavesTheOldLinesPlayers()
+        {
+            Enter();
+            var bot = new Bot(Server, "八戒");
+            Run("frames 30");
+            Assert.NotNull(GameObject.Find("CharaRootNode").transform.Find("八戒"));
+
+            Run(OtherLine);
+            Assert.Equal(2, LocalPlayer.Inst.InLineID);
+            Assert.Contains(LocalPlayer.Inst.ActorID, bot.Got(接收消息类型.离开场景).Select(r => r.Str()));     // line 1 saw him go
+            Assert.Null(GameObject.Find("CharaRootNode").transform.Find("八戒"));
+        }
+
+        [Fact]
+        public void ACopyFailsWhenNoneOfTheDeadCanReviveElseTheRevivedGoOnToTheVictory()
+        {
+            Enter();
+            Run(Forest);
+            lock (Server.Lock) Me.HP = 1;                       // no relife item, no gold
+            Until(() => UISingleViewFadePanel<SingledCSWinnerView>.Inst != null);
+            Assert.True(UISingleViewFadePanel<SingledCSWinnerView>.Inst.失败提示.activeSelf);
+            Run("tap 单人副本结算/关闭按钮\nframes 200");
+
+            // day 1's login gift: five 金创药, the relife item
+            Run("tap 非战斗主界面/日常按钮\nframes 30\ntap 日常界面/累计登录列表/表格/0/领取按钮\nframes 30\ntap 日常界面/关闭按钮\nframes 10\n" + Forest);
+            lock (Server.Lock) Me.HP = 1;
+            Until(() => DeathPopupDialog.Inst != null);
+            Run("frames 60");
+            Assert.True(UISingleViewFadePanel<SingledCSWinnerView>.Inst == null);
+            Weaken(104);
+            Run("tap 死亡复活/复活按钮\nframes 30\ntap 战斗主界面/攻击按钮/普攻按钮");
+            Until(() => UISingleViewFadePanel<SingledCSWinnerView>.Inst != null);
+            Assert.False(UISingleViewFadePanel<SingledCSWinnerView>.Inst.失败提示.activeSelf);
+        }
+
+        [Fact]
+        public void AnEndedAssignmentTimeRollsForThoseWhoDidNotAndTheLeaveTimeSendsAllToTheTown()
+        {
+            S.Server.分配时间 = 300;
+            S.Server.离开时间 = 1000;
+            Enter();
+            var bot = new Bot(Server, "八戒");
+            bot.Do(发送消息类型.创建多人房间, w => w.Int(3).Str(""));      // 妖洞深处, dice
+            Run("tap 非战斗主界面/副本按钮\nframes 30\ntap 多人副本界面/房间列表/表格/0\nframes 30\ntap 副本房间界面/准备按钮组/准备按钮\nframes 10");
+            bot.Do(发送消息类型.房间操作, w => w.Int((int)房间参数类型.队长开始).Int(0));
+            bot.Do(发送消息类型.场景加载完毕, w => w);
+            Run("frames 200\ntap 战前指导界面/指导图片\nframes 40\ntap 战前指导界面/指导图片\nframes 10");
+            Weaken(103);
+            Run("tap 战斗主界面/攻击按钮/普攻按钮\nframes 30");
+            Assert.NotNull(UISingleViewFadePanel<ItemAssigningCastDiceView>.Inst);
+
+            Until(() => AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.CastDictItems.All(i => i.IsAssigned));     // none rolled
+            Until(() => UISingleViewFadePanel<NoFightMainView>.Inst != null);
+            Assert.Equal(100, LocalPlayer.Inst.InSceneID);
+            Assert.Equal(0, bot.Chara.副本ID);
+        }
+
+        [Fact]
+        public void ARefusedCopyEntryUnlocksTheScreenAndItsPromptShowsInTheReloadedTown()
+        {
+            Enter();
+            lock (Server.Lock) Me.副本次数[1] = 5;      // 城外小径's entries of the day are used up
+            Run(CopyScreen + "\ntap 单人副本界面/副本列表/表格/0/进入按钮\nframes 10");
+            Assert.False(AutoSingleT<TcpIPNetwork>.Inst.NetMsgScreenLocked);
+
+            Until(() => GameObject.Find("错误提示") != null);
+            Assert.Equal("今日进入次数已满", GameObject.Find("错误提示").GetComponent<PopupDialogView>().内容.内容);
+            Assert.Equal(100, LocalPlayer.Inst.InSceneID);
+        }
+
+        static string Label(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
+
+        [Fact]
+        public void AnActivityWithNoDatesShowsNoneAndItsLinkIsRefusedOutsideItsHours()
+        {
+            Enter();
+            var hours = S.SocietyTables.Row("Activity", 902);     // 天降财神, closed all day for the test
+            object from = hours[5], to = hours[6];
+            hours[5] = hours[6] = "00:00";
+            try
+            {
+                Run("tap 非战斗主界面/活动按钮\nframes 30\ntap 活动界面/限时活动页签\nframes 30\ntap 活动界面/限时列表/限时活动模板(Clone)\nframes 30");
+                Assert.Equal(SharedShowStrings.无期限.ToString(), Label("活动界面/限时列表/限时活动模板(Clone)/开放日期"));
+                Run("tap 活动界面/限时列表/限时活动模板(Clone)/描述/底板/前往\nframes 60");
+                Assert.Equal("活动未开放", GameObject.Find("错误提示").GetComponent<PopupDialogView>().内容.内容);
+                Assert.Equal(100, LocalPlayer.Inst.InSceneID);
+            }
+            finally { hours[5] = from; hours[6] = to; }
+        }
+
+        [Fact]
+        public void AnItemBoughtCountsAtOnceForTheTaskThatCollectsIt()
+        {
+            Enter();
+            // the first task's 100 铜钱, then five 玄铁 from the mall; 收集玄铁 (a day-to-day task) wants three
+            Run("tap 非战斗主界面/任务按钮\nframes 30\ntap 任务界面/按钮\nframes 300\ntap 非战斗主界面/NPC对话气泡/翻转面板\nframes 30\ntap 任务界面/按钮\nframes 60\n"
+                + "tap 任务界面/关闭按钮\nframes 20\ntap 非战斗主界面/商城按钮\nframes 30\ntap 商城界面/材料页签\nframes 20\ntap 商城界面/列表/表格/0/购买按钮\nframes 30\n"
+                + "tap 买卖物品/确认按钮\nframes 30\ntap 商城界面/关闭按钮\nframes 20\n"
+                + "tap 非战斗主界面/任务按钮\nframes 30\ntap 任务界面/列表/任务类型模板(Clone)#2/任务容器/任务条目模板(Clone)\nframes 20");
+            Assert.Equal("收集玄铁", Label("任务界面/任务内容/底板/收集玄铁"));
+            Assert.Contains(GameObject.Find("任务界面/任务内容/底板").GetComponentsInChildren<UILabel>(), l => l.text == "3/3");
+        }
+
+        [Fact]
+        public void AGemInlaidInTheWeaponAddsItsAttackOnceWorn()
+        {
+            Enter();
+            lock (Server.Lock)
+            {
+                Me.Bag[0] = new S.物品 { ID = 1002, Count = 1, Slots = 1 };     // 九齿钉耙 (12-18) with a hole
+                Me.Bag[1] = new S.物品 { ID = 7001, Count = 1 };                // 红宝石: +5 最小攻击 in a weapon
+                Me.Money = 50;
+            }
+            // entering the scene again (another line) sends the bag; the inlay screen from the bag, then the weapon worn
+            Run(OtherLine + "\ntap 非战斗主界面/背包按钮\nframes 30\ntap 人物背包界面/底板/物品栏模板/去镶嵌\nframes 30\n"
+                + "tap 装备镶嵌界面/背包面板/物品栏模板/格子/滚动相机/滚动容器/0/IconViewDynamicItem\nframes 20\ntap 装备物品详情/选中按钮\nframes 30\n"
+                + "tap 装备镶嵌界面/背包面板/物品栏模板/标签页2\nframes 20\ntap 装备镶嵌界面/背包面板/物品栏模板/格子/滚动相机/滚动容器/0/IconViewDynamicItem\nframes 20\n"
+                + "tap 镶嵌物品详情/镶嵌按钮\nframes 30\ntap 装备镶嵌界面/关闭按钮\nframes 20\n"
+                + "tap 非战斗主界面/背包按钮\nframes 30\ntap 人物背包界面/底板/物品栏模板/格子/滚动相机/滚动容器/0/IconViewDynamicItem\nframes 20\n"
+                + "tap 背包物品介绍界面/物品图标\nframes 20\ntap 装备物品详情/装备按钮\nframes 20\ntap 人物背包界面/关闭按钮\nframes 20\ntap 非战斗主界面/角色按钮\nframes 40");
+            Assert.Equal("27-33", Label("人物属性界面/属性面板/普通攻击"));    // 10 + 12 + 5 - 15 + 18 at level 1
+        }
+
+        /// <summary>A second player with no client: a session of the stand-in server fed the requests that the game sends, keeping what it is sent.</summary>
+        sealed class Bot
+        {
+            readonly S.Server mServer;
+            readonly MemoryStream mGot = new MemoryStream();
+            readonly S.Session mSession;
+            public readonly S.Character Chara;
+
+            public Bot(S.Server server, string name)
+            {
+                mServer = server;
+                mSession = new S.Session(server, mGot);
+                var account = new S.Account { Name = name, UserID = name };
+                lock (server.Lock) server.Tickets[name] = new S.Ticket { Account = account, SysID = "1" };
+                Do(发送消息类型.创建角色, w => w.Str(name).Str("1").Long(0).Str(name).Str(name).Int(1));
+                Chara = account.Characters.Single();
+                Do(发送消息类型.进入游戏, w => w.Str(Chara.ActorID).Str(name).Str("1").Long(0).Str(name));
+                Do(发送消息类型.场景加载完毕, w => w);
+            }
+
+            public void Do(发送消息类型 id, Func<S.PacketWriter, S.PacketWriter> fields)
+            {
+                mSession.Handle(new S.PacketReader(fields(new S.PacketWriter((int)id, false)).ToFrame(), 4));
+            }
+
+            /// <summary>The messages of that id that it was sent, each to be read from its first field.</summary>
+            public List<S.PacketReader> Got(接收消息类型 id)
+            {
+                byte[] all;
+                lock (mServer.Lock) all = mGot.ToArray();
+                var got = new List<S.PacketReader>();
+                for (int at = 0; at < all.Length; at += 4 + BitConverter.ToInt32(all, at))
+                {
+                    var r = new S.PacketReader(all.Skip(at + 4).Take(BitConverter.ToInt32(all, at)).ToArray(), 1);
+                    if (r.MessageID == (int)id) got.Add(r);
+                }
+                return got;
+            }
+        }
+    }
+}
