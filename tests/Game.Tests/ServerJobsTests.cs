@@ -12,6 +12,7 @@ using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView;
 using Assets.Script.UIView.CopyScene;
+using Assets.Script.UIView.Login;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Popup;
 using UnityEngine;
@@ -35,7 +36,6 @@ namespace Game.Tests
             mStart.Dispose();
         }
 
-        const string OtherLine = "tap 非战斗主界面/换线按钮\nframes 30\ntap 换线列表/列表/表格/1\nframes 200\ntap 欢迎/确认按钮\nframes 10";
         const string CopyScreen = "tap 非战斗主界面/寻路按钮\nframes 30\ntap 寻路追踪/列表/表格/3\nframes 300";
         // 城外密林, one stage with 小妖 and 妖头目 before the player, the first fight's guide tapped away
         const string Forest = CopyScreen + "\ntap 单人副本界面/章节列表/表格/1\nframes 20\ntap 单人副本界面/副本列表/表格/0/进入按钮\nframes 200\n"
@@ -55,6 +55,16 @@ namespace Game.Tests
             Assert.True(done());
         }
 
+        /// <summary>Line 2 by the main screen's 换线按钮, its town loaded.</summary>
+        static void OtherLine()
+        {
+            Run("tap 非战斗主界面/换线按钮\nframes 30\ntap 换线列表/列表/表格/1\nframes 30");
+            Until(() => 2 == LocalPlayer.Inst.InLineID && Loaded());
+            Run("tap 欢迎/确认按钮\nframes 10");
+        }
+
+        static bool Loaded() { return UISingleViewFadePanel<LoadingSceneUIView>.Inst == null; }
+
         /// <summary>The scene's monsters have one HP left (one hit kills them).</summary>
         void Weaken(int scene) { lock (Server.Lock) Server.Monsters[scene].ForEach(m => m.HP = 1); }
 
@@ -63,13 +73,12 @@ namespace Game.Tests
         {
             Enter();
             var bot = new Bot(Server, "八戒");
-            Run("frames 30");
-            Assert.NotNull(GameObject.Find("CharaRootNode").transform.Find("八戒"));
+            Func<bool> seen = () => null != GameObject.Find("CharaRootNode/八戒");
+            Until(seen);
 
-            Run(OtherLine);
-            Assert.Equal(2, LocalPlayer.Inst.InLineID);
+            OtherLine();
             Assert.Contains(LocalPlayer.Inst.ActorID, bot.Got(接收消息类型.离开场景).Select(r => r.Str()));     // line 1 saw him go
-            Assert.Null(GameObject.Find("CharaRootNode").transform.Find("八戒"));
+            Assert.False(seen());
         }
 
         [Fact]
@@ -105,7 +114,9 @@ namespace Game.Tests
             Run("tap 非战斗主界面/副本按钮\nframes 30\ntap 多人副本界面/房间列表/表格/0\nframes 30\ntap 副本房间界面/准备按钮组/准备按钮\nframes 10");
             bot.Do(发送消息类型.房间操作, w => w.Int((int)房间参数类型.队长开始).Int(0));
             bot.Do(发送消息类型.场景加载完毕, w => w);
-            Run("frames 200\ntap 战前指导界面/指导图片\nframes 40\ntap 战前指导界面/指导图片\nframes 10");
+            Run("frames 30");
+            Until(() => 103 == LocalPlayer.Inst.InSceneID && Loaded());
+            Run("tap 战前指导界面/指导图片\nframes 40\ntap 战前指导界面/指导图片\nframes 10");
             Weaken(103);
             Run("tap 战斗主界面/攻击按钮/普攻按钮\nframes 30");
             Assert.NotNull(UISingleViewFadePanel<ItemAssigningCastDiceView>.Inst);
@@ -121,8 +132,9 @@ namespace Game.Tests
         {
             Enter();
             lock (Server.Lock) Me.副本次数[1] = 5;      // 城外小径's entries of the day are used up
-            Run(CopyScreen + "\ntap 单人副本界面/副本列表/表格/0/进入按钮\nframes 10");
-            Assert.False(AutoSingleT<TcpIPNetwork>.Inst.NetMsgScreenLocked);
+            Run(CopyScreen + "\ntap 单人副本界面/副本列表/表格/0/进入按钮");
+            Assert.True(AutoSingleT<TcpIPNetwork>.Inst.NetMsgScreenLocked);
+            Until(() => !AutoSingleT<TcpIPNetwork>.Inst.NetMsgScreenLocked);
 
             Until(() => GameObject.Find("错误提示") != null);
             Assert.Equal("今日进入次数已满", GameObject.Find("错误提示").GetComponent<PopupDialogView>().内容.内容);
@@ -173,7 +185,8 @@ namespace Game.Tests
                 Me.Money = 50;
             }
             // entering the scene again (another line) sends the bag; the inlay screen from the bag, then the weapon worn
-            Run(OtherLine + "\ntap 非战斗主界面/背包按钮\nframes 30\ntap 人物背包界面/底板/物品栏模板/去镶嵌\nframes 30\n"
+            OtherLine();
+            Run("tap 非战斗主界面/背包按钮\nframes 30\ntap 人物背包界面/底板/物品栏模板/去镶嵌\nframes 30\n"
                 + "tap 装备镶嵌界面/背包面板/物品栏模板/格子/滚动相机/滚动容器/0/IconViewDynamicItem\nframes 20\ntap 装备物品详情/选中按钮\nframes 30\n"
                 + "tap 装备镶嵌界面/背包面板/物品栏模板/标签页2\nframes 20\ntap 装备镶嵌界面/背包面板/物品栏模板/格子/滚动相机/滚动容器/0/IconViewDynamicItem\nframes 20\n"
                 + "tap 镶嵌物品详情/镶嵌按钮\nframes 30\ntap 装备镶嵌界面/关闭按钮\nframes 20\n"
