@@ -142,6 +142,9 @@ namespace Game.Tests
             Frames(5);
             var details = (ItemDetailsPopupDialog)Popup();
             Assert.False(details.关闭按钮.activeSelf);
+            var texts = details.内容.Units.OfType<UILabel>().Select(l => l.text).ToList();
+            Assert.Contains("1000", texts);     // 新手礼包's 铜钱 and 玄铁
+            Assert.Contains("玄铁。", texts);
             UICamera.Tap(details.领取按钮);
             var take = Assert.Single(Sent());
             Assert.Equal(2501, take.Key);
