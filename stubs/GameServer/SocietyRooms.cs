@@ -166,12 +166,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// S2C_ChangeScene：离开当前场景，进入新场景（副本ID为0时不在副本）
+        /// S2C_ChangeScene：离开当前场景和房间（客户端换场景时关掉房间界面，不发离开），进入新场景（副本ID为0时不在副本）
         /// </summary>
         void ChangeScene(int scene, int inst, 场景类型 t)
         {
             Character ch = mChara;
             LeaveScene();
+            LeaveRoom();
             ch.场景就绪 = false;
             ch.SceneID = scene;
             ch.X = Server.出生X;

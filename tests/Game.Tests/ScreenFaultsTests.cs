@@ -7,6 +7,8 @@ using Assets.Script.Shared;
 using Assets.Script.Text;
 using Assets.Script.Tools;
 using Assets.Script.UIHlp;
+using Assets.Script.UIView;
+using Assets.Script.UIView.CopyScene;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.Skill;
@@ -76,6 +78,18 @@ namespace Game.Tests
             StartFlowTests.Run(StartFlowTests.Enter.Replace("tester", "tester2"));
             Assert.Single(UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>(), t => t.name == "CharaRootNode");
             Assert.NotNull(UnityEngine.GameObject.Find("CharaRootNode").transform.Find(LocalPlayer.Inst.ActorName));
+        }
+
+        [Fact]
+        public void APlayerWhoLeavesForAnotherSceneLeavesHisRoomSoHisNextRoomIsHisOwn()
+        {
+            const string create = "\ntap 非战斗主界面/副本按钮\nframes 60\ntap 多人副本界面/创建房间按钮\nframes 30\ntap 创建房间/确认按钮\nframes 60";
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.Enter + create + "\ntype 副本房间界面/聊天面板/聊天框模板/输入框 @g 101"
+                + "\ntap 副本房间界面/聊天面板/聊天框模板/发送按钮大组/发送按钮大\nframes 200\ntap 战斗主界面/退出副本按钮\nframes 10\ntap 确认提示/确认按钮\nframes 200" + create);
+            var room = UISingleViewFadePanel<CopySceneRoomView>.Inst;     // a new room of his own, not 已在房间中 (he stayed in the one he left)
+            Assert.Equal("2", room.房间编号.text);
+            Assert.Equal(LocalPlayer.Inst.ActorName, room.transform.Find("玩家0/玩家名字").GetComponent<UILabel>().text);
         }
     }
 }
