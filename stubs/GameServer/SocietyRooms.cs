@@ -167,12 +167,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// S2C_ChangeScene：离开当前场景（和线路），进入新场景的位置（副本ID为0时不在副本；线路为0时不换线）
+        /// S2C_ChangeScene：离开当前场景和房间（客户端换场景时关掉房间界面，不发离开），进入新场景的位置（副本ID为0时不在副本；线路为0时不换线）
         /// </summary>
         void ChangeScene(int scene, int inst, 场景类型 t, int line = 0, double x = Server.出生X, double y = Server.出生Y)
         {
             Character ch = mChara;
             LeaveScene();
+            LeaveRoom();
             ch.场景就绪 = false;
             ch.SceneID = scene;
             ch.Line = 0 == line ? ch.Line : line;
