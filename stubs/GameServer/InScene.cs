@@ -117,7 +117,7 @@ namespace GameServer
             return perLevel * ch.Level + (int)ch.Equips.Values.Sum(it =>
             {
                 var up = SocietyTables.Rows("EquipUpgrade").Find(r => r.I(1) == it.ID && r.I(2) == it.Strong);
-                return SocietyTables.Row("Equip", it.ID).Get(col).Number * (1 + (null == up ? 0 : up.Get(3).Number)) + Gems(it, col);
+                return SocietyTables.Row("Equip", it.ID).Get(col).Number * (null == up ? 1 : up.Get(3).Number) + Gems(it, col);
             });
         }
 

@@ -35,7 +35,12 @@ namespace GameServer
             w.Int(it.Strong).Int(it.Row.I(8)).Int(it.Slots);
             for (int i = 0; i < 7; i++)
                 w.Int(0);
-            w.Byte(0).Byte(0).Byte(0).Byte((byte)it.Inlays.Count);
+            var equip = SocietyTables.Row("Equip", it.ID);
+            var cols = Enumerable.Range(5, 4).Where(col => 0 != equip.Get(col).Number).ToList();     // 基础属性：装备表里不为0的那几列
+            w.Byte((byte)cols.Count);
+            foreach (int col in cols)
+                w.Byte((byte)Prop(col)).Double(equip.Get(col).Number);
+            w.Byte(0).Byte(0).Byte((byte)it.Inlays.Count);
             foreach (var kv in it.Inlays)
                 w.Byte(kv.Key).Int(kv.Value).Byte(0);
             return w;
@@ -524,11 +529,19 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 装备上镶嵌的宝石给装备表某一列属性（从第5列起：最小攻击 最大攻击 生命 防御）的加成：镶嵌物品表里镶在该部位上的该属性项（属性表）
+        /// 装备表某一列属性（从第5列起：最小攻击 最大攻击 生命 防御）的属性项（属性表）
+        /// </summary>
+        static int Prop(int col)
+        {
+            return SocietyTables.Rows("Prop").Find(r => r.S(2) == new[] { "最小攻击", "最大攻击", "生命", "防御" }[col - 5]).I(1);
+        }
+
+        /// <summary>
+        /// 装备上镶嵌的宝石给装备表某一列属性的加成：镶嵌物品表里镶在该部位上的该属性项
         /// </summary>
         static double Gems(物品 it, int col)
         {
-            int prop = SocietyTables.Rows("Prop").Find(r => r.S(2) == new[] { "最小攻击", "最大攻击", "生命", "防御" }[col - 5]).I(1);
+            int prop = Prop(col);
             return it.Inlays.Values.Sum(gem =>
             {
                 var attrs = SocietyTables.Row("InlayItem", gem).T(9 + it.Row.I(5));

@@ -278,14 +278,15 @@ namespace Game.Tests
             Assert.EndsWith("九齿钉耙", ((EquipItemDetailDialog)LastPopup()).标题面板.装备名.text);     // in its quality colour
         }
 
-        // a bag of one equipment (its level, intensify level, holes, prefixes and skills, attribute counts, inlays), the material that intensifying it needs and a gem
+        // a bag of one equipment (its level, intensify level, holes, prefixes and skills, base attributes 最小攻击 10 and 最大攻击 20, prefix and suffix counts, inlays), the material that intensifying it needs and a gem
         static Action<Stream> EquipBag(int lv, int holes = 0) => s =>
         {
             s.Write((byte)BagType.bag); s.Write((short)30); s.Write((short)3);
             s.Write((short)0); s.Write(1001); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
             s.Write(lv); s.Write(1); s.Write(holes);
             for (int i = 0; i < 7; i++) s.Write(0);
-            for (int i = 0; i < 4; i++) s.Write((byte)0);
+            s.Write((byte)2); s.Write((byte)34); s.Write(10.0); s.Write((byte)35); s.Write(20.0);
+            for (int i = 0; i < 3; i++) s.Write((byte)0);
             s.Write((short)1); s.Write(3001); s.Write((short)5); s.Write((byte)0); s.Write((byte)0);
             s.Write((short)2); s.Write(7001); s.Write((short)3); s.Write((byte)0); s.Write((byte)0);
         };
@@ -312,6 +313,26 @@ namespace Game.Tests
             UICamera.Tap(SingletonMBT<NGUI2DRootPanel>.Inst.GetComponentInChildren<EquipItemDetailDialog>().选中按钮);
             Frames(30);
             return view;
+        }
+
+        [Fact]
+        public void TheItemDetailsShowTheEquipmentsAttackAndTheGemsAttributesByPartFromTheirTemplates()
+        {
+            var root = InScene();
+            Opened<CharacterBagView>(0, () => SharedUIViewData.LoadUIViewRes<CharacterBagView>(界面类型.人物背包界面));
+            Func<int, string[]> details = id =>     // the bag item's details, opened by its picture as the bag's item view does
+            {
+                UICamera.Tap(ItemGridsViewPanel.Inst.格子.GetComponentsInChildren<IconViewDynamicItem>().First(i => i.ItemData.id == id).gameObject);
+                Frames(10);
+                UICamera.Tap(UISingleViewFadePanel<BagItemPresentView>.Inst.物品图标);
+                Frames(10);
+                return LastPopup().内容.Units.OfType<UILabel>().Select(l => l.text).ToArray();
+            };
+            Assert.Contains("攻击：11~22", details(1001));     // the base attributes times the ratio of the intensify level +1 (1.1)
+            PopupDialogView.CloseDialogs();
+            UICamera.Tap(ItemGridsViewPanel.Inst.标签页[(int)背包筛选类型.宝石].gameObject);
+            Frames(5);
+            Assert.Equal(new[] { "武器 ", "最小攻击+5", "头部 ", "防御+5" }, details(7001).Skip(1).Take(4));
         }
 
         [Fact]
