@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Assets.Script.Network.Messages;
 using Assets.Script.Shared;
 using Assets.Script.Text;
@@ -57,6 +58,14 @@ namespace Game.Tests
             var sent = mScene.Sent(502);
             Assert.Equal(3, sent.Read(out int index));
             Assert.Equal(2, sent.Read(out int count));
+        }
+
+        [Fact]
+        public void TheGottenItemsPopupNamesTheMoneyAsTheItems()
+        {
+            mScene.Feed(接收消息类型.使用礼包反馈, s => { s.Write(5001); s.Write(2); s.Write(3001); s.Write(5); s.Write((int)货币类型.铜钱); s.Write(1000); });
+            var names = UnityEngine.Object.FindObjectOfType<GottaItemDialog>().GetComponentsInChildren<IconViewStaticItem>().Select(i => i.物品名.text);
+            Assert.Equal(new[] { "玄铁", "铜钱" }, names);
         }
 
         [Fact]

@@ -15,11 +15,12 @@ namespace Assets.Script.UIHlp
 {
     public static partial class SharedUIViewData
     {
-        /// <summary>按物品ID的图标, 数量count; showName时显示物品表的名字</summary>
+        /// <summary>按物品ID的图标, 数量count; showName时显示物品表的名字(货币类型的ID是属性表的名字)</summary>
         public static IconViewStaticItem AddStaticItemIcon(int itemID, int count, GameObject parent, UIPanel panel = null, bool showName = false, int fontSize = 17, int offsetX = 0, int offsetY = 0)
         {
             ItemLuaTable.ValDesc val = showName ? ItemLuaTable.Inst[itemID] : null;
-            IconViewStaticItem icon = AddIcon<IconViewStaticItem>(parent, panel, showName ? (null != val ? val.Name : " ") : string.Empty, fontSize);
+            PropLuaTable.ValDesc coin = showName && System.Enum.IsDefined(typeof(货币类型), itemID) ? PropLuaTable.Inst[itemID] : null;
+            IconViewStaticItem icon = AddIcon<IconViewStaticItem>(parent, panel, showName ? (null != val ? val.Name : null != coin ? coin.Name1 : " ") : string.Empty, fontSize);
             if (null != icon)
             {
                 icon.SetData(itemID, count, new Vector3(offsetX, offsetY), true, false);
