@@ -231,6 +231,8 @@ namespace Assets.Script.UIView.Society
 			if (opt == Scrolling.TableItemOpt.add || opt == Scrolling.TableItemOpt.insert)
 			{
 				item.GetComponent<MailItemTemplate>().SetParams(index, (邮件分类)ps[0], (int)ps[1], ps[2] as MailInfo);
+				// 行会复用: 选中的只是正在阅读的那封, 否则点另一封时它的勾(上一封留下的)会被点掉
+				item.GetComponent<UIToggle>().value = mReadingID == (int)ps[1];
 			}
 		}
 
