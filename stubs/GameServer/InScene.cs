@@ -365,7 +365,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 加经验，满角色表该等级的升级所需经验升一级（升级事件，生命回满，重发战斗属性）；角色表没有下一级时不再升级
+        /// 加经验，满角色表该等级的升级所需经验升一级（升级事件，生命回满，重发战斗属性，告诉在线的好友）；角色表没有下一级时不再升级
         /// </summary>
         void AddExp(long exp)
         {
@@ -388,6 +388,8 @@ namespace GameServer
                 LearnSkills();
                 SendSkills();
                 Send(CombatInfo(new PacketWriter(接收消息类型.更新战斗属性), ch));
+                foreach (Character c in mServer.在线.Keys.Where(c => c.好友.Contains(ch)).ToList())
+                    SendTo(c, FriendUpdate(好友类型.好友, ch));
             }
             SendConsume();
         }

@@ -293,7 +293,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 写邮件：附带的元宝、银两和背包物品（格子, 数量）从发件人扣除；结果0为成功
+        /// 写邮件：附带的元宝、银两和背包物品（格子, 数量）从发件人扣除；结果0为成功，不成时提示原因（写邮件界面对失败的结果不作声）
         /// </summary>
         void WriteMail(PacketReader p)
         {
@@ -328,6 +328,8 @@ namespace GameServer
                     SendConsume();
                 Deliver(to, m);
             }
+            else
+                Prompt(new[] { "", "等级需要达到" + SocietyTables.Const("WRITE_MAIL_LEVEL") + "级才能发送邮件", "收件人不存在", "元宝或银两不足", "附件物品不足" }[error]);
             Send(new PacketWriter(接收消息类型.写邮件结果).Int(error));
         }
 

@@ -21,7 +21,7 @@ using S = server::GameServer;
 
 namespace Game.Tests
 {
-    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a copy's end and its countdowns, a refused locking request, a timed activity, a collecting task, an inlaid gem.</summary>
+    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a copy's end and its countdowns, a refused locking request, a timed activity, a collecting task, an inlaid gem, a refused mail and a friend's level.</summary>
     [Collection("Engine")]
     public class ServerJobsTests : IDisposable
     {
@@ -193,6 +193,25 @@ namespace Game.Tests
                 + "tap 非战斗主界面/背包按钮\nframes 30\ntap 人物背包界面/底板/物品栏模板/格子/滚动相机/滚动容器/0/IconViewDynamicItem\nframes 20\n"
                 + "tap 背包物品介绍界面/物品图标\nframes 20\ntap 装备物品详情/装备按钮\nframes 20\ntap 人物背包界面/关闭按钮\nframes 20\ntap 非战斗主界面/角色按钮\nframes 40");
             Assert.Equal("27-33", Label("人物属性界面/属性面板/普通攻击"));    // 10 + 12 + 5 - 15 + 18 at level 1
+        }
+
+        [Fact]
+        public void AMailRefusedSaysWhyAndALevelUpReachesTheFriendsList()
+        {
+            Enter();
+            var bot = new Bot(Server, "八戒");
+            bot.Do(发送消息类型.申请好友, w => w.Str("").Str(LocalPlayer.Inst.ActorName));
+            Run("frames 30\ntap 非战斗主界面/消息栈模板(Clone)\nframes 20\ntap 更多玩家列表/列表/表格/0\nframes 20\ntap 确认提示/确认按钮\nframes 30\n"
+                + "tap 非战斗主界面/邮件按钮\nframes 30\ntap 邮件界面/好友列表/表格/0\nframes 10\ntap 邮件界面/发送按钮\nframes 30");
+            Assert.Equal("等级需要达到10级才能发送邮件", GameObject.Find("错误提示").GetComponent<PopupDialogView>().内容.内容);     // level 1, below WRITE_MAIL_LEVEL
+
+            // the first task's experience: the friend hears of the new level
+            Run("tap 错误提示/确认按钮\ntap 邮件界面/关闭按钮\nframes 20\ntap 非战斗主界面/任务按钮\nframes 30\ntap 任务界面/按钮\nframes 300\n"
+                + "tap 非战斗主界面/NPC对话气泡/翻转面板\nframes 30\ntap 非战斗主界面/NPC对话气泡/翻转面板\nframes 30\ntap 任务界面/按钮\nframes 60");
+            var told = bot.Got(接收消息类型.更新好友信息).Last();
+            told.Int(); told.Str(); told.Str();
+            Assert.Equal(LocalPlayer.Inst.Lvl, told.Int());
+            Assert.True(LocalPlayer.Inst.Lvl > 1);
         }
 
         /// <summary>A second player with no client: a session of the stand-in server fed the requests that the game sends, keeping what it is sent.</summary>
