@@ -280,6 +280,8 @@ namespace GameServer
         void SendSettlement(Settlement st)
         {
             int passed = (int)(DateTime.UtcNow - st.Start).TotalMilliseconds;
+            if (passed >= Server.离开时间)
+                return;     // 离开时间已到：还在的人正被送回城，不再发没有剩余时间的结算
             bool dice = 分配模式.掷点分配 == st.Mode;
             PacketWriter w = new PacketWriter(dice ? 接收消息类型.结算掷点分配 : 接收消息类型.结算队长分配)
                 .Int(Math.Max(0, Server.分配时间 - passed)).Int(Math.Max(0, Server.离开时间 - passed)).Byte((byte)(st.Victory ? 1 : 0)).Str(st.Leader.ActorID).Byte((byte)st.Players.Count);

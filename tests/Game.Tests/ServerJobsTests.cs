@@ -103,20 +103,27 @@ namespace Game.Tests
             Assert.False(UISingleViewFadePanel<SingledCSWinnerView>.Inst.失败提示.activeSelf);
         }
 
-        [Fact]
-        public void AnEndedAssignmentTimeRollsForThoseWhoDidNotAndTheLeaveTimeSendsAllToTheTown()
+        /// <summary>妖洞深处 (by dice) with 八戒, whose room the player joins (八戒 is its owner and starts it), the first fight's guide tapped away.</summary>
+        Bot CopyWithBot()
         {
-            S.Server.分配时间 = 300;
-            S.Server.离开时间 = 1000;
             Enter();
             var bot = new Bot(Server, "八戒");
-            bot.Do(发送消息类型.创建多人房间, w => w.Int(3).Str(""));      // 妖洞深处, dice
+            bot.Do(发送消息类型.创建多人房间, w => w.Int(3).Str(""));
             Run("tap 非战斗主界面/副本按钮\nframes 30\ntap 多人副本界面/房间列表/表格/0\nframes 30\ntap 副本房间界面/准备按钮组/准备按钮\nframes 10");
             bot.Do(发送消息类型.房间操作, w => w.Int((int)房间参数类型.队长开始).Int(0));
             bot.Do(发送消息类型.场景加载完毕, w => w);
             Run("frames 30");
             Until(() => 103 == LocalPlayer.Inst.InSceneID && Loaded());
             Run("tap 战前指导界面/指导图片\nframes 40\ntap 战前指导界面/指导图片\nframes 10");
+            return bot;
+        }
+
+        [Fact]
+        public void AnEndedAssignmentTimeRollsForThoseWhoDidNotAndTheLeaveTimeSendsAllToTheTown()
+        {
+            S.Server.分配时间 = 300;
+            S.Server.离开时间 = 1000;
+            var bot = CopyWithBot();
             Weaken(103);
             Run("tap 战斗主界面/攻击按钮/普攻按钮\nframes 30");
             Assert.NotNull(UISingleViewFadePanel<ItemAssigningCastDiceView>.Inst);
@@ -125,6 +132,8 @@ namespace Game.Tests
             Until(() => UISingleViewFadePanel<NoFightMainView>.Inst != null);
             Assert.Equal(100, LocalPlayer.Inst.InSceneID);
             Assert.Equal(0, bot.Chara.副本ID);
+            // the last settlement had leave time left (none left: the leader screen's leave countdown would restart itself at once, endlessly)
+            Assert.NotEqual(0f, AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.KickoutTimer);
         }
 
         [Fact]
