@@ -213,7 +213,8 @@ namespace GameServer
                 if (victory && !c.完成副本.Contains(st.InstID))
                     c.完成副本.Add(st.InstID);
                 With(c, s => s.SendChapters());
-                With(c, s => s.VitalityEvent(Assets.Script.LuaSupport.LuaDataTable.事件类型.通关任意副本, 0));
+                if (victory)
+                    With(c, s => s.VitalityEvent(Assets.Script.LuaSupport.LuaDataTable.事件类型.通关任意副本, 0));
             }
             SendSettlement(st);
             st.Timer = new Timer(_ => { lock (mServer.Lock) TimeUp(st); }, null, Server.分配时间, Server.离开时间 - Server.分配时间);

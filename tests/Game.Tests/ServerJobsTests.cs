@@ -89,6 +89,7 @@ namespace Game.Tests
             lock (Server.Lock) Me.HP = 1;                       // no relife item, no gold
             Until(() => UISingleViewFadePanel<SingledCSWinnerView>.Inst != null);
             Assert.True(UISingleViewFadePanel<SingledCSWinnerView>.Inst.失败提示.activeSelf);
+            Assert.Equal(0, Me.活跃度);                          // 通关任意副本 counts no failed copy
             Run("tap 单人副本结算/关闭按钮\nframes 200");
 
             // day 1's login gift: five 金创药, the relife item
@@ -101,6 +102,7 @@ namespace Game.Tests
             Run("tap 死亡复活/复活按钮\nframes 30\ntap 战斗主界面/攻击按钮/普攻按钮");
             Until(() => UISingleViewFadePanel<SingledCSWinnerView>.Inst != null);
             Assert.False(UISingleViewFadePanel<SingledCSWinnerView>.Inst.失败提示.activeSelf);
+            Assert.Equal(10, Me.活跃度);
         }
 
         /// <summary>妖洞深处 (by dice) with 八戒, whose room the player joins (八戒 is its owner and starts it), the first fight's guide tapped away.</summary>
