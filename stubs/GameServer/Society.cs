@@ -113,7 +113,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 连接断开：离线并通知在线的好友
+        /// 连接断开：离线并通知在线的好友；如离开副本，留下的队友再看是否全队失败
         /// </summary>
         public void Closed()
         {
@@ -121,11 +121,14 @@ namespace GameServer
             {
                 if (null == mChara || !mServer.在线.ContainsKey(mChara) || mServer.在线[mChara] != this)
                     return;
+                List<Character> rest = Team(mChara).FindAll(c => c != mChara);
                 LeaveRoom();
                 LeaveSettlement();
                 QuitMatch();
                 mServer.竞技场队列.Remove(mChara);
                 mServer.在线.Remove(mChara);
+                if (rest.Count > 0)
+                    With(rest[0], s => s.CopyDeath());
                 mChara.下线时间 = DateTime.UtcNow;
                 foreach (Character c in mServer.在线.Keys.Where(c => c.好友.Contains(mChara)).ToList())
                     SendTo(c, FriendUpdate(好友类型.好友, mChara));

@@ -105,6 +105,17 @@ namespace Game.Tests
             Assert.Equal(10, Me.活跃度);
         }
 
+        [Fact]
+        public void ATeammateWhoDisconnectsLeavesTheDeadWhoCannotReviveToFail()
+        {
+            var bot = CopyWithBot();
+            lock (Server.Lock) { bot.Chara.HP = 100000; Me.HP = 1; }
+            Until(() => DeathPopupDialog.Inst != null);
+            bot.Close();
+            Until(() => UISingleViewFadePanel<SingledCSWinnerView>.Inst != null);
+            Assert.True(UISingleViewFadePanel<SingledCSWinnerView>.Inst.失败提示.activeSelf);
+        }
+
         /// <summary>妖洞深处 (by dice) with 八戒, whose room the player joins (八戒 is its owner and starts it), the first fight's guide tapped away.</summary>
         Bot CopyWithBot()
         {
@@ -225,6 +236,9 @@ namespace Game.Tests
                 Do(发送消息类型.进入游戏, w => w.Str(Chara.ActorID).Str(name).Str("1").Long(0).Str(name));
                 Do(发送消息类型.场景加载完毕, w => w);
             }
+
+            /// <summary>Its connection closed, as the server ends a connection.</summary>
+            public void Close() { mSession.LeftScene(); mSession.Closed(); }
 
             public void Do(发送消息类型 id, Func<S.PacketWriter, S.PacketWriter> fields)
             {
