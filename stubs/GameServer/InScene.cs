@@ -169,12 +169,12 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 连接断开：同场景的人看到离开
+        /// 连接断开：同场景的人看到离开（角色已由另一个连接进入游戏时，他还在）
         /// </summary>
         public void LeftScene()
         {
             lock (mServer.Lock)
-                if (null != mChara && mServer.在线.ContainsKey(mChara))
+                if (null != mChara && mServer.在线.ContainsKey(mChara) && mServer.在线[mChara] == this)
                     LeaveScene();
         }
 

@@ -21,7 +21,7 @@ using S = server::GameServer;
 
 namespace Game.Tests
 {
-    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a copy's end and its countdowns, a refused locking request, a timed activity, a collecting task, an inlaid gem.</summary>
+    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a second sign-in, a copy's end, its countdowns and a teammate's disconnect, a refused locking request, a timed activity, a collecting task, an inlaid gem.</summary>
     [Collection("Engine")]
     public class ServerJobsTests : IDisposable
     {
@@ -73,12 +73,25 @@ namespace Game.Tests
         {
             Enter();
             var bot = new Bot(Server, "八戒");
-            Func<bool> seen = () => null != GameObject.Find("CharaRootNode/八戒");
-            Until(seen);
+            Until(Seen);
 
             OtherLine();
             Assert.Contains(LocalPlayer.Inst.ActorID, bot.Got(接收消息类型.离开场景).Select(r => r.Str()));     // line 1 saw him go
-            Assert.False(seen());
+            Assert.False(Seen());
+        }
+
+        static bool Seen() { return null != GameObject.Find("CharaRootNode/八戒"); }
+
+        [Fact]
+        public void AnOldConnectionClosingAfterASecondSignInLeavesThePlayerInTheScene()
+        {
+            Enter();
+            var bot = new Bot(Server, "八戒");
+            Until(Seen);
+            bot.Again();
+            bot.Close();
+            Run("frames 30");
+            Assert.True(Seen());
         }
 
         [Fact]
@@ -225,17 +238,26 @@ namespace Game.Tests
             readonly S.Session mSession;
             public readonly S.Character Chara;
 
-            public Bot(S.Server server, string name)
+            public Bot(S.Server server, string name) : this(server, name, null) { }
+
+            Bot(S.Server server, string name, S.Character chara)
             {
                 mServer = server;
                 mSession = new S.Session(server, mGot);
-                var account = new S.Account { Name = name, UserID = name };
-                lock (server.Lock) server.Tickets[name] = new S.Ticket { Account = account, SysID = "1" };
-                Do(发送消息类型.创建角色, w => w.Str(name).Str("1").Long(0).Str(name).Str(name).Int(1));
-                Chara = account.Characters.Single();
+                if (null == chara)
+                {
+                    var account = new S.Account { Name = name, UserID = name };
+                    lock (server.Lock) server.Tickets[name] = new S.Ticket { Account = account, SysID = "1" };
+                    Do(发送消息类型.创建角色, w => w.Str(name).Str("1").Long(0).Str(name).Str(name).Int(1));
+                    chara = account.Characters.Single();
+                }
+                Chara = chara;
                 Do(发送消息类型.进入游戏, w => w.Str(Chara.ActorID).Str(name).Str("1").Long(0).Str(name));
                 Do(发送消息类型.场景加载完毕, w => w);
             }
+
+            /// <summary>The same user signed in again on a new connection, entering the game with the same character.</summary>
+            public Bot Again() { return new Bot(mServer, Chara.Name, Chara); }
 
             /// <summary>Its connection closed, as the server ends a connection.</summary>
             public void Close() { mSession.LeftScene(); mSession.Closed(); }
