@@ -21,7 +21,7 @@ using S = server::GameServer;
 
 namespace Game.Tests
 {
-    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a copy's end and its countdowns, a refused locking request, a timed activity, a collecting task, an inlaid gem, a refused mail and a friend's level.</summary>
+    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a second sign-in, a copy's end, its countdowns and a teammate's disconnect, a refused locking request, a timed activity, a collecting task, an inlaid gem, a refused mail and a friend's level.</summary>
     [Collection("Engine")]
     public class ServerJobsTests : IDisposable
     {
@@ -73,12 +73,25 @@ namespace Game.Tests
         {
             Enter();
             var bot = new Bot(Server, "八戒");
-            Func<bool> seen = () => null != GameObject.Find("CharaRootNode/八戒");
-            Until(seen);
+            Until(Seen);
 
             OtherLine();
             Assert.Contains(LocalPlayer.Inst.ActorID, bot.Got(接收消息类型.离开场景).Select(r => r.Str()));     // line 1 saw him go
-            Assert.False(seen());
+            Assert.False(Seen());
+        }
+
+        static bool Seen() { return null != GameObject.Find("CharaRootNode/八戒"); }
+
+        [Fact]
+        public void AnOldConnectionClosingAfterASecondSignInLeavesThePlayerInTheScene()
+        {
+            Enter();
+            var bot = new Bot(Server, "八戒");
+            Until(Seen);
+            bot.Again();
+            bot.Close();
+            Run("frames 30");
+            Assert.True(Seen());
         }
 
         [Fact]
@@ -89,6 +102,7 @@ namespace Game.Tests
             lock (Server.Lock) Me.HP = 1;                       // no relife item, no gold
             Until(() => UISingleViewFadePanel<SingledCSWinnerView>.Inst != null);
             Assert.True(UISingleViewFadePanel<SingledCSWinnerView>.Inst.失败提示.activeSelf);
+            Assert.Equal(0, Me.活跃度);                          // 通关任意副本 counts no failed copy
             Run("tap 单人副本结算/关闭按钮\nframes 200");
 
             // day 1's login gift: five 金创药, the relife item
@@ -101,6 +115,33 @@ namespace Game.Tests
             Run("tap 死亡复活/复活按钮\nframes 30\ntap 战斗主界面/攻击按钮/普攻按钮");
             Until(() => UISingleViewFadePanel<SingledCSWinnerView>.Inst != null);
             Assert.False(UISingleViewFadePanel<SingledCSWinnerView>.Inst.失败提示.activeSelf);
+            Assert.Equal(10, Me.活跃度);
+        }
+
+        [Fact]
+        public void ATeammateWhoDisconnectsLeavesTheDeadWhoCannotReviveToFail()
+        {
+            var bot = CopyWithBot();
+            lock (Server.Lock) { bot.Chara.HP = 100000; Me.HP = 1; }
+            Until(() => DeathPopupDialog.Inst != null);
+            bot.Close();
+            Until(() => UISingleViewFadePanel<SingledCSWinnerView>.Inst != null);
+            Assert.True(UISingleViewFadePanel<SingledCSWinnerView>.Inst.失败提示.activeSelf);
+        }
+
+        /// <summary>妖洞深处 (by dice) with 八戒, whose room the player joins (八戒 is its owner and starts it), the first fight's guide tapped away.</summary>
+        Bot CopyWithBot()
+        {
+            Enter();
+            var bot = new Bot(Server, "八戒");
+            bot.Do(发送消息类型.创建多人房间, w => w.Int(3).Str(""));
+            Run("tap 非战斗主界面/副本按钮\nframes 30\ntap 多人副本界面/房间列表/表格/0\nframes 30\ntap 副本房间界面/准备按钮组/准备按钮\nframes 10");
+            bot.Do(发送消息类型.房间操作, w => w.Int((int)房间参数类型.队长开始).Int(0));
+            bot.Do(发送消息类型.场景加载完毕, w => w);
+            Run("frames 30");
+            Until(() => 103 == LocalPlayer.Inst.InSceneID && Loaded());
+            Run("tap 战前指导界面/指导图片\nframes 40\ntap 战前指导界面/指导图片\nframes 10");
+            return bot;
         }
 
         [Fact]
@@ -108,15 +149,7 @@ namespace Game.Tests
         {
             S.Server.分配时间 = 300;
             S.Server.离开时间 = 1000;
-            Enter();
-            var bot = new Bot(Server, "八戒");
-            bot.Do(发送消息类型.创建多人房间, w => w.Int(3).Str(""));      // 妖洞深处, dice
-            Run("tap 非战斗主界面/副本按钮\nframes 30\ntap 多人副本界面/房间列表/表格/0\nframes 30\ntap 副本房间界面/准备按钮组/准备按钮\nframes 10");
-            bot.Do(发送消息类型.房间操作, w => w.Int((int)房间参数类型.队长开始).Int(0));
-            bot.Do(发送消息类型.场景加载完毕, w => w);
-            Run("frames 30");
-            Until(() => 103 == LocalPlayer.Inst.InSceneID && Loaded());
-            Run("tap 战前指导界面/指导图片\nframes 40\ntap 战前指导界面/指导图片\nframes 10");
+            var bot = CopyWithBot();
             Weaken(103);
             Run("tap 战斗主界面/攻击按钮/普攻按钮\nframes 30");
             Assert.NotNull(UISingleViewFadePanel<ItemAssigningCastDiceView>.Inst);
@@ -125,6 +158,8 @@ namespace Game.Tests
             Until(() => UISingleViewFadePanel<NoFightMainView>.Inst != null);
             Assert.Equal(100, LocalPlayer.Inst.InSceneID);
             Assert.Equal(0, bot.Chara.副本ID);
+            // the last settlement had leave time left (none left: the leader screen's leave countdown would restart itself at once, endlessly)
+            Assert.NotEqual(0f, AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.KickoutTimer);
         }
 
         [Fact]
@@ -222,17 +257,29 @@ namespace Game.Tests
             readonly S.Session mSession;
             public readonly S.Character Chara;
 
-            public Bot(S.Server server, string name)
+            public Bot(S.Server server, string name) : this(server, name, null) { }
+
+            Bot(S.Server server, string name, S.Character chara)
             {
                 mServer = server;
                 mSession = new S.Session(server, mGot);
-                var account = new S.Account { Name = name, UserID = name };
-                lock (server.Lock) server.Tickets[name] = new S.Ticket { Account = account, SysID = "1" };
-                Do(发送消息类型.创建角色, w => w.Str(name).Str("1").Long(0).Str(name).Str(name).Int(1));
-                Chara = account.Characters.Single();
+                if (null == chara)
+                {
+                    var account = new S.Account { Name = name, UserID = name };
+                    lock (server.Lock) server.Tickets[name] = new S.Ticket { Account = account, SysID = "1" };
+                    Do(发送消息类型.创建角色, w => w.Str(name).Str("1").Long(0).Str(name).Str(name).Int(1));
+                    chara = account.Characters.Single();
+                }
+                Chara = chara;
                 Do(发送消息类型.进入游戏, w => w.Str(Chara.ActorID).Str(name).Str("1").Long(0).Str(name));
                 Do(发送消息类型.场景加载完毕, w => w);
             }
+
+            /// <summary>The same user signed in again on a new connection, entering the game with the same character.</summary>
+            public Bot Again() { return new Bot(mServer, Chara.Name, Chara); }
+
+            /// <summary>Its connection closed, as the server ends a connection.</summary>
+            public void Close() { mSession.LeftScene(); mSession.Closed(); }
 
             public void Do(发送消息类型 id, Func<S.PacketWriter, S.PacketWriter> fields)
             {
