@@ -174,12 +174,16 @@ public static class Program
         // the script that takes it: the nearest one up from PATH that has METHOD (a list row's own), else the prefab's
         var owner = script;
         for (var up = t; up != null && owner == script; up = up.parent)
-            owner = up.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().GetMember(what[0], System.Reflection.MemberTypes.Method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Length > 0) ?? script;
+            owner = up.GetComponents<MonoBehaviour>().FirstOrDefault(c => Declares(c.GetType(), what[0])) ?? script;
         // a toggle's or an input's change, else the part's click
         var handlers = t.GetComponent<UIToggle>()?.onChange ?? t.GetComponent<UIInput>()?.onChange;
         if (handlers != null) EventDelegate.Add(handlers, new EventDelegate(owner, what[0]));
         else { var m = t.gameObject.AddComponent<UIButtonMessage>(); m.target = owner.gameObject; m.functionName = what[0]; }
     }
+
+    // a method of the class or of one it derives from, their private ones too, as Unity's messages find it (a room player row's OnAddFirend is its base class's)
+    static bool Declares(Type t, string method) => t != null && (t.GetMember(method, System.Reflection.MemberTypes.Method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+        | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly).Length > 0 || Declares(t.BaseType, method));
 
     static Array Values(Type et, string[] items)
     {

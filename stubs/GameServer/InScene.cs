@@ -63,11 +63,11 @@ namespace GameServer
 
         #region 场景里的人
         /// <summary>
-        /// 同一场景同一线路同一副本实例的其他在线角色（场景已载入完毕的）
+        /// 同一场景同一副本实例（副本与比赛外同一线路：队伍与对手可来自不同线路）的其他在线角色（场景已载入完毕的）
         /// </summary>
         IEnumerable<Character> Others()
         {
-            return mServer.在线.Keys.Where(c => c != mChara && c.SceneID == mChara.SceneID && c.Line == mChara.Line && c.场景就绪 && c.副本实例 == mChara.副本实例).ToList();
+            return mServer.在线.Keys.Where(c => c != mChara && c.SceneID == mChara.SceneID && (c.Line == mChara.Line || null != c.副本实例) && c.场景就绪 && c.副本实例 == mChara.副本实例).ToList();
         }
 
         void Broadcast(PacketWriter w, bool self = false)

@@ -45,7 +45,7 @@ namespace GameServer
         public readonly List<int[]> 赌博商品 = new List<int[]>();      // {序号, 装备部位, 价格}
         public bool 赌博商品已生成;
         public int 赌博次数;
-        public object 副本实例;         // 所在场景的副本实例：单人副本是自己，房间开始的副本是队伍，副本外为null
+        public object 副本实例;         // 所在场景的副本实例：单人副本是自己，房间开始的副本是队伍，比赛（切磋、打擂、竞技场）是比赛，此外为null
     }
 
     public partial class Server

@@ -223,7 +223,7 @@ namespace GameServer
                 return;
             Character ch = mChara;
             ch.场景就绪 = true;
-            ch.副本实例 = 0 == ch.副本ID ? null : (object)ch.队伍 ?? ch;     // 载入完毕才进入（房间的队伍在进副本之后才记下）
+            ch.副本实例 = 0 == ch.副本ID ? ch.比赛 : (object)ch.队伍 ?? ch;     // 载入完毕才进入（房间的队伍在进副本之后才记下）
             Send(new PacketWriter(接收消息类型.场景加载完毕).Int(0));
             Send(ActorInfo(new PacketWriter(接收消息类型.进入场景).Int(1), ch));
             EnterScene();

@@ -69,7 +69,7 @@ namespace GameServer
                     .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(dmg).Short(1));
                 if (0 == now)
                 {
-                    events.Add(战斗事件.生物死亡, c.ActorID, w => w.Int(1).Int(0).Str(ch.ActorID));
+                    events.Add(战斗事件.生物死亡, c.ActorID, w => w.Int(1).Int(0).Str(ch.Name));     // 杀死者：竞技场的左侧提示显示其名字
                     dead = c;
                 }
             }

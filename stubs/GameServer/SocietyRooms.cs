@@ -562,6 +562,7 @@ namespace GameServer
             foreach (Character c in two)
             {
                 c.竞技场CD = DateTime.UtcNow.AddSeconds(Server.竞技场冷却秒);
+                With(c, s => s.SendArena());     // 已出队列（冷却中）：报名按钮回来
                 SendTo(c, new PacketWriter(接收消息类型.竞技场倒计时).Int(0).Int((int)SocietyTables.Const("MAX_ARENA_DELAY")));
             }
             StartMatch(场景类型.竞技场, null, two);

@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Assets.Script.Logic.Models;
+using Assets.Script.LuaSupport.LuaDataTable;
 using Assets.Script.Network.Messages;
 using Assets.Script.Network.TcpIP;
 using Assets.Script.Objects.Characters;
@@ -21,7 +23,7 @@ using S = server::GameServer;
 
 namespace Game.Tests
 {
-    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a copy's end and its countdowns, a refused locking request, a timed activity, a collecting task, an inlaid gem.</summary>
+    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a copy's end and its countdowns, a refused locking request, a timed activity, a collecting task, an inlaid gem, a room and the arena with players from two lines.</summary>
     [Collection("Engine")]
     public class ServerJobsTests : IDisposable
     {
@@ -72,8 +74,8 @@ namespace Game.Tests
         public void ChangingLineLeavesTheOldLinesPlayers()
         {
             Enter();
-            var bot = new Bot(Server, "八戒");
-            Func<bool> seen = () => null != GameObject.Find("CharaRootNode/八戒");
+            var bot = new Bot(Server, "沙僧");
+            Func<bool> seen = () => null != GameObject.Find("CharaRootNode/沙僧");
             Until(seen);
 
             OtherLine();
@@ -109,7 +111,7 @@ namespace Game.Tests
             S.Server.分配时间 = 300;
             S.Server.离开时间 = 1000;
             Enter();
-            var bot = new Bot(Server, "八戒");
+            var bot = new Bot(Server, "沙僧");
             bot.Do(发送消息类型.创建多人房间, w => w.Int(3).Str(""));      // 妖洞深处, dice
             Run("tap 非战斗主界面/副本按钮\nframes 30\ntap 多人副本界面/房间列表/表格/0\nframes 30\ntap 副本房间界面/准备按钮组/准备按钮\nframes 10");
             bot.Do(发送消息类型.房间操作, w => w.Int((int)房间参数类型.队长开始).Int(0));
@@ -195,7 +197,47 @@ namespace Game.Tests
             Assert.Equal("27-33", Label("人物属性界面/属性面板/普通攻击"));    // 10 + 12 + 5 - 15 + 18 at level 1
         }
 
-        /// <summary>A second player with no client: a session of the stand-in server fed the requests that the game sends, keeping what it is sent.</summary>
+        [Fact]
+        public void ARoomsOwnerInvitesAMemberAsFriendAndTheTeamFromTwoLinesMeetsInTheCopy()
+        {
+            Enter();
+            OtherLine();                                    // the owner on line 2, the member on line 1
+            var bot = new Bot(Server, "沙僧");
+            Run("tap 非战斗主界面/副本按钮\nframes 30\ntap 多人副本界面/创建房间按钮\nframes 30\ntap 创建房间/确认按钮\nframes 30");
+            bot.Do(发送消息类型.申请进入房间, w => w.Int(3).Str("").Str(""));      // 妖洞深处's open room
+            Run("frames 30\ntap 副本房间界面/玩家1/加为好友按钮\nframes 10");
+            Assert.Contains(LocalPlayer.Inst.ActorName, bot.Got(接收消息类型.申请好友).Select(r => { r.Byte(); r.Str(); return r.Str(); }));
+
+            bot.Do(发送消息类型.房间操作, w => w.Int((int)房间参数类型.队员准备).Int(0));
+            Run("frames 30\ntap 副本房间界面/开始按钮\nframes 20\ntap 确认提示/确认按钮\nframes 30");
+            bot.Do(发送消息类型.场景加载完毕, w => w);
+            Until(() => 103 == LocalPlayer.Inst.InSceneID && Loaded());
+            Until(() => null != GameObject.Find("CharaRootNode/沙僧"));
+        }
+
+        [Fact]
+        public void TheArenasKillIsToldByTheKillersNameAndAfterTheMatchBothMaySignUpAgain()
+        {
+            Enter();
+            var bot = new Bot(Server, "沙僧");
+            lock (Server.Lock) { Me.Level = bot.Chara.Level = 20; }     // the arena's level, sent on entering the scene again
+            OtherLine();                                                // the two from two lines meet in the match
+            SharedArenaInfo.LastSignedInQueue = false;                  // a new game's (an earlier test signed up)
+            Run("tap 非战斗主界面/竞技场按钮\nframes 30\ntap 竞技场界面/报名按钮\nframes 30");
+            bot.Do(发送消息类型.竞技场报名, w => w.Int((int)ArenaSignup.Start));
+            bot.Do(发送消息类型.场景加载完毕, w => w);
+            Until(() => 场景类型.竞技场 == InSceneLogicModel.Inst.SceneType && Loaded());
+            lock (Server.Lock) bot.Chara.HP = 1;
+            Run("tap 战前指导界面/指导图片\nframes 40\ntap 战前指导界面/指导图片\nframes 10\ntap 战斗主界面/攻击按钮/普攻按钮\nframes 30");
+            Until(() => Label("提示信息模板/左侧锚点/左侧提示/文字") == "[00ff00]" + LocalPlayer.Inst.ActorName + "[-]击杀了[00ff00]沙僧[-]");
+
+            Until(() => 场景类型.城镇 == InSceneLogicModel.Inst.SceneType && Loaded());
+            Run("tap 非战斗主界面/竞技场按钮\nframes 30");
+            Assert.NotNull(GameObject.Find("竞技场界面/报名按钮"));
+            Assert.Equal(ArenaSignup.Stop, (ArenaSignup)bot.Got(接收消息类型.竞技场报名).Last().Int());
+        }
+
+        /// <summary>A second player with no client: a session of the stand-in server fed the requests that the game sends, keeping what it is sent (named 沙僧, which the random names never propose: the player's may be 八戒).</summary>
         sealed class Bot
         {
             readonly S.Server mServer;
