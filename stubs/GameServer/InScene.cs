@@ -48,9 +48,12 @@ namespace GameServer
             return true;
         }
 
+        /// <summary>
+        /// 位置取整到像素：走了整数个单位的浮点误差（599.9998）不让攻击距离差那一点
+        /// </summary>
         static float Float(PacketReader p)
         {
-            return BitConverter.ToSingle(BitConverter.GetBytes(p.Int()), 0);
+            return (float)Math.Round(BitConverter.ToSingle(BitConverter.GetBytes(p.Int()), 0));
         }
 
         static int[] Ints(PacketReader p)

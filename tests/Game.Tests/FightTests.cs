@@ -107,7 +107,7 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>Hosting (托管) in scene 101 as the start reaches it: the stand-in server fights for the hosted player until he cancels.</summary>
+    /// <summary>The fight in scene 101 as the start reaches it: a walk to the next monster, hosting (托管), where the stand-in server fights for the hosted player until he cancels.</summary>
     [Collection("Engine")]
     public class HostedFightTests : IDisposable
     {
@@ -117,11 +117,7 @@ namespace Game.Tests
 
         static int MonstersHP() { return AutoSingleT<MonsterManager>.Inst.AllObjs.Sum(m => m.BaseInfo.HP); }
 
-        [Fact]
-        public void TheServerKillsTheMonstersForAHostedPlayerUntilHeCancels()
-        {
-            StartFlowTests.UntilUpdated();
-            StartFlowTests.Run(StartFlowTests.Enter + @"
+        const string To101 = @"
 tap 非战斗主界面/聊天区面板
 frames 30
 type 聊天界面/聊天输入 @g 101
@@ -130,8 +126,27 @@ frames 200
 tap 战前指导界面/指导图片
 frames 40
 tap 战前指导界面/指导图片
-frames 40
-tap 战斗主界面/未托管组/未托管");
+frames 40";
+
+        [Fact]
+        public void AfterAKillAWalkOfTwoUnitsReachesTheNextMonster()
+        {
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.Enter + To101);
+            var monsters = AutoSingleT<MonsterManager>.Inst;
+            int count = monsters.Count;
+            for (int i = 0; i < 30 && monsters.Count == count; i++) StartFlowTests.Run("hold 战斗主界面/攻击按钮 30\nframes 10");
+            Assert.Equal(count - 1, monsters.Count);        // the first 小妖, two units ahead
+            int hp = MonstersHP();
+            StartFlowTests.Run("hold 战斗主界面/移动摇杆/右滑动区 20\nhold 战斗主界面/攻击按钮 60\nframes 30");     // two units on, to the next
+            Assert.True(MonstersHP() < hp, "the next 小妖 is hit");
+        }
+
+        [Fact]
+        public void TheServerKillsTheMonstersForAHostedPlayerUntilHeCancels()
+        {
+            StartFlowTests.UntilUpdated();
+            StartFlowTests.Run(StartFlowTests.Enter + To101 + "\ntap 战斗主界面/未托管组/未托管");
             var monsters = AutoSingleT<MonsterManager>.Inst;
             int count = monsters.Count;
             for (int i = 0; i < 200 && monsters.Count == count; i++) StartFlowTests.Run("frames 10");
