@@ -12,13 +12,13 @@ namespace GameServer
     {
         #region 技能
         /// <summary>
-        /// 学会本职业到了等级的技能（进阶技能只由进阶得到，已进阶的不再学原技能）
+        /// 学会本职业到了等级的技能（进阶技能只由进阶得到，已进阶的不再学原技能）；被动技能从0级起，由被动技能点升级
         /// </summary>
         void LearnSkills()
         {
             foreach (var row in SocietyTables.Rows("Skill").Where(r => r.I(4) == mChara.Job && r.I(22) <= mChara.Level && !mChara.SkillLv.ContainsKey(r.I(1))
                 && !mChara.SkillLv.ContainsKey(r.I(23)) && !SocietyTables.Rows("Skill").Any(p => p.I(23) == r.I(1))))
-                mChara.SkillLv[row.I(1)] = 1;
+                mChara.SkillLv[row.I(1)] = 1 == row.I(6) ? 0 : 1;
         }
 
         void SendSkills()
@@ -30,7 +30,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 升级：按技能表扣技能经验和铜钱（按当前等级取，超出列表取最后一项）；进阶：按常量表SKILL_RANKUP_COST（第几次进阶）扣技能经验和铜钱，花一个进阶点，换成进阶技能
+        /// 升级：按技能表扣技能经验和铜钱（主动技能按当前等级取，被动技能如技能界面按下一级取并花一个被动技能点，超出列表取最后一项）；进阶：按常量表SKILL_RANKUP_COST（第几次进阶）扣技能经验和铜钱，花一个进阶点，换成进阶技能
         /// </summary>
         void UpgradeSkill(int mode, int skillId)
         {
@@ -67,12 +67,14 @@ namespace GameServer
                 Prompt("技能已到等级上限");
                 return;
             }
-            int exp = exps.I(Math.Min(lv, exps.Count())), money = moneys.I(Math.Min(lv, moneys.Count()));
-            if (mChara.SkillExp < exp || mChara.Money < money)
+            int passive = 1 == row.I(6) ? 1 : 0;
+            int exp = exps.I(Math.Min(lv + passive, exps.Count())), money = moneys.I(Math.Min(lv + passive, moneys.Count()));
+            if (mChara.SkillExp < exp || mChara.Money < money || mChara.被动技能点 < passive)
             {
-                Prompt(mChara.SkillExp < exp ? "技能经验不足" : "铜钱不足");
+                Prompt(mChara.SkillExp < exp ? "技能经验不足" : mChara.Money < money ? "铜钱不足" : "被动技能点不足");
                 return;
             }
+            mChara.被动技能点 -= passive;
             mChara.SkillExp -= exp;
             mChara.Money -= money;
             mChara.SkillLv[skillId] = lv + 1;

@@ -161,13 +161,29 @@ namespace Game.Tests
             finally { hours[5] = from; hours[6] = to; }
         }
 
+        // the first task done (its 100 铜钱, level 6) and the task screen closed
+        const string FirstTask = "tap 非战斗主界面/任务按钮\nframes 30\ntap 任务界面/按钮\nframes 300\ntap 非战斗主界面/NPC对话气泡/翻转面板\nframes 30\n"
+            + "tap 非战斗主界面/NPC对话气泡/翻转面板\nframes 30\ntap 任务界面/按钮\nframes 60\ntap 任务界面/关闭按钮\nframes 20\n";
+
+        [Fact]
+        public void APassiveSkillRisesFromLevel0ForAPassivePointAndTheCostsItsScreenShows()
+        {
+            Enter();
+            lock (Server.Lock) { Me.SkillExp = 10; Me.被动技能点 = 1; }
+            Run(FirstTask + "tap 非战斗主界面/技能按钮\nframes 30\ntap 技能界面/被动技能页标按钮\nframes 10\ntap 技能界面/被动技能格0/选中按钮\nframes 10");
+            Assert.Equal("0", Label("技能界面/被动技能格0/技能等级"));       // learnt at level 5, with no point spent yet
+            Assert.Equal("10", Label("技能界面/被动技能升级需求/技能经验"));
+            Run("tap 技能界面/被动技能升级需求/按钮\nframes 30");
+            Assert.Equal("1", Label("技能界面/被动技能格0/技能等级"));
+            lock (Server.Lock) Assert.Equal(new long[] { 0, 0, 0 }, new long[] { Me.SkillExp, Me.Money, Me.被动技能点 });     // 10, 100 and the point
+        }
+
         [Fact]
         public void AnItemBoughtCountsAtOnceForTheTaskThatCollectsIt()
         {
             Enter();
             // the first task's 100 铜钱, then five 玄铁 from the mall; 收集玄铁 (a day-to-day task) wants three
-            Run("tap 非战斗主界面/任务按钮\nframes 30\ntap 任务界面/按钮\nframes 300\ntap 非战斗主界面/NPC对话气泡/翻转面板\nframes 30\ntap 非战斗主界面/NPC对话气泡/翻转面板\nframes 30\ntap 任务界面/按钮\nframes 60\n"
-                + "tap 任务界面/关闭按钮\nframes 20\ntap 非战斗主界面/商城按钮\nframes 30\ntap 商城界面/材料页签\nframes 20\ntap 商城界面/列表/表格/0/购买按钮\nframes 30\n"
+            Run(FirstTask + "tap 非战斗主界面/商城按钮\nframes 30\ntap 商城界面/材料页签\nframes 20\ntap 商城界面/列表/表格/0/购买按钮\nframes 30\n"
                 + "tap 买卖物品/确认按钮\nframes 30\ntap 商城界面/关闭按钮\nframes 20\n"
                 + "tap 非战斗主界面/任务按钮\nframes 30\ntap 任务界面/列表/任务类型模板(Clone)#2/任务容器/任务条目模板(Clone)\nframes 20");
             Assert.Equal("收集玄铁", Label("任务界面/任务内容/底板/收集玄铁"));
