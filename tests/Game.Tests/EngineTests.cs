@@ -138,8 +138,8 @@ namespace Game.Tests
         [Fact]
         public void ScreenLockWaitsItsStartTimeBeforeTheMaskFadesIn()
         {
-            if (SingletonMBT<NGUI2DRootPanel>.Inst == null) new GameObject("UIRoot").AddComponent<NGUI2DRootPanel>();
-            if (SingletonMBT<UIResourceManager>.Inst == null) new GameObject("UIResourceManager").AddComponent<UIResourceManager>();
+            var root = SingletonMBT<NGUI2DRootPanel>.Inst == null ? new GameObject("UIRoot").AddComponent<NGUI2DRootPanel>() : null;
+            var resources = SingletonMBT<UIResourceManager>.Inst == null ? new GameObject("UIResourceManager").AddComponent<UIResourceManager>() : null;
             var view = ScreenLockedView.Lock(ScreenLockedType.conn_srv, 1f, 60f);   // as the login screen locks while it connects
             var mask = view.GetComponentInChildren<UIPanel>();
             Frames(28);                                            // WaitForSeconds(1) holds the fade
@@ -149,6 +149,8 @@ namespace Game.Tests
             ScreenLockedView.Unlock(ScreenLockedType.conn_srv);
             Frames(30);
             Assert.True(view == null);
+            foreach (var made in new Component[] { root, resources })      // a later start must find its own root, not this one
+                if (made != null) Object.DestroyImmediate(made.gameObject);
         }
     }
 }

@@ -137,6 +137,7 @@ frames 40";
             int count = monsters.Count;
             for (int i = 0; i < 30 && monsters.Count == count; i++) StartFlowTests.Run("hold 战斗主界面/攻击按钮 30\nframes 10");
             Assert.Equal(count - 1, monsters.Count);        // the first 小妖, two units ahead
+            StartFlowTests.Run("frames 30");      // the last attack ends
             int hp = MonstersHP();
             StartFlowTests.Run("hold 战斗主界面/移动摇杆/右滑动区 20\nhold 战斗主界面/攻击按钮 60\nframes 30");     // two units on, to the next
             Assert.True(MonstersHP() < hp, "the next 小妖 is hit");
