@@ -311,8 +311,9 @@ namespace GameServer
                 int lost = Math.Min(m.HP, dmg), now = m.HP -= lost;
                 CopyHit(m, lost);
                 long total = ch.总伤害 += lost;
+                short combo = Combo();
                 events.Add(战斗事件.掉血, m.ActorID, w => w.Byte(0).Byte(0).Int(lost).Int(now).Str(ch.ActorID)
-                    .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(total).Short(1));   // 累计伤害
+                    .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(total).Short(combo));   // 累计伤害, 连击
                 if (0 == m.HP)
                 {
                     events.Add(战斗事件.生物死亡, m.ActorID, w => w.Int(1).Int(0).Str(ch.ActorID));

@@ -14,6 +14,8 @@ namespace GameServer
     {
         public long 总伤害;        // 累计造成的伤害，战斗界面显示
         public int 死亡次数;
+        public int 连击;           // 连续击中的次数，相隔不过连击间隔
+        public DateTime 上次击中;
         public readonly Dictionary<int, DateTime> Buffs = new Dictionary<int, DateTime>();    // 状态ID -> 结束时间
     }
 
@@ -21,6 +23,7 @@ namespace GameServer
     {
         public const int 怪物攻击间隔 = 1000;    // 毫秒
         public const int 托管攻击间隔 = 500;     // 毫秒，技能表普通攻击的持续
+        public const int 连击间隔 = 2000;        // 毫秒，两次击中相隔不过它算连击
         Timer mMonsterTimer, mHostingTimer;
 
         /// <summary>
@@ -108,6 +111,17 @@ namespace GameServer
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }
+        }
+
+        /// <summary>
+        /// 又一次击中：与上次相隔不过连击间隔时连击数加一，否则从1算起（掉血事件带给攻击者的连击提示）
+        /// </summary>
+        short Combo()
+        {
+            Character ch = mChara;
+            ch.连击 = DateTime.UtcNow - ch.上次击中 <= TimeSpan.FromMilliseconds(Server.连击间隔) ? ch.连击 + 1 : 1;
+            ch.上次击中 = DateTime.UtcNow;
+            return (short)ch.连击;
         }
 
         /// <summary>

@@ -65,8 +65,9 @@ namespace GameServer
             {
                 int dmg = mServer.Rand.Next(Attr(ch, 5, 10), Attr(ch, 6, 15) + 1) * (10 + lv) / 10, lost = Math.Min(c.HP, dmg), now = c.HP -= lost;
                 m.Damage[ch] += lost;
+                short combo = Combo();
                 events.Add(战斗事件.掉血, c.ActorID, w => w.Byte(0).Byte(0).Int(lost).Int(now).Str(ch.ActorID)
-                    .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(dmg).Short(1));
+                    .Int(0).Int(0).Int(0).Int(skillId).Int(0).Int(0).Byte(0).Long(dmg).Short(combo));
                 if (0 == now)
                 {
                     events.Add(战斗事件.生物死亡, c.ActorID, w => w.Int(1).Int(0).Str(ch.Name));     // 杀死者：竞技场的左侧提示显示其名字

@@ -107,7 +107,7 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>The fight in scene 101 as the start reaches it: a walk to the next monster, hosting (托管), where the stand-in server fights for the hosted player until he cancels.</summary>
+    /// <summary>The fight in scene 101 as the start reaches it: a combo, a walk to the next monster, hosting (托管), where the stand-in server fights for the hosted player until he cancels.</summary>
     [Collection("Engine")]
     public class HostedFightTests : IDisposable
     {
@@ -137,6 +137,7 @@ frames 40";
             int count = monsters.Count;
             for (int i = 0; i < 30 && monsters.Count == count; i++) StartFlowTests.Run("hold 战斗主界面/攻击按钮 30\nframes 10");
             Assert.Equal(count - 1, monsters.Count);        // the first 小妖, two units ahead
+            Assert.NotEqual("1", GameObject.Find("提示信息模板/连击提示/连击数").GetComponent<UILabel>().text);     // its hits in a row count as a combo
             StartFlowTests.Run("frames 30");      // the last attack ends
             int hp = MonstersHP();
             StartFlowTests.Run("hold 战斗主界面/移动摇杆/右滑动区 20\nhold 战斗主界面/攻击按钮 60\nframes 30");     // two units on, to the next
