@@ -86,15 +86,15 @@ public static class Program
                 switch (w[0])
                 {
                     case "quit": return;
-                    case "frames": for (int i = int.Parse(w[1]); i > 0; i--) { EngineLoop.RunFrame(); System.Threading.Thread.Sleep(2); } break;
+                    case "frames": Frames(w[1]); break;
                     case "tap": Console.WriteLine(UICamera.Tap(Find(w[1])) ? "tapped" : "not there: " + w[1]); break;
-                    case "hold": UICamera.Notify(Find(w[1]), "OnPress", true); for (int i = int.Parse(w[2]); i > 0; i--) { EngineLoop.RunFrame(); System.Threading.Thread.Sleep(2); } UICamera.Notify(Find(w[1]), "OnPress", false); break;
+                    case "hold": UICamera.Notify(Find(w[1]), "OnPress", true); Frames(w[2]); UICamera.Notify(Find(w[1]), "OnPress", false); break;
                     case "type":
                         Console.WriteLine(UICamera.Type(Find(w[1]), w.Length > 2 ? w[2] : "", false) ? "typed" : "not there: " + w[1]); break;
                     case "key":
                         var key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
                         if (w.Length < 3) { Input.PressKey(key); break; }
-                        Input.HoldKey(key, true); for (int i = int.Parse(w[2]); i > 0; i--) { EngineLoop.RunFrame(); System.Threading.Thread.Sleep(2); } Input.HoldKey(key, false); break;
+                        Input.HoldKey(key, true); Frames(w[2]); Input.HoldKey(key, false); break;
                     case "popup": Console.WriteLine(PopupDialogView.Popup((弹框类型)Enum.Parse(typeof(弹框类型), w[1])) != null ? "popped" : "no popup: " + w[1]); break;
                     case "screens": Screens(); break;
                     default: Console.WriteLine("commands: frames N | tap PATH | hold PATH N | type PATH TEXT | key NAME [N] | popup NAME | screens | quit"); break;
@@ -179,6 +179,12 @@ public static class Program
         var handlers = t.GetComponent<UIToggle>()?.onChange ?? t.GetComponent<UIInput>()?.onChange;
         if (handlers != null) EventDelegate.Add(handlers, new EventDelegate(owner, what[0]));
         else { var m = t.gameObject.AddComponent<UIButtonMessage>(); m.target = owner.gameObject; m.functionName = what[0]; }
+    }
+
+    // N frames, each lasting a few milliseconds of real time too, so that the server's answers come in between
+    static void Frames(string n)
+    {
+        for (int i = int.Parse(n); i > 0; i--) { EngineLoop.RunFrame(); System.Threading.Thread.Sleep(2); }
     }
 
     // a method of the class or of one it derives from, their private ones too, as Unity's messages find it (a room player row's OnAddFirend is its base class's)
