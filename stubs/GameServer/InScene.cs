@@ -281,15 +281,22 @@ namespace GameServer
         }
 
         /// <summary>
+        /// 技能还在冷却中
+        /// </summary>
+        static bool CoolingDown(Character ch, int skillId)
+        {
+            DateTime cd;
+            return ch.SkillCD.TryGetValue(skillId, out cd) && cd > DateTime.UtcNow;
+        }
+
+        /// <summary>
         /// 攻击（普通攻击的技能ID为-1）：确认（攻击反馈），广播攻击动作，打中面前攻击距离内的怪物；怪物死亡时给经验、掉落并推进击杀任务
         /// </summary>
         void Attack(int face, int skillId, int code, bool hosted = false)
         {
             Character ch = mChara;
             int lv = 0;
-            DateTime cd;
-            bool ok = ch.HP > 0 && (skillId <= 0 || (ch.SkillLv.TryGetValue(skillId, out lv)
-                && !(ch.SkillCD.TryGetValue(skillId, out cd) && cd > DateTime.UtcNow)));
+            bool ok = ch.HP > 0 && (skillId <= 0 || (ch.SkillLv.TryGetValue(skillId, out lv) && !CoolingDown(ch, skillId)));
             if (ok && skillId > 0)
                 ch.SkillCD[skillId] = DateTime.UtcNow.AddSeconds(SocietyTables.Row("Skill", skillId).I(20));
             if (!hosted)
@@ -392,8 +399,7 @@ namespace GameServer
                 LearnSkills();
                 SendSkills();
                 Send(CombatInfo(new PacketWriter(接收消息类型.更新战斗属性), ch));
-                foreach (Character c in mServer.在线.Keys.Where(c => c.好友.Contains(ch)).ToList())
-                    SendTo(c, FriendUpdate(好友类型.好友, ch));
+                TellFriends();
             }
             SendConsume();
         }

@@ -137,9 +137,7 @@ namespace GameServer
             if (null == m)
                 return;
             bool right = m.X >= ch.X;
-            DateTime cd;
-            int skillId = ch.SkillLv.Keys.FirstOrDefault(id => SocietyTables.Row("Skill", id).I(20) > 0
-                && !(ch.SkillCD.TryGetValue(id, out cd) && cd > DateTime.UtcNow));
+            int skillId = ch.SkillLv.Keys.FirstOrDefault(id => SocietyTables.Row("Skill", id).I(20) > 0 && !CoolingDown(ch, id));
             try
             {
                 if (Math.Abs(m.X - ch.X) > 攻击距离 || Math.Abs(m.Y - ch.Y) > 攻击高度)

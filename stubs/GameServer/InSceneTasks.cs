@@ -17,8 +17,16 @@ namespace GameServer
         void LearnSkills()
         {
             foreach (var row in SocietyTables.Rows("Skill").Where(r => r.I(4) == mChara.Job && r.I(22) <= mChara.Level && !mChara.SkillLv.ContainsKey(r.I(1))
-                && !mChara.SkillLv.ContainsKey(r.I(23)) && !SocietyTables.Rows("Skill").Any(p => p.I(23) == r.I(1))))
+                && !mChara.SkillLv.ContainsKey(r.I(23)) && !Advanced(r.I(1))))
                 mChara.SkillLv[row.I(1)] = 1 == row.I(6) ? 0 : 1;
+        }
+
+        /// <summary>
+        /// 是另一个技能的进阶技能（技能表第23列指向它）
+        /// </summary>
+        static bool Advanced(int skillId)
+        {
+            return SocietyTables.Rows("Skill").Any(p => p.I(23) == skillId);
         }
 
         void SendSkills()
@@ -44,7 +52,7 @@ namespace GameServer
             if (mode == (int)技能强化类型.进阶)
             {
                 var costs = SocietyTables.Rows("Const").Find(r => r.S(1) == "SKILL_RANKUP_COST").T(2);
-                int n = mChara.SkillLv.Keys.Count(id => SocietyTables.Rows("Skill").Any(p => p.I(23) == id));      // 已进阶的技能数
+                int n = mChara.SkillLv.Keys.Count(Advanced);      // 已进阶的技能数
                 int[] cost = n < costs.Count() ? costs.S(n + 1).Split(',').Select(int.Parse).ToArray() : new[] { 0, 0 };
                 if (row.I(23) <= 0 || 0 == mChara.进阶点 || mChara.SkillExp < cost[0] || mChara.Money < cost[1])
                 {

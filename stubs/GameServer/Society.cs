@@ -97,8 +97,7 @@ namespace GameServer
                 ch.VIP离线秒数 = Math.Min(max, ch.VIP离线秒数 + secs);
             }
             SendFriendList();
-            foreach (Character c in mServer.在线.Keys.Where(c => c.好友.Contains(ch)).ToList())
-                SendTo(c, FriendUpdate(好友类型.好友, ch));
+            TellFriends();
             SendMails(邮件更新模式.初始化, ch.邮件.ToArray());
             SendVip();
             Send(new PacketWriter(接收消息类型.离线经验信息).Int(ch.离线秒数).Int(ch.VIP离线秒数));
@@ -130,9 +129,17 @@ namespace GameServer
                 if (rest.Count > 0)
                     With(rest[0], s => s.CopyDeath());
                 mChara.下线时间 = DateTime.UtcNow;
-                foreach (Character c in mServer.在线.Keys.Where(c => c.好友.Contains(mChara)).ToList())
-                    SendTo(c, FriendUpdate(好友类型.好友, mChara));
+                TellFriends();
             }
+        }
+
+        /// <summary>
+        /// 在线的好友收到自己的好友信息（上线、下线、等级）
+        /// </summary>
+        void TellFriends()
+        {
+            foreach (Character c in mServer.在线.Keys.Where(c => c.好友.Contains(mChara)).ToList())
+                SendTo(c, FriendUpdate(好友类型.好友, mChara));
         }
 
         void SendTo(Character c, PacketWriter w)
