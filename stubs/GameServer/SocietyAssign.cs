@@ -101,7 +101,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 进入副本时清零这次副本的记录
+        /// 进入副本时清零这次副本的记录，无尽挑战从第1波开始
         /// </summary>
         void CopyStart()
         {
@@ -109,6 +109,8 @@ namespace GameServer
             ch.副本伤害 = ch.总伤害 = 0;
             ch.副本击杀 = ch.副本经验 = ch.副本铜钱 = ch.无尽波数 = 0;
             ch.副本开始 = DateTime.UtcNow;
+            if (场景类型.无尽挑战 == InstanceType(ch.副本ID))
+                Send(new PacketWriter(接收消息类型.无尽挑战波数).Int(1));
         }
 
         /// <summary>

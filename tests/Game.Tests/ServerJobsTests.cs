@@ -23,7 +23,7 @@ using S = server::GameServer;
 
 namespace Game.Tests
 {
-    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a second sign-in, a copy's end, its countdowns and a teammate's disconnect, a refused locking request, a timed activity, a collecting task, an inlaid gem, a refused mail and a friend's level, a room and the arena with players from two lines.</summary>
+    /// <summary>The stand-in server's jobs as a player walks them through the start: changing line, a second sign-in, a copy's end, its countdowns and a teammate's disconnect, a refused locking request, a timed activity, the endless challenge's waves, a collecting task, an inlaid gem, a refused mail and a friend's level, a room and the arena with players from two lines.</summary>
     [Collection("Engine")]
     public class ServerJobsTests : IDisposable
     {
@@ -196,6 +196,19 @@ namespace Game.Tests
                 Assert.Equal(100, LocalPlayer.Inst.InSceneID);
             }
             finally { hours[5] = from; hours[6] = to; }
+        }
+
+        [Fact]
+        public void TheEndlessChallengeShowsItsWavesFromTheFirst()
+        {
+            Enter();
+            Run("tap 非战斗主界面/活动按钮\nframes 30\ntap 活动界面/每日列表/表格/0/前往按钮\nframes 30\ntap 多人活动界面/创建房间按钮\nframes 30\n"
+                + "tap 创建房间/确认按钮\nframes 30\ntap 副本房间界面/开始按钮\nframes 30\ntap 确认提示/确认按钮\nframes 30");
+            Until(() => 901 == LocalPlayer.Inst.InCopySceneID && Loaded() && GameObject.Find("战斗主界面/场景数量") != null);
+            Assert.Equal("(第1波)", Label("战斗主界面/场景数量"));
+            Weaken(105);
+            Run("tap 战斗主界面/未托管组/未托管");
+            Until(() => "(第2波)" == Label("战斗主界面/场景数量"));
         }
 
         // the first task done (its 100 铜钱, level 6) and the task screen closed
