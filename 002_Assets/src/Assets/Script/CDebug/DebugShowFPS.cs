@@ -73,7 +73,10 @@ namespace Assets.Script.CDebug
 				newJobt = 0;
 			LocalPlayer.Inst.ChangeJob(newJobt);
 			var transfrom = SingletonMBT<NGUI2DRootPanel>.Inst.transform.FindChild(界面类型.战斗主界面.ToString());
-			DestroyObject(transfrom.gameObject);
+			if (null == transfrom)
+				transfrom = SingletonMBT<NGUI2DRootPanel>.Inst.transform.FindChild(界面类型.非战斗主界面.ToString());
+			if (null != transfrom)
+				DestroyObject(transfrom.gameObject);
             LuaDataTable.场景类型 type = LuaDataTable.场景类型.max;
             if (null != InSceneLogicModel.Inst)
                 type = InSceneLogicModel.Inst.类型;
