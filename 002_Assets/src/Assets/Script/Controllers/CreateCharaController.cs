@@ -61,7 +61,7 @@ namespace Assets.Script.Controllers
 				mNowIndex = 0;
 			ThisAnim.ChangeAnim(mPlayAnims[mNowIndex++], false);
 
-			yield return StartCoroutine(DoPlayAnim());
+			StartCoroutine(DoPlayAnim());
 		}
 	}
 }
