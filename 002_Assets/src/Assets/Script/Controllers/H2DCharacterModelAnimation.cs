@@ -228,13 +228,21 @@ namespace Assets.Script.Controllers
 
         private void OnEffectLoaded(GameObject loaded, params object[] ps)
         {
+            int index = (int)ps[1];
+            if (index == 1)
+            {
+                mWeapon1EffectLoading = false;
+            }
+            else if (index == 2)
+            {
+                mWeapon2EffectLoading = false;
+            }
             if (null == loaded)
             {
                 return;
             }
 
             Transform bindPoint = ps[0] as Transform;
-            int index = (int)ps[1];
             if (null == bindPoint)
             {
                 return;
