@@ -702,7 +702,7 @@ namespace Assets.Script.Controllers
             }
 
             yield return 0;
-            if (lp.InSceneState)
+            if (lp.InSceneState && null != minPosYGroundDst)
             {
                 Vector3 pos = new Vector3(mLastFindWayPos.x, minPosYGroundDst.Min.y, 0f);
                 AutoSingleT<TcpIPNetwork>.Inst.SendMessage(C2S_Msg_NoLock<C2S_FindWayPoint>.Create(pos));
