@@ -38,13 +38,14 @@ namespace Assets.Script.Controllers.Movables
         private float mMoveTimer;
         private bool mMoveEndOvered = true;
         private bool mMoveEnding;
+        private Material mOutlineMat;
         #endregion
         // 生成表现
         public void Init(HideWeaponResLuaTable.ValDesc res, float delay)
         {
             mObject = SceneObject as HideWeaponObject;
             mEffectData = res;
-            mDelayTimer = 0;
+            mDelayTimer = delay;
 
             mStartPos = mObject.StartPos;
             水平速度 = Mathf.Abs(mObject.Speed.x);
@@ -131,6 +132,7 @@ namespace Assets.Script.Controllers.Movables
                             Destroy(dummy.gameObject);
                         Shader shad = Shader.Find("Custom/Model/Plane2DXYModelOutline");
                         Material outlineMat = new Material(shad);
+                        mOutlineMat = outlineMat;
                         for (int iChild = 0; iChild < tag.childCount; iChild++)
                         {
                             GameObject weaponRenderGo = tag.GetChild(iChild).gameObject;
@@ -393,6 +395,10 @@ namespace Assets.Script.Controllers.Movables
             if (null != mRadarFlag)
                 U3DSprite.DestroySprite(mRadarFlag);
             mRadarFlag = null;
+
+            if (null != mOutlineMat)
+                Destroy(mOutlineMat);
+            mOutlineMat = null;
 
             base.OnDestroy();
         }
