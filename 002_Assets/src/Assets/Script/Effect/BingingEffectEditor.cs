@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Assets.Script.Effect
 {
-    public class BingingEffectEditor : MonoBehaviour
+    public class BingingEffectEditor : MonoBehaviour, ISerializationCallbackReceiver
     {
         [SerializeField]
         [HideInInspector]
@@ -20,6 +20,38 @@ namespace Assets.Script.Effect
         [HideInInspector]
         [SerializeField]
         private Dictionary<string, AnimationClip> mAnimClipList = new Dictionary<string, AnimationClip>();
+
+        [HideInInspector]
+        [SerializeField]
+        private List<string> mAnimClipNames = new List<string>();
+
+        [HideInInspector]
+        [SerializeField]
+        private List<AnimationClip> mAnimClips = new List<AnimationClip>();
+
+        void ISerializationCallbackReceiver.OnBeforeSerialize()
+        {
+            mAnimClipNames.Clear();
+            mAnimClips.Clear();
+            foreach (KeyValuePair<string, AnimationClip> pair in mAnimClipList)
+            {
+                mAnimClipNames.Add(pair.Key);
+                mAnimClips.Add(pair.Value);
+            }
+        }
+
+        void ISerializationCallbackReceiver.OnAfterDeserialize()
+        {
+            mAnimClipList = new Dictionary<string, AnimationClip>();
+            int count = Mathf.Min(mAnimClipNames.Count, mAnimClips.Count);
+            for (int i = 0; i < count; i++)
+            {
+                if (mAnimClipNames[i] != null)
+                {
+                    mAnimClipList[mAnimClipNames[i]] = mAnimClips[i];
+                }
+            }
+        }
 
         public int ModelID
         {
