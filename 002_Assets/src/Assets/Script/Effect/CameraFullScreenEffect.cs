@@ -19,6 +19,17 @@ namespace Assets.Script.Effect
 
         }
 
+        void OnDestroy()
+        {
+            if (mTexture != null)
+            {
+                if (摄像机 != null && 摄像机.targetTexture == mTexture)
+                    摄像机.targetTexture = null;
+                RenderTexture.ReleaseTemporary(mTexture);
+                mTexture = null;
+            }
+        }
+
         void OnPreRender()
         {
             摄像机.CopyFrom(camera);
