@@ -197,9 +197,11 @@ namespace Assets.Script.Effect
                 }
                 float x = 跟随位置.x - mCacheTrans.localPosition.x;
                 float y = 跟随位置.y - mCacheTrans.localPosition.y;
-                if (Mathf.Abs(x) <= 0.1f &&
-                    Mathf.Abs(y) <= 0.1f)
+                if ((Mathf.Abs(x) <= 0.1f &&
+                    Mathf.Abs(y) <= 0.1f) ||
+                    Mathf.Sqrt(x * x + y * y) <= mStartSpeed * Time.deltaTime)
                 {
+                    mCacheTrans.localPosition = new Vector3(跟随位置.x, 跟随位置.y, mCacheTrans.localPosition.z);
                     break;
                 }
 
