@@ -13,7 +13,7 @@ namespace Assets.Script.Effect
 
 		void Awake()
 		{
-			uv偏移.x -= 1;
+			uv偏移.x += 1;
 			uv偏移.y += 1;
 			uv大小.x -= 2;
 			uv大小.y -= 2;
