@@ -163,7 +163,7 @@ namespace Assets.Script.Effect
 				{
 					if (mMusicList1.Count > 1)
 					{
-						randomidx = UnityEngine.Random.Range(0, mMusicList1.Count - 1);
+						randomidx = UnityEngine.Random.Range(0, mMusicList1.Count);
 					}
 					id = mMusicList1[randomidx];
 					mMusicList1.RemoveAt(randomidx);
@@ -181,7 +181,7 @@ namespace Assets.Script.Effect
 				int randomidx = 0;
 				if (mMusicList1.Count > 1)
 				{
-					randomidx = UnityEngine.Random.Range(0, mMusicList1.Count - 1);
+					randomidx = UnityEngine.Random.Range(0, mMusicList1.Count);
 				}
 				id = mMusicList1[randomidx];
 				mMusicList1.RemoveAt(randomidx);
@@ -211,6 +211,8 @@ namespace Assets.Script.Effect
 				{
 					PopupDialogView.Popup(弹框类型.错误提示, sndFile.error);
 					Debug.LogError(sndFile.error);
+					sndFile.Dispose();
+					sndFile = null;
 					yield return 0;
 				}
 				else
@@ -221,6 +223,8 @@ namespace Assets.Script.Effect
 						string errno = realFile + ": assetBundle is null";
 						PopupDialogView.Popup(弹框类型.错误提示, errno);
 						Debug.LogError(errno);
+						sndFile.Dispose();
+						sndFile = null;
 					}
 					else
 					{
