@@ -40,10 +40,13 @@ namespace Assets.Script.Effect
             mParticleObject = GameObject.Instantiate(particleRes) as GameObject;
             mParticleTrans = mParticleObject.transform;
             mParticleTrans.parent = this.transform;
+            mParticleTrans.localPosition = Vector3.zero;
+            mParticleTrans.localRotation = Quaternion.identity;
+            mParticleTrans.localScale = Vector3.one;
             mNowParticleSystems = mParticleObject.GetComponentsInChildren<ParticleSystem>();
             mNowParticleAnims = mParticleObject.GetComponentsInChildren<Animation>();
 
-			mTimer = 持续时间 * 速度系数;
+			mTimer = 持续时间 / 速度系数;
 			mPaused = false;
 
             if (mNowParticleSystems != null)
@@ -52,7 +55,7 @@ namespace Assets.Script.Effect
                 {
                     mNowParticleSystems[k].emissionRate *= 速度系数;
                     mNowParticleSystems[k].playbackSpeed *= 速度系数;
-                    mNowParticleSystems[k].startDelay *= 速度系数;
+                    mNowParticleSystems[k].startDelay *= 1 / 速度系数;
                     mNowParticleSystems[k].startLifetime *= 1 / 速度系数;
                     mNowParticleSystems[k].startSpeed *= 速度系数;
                     mNowParticleSystems[k].time *= 速度系数;
