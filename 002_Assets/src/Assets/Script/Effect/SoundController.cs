@@ -67,7 +67,7 @@ namespace Assets.Script.Effect
                 for (int i = 0; i < ctrl.AnimSoundList.Length; ++i)
                 {
                     var sc = ctrl.AnimSoundList[i];
-                    if (null == sc)
+                    if (null == sc || sc.mParent != ctrl.AnimSoundRoot)
                         continue;
 
                     if (!sc.Playing || sc.Looping)
