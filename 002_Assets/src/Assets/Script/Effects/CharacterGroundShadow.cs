@@ -14,6 +14,7 @@ namespace Assets.Script.Effects
         private Transform mCacheParent;
 
         private bool mLastGroundedState = false;
+        private bool mGroundedStateSynced = false;
         private Transform mShadowTrans;
 
         public Transform CacheTrans
@@ -77,7 +78,7 @@ namespace Assets.Script.Effects
                 mShadowTrans.localScale = ls;
             }
 
-            if (mLastGroundedState == 所属生物.InGrounded)
+            if (mGroundedStateSynced && mLastGroundedState == 所属生物.InGrounded)
             {
                 return;
             }
@@ -95,6 +96,7 @@ namespace Assets.Script.Effects
             }
 
             mLastGroundedState = 所属生物.InGrounded;
+            mGroundedStateSynced = true;
         }
     }
 }
