@@ -138,8 +138,15 @@ namespace Assets.Script.Effects.RenderTargert
 			int sceneid = (int)ps[10];
 			if (sceneid != mSceneID)
 			{
-				Stop();
-				SetParams(ps);
+				mSceneID = sceneid;
+				if (null != mPreviewCtrl)
+				{
+					mPreviewCtrl.OnControllerDestroy -= OnControllerDestory;
+					mPreviewCtrl.DoDestroy();
+					mPreviewCtrl = null;
+				}
+				mCamera = null;
+				mRenderScene.DoChangeScene(mSceneID);
 				return true;
 			}
 			if (null != mPreviewCtrl)
