@@ -27,6 +27,7 @@ namespace Assets.Script.Effects.RenderTargert
 		public string 背景图文件名 = "CharacterViewBg.jpg";
 
 		private Transform mCtrlTrans;
+		private Material mBgMat;
 
 		public Transform CtrlTrans
 		{
@@ -64,6 +65,7 @@ namespace Assets.Script.Effects.RenderTargert
 			Shader shader = Shader.Find("Custom/Sprites/Background");
 			Material mat = new Material(shader);
 			mat.hideFlags = HideFlags.DontSave;
+			mBgMat = mat;
 
 			mat.mainTexture = tex;
 			mat.renderQueue = 2000;
@@ -137,8 +139,8 @@ namespace Assets.Script.Effects.RenderTargert
 						}
 						ctrl.模型对象.transform.parent = transform;
 						Controller = ctrl.模型对象;
-						ctrl.模型对象 = null;
 						modelMgr.RemoveFormUsedList(ctrl.模型对象);
+						ctrl.模型对象 = null;
 						GameObject.Destroy(ctrl.gameObject);
 
 						CtrlTrans.localPosition = 模型偏移;
@@ -172,6 +174,10 @@ namespace Assets.Script.Effects.RenderTargert
 
 		private void OnDestroy()
 		{
+			if (null != mBgMat)
+			{
+				Destroy(mBgMat);
+			}
 			if (null != UIResourceManager.Inst)
 			{
 				UIResourceManager.Inst.RemoveTexture(背景图文件名);
