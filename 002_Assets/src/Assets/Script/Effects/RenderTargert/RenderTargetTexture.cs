@@ -46,7 +46,6 @@ namespace Assets.Script.Effects.RenderTargert
             }
             if (null != Texture)
             {
-                GameObject.Destroy(Texture);
                 RenderTexture.ReleaseTemporary(Texture);
             }
         }
