@@ -105,8 +105,7 @@ namespace Assets.Script.Events
             {
                 StartCoroutine(DoCheckTimesOvered());
             }
-
-            if (播放时长 > 0.033f)
+            else if (播放时长 > 0.033f)
             {
                 StartCoroutine(DoCheckTimeouted(false));
             }
@@ -128,8 +127,7 @@ namespace Assets.Script.Events
             {
                 StartCoroutine(DoCheckTimesOvered());
             }
-
-            if (播放时长 > 0.033f)
+            else if (播放时长 > 0.033f)
             {
                 StartCoroutine(DoCheckTimeouted(false));
             }
@@ -361,6 +359,10 @@ namespace Assets.Script.Events
                 }
                 else
                 {
+                    if (null != 动画 && null != 动画.clip)
+                    {
+                        动画.Play(动画.clip.name, PlayMode.StopSameLayer);
+                    }
                     yield return StartCoroutine(DoCheckAnimOvered(true));
                 }
                 times--;
