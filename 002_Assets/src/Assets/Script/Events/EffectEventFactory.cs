@@ -16,6 +16,7 @@ namespace Assets.Script.Events
         private static Transform EffectCacheObject = null;
         private static Dictionary<string, Queue<GameObject>> FreedEffectList = new Dictionary<string, Queue<GameObject>>();
         private static Dictionary<string, ThreeData<Vector3, Vector3, Quaternion>> EffectMetaTrans = new Dictionary<string,ThreeData<Vector3,Vector3,Quaternion>>();
+        private static Dictionary<string, Transform> EffectTemplates = new Dictionary<string, Transform>();
 
         public static void CacheEffect(GameObject go)
         {
@@ -66,7 +67,13 @@ namespace Assets.Script.Events
             if (FreedEffectList.ContainsKey(effectName))
             {
                 Queue<GameObject> que = FreedEffectList[effectName];
-                if (que.Count > 0) { faObj = que.Dequeue(); faTemp = faObj.transform; usedCache = true; }
+                if (que.Count > 0)
+                {
+                    faObj = que.Dequeue();
+                    Transform tpl;
+                    faTemp = EffectTemplates.TryGetValue(effectName, out tpl) && null != tpl ? tpl : faObj.transform;
+                    usedCache = true;
+                }
             }
 
             MovableBase followObj = null;
@@ -136,7 +143,14 @@ namespace Assets.Script.Events
 
         private static void OnEffectLoaded(GameObject loaded, params object[] ps)
         {
-            if (null == loaded) { return; } 
+            if (null == loaded)
+            {
+                SoundController[] lostSnds = ps[7] as SoundController[];
+                if (null != lostSnds) { for (int i = 0; i < lostSnds.Length; i++) { if (null != lostSnds[i]) { GameObject.Destroy(lostSnds[i].gameObject); } } }
+                LoadedEventHandler lostCallback = ps[0] as LoadedEventHandler;
+                if (null != lostCallback) { lostCallback(null); }
+                return;
+            }
             LoadedEventHandler callback = ps[0] as LoadedEventHandler;
             事件特效类型 et = (事件特效类型)((int)(ps[1]));
             MovableBase mChara = ps[2] as MovableBase;
@@ -149,6 +163,7 @@ namespace Assets.Script.Events
 
             GameObject go = GameObject.Instantiate(loaded) as GameObject;
             go.name = loaded.name;
+            EffectTemplates[go.name] = loaded.transform;
             if (null != InSceneLogicModel.Inst) { InSceneLogicModel.Inst.AddEffect(go); }
             go.SetActive(true);
             EffectEvent ee = SettingEffect(et, false, mChara, target, go, loaded.transform, followObj, followScale, vd, sounds, paras);
@@ -163,7 +178,7 @@ namespace Assets.Script.Events
         {
             if (null == faObj || null == followObj || null == followObj.Controller)
             {
-                if (null != snds) { for (int i = 0; i < snds.Length; i++) { GameObject.Destroy(snds[i]); } }
+                if (null != snds) { for (int i = 0; i < snds.Length; i++) { if (null != snds[i]) { GameObject.Destroy(snds[i].gameObject); } } }
                 return null;
             }
             Transform faObjTrans = faObj.transform;
@@ -174,7 +189,7 @@ namespace Assets.Script.Events
             if (null == ee)
             {
                 GameObject.Destroy(faObj);
-                if (null != snds) { for (int i = 0; i < snds.Length; i++) { GameObject.Destroy(snds[i]); } }
+                if (null != snds) { for (int i = 0; i < snds.Length; i++) { if (null != snds[i]) { GameObject.Destroy(snds[i].gameObject); } } }
                 Debug.LogWarning("没有挂载事件效果组件：" + data.Effect);
                 return null;
             }
