@@ -232,6 +232,10 @@ namespace Assets.Script.Events
         void OnDestroy()
         {
             OnRemoveMaterial();
+            if (null != 描边材质)
+            {
+                Destroy(描边材质);
+            }
         }
 
         void OnDisable()
