@@ -37,7 +37,7 @@ namespace Assets.Script.Events
                 for (int i = 0; i < 粒子对象.Length; i++)
                 {
                     粒子对象[i].emissionRate *= 播放速度;
-                    粒子对象[i].startDelay *= 播放速度;
+                    粒子对象[i].startDelay *= 1/播放速度;
                     粒子对象[i].startLifetime *= 1/播放速度;
                     粒子对象[i].startSpeed *= 播放速度;
                     粒子对象[i].time *= 播放速度;
@@ -49,8 +49,7 @@ namespace Assets.Script.Events
             {
                 StartCoroutine(DoCheckTimesOvered());
             }
-
-            if (播放时长 > 0.033f)
+            else if (播放时长 > 0.033f)
             {
                 StartCoroutine(DoCheckTimeouted(false));
             }
@@ -71,8 +70,7 @@ namespace Assets.Script.Events
             {
                 StartCoroutine(DoCheckTimesOvered());
             }
-
-            if (播放时长 > 0.033f)
+            else if (播放时长 > 0.033f)
             {
                 StartCoroutine(DoCheckTimeouted(false));
             }
