@@ -112,7 +112,7 @@ namespace Assets.Script.Events
                     {
                         continue;
                     }
-                    mLastColor = Color.Lerp(Color.white, 改变颜色, timer);
+                    mLastColor = Color.Lerp(Color.white, 改变颜色, timer / 过程时长);
                     模型材质[i].color = mLastColor;
                 }
             }
@@ -157,7 +157,7 @@ namespace Assets.Script.Events
                         }
                         模型材质[i].color = Color.white;
                     }
-                    if (变色对象.ContainsKey(挂载对象))
+                    if (变色对象.ContainsKey(挂载对象) && 变色对象[挂载对象] == this)
                     {
                         变色对象.Remove(挂载对象);
                     }
@@ -187,7 +187,7 @@ namespace Assets.Script.Events
                     {
                         continue;
                     }
-                    模型材质[i].color = Color.Lerp(mLastColor, Color.white, timer);
+                    模型材质[i].color = Color.Lerp(mLastColor, Color.white, timer / 过程时长);
                 }
             }
             for (int i = 0; i < 模型材质.Count; i++)
@@ -198,7 +198,7 @@ namespace Assets.Script.Events
                 }
                 模型材质[i].color = Color.white;
             }
-            if (变色对象.ContainsKey(挂载对象))
+            if (变色对象.ContainsKey(挂载对象) && 变色对象[挂载对象] == this)
             {
                 变色对象.Remove(挂载对象);
             }
