@@ -111,6 +111,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEffectThatDoesNotLoadCallsBackWithNull()
+        {
+            int called = 0;
+            GameObject got = new GameObject("placeholder");
+            Assets.Script.Loader.EffectResourceManager.OnLoadEffect("没有这个特效", (loaded, ps) => { called++; got = loaded; });
+            Frames(5);
+            Assert.Equal(1, called);                               // the caller learns the load failed
+            Assert.True(got == null);
+        }
+
+        [Fact]
         public void LaserLineScrollsItsLineTextureEachFrameByCoroutine()
         {
             var go = new GameObject("laser");

@@ -148,6 +148,7 @@ namespace Assets.Script.Loader
             mgr.StopAllCoroutines();
             mgr.mEffectLoading = false;
             mgr.mAtlasLoading = false;
+            mgr.mCommonLoading = false;
             foreach (UIAtlas atlas in mgr.mLoadedEffectAtlas.Values)
             {
                 Resources.UnloadAsset(atlas.texture);
@@ -257,7 +258,7 @@ namespace Assets.Script.Loader
                         {
                             if (animClips[i] is AnimationClip)
                             {
-                                mAnimClipMapper.Add(animClips[i].name, UnityEngine.Object.Instantiate(animClips[i]) as AnimationClip);
+                                mAnimClipMapper[animClips[i].name] = UnityEngine.Object.Instantiate(animClips[i]) as AnimationClip;
                             }
                         }
                         mAnimClipBundle.Unload(true);
@@ -273,8 +274,8 @@ namespace Assets.Script.Loader
                 }
 
                 mCommonLoaded = true;
+                mCommonLoading = false;
             }
-            mCommonLoading = false;
             yield break;
         }
 
@@ -369,6 +370,8 @@ namespace Assets.Script.Loader
                     }
                     
                     mEffectLoading = false;
+                    if (!mLoadedEffectTemplates.ContainsKey(n))
+                        callback(null, ps);
                 }
             }
             yield break;
@@ -421,6 +424,7 @@ namespace Assets.Script.Loader
                         if (!string.IsNullOrEmpty(mLoader.error))
                         {
                             Debug.LogError(mLoader.error);
+                            callback(null);
                         }
                         else
                         {

@@ -86,6 +86,8 @@ namespace Assets.Script.Objects
 
         private void OnEffectLoaded(GameObject loaded, params object[] ps)
         {
+            if (null == loaded)
+                return;
             Transform t = loaded.transform;
             if (null != t)
             {
