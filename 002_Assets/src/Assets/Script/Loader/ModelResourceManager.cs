@@ -463,7 +463,10 @@ namespace Assets.Script.Loader
                     {
                         yield return StartCoroutine(DoLoadModelTex(info.texIDList[i]));
                     }
-                    usedTex = mLoadedModelTexs[info.texIDList[i]];
+                    if (mLoadedModelTexs.ContainsKey(info.texIDList[i]))
+                    {
+                        usedTex = mLoadedModelTexs[info.texIDList[i]];
+                    }
                 }
                 for (int i = 0; i < info.meshIDList.Length; i++)
                 {
@@ -489,7 +492,11 @@ namespace Assets.Script.Loader
                     SkinnedMeshRenderer smr = modelAnim.模型渲染器[0] as SkinnedMeshRenderer;
                     if (null != smr)
                     {
-                        smr.sharedMesh = mLoadedModelMeshs[info.meshIDList[0]];
+                        Mesh loadedMesh;
+                        if (mLoadedModelMeshs.TryGetValue(info.meshIDList[0], out loadedMesh))
+                        {
+                            smr.sharedMesh = loadedMesh;
+                        }
                         string modelShaderName = "Custom/Model/SimpleAlphaBlendChannel";
                         Material[] mats = smr.sharedMaterials;
                         if (mats.Length >= 1)
