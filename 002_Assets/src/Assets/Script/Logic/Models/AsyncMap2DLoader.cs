@@ -336,8 +336,6 @@ namespace Assets.Script.Logic.Models
                     readIndex += 2;
 
                     场景逻辑模块.CameraController.场景尺寸 = mSceneSize;
-                    场景逻辑模块.CameraController.远景图尺寸 = mFarImageSize;
-                    场景逻辑模块.CameraController.远景边界空白 = mFarImageSpace;
 
                     // 墙体包围盒
                     Vector2 sceneSize = new Vector2(
@@ -418,6 +416,12 @@ namespace Assets.Script.Logic.Models
                     readIndex += 4;
                     mFarImageSize.y = BitConverter.ToSingle(buffer, readIndex);
                     readIndex += 4;
+
+                    if (null != 场景逻辑模块)
+                    {
+                        场景逻辑模块.CameraController.远景图尺寸 = mFarImageSize;
+                        场景逻辑模块.CameraController.远景边界空白 = mFarImageSpace;
+                    }
 
                     WWW farImageRes = StreamAssetHelper.LoadAsset(StreamAssetRoot.TEXTURE_ROOT, "Map2D/" + mFarImageFile);
                     yield return farImageRes;
@@ -1013,6 +1017,7 @@ namespace Assets.Script.Logic.Models
                 }
             }
 
+            mapperFile.Dispose();
             mapperFile = StreamAssetHelper.LoadAsset(StreamAssetRoot.MAP2D_ROOT, "InstChapterMapper.0");
             yield return mapperFile;
 
@@ -1040,6 +1045,9 @@ namespace Assets.Script.Logic.Models
                     }
                 }
             }
+
+            mapperFile.Dispose();
+            mapperFile = null;
         }
         #endregion
 
