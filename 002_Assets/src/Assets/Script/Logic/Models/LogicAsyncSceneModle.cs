@@ -56,7 +56,7 @@ namespace Assets.Script.Logic.Models
         {
             // Returns while a started load is still running, so activation never happens before
             // loading is done.
-            if ((null != mSceneAsuncOpt) && !mSceneAsuncOpt.isDone)
+            if ((null != mSceneAsuncOpt) && !mSceneAsuncOpt.isDone && (mSceneAsuncOpt.progress < 0.9f))
             {
                 return;
             }
