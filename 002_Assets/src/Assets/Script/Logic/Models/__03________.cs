@@ -25,7 +25,7 @@ namespace Assets.Script.Logic.Models
             AnimType.攻击3,
             AnimType.空中攻击1,
             AnimType.技能1,
-            AnimType.技能3,
+            AnimType.技能2,
             AnimType.技能3
         };
         List<AnimType> mNowPlayAnimList=new List<AnimType>();
