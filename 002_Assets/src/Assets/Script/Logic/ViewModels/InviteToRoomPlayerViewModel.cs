@@ -37,11 +37,10 @@ namespace Assets.Script.Logic.ViewModels
             角色.text = p.JobName;
 
             UIToggle toggle = gameObject.GetComponent<UIToggle>();
-            // A toggle already in the shared map keeps its first ID, even when the row is later
-            // filled with another player.
-            if (null != toggle && !mToggleList.ContainsKey(toggle))
+            // A toggle already in the shared map takes the ID of the player the row now shows.
+            if (null != toggle)
             {
-                mToggleList.Add(toggle, 玩家ID);
+                mToggleList[toggle] = 玩家ID;
             }
 
             return true;
