@@ -21,6 +21,7 @@ namespace Assets.Script.Logic.ViewModels
 
         private Vector3 mKickBtnPos = Vector3.zero;
         private Vector3 mAddFirendBtnPos = Vector3.zero;
+        private bool mBtnPosSaved = false;
 
         public override bool SetData(CopySceneRoomPlayer data, int myPos)
         {
@@ -32,8 +33,12 @@ namespace Assets.Script.Logic.ViewModels
             }
 
 
-            mKickBtnPos = 踢出房间按钮.transform.localPosition;
-            mAddFirendBtnPos = 加为好友按钮.transform.localPosition;
+            if (!mBtnPosSaved)
+            {
+                mKickBtnPos = 踢出房间按钮.transform.localPosition;
+                mAddFirendBtnPos = 加为好友按钮.transform.localPosition;
+                mBtnPosSaved = true;
+            }
 
 
             if (myPos == data.mPos)
@@ -54,8 +59,8 @@ namespace Assets.Script.Logic.ViewModels
                 else
                 {
                     踢出房间按钮.gameObject.SetActive(false);
-                    // Without the kick button, add-friend moves to the position the kick button
-                    // had when this call started.
+                    // Without the kick button, add-friend moves to the kick button's original
+                    // position.
                     加为好友按钮.transform.localPosition = mKickBtnPos;
                 }
 
