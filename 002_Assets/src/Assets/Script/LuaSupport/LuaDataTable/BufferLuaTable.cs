@@ -220,7 +220,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                         var itemValue = 0;
                         if (!Int32.TryParse(temp[0], out itemValue))
                         {
-                            Debug.LogError("状态附加属性类型解析失败:" + temp);
+                            Debug.LogError("状态附加属性类型解析失败:" + strs[i]);
                             return false;
                         }
                         var buffAttrType = (状态改变属性类型)itemValue;
@@ -231,9 +231,9 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                             case 状态改变属性类型.属性提升率:
                             case 状态改变属性类型.属性降低率:
                             case 状态改变属性类型.打怪经济收益增加:
-                                if (!Int32.TryParse(temp[1], out itemValue))
+                                if (temp.Length < 3 || !Int32.TryParse(temp[1], out itemValue))
                                 {
-                                    Debug.LogError("Prop属性类型解析失败:" + temp);
+                                    Debug.LogError("Prop属性类型解析失败:" + strs[i]);
                                     return false;
                                 }
 
@@ -242,7 +242,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                                 float fvalue = 0f;
                                 if (!float.TryParse(temp[2], out fvalue))
                                 {
-                                    Debug.LogError("Prop属性值解析失败:" + temp);
+                                    Debug.LogError("Prop属性值解析失败:" + strs[i]);
                                     return false;
                                 }
                                 if (buffAttrType == 状态改变属性类型.属性提升)
@@ -271,15 +271,15 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                             case 状态改变属性类型.持续恢复生命率:
                             case 状态改变属性类型.持续减少生命率:
                                 fvalue = 0f;
-                                if (!float.TryParse(temp[1], out fvalue))
+                                if (temp.Length < 3 || !float.TryParse(temp[1], out fvalue))
                                 {
-                                    Debug.LogError("恢复生命值解析失败:" + temp);
+                                    Debug.LogError("恢复生命值解析失败:" + strs[i]);
                                     return false;
                                 }
                                 float fvalue1 = 0f;
                                 if (!float.TryParse(temp[2], out fvalue1))
                                 {
-                                    Debug.LogError("恢复生命间隔时间值解析失败:" + temp);
+                                    Debug.LogError("恢复生命间隔时间值解析失败:" + strs[i]);
                                     return false;
                                 }
                                 if (buffAttrType == 状态改变属性类型.持续恢复生命)
@@ -309,7 +309,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                             case 状态改变属性类型.改变技能CD:
                                 if (!Int32.TryParse(temp[1], out itemValue))
                                 {
-                                    Debug.LogError("技能改变规则ID解析失败:" + temp);
+                                    Debug.LogError("技能改变规则ID解析失败:" + strs[i]);
                                     return false;
                                 }
                                 if (buffAttrType == 状态改变属性类型.改变技能等级)
@@ -328,7 +328,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                                 float pffvalue = 0f;
                                 if (!float.TryParse(temp[1], out pffvalue))
                                 {
-                                    Debug.LogError("怪物天生技能CD时间降低解析失败:" + temp);
+                                    Debug.LogError("怪物天生技能CD时间降低解析失败:" + strs[i]);
                                     return false;
                                 }
                                 pro = new MonsterBuffAttr1(pffvalue);
