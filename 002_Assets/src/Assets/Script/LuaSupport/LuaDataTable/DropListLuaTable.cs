@@ -92,7 +92,15 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                     return false;
                 }
                 itemList = LuaDataReadHelper.ReadNumberArray<int>(ps[i++].V, out itemList);
+                if (itemList == null)
+                {
+                    return false;
+                }
                 weights = LuaDataReadHelper.ReadNumberArray<int>(ps[i++].V, out weights);
+                if (weights == null)
+                {
+                    return false;
+                }
                 if (!LuaDataReadHelper.ReadNumber<int>(ps[i++].V, out maxWeight))
                 {
                     return false;
