@@ -72,6 +72,16 @@ namespace Game.Tests
             Assert.Equal(new[] { 2, 5, 10 }, ConstLuaTable.Inst.IntArrayValue(ConstName.RELIFE_COST_GOLD_NUM));
         }
 
+        [Fact]
+        public void AG11ScriptGivesEachItemWithItsCount()
+        {
+            int id = 0;
+            short count = 0;
+            var items = new System.Collections.Generic.List<Assets.Script.Tools.TwoData<int, short>>();
+            Assert.True(ItemLuaTable.ParseAddItemScript("g11(1, 2, 2, 3001, 5, 4001, 6)", ref id, ref count, items));
+            Assert.Equal(new[] { "3001x5", "4001x6" }, items.Select(i => i.First + "x" + i.Second));
+        }
+
         class Script : LuaScriptDelegate
         {
             readonly string mFile;

@@ -23,6 +23,8 @@ namespace Assets.Script.LuaSupport.LuaDataTable
 			mDropItemList.Clear();
 			mGivedItemList.Clear();
 			mGivedCoinList.Clear();
+			mExchangeList.Clear();
+			mAddBuffList.Clear();
 		}
 
         public ValDesc this[int id] { 
@@ -86,7 +88,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
 							return false;
 						for (int n = 0; n < itemNum; ++n)
 						{
-							int pos = index + n;
+							int pos = index + n * 2;
 							if (pos < temps.Length - 1)
 							{
 								int itemID = 0;
@@ -226,9 +228,9 @@ namespace Assets.Script.LuaSupport.LuaDataTable
 				minNums.Sort();
 				maxNums.Sort();
 				maxNums.Reverse();
-				for (int i = 0; i < rule.MinNum; ++i)
+				for (int i = 0; i < rule.MinNum && i < minNums.Count; ++i)
 					minNum += minNums[i];
-				for (int i = 0; i < rule.MaxNum; ++i)
+				for (int i = 0; i < rule.MaxNum && i < maxNums.Count; ++i)
 					maxNum += maxNums[i];
 			}
 			var comparer = new ItemQualityAndLvComparer();
@@ -401,8 +403,8 @@ namespace Assets.Script.LuaSupport.LuaDataTable
 									return false;
 								if (!long.TryParse(temps[1], out coinVal))
 									return false;
-								mGivedCoinList.Add(Inst.mLastReadItemID, 
-										new TwoData<货币类型, long>((货币类型)coinType, coinVal));
+								mGivedCoinList[Inst.mLastReadItemID] =
+										new TwoData<货币类型, long>((货币类型)coinType, coinVal);
 							}
 						}
 					}
