@@ -12,7 +12,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
         {
             var ix = ItemLuaTable.Inst[x.First];
             var iy = ItemLuaTable.Inst[y.First];
-            if (ix == null) return 1;
+            if (ix == null) return iy == null ? 0 : 1;
             if (iy == null) return -1;
             if (ix.QualityValue < iy.QualityValue) return 1;
             if (ix.QualityValue > iy.QualityValue) return -1;
