@@ -70,6 +70,11 @@ namespace Game.Tests
             Assert.Equal(5f, item.CDSecs);
             Assert.Equal(24, ConstLuaTable.Inst.IntValue(ConstName.OEXP_MAX_HOUR));
             Assert.Equal(new[] { 2, 5, 10 }, ConstLuaTable.Inst.IntArrayValue(ConstName.RELIFE_COST_GOLD_NUM));
+
+            // the proposed names of the first two classes draw the first suffix list (悟空, 仙) too
+            var names = Enumerable.Range(0, 3000).Select(i => PlayerNameLuaTable.Inst.RandomName).ToList();
+            Assert.Contains(names, n => (n.StartsWith("逍遥") || n.StartsWith("快乐")) && (n.EndsWith("悟空") || n.EndsWith("仙")));
+            Assert.Contains(names, n => n.StartsWith("无敌") && (n.EndsWith("悟空") || n.EndsWith("仙")));
         }
 
         [Fact]

@@ -52,7 +52,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                     case 1:
                         pList = mPreName1List;
                         mList = mMidName2List;
-                        ran = UnityEngine.Random.Range(1, 4) + 1;
+                        ran = UnityEngine.Random.Range(0, 4) + 1;
                         while (ran > 4)
                         {
                             ran = UnityEngine.Random.Range(1, 4);
@@ -76,7 +76,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                     case 2:
                         pList = mPreName2List;
                         mList = mMidName1List;
-                        ran = UnityEngine.Random.Range(1, 3) + 1;
+                        ran = UnityEngine.Random.Range(0, 3) + 1;
                         while (ran > 3)
                         {
                             ran = UnityEngine.Random.Range(1, 3);
