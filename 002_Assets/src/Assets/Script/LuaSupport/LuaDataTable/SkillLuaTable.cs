@@ -178,7 +178,7 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                     }
                 }
 
-                if (!IsHideWeapon)
+                if (wIDs.Count == 0)
                 {
                     for (int i = 0; i < endAction.Length; i++)
                     {
