@@ -149,15 +149,15 @@ namespace Assets.Script.LuaSupport.LuaDataTable
                         switch (job)
                         {
                             case 职业类型.孙悟空:
-                                awardJob0Items = new TwoData<int, short>[aItems.Length];
+                                awardJob0Items = new TwoData<int, short>[szitems.Count];
                                 for (int i = 0; i < szitems.Count; i++) awardJob0Items[i] = new TwoData<int, short>(int.Parse(szitems[i][0]), short.Parse(szitems[i][1]));
                                 break;
                             case 职业类型.猪八戒:
-                                awardJob1Items = new TwoData<int, short>[aItems.Length];
+                                awardJob1Items = new TwoData<int, short>[szitems.Count];
                                 for (int i = 0; i < szitems.Count; i++) awardJob1Items[i] = new TwoData<int, short>(int.Parse(szitems[i][0]), short.Parse(szitems[i][1]));
                                 break;
                             case 职业类型.嫦娥:
-                                awardJob2Items = new TwoData<int, short>[aItems.Length];
+                                awardJob2Items = new TwoData<int, short>[szitems.Count];
                                 for (int i = 0; i < szitems.Count; i++) awardJob2Items[i] = new TwoData<int, short>(int.Parse(szitems[i][0]), short.Parse(szitems[i][1]));
                                 break;
                         }
