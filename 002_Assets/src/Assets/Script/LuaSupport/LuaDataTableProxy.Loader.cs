@@ -38,6 +38,10 @@ namespace Assets.Script.LuaSupport
 
                     #endregion 读取数据表
                 }
+                else
+                {
+                    LuaScriptDelegate.mLuaState.Pop(1);
+                }
 
                 yield return 0;//让出控制权
                 Script.Logic.Models.LogicModel.OnStartupProg();
