@@ -150,7 +150,9 @@ namespace Assets.Script.LuaSupport
 
             //return the top string
             int rop = mLuaState.GetTop();
-            return mLuaState.ToString(rop);
+            var result = mLuaState.ToString(rop);
+            mLuaState.Pop(1);
+            return result;
         }
 
         #endregion 内部方法
