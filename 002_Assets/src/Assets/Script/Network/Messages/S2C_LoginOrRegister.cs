@@ -33,8 +33,9 @@ namespace Assets.Script.Network.Messages
 
         public override string ToString()
         {
-            string str = string.Format("sysId={0}\ttime={1}\nsign={2}\nsize={3}\tserverInfo : \n", this.sysId, this.time,this.sign,this.serverList.Length);
-            for (int i = 0; i < serverList.Length; i++)
+            int count = this.serverList == null ? 0 : this.serverList.Length;
+            string str = string.Format("sysId={0}\ttime={1}\nsign={2}\nsize={3}\tserverInfo : \n", this.sysId, this.time,this.sign,count);
+            for (int i = 0; i < count; i++)
             {
                 GameServerInfo info = serverList[i];
                 str += info.ToString();
