@@ -264,7 +264,7 @@ namespace Assets.Script.Objects.Characters
                         H2DCharacterController _controller = _actor.Controller.GetComponent<H2DCharacterController>();
                         if (null == _controller)
                         {
-                            return;
+                            break;
                         }
                         FightLvupEvent lv_flvfe = fe as FightLvupEvent;
                         _controller.StartCoroutine(_controller.DoLevelUp(_actor.BaseInfo.Lv, lv_flvfe.level));
