@@ -84,7 +84,7 @@ namespace Assets.Script.Objects.Characters
                 Vector2 s = H2DCameraBoundsController.ScreenTo3DSize;
                 Vector3 lPos = l.CtrlTrans.position;
                 Vector3 mPos = CtrlTrans.position;
-                if (Mathf.Abs(lPos.x - mPos.x) > s.x + 0.2f && Mathf.Abs(lPos.y - mPos.y) > s.y + 0.3f)
+                if (Mathf.Abs(lPos.x - mPos.x) > s.x + 0.2f || Mathf.Abs(lPos.y - mPos.y) > s.y + 0.3f)
                     return false;
 
                 return true;
@@ -460,8 +460,11 @@ namespace Assets.Script.Objects.Characters
                     }
                     EffectEventFactory.Create(事件特效类型.吸血特效, this, null, e =>
                     {
-                        mSuckBloodEffect = e as ParticleEventEffect;
-                        mSuckBloodEffect.OnOvered += (sender => mSuckBloodEffect = null);
+                        var effect = e as ParticleEventEffect;
+                        if (null == effect)
+                            return;
+                        mSuckBloodEffect = effect;
+                        effect.OnOvered += (sender => { if (mSuckBloodEffect == effect) mSuckBloodEffect = null; });
                     });
 
                     EffectEventFactory.Create(事件特效类型.吸血冒字, this, null, null, changed, null, w, f, t, skillID, hwID);
