@@ -170,10 +170,10 @@ namespace Assets.Script.Objects.Characters
             RoleLuaTable.ValDesc rcd = RoleLuaTable.Inst[Job, Lvl];
             if (rcd == null)
             {
+                UnityEngine.Debug.LogError("创建本地玩家失败, 未知的角色：" + Job + ", " + Lvl);
                 BaseInfo.SetJob(0);
                 BaseInfo.SetLv(1);
                 rcd = RoleLuaTable.Inst[Job, Lvl];
-                UnityEngine.Debug.LogError("创建本地玩家失败, 未知的角色：" + Job + ", " + Lvl);
             }
             Controller.AddComponent<H2DCameraController>();
             vController.OnControllerDestroy += OnControllerDestory;
@@ -359,7 +359,7 @@ namespace Assets.Script.Objects.Characters
 
             //玩家放技能了，取消自动寻路
             var ctrller = H2DLocalPlayerController.LocalPlayerController;
-            if (!ctrller.IsNowSkill_PIG_1000KG)
+            if (null != ctrller && !ctrller.IsNowSkill_PIG_1000KG)
             {
                 ctrller.AutoMoving = true;
             }
