@@ -344,7 +344,7 @@ namespace Assets.Script.Objects.Characters
     {
         public Npc NewNpc(int npcID, bool attach = true, params object[] ps)
         {
-            Npc npc = FindNpc(npcID, ps);
+            Npc npc = Find(npcID);
             if (null == npc)
             {
                 npc = new Npc(ps);
