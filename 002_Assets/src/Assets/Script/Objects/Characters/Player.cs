@@ -337,7 +337,7 @@ namespace Assets.Script.Objects.Characters
                 mHeaderView.OnUpdateRingState(b);
             }
 
-            H2DPlayerController ctrl = Controller.GetComponent<H2DPlayerController>();
+            H2DPlayerController ctrl = null != Controller ? Controller.GetComponent<H2DPlayerController>() : null;
             if (null != ctrl)
             {
                 ctrl.OnRingStateChanged(b);
