@@ -75,7 +75,7 @@ namespace Assets.Script.Objects.Movables
             HideWeaponObject p = base.Find(dynID);
             if (null == p && ps.Length == 3)
             {
-                return New(dynID);
+                return New(dynID, System.Convert.ToInt32(ps[0]), System.Convert.ToInt32(ps[1]), System.Convert.ToBoolean(ps[2]));
             }
             return p;
         }
