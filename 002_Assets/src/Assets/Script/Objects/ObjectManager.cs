@@ -199,7 +199,7 @@ namespace Assets.Script.Objects
 				KeyT k = (KeyT)o;
 				ObjT c = Find(k);
 
-				return DetachFromScene(c);
+				o = c;
 			}
 
 			ObjT target = o as ObjT;
