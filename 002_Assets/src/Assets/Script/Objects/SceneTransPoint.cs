@@ -117,7 +117,7 @@ namespace Assets.Script.Objects
         private void OnTriggerEnter(Collider other)
         {
             // The collider counts only if its parent is the local player's controller object.
-            if (other.transform.parent.gameObject == Assets.Script.Objects.Characters.LocalPlayer.Inst.Controller)
+            if (null != other.transform.parent && other.transform.parent.gameObject == Assets.Script.Objects.Characters.LocalPlayer.Inst.Controller)
             {
                 //玩家自动寻路中，如果目标非此传送点，直接忽略
                 if (Controllers.H2DLocalPlayerController.LocalPlayerController.AutoMoving && Controllers.H2DLocalPlayerController.LocalPlayerController.FindWayTransPoint != this)
