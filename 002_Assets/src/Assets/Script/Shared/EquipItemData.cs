@@ -248,6 +248,10 @@ namespace Assets.Script.Shared
             {
                 ItemLuaTable.ValDesc vd = ItemLuaTable.Inst[id];
                 string text = string.Empty;
+                if (vd == null)
+                {
+                    return text;
+                }
 
                 PrefixLuaTable.ValDesc vd1 = PrefixLuaTable.Inst[PreID];
                 PrefixLuaTable.ValDesc vd2 = PrefixLuaTable.Inst[SufID];
@@ -495,6 +499,10 @@ namespace Assets.Script.Shared
                             {
                                 s = string.Format("{0}：{1}", pas[i].First, (int)((float)aps[0].Second * ratio));
                             }
+                        }
+                        else
+                        {
+                            continue;
                         }
                     }
                     else
