@@ -204,6 +204,9 @@ namespace Assets.Script.Shared
 			StreamUtils.Read(s, out times1);
 			string addItemStr = string.Empty;
 			StreamUtils.Read(s, out addItemStr);
+			addItemIDs.Clear();
+			exchangeItemIDs1.Clear();
+			exchangeItemIDs2.Clear();
 			ParseAddItems(addItemStr);
 			StreamUtils.Read(s, out image);
 			byte bindFunc = 0;
