@@ -144,6 +144,13 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnItemCooldownFromTheServerKeepsItsFractionOfASecond()
+        {
+            mScene.Feed(接收消息类型.更新道具CD, s => { s.Write(1); s.Write(4001); s.Write(1500); });     // 金创药, 1.5 s left
+            Assert.InRange(AutoSingleT<SharedItemBag>.Inst.GetItemCD(4001), 0.3f, 0.5f);     // less the scene's loading second and the frames
+        }
+
+        [Fact]
         public void TappingTheJumpButtonSendsTheJump()
         {
             Player();

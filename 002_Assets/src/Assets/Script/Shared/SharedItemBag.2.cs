@@ -278,7 +278,7 @@ namespace Assets.Script.Shared
                     {
                         if (item1.First.binded)
                             return -1;
-                        else
+                        else if (item2.First.binded)
                             return 1;
                     }
                     return 0;
@@ -351,6 +351,9 @@ namespace Assets.Script.Shared
                     StreamUtils.Read(s, out binded);
 
                     ItemLuaTable.ValDesc vd = ItemLuaTable.Inst[id];
+                    tItem = null;
+                    if (vd == null)
+                        continue;
                     switch (vd.ItemType)
                     {
                         case 物品类型.恢复:
@@ -382,6 +385,8 @@ namespace Assets.Script.Shared
                             break;
                     }
 
+                    if (tItem == null)
+                        continue;
                     tItem.id = id;
                     tItem.index = index;
                     tItem.count = cnt;
@@ -423,7 +428,7 @@ namespace Assets.Script.Shared
                     StreamUtils.Read(s, out binded);
 
                     ItemLuaTable.ValDesc vd = ItemLuaTable.Inst[id];
-                    if (vd.ItemType != 物品类型.装备)
+                    if (vd == null || vd.ItemType != 物品类型.装备)
                         continue;
 
                     EquipItemData tItem = new EquipItemData(s);
@@ -751,6 +756,13 @@ namespace Assets.Script.Shared
                             int needCount = ItemLuaTable.ExchangeNeedCount(id, ref itemCount);
                             int count = 0;
                             Inst.FindItems(id, ref count);
+                            if (datas == Inst.mBagItems)
+                            {
+                                ItemBaseData oldItem = Inst[index];
+                                if (oldItem != null && oldItem.id == id)
+                                    count -= oldItem.count;
+                                count += cnt;
+                            }
                             if (count >= needCount)
                                 AddNewItem(背包筛选类型.咒文);
                         }
@@ -1001,7 +1013,7 @@ namespace Assets.Script.Shared
             StreamUtils.Read(s, out binded);
 
             ItemLuaTable.ValDesc vd = ItemLuaTable.Inst[id];
-            if (vd.ItemType != 物品类型.装备)
+            if (vd == null || vd.ItemType != 物品类型.装备)
                 return null;
 
             retData = new EquipItemData(s);
@@ -1263,7 +1275,7 @@ namespace Assets.Script.Shared
 
             for (int i = 0; i < cds.Length; i++)
             {
-                float cdTime = Time.realtimeSinceStartup + (int)(cds[i].Second * 0.001f) - delay;
+                float cdTime = Time.realtimeSinceStartup + cds[i].Second * 0.001f - delay;
                 mItemCDs.Add(cds[i].First, cdTime);
             }
         }
