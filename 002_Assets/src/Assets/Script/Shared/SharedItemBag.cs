@@ -437,6 +437,10 @@ namespace Assets.Script.Shared
             {
                 string s = string.Empty;
                 ItemLuaTable.ValDesc vDesc = ItemLuaTable.Inst[id];
+                if (vDesc == null)
+                {
+                    return s;
+                }
                 s += "[" + vDesc.QualityColorHTTPStr + "]";
                 s += vDesc.Name;
                 s += "[-]";
