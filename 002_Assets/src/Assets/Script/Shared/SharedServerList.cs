@@ -107,10 +107,10 @@ namespace Assets.Script.Shared
             }
             if (gsInfo == null)
             {
-                mSelected = new GameServerInfo();
-                mSelected.serverId = srvID;
-                mSelected.serverName = name;
-                mSelected.serverState = 服务器状态.max;
+                gsInfo = new GameServerInfo();
+                gsInfo.serverId = srvID;
+                gsInfo.serverName = name;
+                gsInfo.serverState = 服务器状态.max;
             }
 
             return gsInfo;
@@ -140,7 +140,7 @@ namespace Assets.Script.Shared
 
             if (mSelected == null)
             {
-                mSelected = mServerList[0];
+                mSelected = this[0];
             }
 
             string historyStr = AutoSingleT<SharedUserConfig>.Inst["servers"] as string;
