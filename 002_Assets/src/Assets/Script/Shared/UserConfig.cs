@@ -69,6 +69,11 @@ namespace Assets.Script.Shared
                 // Values are unboxed with a bool cast, so anything other than a boxed bool throws.
                 if (LocalPlayer.Inst != null)
                 {
+                    if (userID != LocalPlayer.Inst.ActorID)
+                    {
+                        userID = LocalPlayer.Inst.ActorID;
+                        Read();
+                    }
                     switch (t)
                     {
                         case UserConfigType.medicines:
@@ -107,7 +112,12 @@ namespace Assets.Script.Shared
             {
                 string str = "user" + userID;
                 if (!PlayerPrefs.HasKey(str))
+                {
+                    medicines = false;
+                    music = true;
+                    sound = true;
                     return;
+                }
                 string role = PlayerPrefs.GetString(str);
                 // Position decides meaning: index i is cast to UserConfigType, so the enum order
                 // must match the order Write emits, and entries past the known types match no
