@@ -90,6 +90,15 @@ namespace Assets.Script.Shared
                         else
                             Debug.LogError("重复的活跃度任务ID:" + taskID);
                     }
+                    else
+                    {
+                        byte skip = 0;
+                        StreamUtils.Read(s, out skip);
+                        StreamUtils.Read(s, out skip);
+                        int skipVal = 0;
+                        for (int j = 0; j < skip * 3; ++j)
+                            StreamUtils.Read(s, out skipVal);
+                    }
                 }
             }
             count = 0;
