@@ -17,6 +17,7 @@ namespace Assets.Script.Tools
 
         private float mTimer;   //总体计时
         private float mStepTimer;   //每一步计时
+        private bool mOvered;   //结束事件已触发
 
         /// <summary> 每一步事件 </summary>
         public event StepEventHandler OnSteped;
@@ -36,6 +37,7 @@ namespace Assets.Script.Tools
         /// </summary>
         public void Reset()
         {
+            mOvered = false;
             mTimer = 总长;
             mStepTimer = 间隔;
         }
@@ -43,14 +45,18 @@ namespace Assets.Script.Tools
         void Update()
         {
             float deltaTime = Time.deltaTime;
-            // If 结束后自动销毁 is false, this branch fires OnOvered on every frame until Reset is
+            // If 结束后自动销毁 is false, this branch fires OnOvered once and then idles until Reset is
             // called.
             if (mTimer <= 0)
             {
                 //时间到
-                if (OnOvered != null)
+                if (!mOvered)
                 {
-                    OnOvered();
+                    mOvered = true;
+                    if (OnOvered != null)
+                    {
+                        OnOvered();
+                    }
                 }
 
                 if (结束后自动销毁)
@@ -70,9 +76,9 @@ namespace Assets.Script.Tools
                 {
                     OnSteped(mTimer);
                 }
-                // mStepTimer is zero or negative here, so the overshoot is added to the next step:
-                // with 间隔 1 and mStepTimer -0.1 the next step starts at 1.1.
-                mStepTimer = 间隔 - mStepTimer;
+                // mStepTimer is zero or negative here, so the overshoot is taken from the next step:
+                // with 间隔 1 and mStepTimer -0.1 the next step starts at 0.9.
+                mStepTimer = 间隔 + mStepTimer;
             }
             else
             {
