@@ -71,11 +71,14 @@ namespace Assets.Script.U3DGUI
                 mAtlas = null;
                 mRenderer = null;
 
+                Frame oldFrame = mFrame;
+                Free();
+
                 if (UnloadAtlas(mAtlasType))
                 {
-                    if (mFrame != null)
+                    if (oldFrame != null)
                     {
-                        mFrame.ClearCache();
+                        oldFrame.ClearCache();
                     }
                 }
 
@@ -206,6 +209,10 @@ namespace Assets.Script.U3DGUI
             {
                 UIResourceManager.LoadAtlas(mAtlasType, OnAtlasLoadOvered);
             }
+            else
+            {
+                OnAtlasLoadOvered(mAtlasType, mAtlas);
+            }
 
             mNeedRebuild = false;
         }
@@ -220,7 +227,15 @@ namespace Assets.Script.U3DGUI
             mAtlas = a;
 
             mSprites = mFrame.CreateSprites(mAtlas.texture as Texture2D);
+            if (null == mSprites)
+            {
+                return;
+            }
 
+            if (null == mRenderer)
+            {
+                mRenderer = gameObject.GetComponent<SpriteRenderer>();
+            }
             if (null == mRenderer)
             {
                 mRenderer = gameObject.AddComponent<SpriteRenderer>();
@@ -253,7 +268,6 @@ namespace Assets.Script.U3DGUI
             if (mNeedRebuild)
             {
                 Rebuild();
-                mNeedRebuild = false;
             }
 
             if (null != mSprites && null != mRenderer && mActive && mSprites.Length > 1 && Application.isPlaying && mFPS > 0f)
@@ -536,6 +550,14 @@ namespace Assets.Script.U3DGUI
                         string n = fullList[i].name.Replace(prefix, string.Empty);
                         SPData sd = new SPData(n, fullList[i], texHeight);
                         dataList.Add(sd);
+                        if (sd.w > width)
+                        {
+                            width = sd.w;
+                        }
+                        if (sd.h > height)
+                        {
+                            height = sd.h;
+                        }
                     }
                 }
 
