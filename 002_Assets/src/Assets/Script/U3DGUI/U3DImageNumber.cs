@@ -195,7 +195,7 @@ namespace Assets.Script.U3DGUI
                 SpriteRenderer sr = sd.CreateSprite(CommonNumberAtlas.texture, transform, U3DSprite.Pivot_LeftCenter, false);
                 sr.gameObject.layer = gameObject.layer;
 
-                tmpSize.x += (sr.sprite.rect.width + sd.pl);
+                tmpSize.x += (sr.sprite.rect.width + sd.pl + sd.pr);
                 if (tmpSize.y < sr.sprite.rect.height)
                 {
                     tmpSize.y = sr.sprite.rect.height;
@@ -221,7 +221,7 @@ namespace Assets.Script.U3DGUI
             if (mNeedRebuild)
             {
                 Rebuild();
-                mNeedRebuild = false;
+                mNeedRebuild = null == SingletonMBT<UIResourceManager>.Inst;
             }
         }
 
