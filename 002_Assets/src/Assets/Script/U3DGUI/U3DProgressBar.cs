@@ -77,6 +77,10 @@ namespace Assets.Script.U3DGUI
             {
                 if (mAtlasType != value)
                 {
+                    if (null != mBGSpriteData)
+                        mBGSpriteData.FreeSprite(mBGRenderer);
+                    if (null != mValSpriteData)
+                        mValSpriteData.FreeSprite(mValRenderer);
                     mAtlas = null;
                     mBGRenderer = null;
                     mValRenderer = null;
@@ -276,6 +280,8 @@ namespace Assets.Script.U3DGUI
             mBGSpriteData = null;
             mValSpriteData = null;
 
+            mBGRenderer = null;
+            mValRenderer = null;
             mBGTrans = null;
             mValTrans = null;
         }
@@ -318,6 +324,10 @@ namespace Assets.Script.U3DGUI
             if (loadFlag)
             {
                 UIResourceManager.LoadAtlas(AtlasType, OnAtlasLoadOvered);
+            }
+            else
+            {
+                OnAtlasLoadOvered(AtlasType, mAtlas);
             }
 
             mNeedRebuild = false;
@@ -415,7 +425,6 @@ namespace Assets.Script.U3DGUI
             if(mNeedRebuild)
             {
                 Rebuild();
-                mNeedRebuild = false;
             }
 
             if(mNeedUpdateShow)
