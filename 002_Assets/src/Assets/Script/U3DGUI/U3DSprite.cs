@@ -61,6 +61,10 @@ namespace Assets.Script.U3DGUI
                 if (mAtlasType != value)
                 {
                     mAtlas = null;
+                    if (null != mSpriteData)
+                    {
+                        mSpriteData.FreeSprite(mRenderer);
+                    }
                     mRenderer = null;
 
                     if (UnloadAtlas(mAtlasType))
@@ -222,6 +226,7 @@ namespace Assets.Script.U3DGUI
             {
                 mSpriteData.FreeSprite(mRenderer);
             }
+            mRenderer = null;
 
             if (null == SpriteData.CachedRoot)
             {
@@ -256,6 +261,10 @@ namespace Assets.Script.U3DGUI
             if (loadFlag)
             {
                 UIResourceManager.LoadAtlas(AtlasType, OnAtlasLoadOvered);
+            }
+            else
+            {
+                OnAtlasLoadOvered(AtlasType, mAtlas);
             }
 
             mNeedRebuild = false;
@@ -368,11 +377,6 @@ namespace Assets.Script.U3DGUI
                 showYScale = showSz.y / mSpriteData.h;
             }
 
-            if (mFlipX)
-            {
-                showXScale = -showXScale;
-            }
-
             mRenderer.transform.localScale = new Vector3(showXScale, showYScale, 1.0f);
             mRenderer.transform.localPosition = new Vector3(-showSz.x * Pivot.x, (0.5f-Pivot.y) * showSz.y);
         }
@@ -382,7 +386,6 @@ namespace Assets.Script.U3DGUI
             if(mNeedRebuild)
             {
                 Rebuild();
-                mNeedRebuild = false;
             }
         }
 
