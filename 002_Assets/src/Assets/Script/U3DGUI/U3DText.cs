@@ -392,7 +392,7 @@ namespace Assets.Script.U3DGUI
             if (mNeedRebuild)
             {
                 Rebuild();
-                mNeedRebuild = false;
+                mNeedRebuild = null == SingletonMBT<UIResourceManager>.Inst;
             }
         }
 
