@@ -143,7 +143,7 @@ namespace Assets.Script.UIView.Activity
                        {
                            if (ins.InsType == 副本类型.精英副本 || ins.InsType == 副本类型.试炼副本)//多人副本
                            {
-                               TwoData<int, byte> mapper = InSceneLogicModel.Inst.GetInst2ChapMapper(mVitTask.Condition.ID);//检测是否已经开启
+                               TwoData<int, byte> mapper = InSceneLogicModel.Inst.GetInst2ChapMapper(ids[0]);//检测是否已经开启
                                if (mapper != null)
                                {
                                    MultiCopySceneView v = SharedUIViewData.LoadUIViewRes<MultiCopySceneView>(界面类型.多人副本界面);
