@@ -36,6 +36,9 @@ namespace Game.Tests
             mScene.Feed(接收消息类型.更新活跃度, s => { s.Write(45); s.Write((byte)0); s.Write((byte)1); s.Write(20); });   // the 40 gift due
             Assert.True(view.活跃度角标.activeSelf);
             Assert.False(view.累计登陆角标.activeSelf);
+
+            mScene.Feed(接收消息类型.连续登陆信息, s => { s.Write(2); s.Write(1); s.Write(1); });         // day 2, day 1's gift still due
+            Assert.True(view.累计登陆角标.activeSelf);
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace Assets.Script.UIView.Activity
             {
                 list.AddRange(AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays);
             }
-            return list.Contains(alreadyLoginDays);
+            return list.Exists(day => day <= alreadyLoginDays);
         }
 
         public static bool CanRewardVitGifts()
