@@ -256,6 +256,7 @@ namespace Game.Tests
             for (int i = 0; i < 200 && "" == label("生命"); i++) EngineLoop.RunFrame();     // it shows them once it has faded in
             Assert.Equal(new[] { "1000", "50" }, new[] { label("生命"), label("普通防御") });
 
+            Feed(接收消息类型.更新消耗性数值, Consume);                                  // the prices change before the equipment page ever showed its bag
             Feed(接收消息类型.更新战斗属性, Combat(1200, 80));
             Assert.Equal(new[] { "1200", "80" }, new[] { label("生命"), label("普通防御") });
         }

@@ -319,7 +319,7 @@ namespace Assets.Script.UIView.Chara
             while (模型展示视口.alpha < 1f)
             {
                 yield return 0;
-                模型展示视口.alpha += Time.deltaTime * 预览视图淡入时间;
+                模型展示视口.alpha += Time.deltaTime / 预览视图淡入时间;
             }
             模型展示视口.alpha = 1f;
         }
@@ -593,22 +593,14 @@ namespace Assets.Script.UIView.Chara
 
         protected override void UpdateBefore()
         {
-            if (mUpdateItemBag)
+            if (mUpdateItemBag && null != mItemBag)
             {
-                if (null == mItemBag)
-                {
-                    return;
-                }
                 mItemBag.ClearAndUpdateBag();
                 mUpdateItemBag = false;
             }
 
-            if (mUpdatePrices)
+            if (mUpdatePrices && null != mItemBag)
             {
-                if (null == mItemBag)
-                {
-                    return;
-                }
                 mItemBag.UpdatePrices(LocalPlayer.Inst.ConsumeInfo);
                 mUpdatePrices = false;
             }
