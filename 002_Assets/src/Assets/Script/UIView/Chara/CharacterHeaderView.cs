@@ -158,7 +158,7 @@ namespace Assets.Script.UIView.Chara
                     {
                         Monster monster = mCharacter as Monster;
                         EnemyLuaTable.ValDesc data = EnemyLuaTable.Inst[monster.EnemyID];
-                        if (data.IsBoss)
+                        if (data != null && data.IsBoss)
                         {
                             image = "BOSS";
                             imgIdx = 3;
@@ -541,9 +541,12 @@ namespace Assets.Script.UIView.Chara
                     var prog = U3DProgressBar.CreateProgressBar(UI图包类型.UI_主界面通用, "xuetiao_bg3", "xuetiao", 12, 13, com.transform, 0, 0, 0, 0, 0, 0, 5);
                     com.OnHpProgLoaded(prog);
                     y += 0.2f;
-                    com.NowLV = data.lvl;
+                    if (data != null)
+                    {
+                        com.NowLV = data.lvl;
+                    }
                     Color clr = Color.white;
-                    if (data.IsBoss)
+                    if (data != null && data.IsBoss)
                     {
                         clr = new Color(1f, 0.69f, 0.04f, 1f);
                     }
@@ -565,7 +568,7 @@ namespace Assets.Script.UIView.Chara
                     com.mNameText = U3DText.CreateText(动态字体类型.SIMHEI, 22, name, Color.white, com.transform, 0, 0, 0, Text3DOrder.npc);
                     com.mNameText.transform.localPosition = new Vector3(0f, y, 0f);
                     y += 0.2f;
-                    if (npcdata.Dialogs != null && npcdata.Dialogs.Length > 0)
+                    if (npcdata != null && npcdata.Dialogs != null && npcdata.Dialogs.Length > 0)
                     {
                         com.StartCoroutine(com.DoAutoTalk(npcdata.Dialogs));
                     }
@@ -624,7 +627,7 @@ namespace Assets.Script.UIView.Chara
                     com.mNameText.transform.localPosition = new Vector3(0, y,
                                 0f);
                     y += 0.2f;
-                    if (npcdata.Dialogs != null && npcdata.Dialogs.Length > 0)
+                    if (npcdata != null && npcdata.Dialogs != null && npcdata.Dialogs.Length > 0)
                     {
                         com.StartCoroutine(com.DoAutoTalk(npcdata.Dialogs));
                     }
