@@ -251,7 +251,22 @@ namespace Assets.Script.UIView.Chat
                 int pos = value.IndexOf(' ');
                 if(pos > 0)
                 {
-                    SharedChatMessages.选中私聊对象名 = value.Substring(1, pos - 1);
+                    string typedName = value.Substring(1, pos - 1);
+                    if (typedName != SharedChatMessages.选中私聊对象名)
+                    {
+                        SharedChatMessages.选中私聊对象ID = string.Empty;
+                        var ids = AutoSingleT<SharedChatMessages>.Inst.PravityIDList;
+                        for (int i = 0; i < ids.Count; ++i)
+                        {
+                            var t = AutoSingleT<SharedChatMessages>.Inst[i];
+                            if (null != t && t.Second == typedName)
+                            {
+                                SharedChatMessages.选中私聊对象ID = t.First;
+                                break;
+                            }
+                        }
+                    }
+                    SharedChatMessages.选中私聊对象名 = typedName;
                     value = value.Substring(pos + 1);
 
                     targetID = SharedChatMessages.选中私聊对象ID;
