@@ -75,7 +75,8 @@ namespace Assets.Script.UIView.Chat
                     UILabel selText = selItem as UILabel;
                     string selTextText = selText.text;
                     Vector2 selTextCanUsedSize = new Vector2(selItemWidth, 0);
-                    while (needWidth > (视图尺寸.x - selTextCanUsedSize.x)) 
+                    float selTextLeft = selText.transform.localPosition.x + 视图尺寸.x * 0.5f - selItemWidth * 0.5f;
+                    while (needWidth > (视图尺寸.x - selTextLeft - selTextCanUsedSize.x)) 
                     {
                         selTextText = selTextText.Substring(0, selTextText.Length - 1);
                         if (string.IsNullOrEmpty(selTextText)) 
