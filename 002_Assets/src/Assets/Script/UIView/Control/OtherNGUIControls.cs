@@ -22,6 +22,14 @@ namespace Assets.Script.UIView.Control
             OnGridSizeChanged();
         }
 
+        void OnDestroy()
+        {
+            if (null != 格子)
+            {
+                格子.OnSizeChanged -= OnGridSizeChanged;
+            }
+        }
+
         void OnGridSizeChanged()
         {
             if (null != 监听者1)
@@ -83,6 +91,14 @@ namespace Assets.Script.UIView.Control
             监听者.OnChangeHeight += OnPanelHeightChanged;
         }
 
+        void OnDestroy()
+        {
+            if (null != 监听者)
+            {
+                监听者.OnChangeHeight -= OnPanelHeightChanged;
+            }
+        }
+
         void OnPanelHeightChanged(Bounds o, Bounds n, int maxHeight)
         {
             int widgetH = Mathf.CeilToInt(n.size.y);
@@ -114,7 +130,7 @@ namespace Assets.Script.UIView.Control
                 面板 = gameObject.AddComponent<UIPanel>();
             }
             面板.widgetsAreStatic = false;
-            mParentPanel = GetComponentInParent<UIPanel>();
+            mParentPanel = null != transform.parent ? transform.parent.GetComponentInParent<UIPanel>() : null;
             if (null == mParentPanel)
             {
                 面板.alpha = 1;
