@@ -297,6 +297,37 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void ARoomsUpdateShowsItsNewPasswordAndANewCaptainsMemberButtonsGoBackHome()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { Name = "八戒", Lv = 30 };
+            Action<Stream> room(string psd, params string[] players) => s =>
+            {
+                s.Write("房间1"); s.Write(7); s.Write(0); s.Write(3); s.Write(psd); s.Write((byte)0);
+                s.Write((byte)players.Length);
+                for (int i = 0; i < players.Length; i++)
+                {
+                    s.Write((byte)i); s.Write(players[i]); s.Write((short)30); s.Write((byte)0); s.Write((byte)0); s.Write(900); s.Write((byte)0); s.Write((byte)0);
+                }
+            };
+            var prefab = SingletonMBT<Assets.Script.UIView.Loader.UIResourceManager>.Inst.GetUIPrefab(界面类型.副本房间界面.ToString()).transform.Find("玩家2");
+            prefab.Find("踢出房间按钮").localPosition = new Vector3(100, 0, 0);     // the prefab's places: kick, then add-friend beside it
+            prefab.Find("加为好友按钮").localPosition = new Vector3(160, 0, 0);
+            Answer(1004, room("", "悟空", "八戒", "沙僧"));     // a member of an open room: add-friend takes the kick button's place
+            Frames(15);
+            var view = UISingleViewFadePanel<CopySceneRoomView>.Inst;
+            var third = view.GetComponentsInChildren<MultiRoomPlayerItem>(true).Single(m => m.玩家UI序号 == 2);
+            Assert.False(view.房间密码.transform.parent.gameObject.activeSelf);
+            Assert.Equal(new Vector3(100, 0, 0), third.加为好友按钮.transform.localPosition);
+
+            Answer(1004, room("123", "八戒", "悟空", "沙僧"));  // 悟空 moved down: 八戒 leads, the room now locked
+            Frames(15);
+            Assert.True(view.房间密码.transform.parent.gameObject.activeSelf);
+            Assert.Equal("123", view.房间密码.text);
+            Assert.True(third.踢出房间按钮.gameObject.activeSelf);
+            Assert.Equal(new Vector3(160, 0, 0), third.加为好友按钮.transform.localPosition);
+        }
+
+        [Fact]
         public void TheFriendsScreenShowsEachPageOfTheFriendListAndAnUpdateMovesAFriendToTheBlackList()
         {
             Action<Stream> friend(好友类型 t, string id, string name) => s => { s.Write((byte)t); s.Write(id); s.Write(name); s.Write(20); s.Write((byte)0); s.Write(100); s.Write((byte)1); s.Write((byte)0); };

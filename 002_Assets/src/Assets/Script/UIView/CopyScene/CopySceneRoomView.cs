@@ -231,6 +231,7 @@ namespace Assets.Script.UIView.CopyScene
             }
             else
             {
+                房间密码.transform.parent.gameObject.SetActive(true);
                 房间密码.text = roomData.Password;
             }
 
@@ -242,6 +243,14 @@ namespace Assets.Script.UIView.CopyScene
 
             if (null != roomData.Players)
             {
+                for (int i = 0; i < roomData.Players.Length; ++i)
+                {
+                    if (roomData.Players[i].mName == LocalPlayer.Inst.ActorName)
+                    {
+                        mMyPos = roomData.Players[i].mPos;
+                    }
+                }
+
                 for (int i = 0; i < roomData.Players.Length; ++i)
                 {
                     var player = roomData.Players[i];
@@ -414,7 +423,7 @@ namespace Assets.Script.UIView.CopyScene
             while (tex.alpha < 1)
             {
                 yield return 0;
-                tex.alpha += Time.deltaTime * 预览视图淡入时间;
+                tex.alpha += Time.deltaTime / 预览视图淡入时间;
             }
 
             tex.alpha = 1;
