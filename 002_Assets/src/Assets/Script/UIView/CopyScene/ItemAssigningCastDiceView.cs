@@ -119,7 +119,7 @@ namespace Assets.Script.UIView.CopyScene
                             }
                             if (v.SetData(itemIndex, items[itemIndex], ais[i].IsAssigned, canPs, vals, i, 表格.滚动视图))
                             {
-                                UpdateAssignedResult(ais[i].CanCastPlayerIDs, items[itemIndex], vals);
+                                UpdateAssignedResult(canPs.ToArray(), items[itemIndex], vals);
                             }
                         }
                     }
@@ -258,7 +258,7 @@ namespace Assets.Script.UIView.CopyScene
 
             float t = AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.KickoutTimer
                         - AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.AsasignTimer;
-            if (t > 0.001f)
+            if (t > 0.001f && title == SharedShowStrings.分配倒计时.ToString())
             {
                 StartCoroutine(DoTimer(SharedShowStrings.离开倒计时.ToString(), t));
             }
