@@ -187,7 +187,8 @@ namespace Assets.Script.UIView.CopyScene
                 }
             }
 
-            StartCoroutine(DoTimer(SharedShowStrings.离开倒计时.ToString(), AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.KickoutTimer - AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.AsasignTimer));
+            if (title == SharedShowStrings.分配倒计时.ToString())
+                StartCoroutine(DoTimer(SharedShowStrings.离开倒计时.ToString(), AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.KickoutTimer - AutoSingleT<SharedCopyScenesAssetsInfo>.Inst.AsasignTimer));
         }
 
         public override void OnClose()
