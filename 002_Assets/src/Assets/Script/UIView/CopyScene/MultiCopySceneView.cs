@@ -146,6 +146,8 @@ namespace Assets.Script.UIView.CopyScene
                     break;
                 case 副本类型.试炼副本:
                     SharedCopyScenesInfo.AddNewTrains = false;
+                    StopCoroutine("DoResetTrainTime");
+                    mTrainChapRestTimer = false;
                     StartCoroutine("DoResetTrainTime");
                     break;
                 default:
