@@ -60,6 +60,7 @@ namespace Assets.Script.UIView.CopyScene
 
         Vector3 mKickBtnPos = Vector3.zero;
         Vector3 mAddFirendBtnPos = Vector3.zero;
+        System.Boolean mBtnPosSaved = false;
         
         public override bool SetData(Assets.Script.Shared.CopySceneRoomPlayer data, System.Int32 myPos)
         {
@@ -67,8 +68,12 @@ namespace Assets.Script.UIView.CopyScene
             {
                 return false;
             }
-            mKickBtnPos = 踢出房间按钮.transform.localPosition;
-            mAddFirendBtnPos = 加为好友按钮.transform.localPosition;
+            if (!mBtnPosSaved)
+            {
+                mKickBtnPos = 踢出房间按钮.transform.localPosition;
+                mAddFirendBtnPos = 加为好友按钮.transform.localPosition;
+                mBtnPosSaved = true;
+            }
 
             if (myPos == data.mPos)
             {
