@@ -241,7 +241,7 @@ namespace Assets.Script.UIView
                         {
                             if (instVD.InsType == Text.副本类型.精英副本 || instVD.InsType == Text.副本类型.试炼副本)
                             {
-                                TwoData<int, byte> seriesChapID = InSceneLogicModel.Inst.GetInst2ChapMapper((int)this.Params[0]);
+                                TwoData<int, byte> seriesChapID = InSceneLogicModel.Inst.GetInst2ChapMapper(instIDs[0]);
                                 if (seriesChapID != null)
                                 {
                                     MultiCopySceneView mp = SharedUIViewData.LoadUIViewRes<MultiCopySceneView>(界面类型.多人副本界面);
@@ -401,7 +401,7 @@ namespace Assets.Script.UIView
                             (int)vd.NeedJob == LocalPlayer.Inst.Job)
                         {
                             LocalPlayerController.OnFindWay(mapper.场景传送阵[j], chapIDs[i], (byte)0);
-                            break;
+                            return;
                         }
                     }
                 }
