@@ -40,7 +40,7 @@ namespace Assets.Script.UIView.Item
                                     if (null != cursesMetaData && null != cursesMetaData.SuitsItemID)
                                     {
                                         int index = cursesMetaData.SuitsItemID.Length - 2;
-                                        if (index < cursesMetaData.AddAttrs.Count)
+                                        if (index >= 0 && index < cursesMetaData.AddAttrs.Count)
                                         {
                                             TwoData<byte, double>[] addAttrsDatas = cursesMetaData.AddAttrs[index];
                                             if (null != addAttrsDatas)
@@ -94,11 +94,11 @@ namespace Assets.Script.UIView.Item
 													base.OnHandleTagBegin(Tools.HtmlTagType.FONT_COLOR, itemMetaData.QualityColorHTTPStr);
 													OnCreateText(itemMetaData.Name + this[0]);
 													base.OnHandleTagEnd(Tools.HtmlTagType.FONT_COLOR);
-                                            if (inlayMetaData.InlayType == 镶嵌物品类型.宝石)
+                                            if (null != inlayMetaData && inlayMetaData.InlayType == 镶嵌物品类型.宝石)
                                             {
                                                 DoAddPropValueTexts(inlayMetaData[mEquipItemMetaData.EquipType], 装备属性大类.宝石);
                                             }
-                                            else if (inlayMetaData.InlayType == 镶嵌物品类型.咒文)
+                                            else if (null != inlayMetaData && inlayMetaData.InlayType == 镶嵌物品类型.咒文)
                                             {
                                                 DoChangeLine();
                                                 DoAddPropValueTexts(inlayMetaData.AddAttrs, 装备属性大类.咒文);
