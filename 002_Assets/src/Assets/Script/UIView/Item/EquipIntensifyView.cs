@@ -291,7 +291,8 @@ namespace Assets.Script.UIView.Item
             {
                 装备名.text = "??????";
             }
-            装备名.color = metaItemData.QualityColor;
+            if (null != metaItemData)
+                装备名.color = metaItemData.QualityColor;
 
             if (equip.Lv > 0)
             {
@@ -380,12 +381,12 @@ namespace Assets.Script.UIView.Item
                     this.前缀名.text = prefab.Name;
                 }
 
-                if (null != equip.pfAttrs && null != prefab)
+                if (null != prefab)
                 {
                     double percent = 0;
                     string value = string.Empty;
 
-                    for (int cnt = 0; cnt < equip.pfAttrs.Length; cnt++)
+                    for (int cnt = 0; null != equip.pfAttrs && cnt < equip.pfAttrs.Length; cnt++)
                     {
                         属性项类型 type = (属性项类型)equip.pfAttrs[cnt].First;
                         percent = Mathf.CeilToInt((float)prefab.MaxInt * (float)prefab[type] * 100f);
@@ -455,14 +456,14 @@ namespace Assets.Script.UIView.Item
                     this.后缀名.text = prefab.Name;
                 }
 
-                if (null != equip.pbAttrs)
+                if (null != prefab)
                 {
                     double percent = 0;
                     string value = string.Empty;
 
                     if (null != prefab)
                     {
-                        for (int cnt = 0; cnt < equip.pbAttrs.Length; cnt++)
+                        for (int cnt = 0; null != equip.pbAttrs && cnt < equip.pbAttrs.Length; cnt++)
                         {
                             属性项类型 type = (属性项类型)equip.pbAttrs[cnt].First;
                             percent = Mathf.CeilToInt((float)prefab.MaxInt * (float)prefab[type] * 100f);
@@ -550,6 +551,7 @@ namespace Assets.Script.UIView.Item
                     }
                 }
 
+                enought = LocalPlayer.Inst.ConsumeInfo.Money >= money;
                 if (enought)
                     消耗铜钱.color = Color.white;
                 else
@@ -931,7 +933,7 @@ namespace Assets.Script.UIView.Item
                                     {
                                         itemIcon.数值[ci].color = Color.green;
                                     }
-                                    mMaterialReady = true;
+                                    mMaterialReady = (i == 0) || mMaterialReady;
                                 }
                                 else
                                 {
