@@ -286,7 +286,7 @@ namespace Assets.Script.UIView.Item
                                         {
                                             // 激活的属性意味着满足了镶嵌条件，而满足了镶嵌条件的镶嵌物个数小于套装数（已经发送过来的咒语属性条目数/2）
                                             int activeIndex = tik.SuitsItemID.Length - 2;
-                                            if (activeIndex < tik.AddAttrs.Count)
+                                            if (activeIndex >= 0 && activeIndex < tik.AddAttrs.Count)
                                             {
                                                 Tools.TwoData<byte, double>[] tAttrs = tik.AddAttrs[activeIndex];
                                                 if (tAttrs != null)
@@ -638,7 +638,7 @@ namespace Assets.Script.UIView.Item
                         {
                             str = string.Format("{0}+{1}", tSVD.Name, tSAVD.Value);
                             jobStr = string.Format("({0})", tSVD.Job.ToString());
-                            needJob = tSAVD.JobType;
+                            needJob = tSVD.Job;
                         }
                         else
                         {
@@ -667,7 +667,7 @@ namespace Assets.Script.UIView.Item
                         str = string.Format("{0}{1}{2}{3:F2}"
                             , (tSAVD.SkillType == LuaSupport.LuaDataTable.技能类型.所有 ? tSAVD.SkillType.ToString() : Text.SharedShowStrings.所有.ToString() + tSAVD.SkillType.ToString()) + Text.SharedShowStrings.技能.ToString() + Text.SharedShowStrings.冷却时间.ToString()
                             , tSAVD.Value >= 0 ? "-" : "+"
-                            , (float)tSAVD.Value * 0.001f
+                            , Mathf.Abs((float)tSAVD.Value) * 0.001f
                             , Text.SharedShowStrings.秒.ToString());
                         jobStr = string.Format("({0})", Text.SharedShowStrings.所有.ToString() + Text.SharedShowStrings.角色.ToString());
                         needJob = LuaSupport.LuaDataTable.职业类型.所有;
@@ -677,7 +677,7 @@ namespace Assets.Script.UIView.Item
                         str = string.Format("{0}{1}{2}{3:F2}({4})"
                             , (tSAVD.SkillType == LuaSupport.LuaDataTable.技能类型.所有 ? tSAVD.SkillType.ToString() : Text.SharedShowStrings.所有.ToString() + tSAVD.SkillType.ToString()) + Text.SharedShowStrings.技能.ToString() + Text.SharedShowStrings.冷却时间.ToString()
                             , tSAVD.Value >= 0 ? "-" : "+"
-                            , (float)tSAVD.Value * 0.001f
+                            , Mathf.Abs((float)tSAVD.Value) * 0.001f
                             , Text.SharedShowStrings.秒.ToString()
                             , Text.SharedShowStrings.所有.ToString() + Text.SharedShowStrings.角色.ToString());
                     }
@@ -689,7 +689,7 @@ namespace Assets.Script.UIView.Item
                         str = string.Format("{0}{1}{2}{3:F2}"
                             , (tSAVD.SkillType == LuaSupport.LuaDataTable.技能类型.所有 ? tSAVD.SkillType.ToString() : Text.SharedShowStrings.所有.ToString() + tSAVD.SkillType.ToString()) + Text.SharedShowStrings.技能.ToString() + Text.SharedShowStrings.冷却时间.ToString()
                             , tSAVD.Value >= 0 ? "-" : "+"
-                            , (float)tSAVD.Value * 0.001f
+                            , Mathf.Abs((float)tSAVD.Value) * 0.001f
                             , Text.SharedShowStrings.秒.ToString());
                         jobStr = string.Format("({0})", tSAVD.JobType.ToString());
                         needJob = tSAVD.JobType;
@@ -699,7 +699,7 @@ namespace Assets.Script.UIView.Item
                         str = string.Format("{0}{1}{2}{3:F2}({4})"
                             , (tSAVD.SkillType == LuaSupport.LuaDataTable.技能类型.所有 ? tSAVD.SkillType.ToString() : Text.SharedShowStrings.所有.ToString() + tSAVD.SkillType.ToString()) + Text.SharedShowStrings.技能.ToString() + Text.SharedShowStrings.冷却时间.ToString()
                             , tSAVD.Value >= 0 ? "-" : "+"
-                            , (float)tSAVD.Value * 0.001f
+                            , Mathf.Abs((float)tSAVD.Value) * 0.001f
                             , Text.SharedShowStrings.秒.ToString()
                             , tSAVD.JobType.ToString());
                     }
@@ -712,13 +712,13 @@ namespace Assets.Script.UIView.Item
                 {
                     if (jobColor)
                     {
-                        str = string.Format("{0}{1}{2}{3}{4}", tSVD.Name, Text.SharedShowStrings.冷却时间.ToString(), tSAVD.Value >= 0 ? "-" : "+", (float)tSAVD.Value * 0.001f, Text.SharedShowStrings.秒.ToString());
+                        str = string.Format("{0}{1}{2}{3}{4}", tSVD.Name, Text.SharedShowStrings.冷却时间.ToString(), tSAVD.Value >= 0 ? "-" : "+", Mathf.Abs((float)tSAVD.Value) * 0.001f, Text.SharedShowStrings.秒.ToString());
                         jobStr = string.Format("({0})", tSVD.Job.ToString());
                         needJob = tSVD.Job;
                     }
                     else
                     {
-                        str = string.Format("{0}{1}{2}{3}{4}({5})", tSVD.Name, Text.SharedShowStrings.冷却时间.ToString(), tSAVD.Value >= 0 ? "-" : "+", (float)tSAVD.Value * 0.001f, Text.SharedShowStrings.秒.ToString(), tSVD.Job.ToString());
+                        str = string.Format("{0}{1}{2}{3}{4}({5})", tSVD.Name, Text.SharedShowStrings.冷却时间.ToString(), tSAVD.Value >= 0 ? "-" : "+", Mathf.Abs((float)tSAVD.Value) * 0.001f, Text.SharedShowStrings.秒.ToString(), tSVD.Job.ToString());
                     }
                 }
             }
@@ -1056,6 +1056,11 @@ namespace Assets.Script.UIView.Item
                 mEquipUpgradeData = null;
                 重新解析 = true;
                 更新物品 = false;
+            }
+            if (重新解析)
+            {
+                mInlayAttrs.Clear();
+                mSuitIndex = 0;
             }
 
             base.Update();
