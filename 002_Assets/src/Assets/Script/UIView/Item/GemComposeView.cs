@@ -95,6 +95,14 @@ namespace Assets.Script.UIView.Item
         /// </summary>
         bool mUpdateBag;
         /// <summary>
+        /// 刷新背包时的飞行动画协程
+        /// </summary>
+        Coroutine mFlyingRoutine;
+        /// <summary>
+        /// 刷新背包时的宝石信息更新协程
+        /// </summary>
+        Coroutine mInlayRoutine;
+        /// <summary>
         /// 物品栏是否更新中
         /// </summary>
         /// <value>The update bag.</value>
@@ -146,6 +154,16 @@ namespace Assets.Script.UIView.Item
         public override bool OnRefushUI(params object[] ps)
         {
             StopCoroutine("DoUpdateBag");
+            if (null != mFlyingRoutine)
+            {
+                StopCoroutine(mFlyingRoutine);
+                mFlyingRoutine = null;
+            }
+            if (null != mInlayRoutine)
+            {
+                StopCoroutine(mInlayRoutine);
+                mInlayRoutine = null;
+            }
             mUpdateBag = true;
             StartCoroutine("DoUpdateBag");
             return true;
@@ -180,7 +198,9 @@ namespace Assets.Script.UIView.Item
             yield return 0;
             //首先锁定界面
             锁定层.SetActive(true);
-            yield return StartCoroutine(DoFlyingIcons());
+            mFlyingRoutine = StartCoroutine(DoFlyingIcons());
+            yield return mFlyingRoutine;
+            mFlyingRoutine = null;
             mSelectGemItem = AutoSingleT<SharedItemBag>.Inst[mLastComposeIndex];
             //如果还是选中这个物品
             if (null != mSelectGemItem && mSelectGemItem.id == mLastComposeID)
@@ -189,7 +209,9 @@ namespace Assets.Script.UIView.Item
                 //合成
                 if (null != mComposedGemData)
                 {
-                    yield return StartCoroutine(DoUpdateInlay());
+                    mInlayRoutine = StartCoroutine(DoUpdateInlay());
+                    yield return mInlayRoutine;
+                    mInlayRoutine = null;
                     yield return 0;
                     PopupDialogView.Popup(弹框类型.镶嵌物品详情, new PopupDialogView.ButtonEventHandler(OnTempClose),
                         new object[] { 物品操作类型.max, mComposedGemData.CompProductItemID,0 });
