@@ -154,6 +154,10 @@ namespace Assets.Script.UIView.Item
                         for (int i = 0;i < mGivedItemList.Count;i++)
                         {
                             ItemLuaTable.ValDesc val = inst[mGivedItemList[i].First];
+                            if (val == null)
+                            {
+                                continue;
+                            }
                             //名字颜色着色
                             OnHandleTagBegin(HtmlTagType.FONT_COLOR, val.QualityColorHTTPStr);
                             string outStr = string.Empty;
