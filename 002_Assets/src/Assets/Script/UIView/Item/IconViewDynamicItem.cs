@@ -86,6 +86,7 @@ namespace Assets.Script.UIView.Item
         private bool mAutoSelect = false;
         private bool mIsNewItem = false;
         private int mRealCount = -1;
+        private int mPendingCount = -1;
 
         /// <summary>
         /// 由于背包、装备栏、商城面板、宗门商店面板 需要使用道具详情面板   -- 注：未发现其他UI需要使用
@@ -105,7 +106,7 @@ namespace Assets.Script.UIView.Item
 
         public bool SetData(BagType bag, ItemBaseData itemData, int count, bool canTigger)
         {
-            this.mRealCount = count;
+            this.mPendingCount = count;
             return this.SetData(bag, itemData, 物品操作类型.max, this.transform.localPosition, canTigger);
         }
 
@@ -120,7 +121,7 @@ namespace Assets.Script.UIView.Item
 
         public bool SetData(BagType bag, ItemBaseData itemData, int count, 物品操作类型 t, bool canTigger)
         {
-            this.mRealCount = count;
+            this.mPendingCount = count;
             return this.SetData(bag, itemData, t, this.transform.localPosition, canTigger);
         }
 
@@ -128,6 +129,8 @@ namespace Assets.Script.UIView.Item
         {
             this.mBagType = bag;
             this.mItemData = itemData;
+            this.mRealCount = this.mPendingCount;
+            this.mPendingCount = -1;
             this.mCanClick = canTigger;
             this.操作类型 = t;
             this.width = this.height = 90;
@@ -197,6 +200,7 @@ namespace Assets.Script.UIView.Item
             {
                 for (int i = 0; i < 强化等级.Length; i++)
                 {
+                    if (null != 强化等级[i].gameObject.GetComponent<TweenAlpha>()) continue;
                     TweenAlpha tween = 强化等级[i].gameObject.AddComponent<TweenAlpha>();
                     tween.style = UITweener.Style.PingPong;
                     tween.duration = 2;
