@@ -206,6 +206,11 @@ namespace Assets.Script.UIView.Item
                 免费领取倒计时.text = hour.ToString("D2") + SharedShowStrings.时 + ":" + opMin.ToString("D2") + SharedShowStrings.分;
                 yield return new WaitForSeconds(opSec + 1);
                 opMin--;
+                if (opMin < 0)
+                {
+                    hour--;
+                    opMin = 59;
+                }
                 免费领取倒计时.text = hour.ToString("D2") + SharedShowStrings.时 + ":" + opMin.ToString("D2") + SharedShowStrings.分;
                 // When the minute count drops below zero, one hour is borrowed and the count
                 // becomes 59. The loop ends once the hour count reaches zero, and the next phase
@@ -262,6 +267,7 @@ namespace Assets.Script.UIView.Item
         /// </summary>
         public void SetParams(ItemMallData item, ScrollViewport svp)
         {
+            StopAllCoroutines();
             mMallID = item.GoodsID;
             mItemID = item.ItemID;
             mItemCount = item.Count;
