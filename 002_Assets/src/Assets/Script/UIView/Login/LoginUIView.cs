@@ -404,6 +404,21 @@ namespace Assets.Script.UIView.Login
                 yield return 0;
             }
 
+            while (!mPakFile.isDone)
+            {
+                yield return 0;
+            }
+
+            if (!string.IsNullOrEmpty(mPakFile.error))
+            {
+                更新进度.text = SharedShowStrings.错误.ToString();
+                更新状态.text = mPakFile.error;
+                Debug.LogError(mPakFile.error);
+                mUpdateFailed = true;
+                mPakFile = null;
+                yield break;
+            }
+
             更新进度条.value = 0.0f;
             // 下载完毕更新进度条
             更新进度.text = SharedShowStrings.下载进度 + ":" + UStringUtil.GetSizeString(mPakFile.bytesDownloaded)+ "/" + mLastPackSizeStr.Trim();
@@ -445,6 +460,10 @@ namespace Assets.Script.UIView.Login
                             CommonLog.Log(SharedShowStrings.解压文件 + ":" + tEntry.Name);
                             continue;
                         }
+                        if (tEntry.IsDirectory)
+                        {
+                            continue;
+                        }
                         bool loop = true;
                         while (loop)
                         {
@@ -454,7 +473,7 @@ namespace Assets.Script.UIView.Login
                             {
                                 Directory.CreateDirectory(tFileDirPath);
                             }
-                            using (FileStream tOutputStream = new FileStream(tFilePath, FileMode.OpenOrCreate))
+                            using (FileStream tOutputStream = new FileStream(tFilePath, FileMode.Create))
                             {
                                 int count = 0;
                                 byte[] data = new byte[4096];
