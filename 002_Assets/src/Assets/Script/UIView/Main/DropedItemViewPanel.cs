@@ -65,7 +65,10 @@ namespace Assets.Script.UIView.Main
 
         void OnItemTimeout()
         {
-            StartCoroutine(DoMoveUp());
+            if (!mMoveUping)
+            {
+                StartCoroutine(DoMoveUp());
+            }
         }
 
         private System.Collections.IEnumerator DoMoveUp()
