@@ -421,7 +421,8 @@ namespace Assets.Script.UIView.Main
 			事件标题.text = s;
 			var anchor = 事件倒计时.GetComponent<UIAnchor>();
 			anchor.enabled = true;
-			StartCoroutine(DoEventTimer(timerMS * 0.001f));
+			StopCoroutine("DoEventTimer");
+			StartCoroutine("DoEventTimer", timerMS * 0.001f);
 		}
 
 		IEnumerator DoEventTimer(float timer)
@@ -735,7 +736,7 @@ namespace Assets.Script.UIView.Main
 			{
 				Ping值.text = ms.ToString() + "ms";
 			}
-			if (ms < 100)
+			if (ms >= 0 && ms < 100)
 			{
 				Ping值.color = Color.green;
 			}
