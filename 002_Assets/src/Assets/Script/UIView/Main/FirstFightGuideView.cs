@@ -84,7 +84,7 @@ namespace Assets.Script.UIView.Main
       while (继续按钮.alpha < 1) {
         yield return 0;
 
-        继续按钮.alpha += Time.deltaTime * 继续淡入时间;
+        继续按钮.alpha += Time.deltaTime / 继续淡入时间;
       }
 
       继续按钮.alpha = 1;
