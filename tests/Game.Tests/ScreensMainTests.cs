@@ -87,6 +87,19 @@ namespace Game.Tests
             Frames(3);
             Assert.Equal(1, mScene.Sent(303).Read(out int left));
         }
+
+        [Fact]
+        public void PressingTheMoveStickItselfShowsItsPressedBoardUntilReleased()
+        {
+            var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
+            Player();
+            Frames(10);
+            var stick = main.GetComponentInChildren<MoveStackThumb>();
+            UICamera.Notify(stick.gameObject, "OnPress", true);
+            Assert.True(stick.按下显示底板.activeSelf);
+            UICamera.Notify(stick.gameObject, "OnPress", false);
+            Assert.False(stick.按下显示底板.activeSelf);
+        }
             [Fact]
         public void TheFindWayTrackerListsTheNpcsFunctionsAndChoosingOneWalksThere()
         {

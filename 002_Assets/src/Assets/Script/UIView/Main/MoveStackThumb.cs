@@ -115,7 +115,7 @@ namespace Assets.Script.UIView.Main
     }
 
     void OnMoveStackPress(GameObject go, bool state) {
-      if (!state) {
+      if (state) {
         var ctrl = H2DLocalPlayerController.LocalPlayerController;
         if (null == ctrl) {
           return;
