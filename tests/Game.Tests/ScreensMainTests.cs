@@ -205,6 +205,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOnlineGiftUpdatedDuringItsCountdownCountsTheNewTimeOnly()
+        {
+            var main = SharedUIViewData.LoadUIViewRes<NoFightMainView>(界面类型.非战斗主界面);
+            Frames(10);
+            NoFightMainView.OnUpdateOnlineGift(4001, 5f);
+            Frames(30);
+            NoFightMainView.OnUpdateOnlineGift(5001, 100f);     // the server's next update while the first still counts
+            Frames(150);                                        // past the first one's end
+            Assert.False(main.可领取在线奖励.activeSelf);
+            Assert.True(main.不可领在线奖励.activeSelf);
+            NoFightMainView.OnUpdateOnlineGift(0, 0f);
+        }
+
+        [Fact]
         public void TheRadarMapMarksTheScenesNpc()
         {
             Player();

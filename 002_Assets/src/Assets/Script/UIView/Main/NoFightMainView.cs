@@ -145,7 +145,7 @@ namespace Assets.Script.UIView.Main
             this.所在线.text = string.Concat(player.InLineID.ToString(),SharedShowStrings.线.ToString());
 
             this.在线礼包倒计时.gameObject.SetActive(false);
-            StartCoroutine(this.DoTimerOnlineGift());
+            StartCoroutine("DoTimerOnlineGift");
 
             this.OnUpdateMailCount();
 
@@ -531,10 +531,11 @@ namespace Assets.Script.UIView.Main
                 this.不可领在线奖励.SetActive(true);
                 if (this.mOnlineGiftTimering)
                 {
+                    StopCoroutine("DoTimerOnlineGift");
                     this.mOnlineGiftTimering = false;
                 }
 
-                StartCoroutine(this.DoTimerOnlineGift());
+                StartCoroutine("DoTimerOnlineGift");
             }
         }
 
@@ -964,7 +965,7 @@ namespace Assets.Script.UIView.Main
             {
                 this.Ping值.text = num.ToString()+"ms";
             }
-            if (num < 100)
+            if (num >= 0 && num < 100)
             {
                 this.Ping值.color = Color.green;
             }
