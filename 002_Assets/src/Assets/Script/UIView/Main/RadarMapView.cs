@@ -187,10 +187,25 @@ namespace Assets.Script.UIView.Main
 
         private IEnumerator DoCreateWall(Rect obj)
         {
-            UISprite sp = global::Assets.Script.UIHlp.SharedUIViewData.AddUISprite(this.地图.gameObject, global::Assets.Script.UIHlp.UI图包类型.UI_主界面通用, "阻挡", null, UIBasicSprite.Type.Simple, 0, 0);
+            float num = this.地图.height * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.y) / this.mSceneSize.y);
+            float num2 = this.地图.height * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.height) / this.mSceneSize.y);
+            float num3 = this.地图.width * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.x) / this.mSceneSize.x);
+            float num4 = this.地图.width * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.width) / this.mSceneSize.x);
+            int width = (int) Mathf.Abs(num4 - num3);
+            if (width <= 2)
+            {
+                width = 3;
+            }
+            int height = (int) Mathf.Abs(num2 - num);
+            if (height <= 2)
+            {
+                height = 3;
+            }
+            UISprite sp = global::Assets.Script.UIHlp.SharedUIViewData.AddUISprite(this.地图.gameObject, global::Assets.Script.UIHlp.UI图包类型.UI_主界面通用, "阻挡", null, UIBasicSprite.Type.Simple, width, height);
             yield return 0;
             sp.pivot = UIWidget.Pivot.TopLeft;
             sp.depth = 4;
+            sp.transform.localPosition = new Vector3(Mathf.Min(num3, num4), Mathf.Max(num, num2));
         }
 
         private IEnumerator DoCreateHW(HideWeaponObject obj)
@@ -200,7 +215,14 @@ namespace Assets.Script.UIView.Main
             sp.depth = 10;
             this.mNeedFollow = false;
             yield return 0;
-            this.mHWs.Add(obj, sp);
+            if (this.mHWs.ContainsKey(obj) || !global::Assets.Script.Tools.AutoSingleT<HideWeaponManager>.Inst.Attached(obj))
+            {
+                Destroy(sp.gameObject);
+            }
+            else
+            {
+                this.mHWs.Add(obj, sp);
+            }
             this.mNeedFollow = true;
         }
 
@@ -260,7 +282,14 @@ namespace Assets.Script.UIView.Main
             sp.depth = 7;
             this.mNeedFollow = false;
             yield return 0;
-            this.mMonsters.Add(obj, sp);
+            if (this.mMonsters.ContainsKey(obj) || !global::Assets.Script.Tools.AutoSingleT<MonsterManager>.Inst.Attached(obj))
+            {
+                Destroy(sp.gameObject);
+            }
+            else
+            {
+                this.mMonsters.Add(obj, sp);
+            }
             this.mNeedFollow = true;
         }
 
@@ -298,7 +327,14 @@ namespace Assets.Script.UIView.Main
                 sp.depth = 8;
                 this.mNeedFollow = false;
                 yield return 0;
-                this.mPlayers.Add(obj, sp);
+                if (this.mPlayers.ContainsKey(obj) || !global::Assets.Script.Tools.AutoSingleT<PlayerManager>.Inst.Attached(obj))
+                {
+                    Destroy(sp.gameObject);
+                }
+                else
+                {
+                    this.mPlayers.Add(obj, sp);
+                }
                 this.mNeedFollow = true;
             }
         }
