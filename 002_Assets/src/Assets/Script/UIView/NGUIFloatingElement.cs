@@ -34,6 +34,7 @@ namespace Assets.Script.UIView
         List<UIWidget> mUnitList = new List<UIWidget>();
         Vector2 mElementSize = Vector2.zero;
         bool mUnitChanged = false;
+        bool mDestroyNotified = false;
 
         Vector3 mFollowOffset = Vector3.zero;
         GameObject mFollowObj = null;
@@ -205,6 +206,11 @@ namespace Assets.Script.UIView
 
         void OnDestroy()
         {
+            if (mDestroyNotified)
+            {
+                return;
+            }
+            mDestroyNotified = true;
             if (null != OnDestroyed)
             {
                 OnDestroyed(this);
