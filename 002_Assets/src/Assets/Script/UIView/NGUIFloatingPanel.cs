@@ -490,6 +490,10 @@ namespace Assets.Script.UIView
             else
                 offset.x *= 0.5f;
 
+            // 计算位移
+            pos.x += offset.x;
+            pos.y += offset.y;
+
             // 转换位置
             Vector3 botFlaotPos = NGUIUtil.U3DWorldPos2NGUIWorldPos(pos);
 
