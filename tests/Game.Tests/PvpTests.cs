@@ -49,6 +49,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRingsSilverClearedAfterTypingIsNoStake()
+        {
+            var setting = Assert.IsType<RingSettingDialog>(PopupDialogView.Popup(弹框类型.擂台设置));
+            Frames(10);
+            UICamera.Type(setting.铜钱数量.gameObject, "5000", false);
+            setting.铜钱数量.value = "";     // the player deletes it again
+
+            UICamera.Tap(setting.transform.Find("开始按钮").gameObject);
+            Assert.DoesNotContain(2700, mScene.SentSoFar().Select(m => m.Key));
+        }
+
+        [Fact]
         public void CancellingTheRingLeavesThePlayerOutOfTheRing()
         {
             LocalPlayer.Inst.Controller = new GameObject("本地玩家");     // the player's object in the scene

@@ -68,6 +68,7 @@ namespace Assets.Script.UIView.PVP
             int maxGold = ConstLuaTable.Inst.IntValue(ConstName.RING_MAX_GOLD);
 
             int num;
+            mGoldNum = 0;
             if (int.TryParse(元宝数量.value, out num))
             {
                 铜钱数量.value = string.Empty;
@@ -87,6 +88,7 @@ namespace Assets.Script.UIView.PVP
             int max = ConstLuaTable.Inst.IntValue(ConstName.RING_MAX_SILVER);
 
             int num;
+            mMoneyNum = 0;
             if (int.TryParse(铜钱数量.value, out num))
             {
                 元宝数量.value = string.Empty;
