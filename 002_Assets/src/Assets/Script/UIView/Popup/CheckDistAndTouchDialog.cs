@@ -43,6 +43,10 @@ namespace Assets.Script.UIView.Popup
 
                     dist = (srcPos - dscPos).magnitude;
                 }
+                else
+                {
+                    break;
+                }
             }
 
             this.OnClose();
