@@ -155,7 +155,7 @@ namespace Assets.Script.UIView.Popup
 		{
 		    // 锁死屏幕
 			TcpIPNetwork.Inst.SendMessage(C2S_Msg_LockScreen<C2S_Relife>.Create());
-			base.OnClose();
+			OnForceClose();
 		}
 
 		public override void OnClose()
