@@ -502,6 +502,25 @@ namespace Game.Tests
             Assert.Equal("八戒", row.玩家名字.text);
             Assert.False(row.分配按钮.activeSelf);
         }
+
+        [Fact]
+        public void TheLeaderAssignChoiceSharesTheDamageEquallyWhenNoOneDealtAny()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { actorId = "p1", Name = "悟空", Lv = 30 };
+            mScene.Model.SceneType = 场景类型.副本;
+            Answer(1013, s =>
+            {
+                s.Write(30000); s.Write(60000); s.Write((byte)1); s.Write("p1");
+                s.Write((byte)2); s.Write("p1"); s.Write("悟空"); s.Write(0L); s.Write("p2"); s.Write("八戒"); s.Write(0L);
+                s.Write((short)1); s.Write((short)0); s.Write(4001); s.Write((short)1); s.Write((byte)0); s.Write((byte)0);
+                s.Write((short)1); s.Write((short)0); s.Write((byte)0); s.Write("");
+            });
+            Frames(10);
+            UICamera.Tap(UISingleViewFadePanel<ItemAssigningLeaderView>.Inst.列表.Rows.Single().GetComponent<ItemAssigningLeaderItem>().分配按钮);
+            var choose = Assert.IsType<LeaderAssignDialog>(Popup());
+            Frames(10);
+            Assert.Equal(new[] { "50%", "50%" }, choose.伤害输出.Take(2).Select(l => l.text));
+        }
     
         [Fact]
         public void SigningUpForTheArenaQueuesAndTheAnswerTurnsTheButtonToCancel()

@@ -68,7 +68,9 @@ namespace Assets.Script.UIView.Popup
 					{
 						玩家名[i].transform.parent.gameObject.SetActive(true);
 						玩家名[i].text = players[i].Name;
-						float damage = (float) ((double) players[i].Damage / totalDamage);
+						float damage = totalDamage > 0
+							? (float) ((double) players[i].Damage / totalDamage)
+							: (float) (1.0 / players.Count);
 						int percent = (int) (damage*100);
 						if (i == players.Count - 1)
 						{
