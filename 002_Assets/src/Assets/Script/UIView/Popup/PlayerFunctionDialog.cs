@@ -76,14 +76,13 @@ namespace Assets.Script.UIView.Popup
                 查看.isEnabled = 发邮件.isEnabled = false;
             }
 
-            // This runs after the scene rule, so it can re-enable 查看. Example: in a copy-scene
-            // room with the target found and not in offline works, 查看 ends enabled while 发邮件 stays
-            // disabled.
+            // This runs after the scene rule, and 查看 stays disabled wherever that rule disabled it.
             Player part = AutoSingleT<PlayerManager>.Inst.FindPlayer(mPlayerID);
             if (null != part)
             {
                 bool work = part.InOfflineWorks;
-                查看.isEnabled = 加好友.isEnabled = 私聊.isEnabled = 切磋.isEnabled = !work;
+                查看.isEnabled = !work && !bDisableMail;
+                加好友.isEnabled = 私聊.isEnabled = 切磋.isEnabled = !work;
                 // 擂台 is shown only when the target is found and is in the Ring state.
                 擂台.gameObject.SetActive(part.InState(ActorState.Ring));
             }
