@@ -121,8 +121,8 @@ namespace Assets.Script.UIView.Popup
                     }
                 }
             }
-            int needCoins = data.GetUnlockSlotNeedCoins(this.mSlotIndex);
-            if (LocalPlayer.Inst.ConsumeInfo.Money >= needCoins)
+            int needCoins = (null != data) ? data.GetUnlockSlotNeedCoins(this.mSlotIndex) : 0;
+            if (null != data && LocalPlayer.Inst.ConsumeInfo.Money >= needCoins)
             {
                 this.需求游戏币.color = Color.white;
             }
