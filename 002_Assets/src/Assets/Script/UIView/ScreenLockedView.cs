@@ -76,6 +76,7 @@ namespace Assets.Script.UIView
             }
             if (null != screenLockedView)
             {
+                screenLockedView.StopAllCoroutines();
                 screenLockedView.StartCoroutine(screenLockedView.DoFadeOut());
             }
             screenLockedView = null;
