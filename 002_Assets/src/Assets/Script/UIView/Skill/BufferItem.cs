@@ -81,7 +81,11 @@ namespace Assets.Script.UIView.Skill
                         mClearMoney = temp[vd.key2.lv - 1];
 
                         条件.color = Color.green;
-                        UIButtonMessage bm = gameObject.AddComponent<UIButtonMessage>();
+                        UIButtonMessage bm = gameObject.GetComponent<UIButtonMessage>();
+                        if (null == bm)
+                        {
+                            bm = gameObject.AddComponent<UIButtonMessage>();
+                        }
                         bm.target = gameObject;
                         bm.functionName = "OnFree";
                     }
@@ -95,6 +99,7 @@ namespace Assets.Script.UIView.Skill
                 }
 
                 // The countdown starts whether or not the status has a table row.
+                StopAllCoroutines();
                 StartCoroutine(DoTimer(data.timer, data.time));
             }
         }
