@@ -169,7 +169,7 @@ namespace Assets.Script.UIView.Society
 					min = totalMin%60;
 					倒计时.text = hour.ToString() + ":" + min.ToString("D2");
 				}
-				StartCoroutine(DoTimer1(3600 - 60));
+				StartCoroutine(DoTimer1(3600));
 			}
 			else
 			{
