@@ -112,6 +112,35 @@ namespace Game.Tests
             Assert.True(view.未上榜.activeSelf);
             Assert.True(view.后一页按钮.isEnabled);
         }
+
+        [Fact]
+        public void TheRingRankingShowsTheSelectedPlayersWinsAndOffersNoFriendButtonsForOneself()
+        {
+            LocalPlayer.Inst.BaseInfo = new BaseCharacterInfo { actorId = "id悟空", Name = "悟空", Lv = 30 };
+            var view = SharedUIViewData.LoadUIViewRes<RankingView>(界面类型.排行榜界面);
+            Frames(10);
+            UICamera.Tap(view.擂台页签.gameObject);
+            Frames(2);
+            Answer(800, s =>
+            {
+                s.Write((int)排行榜分类.擂台胜场); s.Write(1); s.Write(1); s.Write(1);
+                s.Write(2);
+                foreach (var p in new[] { "八戒", "悟空" })
+                {
+                    s.Write(p == "八戒" ? 1 : 2); s.Write("id" + p); s.Write(p); s.Write((byte)0); s.Write(30); s.Write(9000); s.Write(p == "八戒" ? 7L : 3L); s.Write(""); s.Write((short)0);
+                }
+            });
+            var rows = view.列表.Rows.ToList();
+            UICamera.Tap(rows[0]);
+            Frames(2);
+            Assert.Equal("7", view.选中数值.text);
+            Assert.True(view.加好友按钮.isEnabled);
+            UICamera.Tap(rows[1]);
+            Frames(2);
+            Assert.Equal("3", view.选中数值.text);
+            Assert.False(view.加好友按钮.isEnabled);
+            Assert.False(view.私聊按钮.isEnabled);
+        }
     
         [Fact]
         public void TheDayToDayViewMarksTheVitalityGiftsTakenAsTheUpdatesReportThem()

@@ -147,6 +147,7 @@ namespace Assets.Script.UIView.Society
         }
         private void ResetPage()
         {
+            mLastSelectIndex = -1;
             选中玩家名字等级.text = string.Empty;
             选中数值标题.text = string.Empty;
             选中数值.text = string.Empty;
@@ -427,7 +428,7 @@ namespace Assets.Script.UIView.Society
             while (模型展示视口.alpha < 1)
             {
                 yield return 0;
-                模型展示视口.alpha += Time.deltaTime*预览视图淡入时间;
+                模型展示视口.alpha += Time.deltaTime/预览视图淡入时间;
             }
             模型展示视口.alpha = 1;
         }
@@ -454,7 +455,7 @@ namespace Assets.Script.UIView.Society
                     break;
                 case 排行榜分类.擂台胜场:
                     选中数值标题.text = 排行榜分类.擂台胜场 + ":";
-                    选中数值.text = LocalPlayer.Inst.BaseInfo.RingWinNum.ToString();
+                    选中数值.text = info.Value.ToString();
                     break;
             }
 
@@ -462,9 +463,12 @@ namespace Assets.Script.UIView.Society
             if (info.ID == LocalPlayer.Inst.ActorID)
             {
                 放红包按钮.isEnabled = true;
+                加好友按钮.isEnabled = false;
+                私聊按钮.isEnabled = false;
             }
             else
             {
+                放红包按钮.isEnabled = false;
                 加好友按钮.isEnabled = true;
                 私聊按钮.isEnabled = true;
             }
