@@ -560,7 +560,7 @@ namespace Assets.Script.UIView.Task
                             var csvInst = InstanceLuaTable.Inst[instList[0]];
                             if (csvInst != null && (csvInst.InsType == 副本类型.精英副本 || csvInst.InsType == 副本类型.试炼副本))
                             {
-                                var mapper3 = InSceneLogicModel.Inst.GetInst2ChapMapper(data.Conditions[i].ID);
+                                var mapper3 = InSceneLogicModel.Inst.GetInst2ChapMapper(instList[0]);
                                 if (null != mapper3)
                                 {
                                     var multiView = SharedUIViewData.LoadUIViewRes<MultiCopySceneView>(界面类型.多人副本界面);
@@ -691,7 +691,7 @@ namespace Assets.Script.UIView.Task
                     if (m.场景传送阵[j].章节入口ID == csvChap.EnterID && (int)csvChap.NeedJob == LocalPlayer.Inst.Job)
                     {
                         H2DLocalPlayerController.LocalPlayerController.OnFindWay(m.场景传送阵[j], normalChapIDs[i], 0);
-                        break;
+                        return;
                     }
                 }
             }
