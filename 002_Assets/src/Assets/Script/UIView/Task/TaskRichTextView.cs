@@ -140,13 +140,13 @@ namespace Assets.Script.UIView.Task
                 base.Update();
                 return;
             }
-            mLastTaskID = 任务ID;
-            mNowTaskData = SharedTaskInfo.Inst[mLastTaskID];
+            mNowTaskData = SharedTaskInfo.Inst[任务ID];
             if (mNowTaskData == null)
                 return;
             mTaskMetaData = TaskLuaTable.Inst[mNowTaskData.taskID];
             if (mTaskMetaData == null)
                 return;
+            mLastTaskID = 任务ID;
             if (mTaskMetaData.Type == 任务类型.主线任务 || mTaskMetaData.Type == 任务类型.支线任务 || mTaskMetaData.Type == 任务类型.挑战任务)
             {
                 地址 = "Task/Template0.html";
