@@ -41,7 +41,7 @@ namespace Assets.Script.UIView.Template
             发送频道 = c;
             底板.width = (int)size.x;
             底板.height = (int)size.y;
-            if (ps.Length == 2 && ps[0] is List<频道筛选>)
+            if (ps.Length >= 2 && ps[0] is List<频道筛选>)
             {
                 显示频道 = ps[0] as List<频道筛选>;
                 if (ps[1] is bool)
@@ -80,6 +80,7 @@ namespace Assets.Script.UIView.Template
             {
                 int index = message.IndexOf(' ');
                 pcName = message.Substring(1, index - 1);
+                pcUnitID = string.Empty;
                 message = message.Substring(index + 1);
                 channel = 聊天频道.私聊;
             }
