@@ -106,7 +106,7 @@ namespace Assets.Script.UIView.Template
 
         private IEnumerator DoFadeInArraw()
         {
-            float fade = 1f;
+            float fade = 0f;
             this.物品指引箭头.alpha = fade;
             while (fade < 1f)
             {
@@ -148,11 +148,10 @@ namespace Assets.Script.UIView.Template
                 list.Sort((short ii1, short ii2) =>
                 {
                     ItemLuaTable.ValDesc limitDesc = ItemLuaTable.Inst[AutoSingleT<SharedItemBag>.Inst[ii1].id];
-                    if (limitDesc.LimitLV < lv)
-                    {
-                        return -1;
-                    }
-                    return 1;
+                    ItemLuaTable.ValDesc limitDesc2 = ItemLuaTable.Inst[AutoSingleT<SharedItemBag>.Inst[ii2].id];
+                    int key1 = ((limitDesc != null) && (limitDesc.LimitLV < lv)) ? 0 : 1;
+                    int key2 = ((limitDesc2 != null) && (limitDesc2.LimitLV < lv)) ? 0 : 1;
+                    return key1.CompareTo(key2);
                 });
                 for (int j = 0; j < list.Count; j++)
                 {
@@ -197,13 +196,14 @@ namespace Assets.Script.UIView.Template
                                 if (PrefixLuaTable.ContainsPart(index, desc2.EquipType) && (desc3.LimitLV <= view.PutOnEquip.Strong))
                                 {
                                     this.格子.AddItem(new object[] { BagType.bag, data5, newItem, desc3.LimitLV > view.PutOnEquip.Strong });
+                                    pageItemCount++;
                                 }
                             }
                             else
                             {
                                 this.格子.AddItem(new object[] { BagType.bag, data5, newItem, false });
+                                pageItemCount++;
                             }
-                            pageItemCount++;
                         }
                     }
                 }
