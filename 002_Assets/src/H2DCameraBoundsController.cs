@@ -120,7 +120,7 @@ public class H2DCameraBoundsController : MonoBehaviour
             mCamera = GetComponent<Camera>();            
         }
         mCamTrans = mCamera.transform;
-        mCameraAspect = mCamera.pixelWidth / mCamera.pixelHeight;
+        mCameraAspect = (float)mCamera.pixelWidth / mCamera.pixelHeight;
         //目前最大比例
         if (mCameraAspect > 1.7558f)
         {
@@ -167,7 +167,7 @@ public class H2DCameraBoundsController : MonoBehaviour
             // Backdrop offset that centres the image on the view when the camera sits at
             // mCameraOriPos.
             mImageOriPos = new Vector2((imageSize.x - mCameraBounds.width) / 2, (imageSize.y - mCameraBounds.height) / 2);
-            mImageOriPos.x += SharedGlobalParams.PixelUnit2U3D(imageEmptyBounds.x);
+            mImageOriPos.x += imageEmptyBounds.x;
         }
         // Reference camera position for parallax: half a view in from the left and half a view
         // above the scene's bottom at -sceneHeight.
@@ -186,19 +186,19 @@ public class H2DCameraBoundsController : MonoBehaviour
         // calls skip the search.
         if (null == 摄像机锁定左边界)
         {
-            摄像机锁定左边界 = GameObject.Find(AutoSingleT<SharedGlobalParams>.Inst.Map2DBoundsLeftName).collider as Collider;
+            摄像机锁定左边界 = FindBoundsCollider(AutoSingleT<SharedGlobalParams>.Inst.Map2DBoundsLeftName);
         }
         if (null == 摄像机锁定右边界)
         {
-            摄像机锁定右边界 = GameObject.Find(AutoSingleT<SharedGlobalParams>.Inst.Map2DBoundsRightName).collider as Collider;
+            摄像机锁定右边界 = FindBoundsCollider(AutoSingleT<SharedGlobalParams>.Inst.Map2DBoundsRightName);
         }
         if (null == 摄像机锁定上边界)
         {
-            摄像机锁定上边界 = GameObject.Find(AutoSingleT<SharedGlobalParams>.Inst.Map2DBoundsTopName).collider as Collider;
+            摄像机锁定上边界 = FindBoundsCollider(AutoSingleT<SharedGlobalParams>.Inst.Map2DBoundsTopName);
         }
         if (null == 摄像机锁定下边界)
         {
-            摄像机锁定下边界 = GameObject.Find(AutoSingleT<SharedGlobalParams>.Inst.Map2DBoundsBottomName).collider as Collider;
+            摄像机锁定下边界 = FindBoundsCollider(AutoSingleT<SharedGlobalParams>.Inst.Map2DBoundsBottomName);
         }
 
         // All four limits are needed; otherwise the position is returned unclamped, though the
@@ -218,7 +218,7 @@ public class H2DCameraBoundsController : MonoBehaviour
             float cameraTopY = cameraPosition.y + mCamera.orthographicSize;
             float cameraBottomY = cameraPosition.y - mCamera.orthographicSize;
 
-            float cameraWidth3D = SharedGlobalParams.PixelUnit2U3D(mViewPortToWorldMaxPos.x - mViewPortToWorldMinPos.x);
+            float cameraWidth3D = mViewPortToWorldMaxPos.x - mViewPortToWorldMinPos.x;
             // Too narrow a gap cannot be clamped from both sides, so the view is centred instead:
             // left 0, right 10 puts x at 5.
             if (cameraWidth3D >= (boundsRightX - boundsLeftX))
@@ -241,7 +241,7 @@ public class H2DCameraBoundsController : MonoBehaviour
                 }
             }
 
-            float cameraHeight3D = SharedGlobalParams.PixelUnit2U3D(mViewPortToWorldMaxPos.y - mViewPortToWorldMinPos.y);
+            float cameraHeight3D = mViewPortToWorldMaxPos.y - mViewPortToWorldMinPos.y;
             if (cameraHeight3D >= (boundsTopY - boundsBottomY))
             {
                 //视野高度 >= 边界高度 视野中心置于边界中心
@@ -282,6 +282,12 @@ public class H2DCameraBoundsController : MonoBehaviour
             mFIRTrans.localPosition = imagePos;
         }
         return ret;
+    }
+
+    private static Collider FindBoundsCollider(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        return null != go ? go.collider as Collider : null;
     }
 
     /// <summary>

@@ -136,6 +136,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CameraCentresOnBoundsNarrowerThanItsView()
+        {
+            var cam = new GameObject("cam") { tag = "MainCamera" }.AddComponent<Camera>();
+            cam.orthographic = true; cam.orthographicSize = 5;
+            var bounds = cam.gameObject.AddComponent<H2DCameraBoundsController>();
+            var room = new GameObject("room").transform;
+            bounds.摄像机锁定左边界 = Wall(room, -1, 5, 2, 20); bounds.摄像机锁定右边界 = Wall(room, 11, 5, 2, 20);
+            bounds.摄像机锁定上边界 = Wall(room, 5, 11, 50, 2); bounds.摄像机锁定下边界 = Wall(room, 5, -1, 50, 2);
+            var player = new GameObject("player"); player.AddComponent<Followed>(); player.AddComponent<H2DCameraController>().摄像机 = cam;
+            try
+            {
+                player.transform.position = new Vector3(1, 0, 0);
+                for (int i = 0; i < 5; i++) EngineLoop.RunFrame();
+                Assert.Equal(5f, cam.transform.position.x, 2);       // the 10 wide room is narrower than the view
+            }
+            finally { Object.Destroy(cam.gameObject); Object.Destroy(player); Object.Destroy(room.gameObject); }
+        }
+
+        [Fact]
         public void TrailNodeDrawsAWeaponTrailWhileItsAnimationPlays()
         {
             var scripts = EngineLoop.PrefabScript;
