@@ -263,6 +263,8 @@ public class PlatformSDKInterface : MonoBehaviour
 	{
 		Debug.Log("SDK：初始化失败:" + data);
 		LoginLocked = false;
+        if (OnInited != null)
+            OnInited(false);
 	}
 
 	void OnSessionInvalid(string data)
@@ -290,7 +292,7 @@ public class PlatformSDKInterface : MonoBehaviour
         string userName = SDKinfo[3];
         mActivity.Call("setInitLocation", 3);
 		Logined = true;
-		OnSDKLogin(SDKUserID, userName);
+		OnSDKLogin(SDKUserID, sessionToken);
 	}
 
 	/* SDK 登陆正在执行回调

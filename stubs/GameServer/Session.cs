@@ -96,13 +96,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// 平台登陆（用户ID、昵称、SDK编号）：平台用户的账号，第一次登陆时建立
+        /// 平台登陆（用户ID、会话凭证、SDK编号）：平台用户的账号，第一次登陆时建立
         /// </summary>
-        void LoginSDK(string userID, string nickname, int sdk)
+        void LoginSDK(string userID, string sessionId, int sdk)
         {
             Account a;
             if (!mServer.PlatformAccounts.TryGetValue(sdk + "#" + userID, out a))
-                mServer.PlatformAccounts.Add(sdk + "#" + userID, a = new Account() { Name = nickname, UserID = (mServer.NextID++).ToString() });
+                mServer.PlatformAccounts.Add(sdk + "#" + userID, a = new Account() { Name = userID, UserID = (mServer.NextID++).ToString() });
             SendLogined(a);
         }
 
