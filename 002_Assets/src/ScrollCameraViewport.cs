@@ -510,7 +510,7 @@ public class ScrollCameraViewport : MonoBehaviour
         float d = 0f;
         if (滚动速度.x != 0f)
         {
-            d = size.y - ViewScreenSize.y;
+            d = size.x - ViewScreenSize.x;
 
             if (d > 0f)
                 结束位置.x += d;
@@ -716,7 +716,7 @@ public class ScrollCameraViewport : MonoBehaviour
     public void DisableSpring()
     {
         SpringCameraPosition sp = GetComponent<SpringCameraPosition>();
-        if (sp != null)
+        if (sp != null && sp.enabled)
         {
             sp.enabled = false;
             OnSpringStop();
