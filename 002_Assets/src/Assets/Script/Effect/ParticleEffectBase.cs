@@ -48,7 +48,7 @@ namespace Assets.Script.Effect
 
 			EffectResourceManager.OnLoadEffect(特效名, (loaded, ps) =>
 			{
-				if (!mEnded)
+				if (!mEnded && null != loaded)
 				{
 					mParticleObject = GameObject.Instantiate(loaded) as GameObject;
 					mTimer = mParticleObject.GetComponent<AnimeParticleEffectTimer>();
@@ -99,7 +99,7 @@ namespace Assets.Script.Effect
 				for (int k = 0; k < mNowParticleSystems.Length; ++k)
 				{
 					mNowParticleSystems[k].emissionRate *= 速度系数;
-					mNowParticleSystems[k].startDelay *= 速度系数;
+					mNowParticleSystems[k].startDelay *= 1 / 速度系数;
 					mNowParticleSystems[k].startLifetime *= 1 / 速度系数;
 					mNowParticleSystems[k].startSpeed *= 速度系数;
 					mNowParticleSystems[k].time *= 速度系数;
