@@ -471,7 +471,7 @@ namespace Assets.Script.UIView.PVP
             while (this.模型展示视口.alpha < 1f)
             {
                 yield return 0;
-                this.模型展示视口.alpha += Time.deltaTime * this.预览视图淡入时间;
+                this.模型展示视口.alpha += Time.deltaTime / this.预览视图淡入时间;
             }
             this.模型展示视口.alpha = 1f;
         }
