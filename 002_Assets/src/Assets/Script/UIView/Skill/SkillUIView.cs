@@ -681,7 +681,7 @@ namespace Assets.Script.UIView.Skill
             while (预览控制.alpha > 0)
             {
                 yield return 0;
-                预览控制.alpha -= Time.deltaTime * 预览视图淡入时间;
+                预览控制.alpha -= Time.deltaTime / 预览视图淡入时间;
             }
             预览控制.alpha = 0;
         }
@@ -690,7 +690,7 @@ namespace Assets.Script.UIView.Skill
             while (主动技能展示视口.alpha < 1f)
             {
                 yield return 0;
-                主动技能展示视口.alpha += Time.deltaTime * 预览视图淡入时间;
+                主动技能展示视口.alpha += Time.deltaTime / 预览视图淡入时间;
             }
             主动技能展示视口.alpha = 1f;
         }
