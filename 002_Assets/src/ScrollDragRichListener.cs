@@ -12,6 +12,14 @@ public class ScrollDragRichListener : UIDragScrollView
         监听富文本.OnChangeHeight += OnRichSizeChanged;
     }
 
+    private void OnDestroy()
+    {
+        if (null != 监听富文本)
+        {
+            监听富文本.OnChangeHeight -= OnRichSizeChanged;
+        }
+    }
+
     private void OnRichSizeChanged(Bounds o,Bounds n,int maxHeight)
     {
         var size = Mathf.CeilToInt(n.size.y);
