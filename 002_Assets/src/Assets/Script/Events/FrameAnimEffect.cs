@@ -115,8 +115,7 @@ namespace Assets.Script.Events
             {
                 StartCoroutine(DoCheckTimesOvered());
             }
-
-            if (播放时长 > 0.033f)
+            else if (播放时长 > 0.033f)
             {
                 StartCoroutine(DoCheckTimeouted(false));
             }
@@ -147,8 +146,7 @@ namespace Assets.Script.Events
             {
                 StartCoroutine(DoCheckTimesOvered());
             }
-
-            if (播放时长 > 0.033f)
+            else if (播放时长 > 0.033f)
             {
                 StartCoroutine(DoCheckTimeouted(false));
             }
