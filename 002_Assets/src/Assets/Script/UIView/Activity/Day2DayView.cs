@@ -34,12 +34,12 @@ namespace Assets.Script.UIView.Activity
         public static bool CanRewardLoginGifts()
         {
             int alreadyLoginDays = AutoSingleT<SharedDay2DayInfo>.Inst.AlreadyLoginDays;
-            List<int> list = new List<int>();
+            List<int> notRewardDays = new List<int>();
             if (AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays != null)
             {
-                list.AddRange(AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays);
+                notRewardDays.AddRange(AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays);
             }
-            return list.Exists(day => day <= alreadyLoginDays);
+            return notRewardDays.Exists(day => day <= alreadyLoginDays);
         }
 
         public static bool CanRewardVitGifts()
@@ -49,22 +49,22 @@ namespace Assets.Script.UIView.Activity
                 return false;
             }
             Dictionary<VitalityGiftLuaTable.KeyDesc, VitalityGiftLuaTable.ValDesc> datas = VitalityGiftLuaTable.Inst.Datas;
-            List<int> list = new List<int>();
+            List<int> rewardeds = new List<int>();
             if (AutoSingleT<SharedDay2DayInfo>.Inst.Vitalitys.Rewardeds != null)
             {
-                list.AddRange(AutoSingleT<SharedDay2DayInfo>.Inst.Vitalitys.Rewardeds);
+                rewardeds.AddRange(AutoSingleT<SharedDay2DayInfo>.Inst.Vitalitys.Rewardeds);
             }
             int value = AutoSingleT<SharedDay2DayInfo>.Inst.Vitalitys.Value;
-            bool flag = false;
+            bool canReward = false;
             foreach (VitalityGiftLuaTable.KeyDesc desc in datas.Keys)
             {
-                if ((value >= desc.Value) && !list.Contains(desc.Value))
+                if ((value >= desc.Value) && !rewardeds.Contains(desc.Value))
                 {
-                    flag = true;
+                    canReward = true;
                     break;
                 }
             }
-            return flag;
+            return canReward;
         }
 
         private IEnumerator DoGuideWaitInited()
@@ -97,28 +97,28 @@ namespace Assets.Script.UIView.Activity
             this.mVitValueMaxWidth = this.活跃度进度.foregroundWidget.width;
             this.OnUpdateCanRewardVitIcons(CanRewardVitGifts());
             this.OnUpdateCanRewardLoginIcons(CanRewardLoginGifts());
-            List<int> list = new List<int>();
+            List<int> notRewardDays = new List<int>();
             if (AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays != null)
             {
-                list.AddRange(AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays);
+                notRewardDays.AddRange(AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays);
             }
             int alreadyLoginDays = AutoSingleT<SharedDay2DayInfo>.Inst.AlreadyLoginDays;
-            bool flag = false;
+            bool hasGiftsLeft = false;
             Dictionary<D2DLoginGiftLuaTable.KeyDesc, D2DLoginGiftLuaTable.ValDesc> datas = D2DLoginGiftLuaTable.Inst.Datas;
             foreach (D2DLoginGiftLuaTable.KeyDesc desc in datas.Keys)
             {
-                if (list.Contains(desc.Day))
+                if (notRewardDays.Contains(desc.Day))
                 {
-                    flag = true;
+                    hasGiftsLeft = true;
                     break;
                 }
                 if (desc.Day > alreadyLoginDays)
                 {
-                    flag = true;
+                    hasGiftsLeft = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!hasGiftsLeft)
             {
                 this.累计登陆页签.gameObject.SetActive(false);
                 return true;
@@ -135,9 +135,9 @@ namespace Assets.Script.UIView.Activity
                 case TableItemOpt.insert:
                     if (ps.Length == 2)
                     {
-                        int vcb = (int) ps[0];
+                        int taskId = (int) ps[0];
                         VitalityTask task = ps[1] as VitalityTask;
-                        item.GetComponent<D2DVitalityItem>().SetParams(vcb, task);
+                        item.GetComponent<D2DVitalityItem>().SetParams(taskId, task);
                     }
                     break;
             }
@@ -183,11 +183,11 @@ namespace Assets.Script.UIView.Activity
                 case TableItemOpt.insert:
                     if (ps.Length == 5)
                     {
-                        D2DLoginItem component = item.GetComponent<D2DLoginItem>();
-                        component.SetParams((int) ps[0], (int) ps[1], ps[2] as TwoData<int, byte>[], (bool) ps[3], this.累计登录列表.滚动视图);
+                        D2DLoginItem loginItem = item.GetComponent<D2DLoginItem>();
+                        loginItem.SetParams((int) ps[0], (int) ps[1], ps[2] as TwoData<int, byte>[], (bool) ps[3], this.累计登录列表.滚动视图);
                         if ((bool) ps[4])
                         {
-                            this.指引箭头.transform.parent.parent = component.领取按钮.transform;
+                            this.指引箭头.transform.parent.parent = loginItem.领取按钮.transform;
                             this.指引箭头.transform.parent.localPosition = Vector3.zero;
                             this.指引箭头动画.from = new Vector3(-60f, 0f, 0f);
                             this.指引箭头动画.to = new Vector3(-100f, 0f, 0f);
@@ -195,7 +195,7 @@ namespace Assets.Script.UIView.Activity
                             this.指引箭头.localScale = Vector3.one;
                             this.指引箭头.localRotation = SharedGlobalParams.QuayRoatZ90;
                             this.指引箭头.transform.parent.gameObject.SetActive(true);
-                            component.OnItemReward += new D2DLoginItem.EventHandler(this.OnLoginReward);
+                            loginItem.OnItemReward += new D2DLoginItem.EventHandler(this.OnLoginReward);
                         }
                     }
                     break;
@@ -233,40 +233,37 @@ namespace Assets.Script.UIView.Activity
                 this.累计登录列表.ClearItem();
                 职业类型 job = (职业类型) LocalPlayer.Inst.Job;
                 int alreadyLoginDays = AutoSingleT<SharedDay2DayInfo>.Inst.AlreadyLoginDays;
-                List<int> list = new List<int>();
+                List<int> notRewardDays = new List<int>();
                 if (AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays != null)
                 {
-                    list.AddRange(AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays);
+                    notRewardDays.AddRange(AutoSingleT<SharedDay2DayInfo>.Inst.D2DNotRewardDays);
                 }
                 GuideType processType = AutoSingleT<SharedGuideList>.Inst.ProcessType;
-                bool flag = false;
-                bool flag2 = false;
+                bool guideShown = false;
+                bool hasGiftsLeft = false;
                 Dictionary<D2DLoginGiftLuaTable.KeyDesc, D2DLoginGiftLuaTable.ValDesc> datas = D2DLoginGiftLuaTable.Inst.Datas;
-                using (Dictionary<D2DLoginGiftLuaTable.KeyDesc, D2DLoginGiftLuaTable.ValDesc>.KeyCollection.Enumerator enumerator = datas.Keys.GetEnumerator())
+                foreach (D2DLoginGiftLuaTable.KeyDesc desc in datas.Keys)
                 {
-                    while (enumerator.MoveNext())
+                    TwoData<int, byte>[] awards = datas[desc][job];
+                    if (notRewardDays.Contains(desc.Day))
                     {
-                        TwoData<int, byte>[] dataArray = datas[enumerator.Current][job];
-                        if (list.Contains(enumerator.Current.Day))
+                        bool showGuide = false;
+                        if (!guideShown && (processType == GuideType.累计登录领取))
                         {
-                            bool flag3 = false;
-                            if (!flag && (processType == GuideType.累计登录领取))
-                            {
-                                flag = true;
-                                flag3 = true;
-                            }
-                            this.累计登录列表.AddItem(new object[] { enumerator.Current.Day, alreadyLoginDays, dataArray, true, flag3 });
-                            flag2 = true;
-                            continue;
+                            guideShown = true;
+                            showGuide = true;
                         }
-                        if (enumerator.Current.Day > alreadyLoginDays)
-                        {
-                            this.累计登录列表.AddItem(new object[] { enumerator.Current.Day, alreadyLoginDays, dataArray, false, false });
-                            flag2 = true;
-                        }
+                        this.累计登录列表.AddItem(new object[] { desc.Day, alreadyLoginDays, awards, true, showGuide });
+                        hasGiftsLeft = true;
+                        continue;
+                    }
+                    if (desc.Day > alreadyLoginDays)
+                    {
+                        this.累计登录列表.AddItem(new object[] { desc.Day, alreadyLoginDays, awards, false, false });
+                        hasGiftsLeft = true;
                     }
                 }
-                if (flag2)
+                if (hasGiftsLeft)
                 {
                     this.累计登陆页签.gameObject.SetActive(true);
                     return;
@@ -285,25 +282,22 @@ namespace Assets.Script.UIView.Activity
                 this.活跃度列表.ClearItem();
                 Dictionary<VitalityLuaTable.KeyDesc, VitalityLuaTable.ValDesc> datas = VitalityLuaTable.Inst.Datas;
                 Dictionary<int, VitalityTask> taskList = AutoSingleT<SharedDay2DayInfo>.Inst.Vitalitys.TaskList;
-                Dictionary<int, VitalityTask> dictionary3 = new Dictionary<int, VitalityTask>();
-                using (Dictionary<VitalityLuaTable.KeyDesc, VitalityLuaTable.ValDesc>.KeyCollection.Enumerator enumerator = datas.Keys.GetEnumerator())
+                Dictionary<int, VitalityTask> tasks = new Dictionary<int, VitalityTask>();
+                foreach (VitalityLuaTable.KeyDesc desc in datas.Keys)
                 {
-                    while (enumerator.MoveNext())
+                    VitalityTask task;
+                    if (taskList.ContainsKey(desc.ID))
                     {
-                        VitalityTask task;
-                        if (taskList.ContainsKey(enumerator.Current.ID))
-                        {
-                            task = taskList[enumerator.Current.ID];
-                        }
-                        else
-                        {
-                            task = new VitalityTask(datas[enumerator.Current], true);
-                        }
-                        dictionary3.Add(enumerator.Current.ID, task);
+                        task = taskList[desc.ID];
                     }
+                    else
+                    {
+                        task = new VitalityTask(datas[desc], true);
+                    }
+                    tasks.Add(desc.ID, task);
                 }
-                List<KeyValuePair<int, VitalityTask>> list2 = new List<KeyValuePair<int, VitalityTask>>(dictionary3);
-                list2.Sort(delegate (KeyValuePair<int, VitalityTask> v1, KeyValuePair<int, VitalityTask> v2) {
+                List<KeyValuePair<int, VitalityTask>> sortedTasks = new List<KeyValuePair<int, VitalityTask>>(tasks);
+                sortedTasks.Sort(delegate (KeyValuePair<int, VitalityTask> v1, KeyValuePair<int, VitalityTask> v2) {
                     if (!v1.Value.Compleated && v2.Value.Compleated)
                     {
                         return -1;
@@ -322,34 +316,31 @@ namespace Assets.Script.UIView.Activity
                     }
                     return 0;
                 });
-                dictionary3.Clear();
-                for (int i = 0; i < list2.Count; i++)
+                tasks.Clear();
+                for (int i = 0; i < sortedTasks.Count; i++)
                 {
-                    dictionary3.Add(list2[i].Key, list2[i].Value);
+                    tasks.Add(sortedTasks[i].Key, sortedTasks[i].Value);
                 }
-                foreach (int num3 in dictionary3.Keys)
+                foreach (int taskId in tasks.Keys)
                 {
-                    this.活跃度列表.AddItem(new object[] { num3, dictionary3[num3] });
+                    this.活跃度列表.AddItem(new object[] { taskId, tasks[taskId] });
                 }
-                Dictionary<VitalityGiftLuaTable.KeyDesc, VitalityGiftLuaTable.ValDesc> dictionary4 = VitalityGiftLuaTable.Inst.Datas;
+                Dictionary<VitalityGiftLuaTable.KeyDesc, VitalityGiftLuaTable.ValDesc> giftDatas = VitalityGiftLuaTable.Inst.Datas;
                 int value = AutoSingleT<SharedDay2DayInfo>.Inst.Vitalitys.Value;
-                int num4 = 0;
-                Dictionary<int, int> dictionary5 = new Dictionary<int, int>();
+                int lastGiftValue = 0;
+                Dictionary<int, int> giftIds = new Dictionary<int, int>();
                 职业类型 job = (职业类型) LocalPlayer.Inst.Job;
-                int key = -1;
-                using (Dictionary<VitalityGiftLuaTable.KeyDesc, VitalityGiftLuaTable.ValDesc>.KeyCollection.Enumerator enumerator3 = dictionary4.Keys.GetEnumerator())
+                int nextGiftValue = -1;
+                foreach (VitalityGiftLuaTable.KeyDesc desc in giftDatas.Keys)
                 {
-                    while (enumerator3.MoveNext())
+                    lastGiftValue = desc.Value;
+                    if ((nextGiftValue < 0) && (lastGiftValue > value))
                     {
-                        num4 = enumerator3.Current.Value;
-                        if ((key < 0) && (num4 > value))
-                        {
-                            key = num4;
-                        }
-                        dictionary5.Add(num4, dictionary4[enumerator3.Current][job]);
+                        nextGiftValue = lastGiftValue;
                     }
+                    giftIds.Add(lastGiftValue, giftDatas[desc][job]);
                 }
-                if (key < 0)
+                if (nextGiftValue < 0)
                 {
                     this.还差活跃度.transform.parent.gameObject.SetActive(false);
                     this.已领取全部活跃度礼包.SetActive(true);
@@ -358,42 +349,38 @@ namespace Assets.Script.UIView.Activity
                 {
                     this.已领取全部活跃度礼包.SetActive(false);
                     this.还差活跃度.transform.parent.gameObject.SetActive(true);
-                    this.还差活跃度.text = (key - value).ToString();
+                    this.还差活跃度.text = (nextGiftValue - value).ToString();
                 }
                 this.当前活跃度.text = value.ToString();
-                this.活跃度进度.value = ((float) value) / ((float) num4);
+                this.活跃度进度.value = ((float) value) / lastGiftValue;
                 for (int j = 0; j < this.mVitGiftList.Count; j++)
                 {
                     UnityEngine.Object.Destroy(this.mVitGiftList[j].gameObject);
                 }
                 this.mVitGiftList.Clear();
-                bool flag = false;
-                GuideType type2 = AutoSingleT<SharedGuideList>.Inst.ProcessType;
-                using (Dictionary<int, int>.KeyCollection.Enumerator enumerator4 = dictionary5.Keys.GetEnumerator())
+                bool guideShown = false;
+                GuideType processType = AutoSingleT<SharedGuideList>.Inst.ProcessType;
+                foreach (int giftValue in giftIds.Keys)
                 {
-                    while (enumerator4.MoveNext())
+                    GameObject giftObj = UnityEngine.Object.Instantiate(this.活跃度礼包模板) as GameObject;
+                    giftObj.SetActive(true);
+                    giftObj.transform.parent = this.活跃度礼包模板.transform.parent;
+                    giftObj.transform.localPosition = this.活跃度礼包模板.transform.localPosition;
+                    giftObj.transform.localScale = Vector3.one;
+                    D2DVitalityGiftItem item = giftObj.GetComponent<D2DVitalityGiftItem>();
+                    item.SetParams(giftIds[giftValue], giftValue, lastGiftValue, this.mVitValueMaxWidth);
+                    this.mVitGiftList.Add(item);
+                    if (((processType == GuideType.活跃度完成) && !guideShown) && (value >= giftValue))
                     {
-                        int current = enumerator4.Current;
-                        GameObject obj2 = UnityEngine.Object.Instantiate(this.活跃度礼包模板) as GameObject;
-                        obj2.SetActive(true);
-                        obj2.transform.parent = this.活跃度礼包模板.transform.parent;
-                        obj2.transform.localPosition = this.活跃度礼包模板.transform.localPosition;
-                        obj2.transform.localScale = Vector3.one;
-                        D2DVitalityGiftItem item = obj2.GetComponent<D2DVitalityGiftItem>();
-                        item.SetParams(dictionary5[current], current, num4, this.mVitValueMaxWidth);
-                        this.mVitGiftList.Add(item);
-                        if (((type2 == GuideType.活跃度完成) && !flag) && (value >= current))
-                        {
-                            this.指引箭头.transform.parent.parent = obj2.transform;
-                            this.指引箭头.transform.parent.localPosition = Vector3.zero;
-                            this.指引箭头动画.from = new Vector3(-8f, 60f, 0f);
-                            this.指引箭头动画.to = new Vector3(-8f, 100f, 0f);
-                            this.指引箭头.localPosition = new Vector3(-8f, 60f, 0f);
-                            this.指引箭头.localScale = Vector3.one;
-                            this.指引箭头.localRotation = SharedGlobalParams.IdentityQuat;
-                            this.指引箭头.transform.parent.gameObject.SetActive(true);
-                            flag = true;
-                        }
+                        this.指引箭头.transform.parent.parent = giftObj.transform;
+                        this.指引箭头.transform.parent.localPosition = Vector3.zero;
+                        this.指引箭头动画.from = new Vector3(-8f, 60f, 0f);
+                        this.指引箭头动画.to = new Vector3(-8f, 100f, 0f);
+                        this.指引箭头.localPosition = new Vector3(-8f, 60f, 0f);
+                        this.指引箭头.localScale = Vector3.one;
+                        this.指引箭头.localRotation = SharedGlobalParams.IdentityQuat;
+                        this.指引箭头.transform.parent.gameObject.SetActive(true);
+                        guideShown = true;
                     }
                 }
             }
