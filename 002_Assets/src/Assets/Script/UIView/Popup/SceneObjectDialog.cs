@@ -40,8 +40,8 @@ namespace Assets.Script.UIView.Popup
                 return;
             }
             this.mObjects.Clear();
-            Vector3 vector = (Vector3)ps[0];
-            List<Npc> list = ps[1] as List<Npc>;
+            Vector3 worldPos = (Vector3)ps[0];
+            List<Npc> npcs = ps[1] as List<Npc>;
             this.mPlayerList = (ps[2] as List<Player>);
             this.mPlayerList.Sort(delegate (Player p1, Player p2)
             {
@@ -56,44 +56,44 @@ namespace Assets.Script.UIView.Popup
                 return 0;
             }
             );
-            Vector3 position = NGUIUtil.U3DWorldPos2NGUIWorldPos(vector);
+            Vector3 position = NGUIUtil.U3DWorldPos2NGUIWorldPos(worldPos);
             base.transform.position = position;
-            float num = 1f;
+            float scaleX = 1f;
             if (position.x > 0f)
             {
-                num = -1f;
+                scaleX = -1f;
             }
             Vector3 localScale = this.旋转底板.transform.localScale;
-            localScale.x = num;
+            localScale.x = scaleX;
             this.旋转底板.transform.localScale = localScale;
-            int num2 = 0;
-            int num3 = 0;
+            int npcIndex = 0;
+            int playerIndex = 0;
             for (int i = 0; i < this.对象名.Length; i++)
             {
                 localScale = this.对象名[i].transform.localScale;
-                localScale.x = num;
+                localScale.x = scaleX;
                 this.对象名[i].transform.localScale = localScale;
-                if (num2 < list.Count)
+                if (npcIndex < npcs.Count)
                 {
                     if (i >= 4)
                     {
                         continue;
                     }
-                    this.对象名[i].text = list[num2].Name;
+                    this.对象名[i].text = npcs[npcIndex].Name;
                     this.对象名[i].transform.parent.gameObject.SetActive(true);
-                    this.mObjects.Add(this.对象名[i].transform.parent.gameObject, list[num2]);
+                    this.mObjects.Add(this.对象名[i].transform.parent.gameObject, npcs[npcIndex]);
                     this.摆擂状态[i].SetActive(false);
                     this.修炼状态[i].SetActive(false);
-                    num2++;
+                    npcIndex++;
                 }
-                else if (num3 < this.mPlayerList.Count)
+                else if (playerIndex < this.mPlayerList.Count)
                 {
                     if (i >= 4)
                     {
                         continue;
                     }
-                    Player player = this.mPlayerList[num3];
-                    this.对象名[i].text = this.mPlayerList[num3].ActorName + "\n" + this.mPlayerList[num3].Lvl.ToString() + SharedShowStrings.级.ToString();
+                    Player player = this.mPlayerList[playerIndex];
+                    this.对象名[i].text = this.mPlayerList[playerIndex].ActorName + "\n" + this.mPlayerList[playerIndex].Lvl.ToString() + SharedShowStrings.级.ToString();
                     this.对象名[i].transform.parent.gameObject.SetActive(true);
                     this.mObjects.Add(this.对象名[i].transform.parent.gameObject, player);
                     if (null != player)
@@ -108,7 +108,7 @@ namespace Assets.Script.UIView.Popup
                         this.摆擂状态[i].SetActive(false);
                         this.修炼状态[i].SetActive(false);
                     }
-                    num3++;
+                    playerIndex++;
                 }
                 else
                 {
