@@ -46,16 +46,16 @@ internal class FrameAnimSpritesComparer : IComparer<string>
 
         // Replace removes every occurrence of the prefix, not only the leading one; with prefix
         // "fx", "fx12" leaves "12".
-        string str1 = s1.Replace(mPrefix, string.Empty);
-        string str2 = s2.Replace(mPrefix, string.Empty);
+        string digits1 = s1.Replace(mPrefix, string.Empty);
+        string digits2 = s2.Replace(mPrefix, string.Empty);
 
         int i1 =0,i2 =0;
-        if (!int.TryParse(str1, out i1))
+        if (!int.TryParse(digits1, out i1))
         {
             new System.Exception("序列帧图片排序失败，错误的前缀名:" + mPrefix + ", 原名:" + s1);
             return -1;
         }
-        if (!int.TryParse(str2, out i2))
+        if (!int.TryParse(digits2, out i2))
         {
             
             new System.Exception("序列帧图片排序失败，错误的前缀名:" + mPrefix + ", 原名:"  + s2);
@@ -297,45 +297,45 @@ public class UIFrameSprite : MonoBehaviour
                                 // Blank entries are stripped first so the comparer sees only real
                                 // sprite names; they are added back at the ends for the new
                                 // direction.
-                                for (int a = 0; a < mSpriteNames.Count; )
+                                for (int i = 0; i < mSpriteNames.Count; )
                                 {
-                                    if (string.IsNullOrEmpty(mSpriteNames[a]))
+                                    if (string.IsNullOrEmpty(mSpriteNames[i]))
                                     {
-                                        mSpriteNames.RemoveAt(a);
+                                        mSpriteNames.RemoveAt(i);
                                         
                                     }
                                     else
                                     {
-                                        ++a;
+                                        ++i;
                                     }
                                 }
-                                FrameAnimSpritesComparer mSortComparison = new FrameAnimSpritesComparer(mPrefix);
+                                FrameAnimSpritesComparer sortComparer = new FrameAnimSpritesComparer(mPrefix);
                                 // The sort uses the shared flag's value before the flip below, and
                                 // the blank-frame placement uses its value after.
-                                mSpriteNames.Sort(mSortComparison);
+                                mSpriteNames.Sort(sortComparer);
 
                                 FrameAnimSpritesComparer.正向 = !FrameAnimSpritesComparer.正向;
 
                                 if (FrameAnimSpritesComparer.正向)
                                 {
-                                    for (int a = 0; a < 前置空白帧数; ++a)
+                                    for (int i = 0; i < 前置空白帧数; ++i)
                                     {
                                         mSpriteNames.Insert(0, string.Empty);
                                     }
 
-                                    for (int a = 0; a < 后置空白帧数; ++a)
+                                    for (int i = 0; i < 后置空白帧数; ++i)
                                     {
                                         mSpriteNames.Add(string.Empty);
                                     }
                                 }
                                 else
                                 {
-                                    for (int a = 0; a < 后置空白帧数; ++a)
+                                    for (int i = 0; i < 后置空白帧数; ++i)
                                     {
                                         mSpriteNames.Insert(0, string.Empty);
                                     }
 
-                                    for (int a = 0; a < 前置空白帧数; ++a)
+                                    for (int i = 0; i < 前置空白帧数; ++i)
                                     {
                                         mSpriteNames.Add(string.Empty);
                                     }
@@ -415,7 +415,7 @@ public class UIFrameSprite : MonoBehaviour
             {
                 // The list stays untouched until the callback assigns the atlas and calls this
                 // method again, which then takes the path below.
-                Assets.Script.Loader.EffectResourceManager.OnLoadAtlas(图包文件, (UIAtlas a) =>
+                Assets.Script.Loader.EffectResourceManager.OnLoadAtlas(图包文件, (UIAtlas atlas) =>
                 {
                     // The load may finish after the component or its object is gone, so both are
                     // checked before the sprite is touched.
@@ -431,7 +431,7 @@ public class UIFrameSprite : MonoBehaviour
                     }
 
 
-                    mSprite.atlas = a;
+                    mSprite.atlas = atlas;
                     if (null != mSprite.atlas)
                     {
                         if (UIBasicSprite.Type.Simple == mSprite.type)
@@ -498,11 +498,11 @@ public class UIFrameSprite : MonoBehaviour
                     {
 
 
-                        FrameAnimSpritesComparer mSortComparison = new FrameAnimSpritesComparer(mPrefix);
+                        FrameAnimSpritesComparer sortComparer = new FrameAnimSpritesComparer(mPrefix);
                         // Setting the shared flag picks the numeric descending order for this sort
                         // and for any animator that sorts afterwards.
                         FrameAnimSpritesComparer.正向 = false;
-                        mSpriteNames.Sort(mSortComparison);
+                        mSpriteNames.Sort(sortComparer);
 
                         // With 前置空白帧数 2, 后置空白帧数 1 and fx1 to fx3, forward gives blank, blank, fx1,
                         // fx2, fx3, blank, and reverse gives blank, fx3, fx2, fx1, blank, blank.
