@@ -45,25 +45,25 @@ namespace Assets.Script.UIView.Activity
                 return false;
             }
             this.滚动.onDragFinished = () => base.StopAllCoroutines();
-            int[] numArray = ConstLuaTable.Inst.IntArrayValue(ConstName.FIRST_RECHARGE_GIFT_ID);
-            int key = numArray[LocalPlayer.Inst.Job];
+            int[] giftIds = ConstLuaTable.Inst.IntArrayValue(ConstName.FIRST_RECHARGE_GIFT_ID);
+            int giftId = giftIds[LocalPlayer.Inst.Job];
             List<TwoData<int, short>> itemList = new List<TwoData<int, short>>();
             List<TwoData<int, short>> dropedList = new List<TwoData<int, short>>();
-            int gid = 0;
-            int num3 = 0;
-            if (ItemLuaTable.GetGiftDropedItems(key, ref itemList, ref gid, ref num3, ref dropedList))
+            int minNum = 0;
+            int maxNum = 0;
+            if (ItemLuaTable.GetGiftDropedItems(giftId, ref itemList, ref minNum, ref maxNum, ref dropedList))
             {
                 for (int i = 0; i < itemList.Count; i++)
                 {
-                    int first = itemList[i].First;
-                    int second = itemList[i].Second;
-                    IconViewStaticItem item = SharedUIViewData.AddStaticItemIcon(first, second, this.列表.gameObject, null, true, 0x11);
+                    int itemId = itemList[i].First;
+                    int itemCount = itemList[i].Second;
+                    IconViewStaticItem item = SharedUIViewData.AddStaticItemIcon(itemId, itemCount, this.列表.gameObject, null, true, 0x11);
                     item.滚动容器 = this.滚动;
                     item.特殊效果 = SharedUIViewData.AddEquipIntensifyEffect(UI图包类型.装备边框特效, "qianghua79_", Vector3.zero, Vector3.one, Vector3.zero, item.transform, null);
                     if (null != item.特殊效果)
                     {
-                        item.SetData(first, second, true);
-                        item.transform.localPosition = new Vector3((float) i, 0f, 0f);
+                        item.SetData(itemId, itemCount, true);
+                        item.transform.localPosition = new Vector3(i, 0f, 0f);
                         if (i == 0)
                         {
                             Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(item.transform, true);
@@ -75,7 +75,7 @@ namespace Assets.Script.UIView.Activity
                 UIWidget widget = NGUITools.AddWidget<UIWidget>(this.列表.gameObject);
                 widget.width = (int) this.mItemSize.x;
                 widget.height = (int) this.mItemSize.y;
-                widget.transform.localPosition = new Vector3((float) itemList.Count, 0f, 0f);
+                widget.transform.localPosition = new Vector3(itemList.Count, 0f, 0f);
             }
             this.列表.SortBasedOnScrollMovement();
             float scroll2Dist = -this.滚动.panel.width - this.循环间隔距离;
