@@ -170,10 +170,10 @@ namespace Assets.Script.UIView.Main
             float posYRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.y) / this.mSceneSize.y;
             float minRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.x) / this.mSceneSize.x;
             float maxRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.width) / this.mSceneSize.x;
-            float num4 = this.地图.height * posYRatio;
-            float num5 = this.地图.width * minRatio;
-            float num6 = this.地图.width * maxRatio;
-            int width = (int) (num6 - num5);
+            float posY = this.地图.height * posYRatio;
+            float minX = this.地图.width * minRatio;
+            float maxX = this.地图.width * maxRatio;
+            int width = (int) (maxX - minX);
             if (width <= 2)
             {
                 width = 3;
@@ -182,21 +182,21 @@ namespace Assets.Script.UIView.Main
             yield return 0;
             sp.pivot = UIWidget.Pivot.TopLeft;
             sp.depth = 3;
-            sp.transform.localPosition = new Vector3(num5, num4);
+            sp.transform.localPosition = new Vector3(minX, posY);
         }
 
         private IEnumerator DoCreateWall(Rect obj)
         {
-            float num = this.地图.height * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.y) / this.mSceneSize.y);
-            float num2 = this.地图.height * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.height) / this.mSceneSize.y);
-            float num3 = this.地图.width * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.x) / this.mSceneSize.x);
-            float num4 = this.地图.width * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.width) / this.mSceneSize.x);
-            int width = (int) Mathf.Abs(num4 - num3);
+            float posY1 = this.地图.height * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.y) / this.mSceneSize.y);
+            float posY2 = this.地图.height * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.height) / this.mSceneSize.y);
+            float posX1 = this.地图.width * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.x) / this.mSceneSize.x);
+            float posX2 = this.地图.width * (global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(obj.width) / this.mSceneSize.x);
+            int width = (int) Mathf.Abs(posX2 - posX1);
             if (width <= 2)
             {
                 width = 3;
             }
-            int height = (int) Mathf.Abs(num2 - num);
+            int height = (int) Mathf.Abs(posY2 - posY1);
             if (height <= 2)
             {
                 height = 3;
@@ -205,7 +205,7 @@ namespace Assets.Script.UIView.Main
             yield return 0;
             sp.pivot = UIWidget.Pivot.TopLeft;
             sp.depth = 4;
-            sp.transform.localPosition = new Vector3(Mathf.Min(num3, num4), Mathf.Max(num, num2));
+            sp.transform.localPosition = new Vector3(Mathf.Min(posX1, posX2), Mathf.Max(posY1, posY2));
         }
 
         private IEnumerator DoCreateHW(HideWeaponObject obj)
@@ -239,30 +239,30 @@ namespace Assets.Script.UIView.Main
             this.mLocalPlayer.depth = 9;
             Transform ctrlTrans = global::Assets.Script.Objects.Characters.LocalPlayer.Inst.CtrlTrans;
             Vector3 localPosition = ctrlTrans.localPosition;
-            float num = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
-            float num2 = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x - 0.5f) / this.mSceneSize.x;
-            float num3 = this.地图.height * num;
-            float num4 = this.地图.width * num2;
-            Vector2 vector2 = new Vector2(((float) this.背景.width) * 0.5f - num4, -((float) this.背景.height) * 0.5f - num3);
-            Vector2 centerPos = new Vector2(-vector2.x + (((float) this.背景.width) * 0.5f), -vector2.y - (((float) this.背景.height) * 0.5f));
+            float posYRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
+            float posXRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x - 0.5f) / this.mSceneSize.x;
+            float posY = this.地图.height * posYRatio;
+            float posX = this.地图.width * posXRatio;
+            Vector2 mapPos = new Vector2(this.背景.width * 0.5f - posX, -((float) this.背景.height) * 0.5f - posY);
+            Vector2 centerPos = new Vector2(-mapPos.x + (this.背景.width * 0.5f), -mapPos.y - (this.背景.height * 0.5f));
             this.mLocalPlayer.transform.localPosition = new Vector3(centerPos.x, centerPos.y + this.mLocalPlayer.height);
-            if (vector2.x > 0f)
+            if (mapPos.x > 0f)
             {
-                vector2.x = 0f;
+                mapPos.x = 0f;
             }
-            if (vector2.x < (((float) this.背景.width) - ((float) this.地图.width)))
+            if (mapPos.x < (((float) this.背景.width) - this.地图.width))
             {
-                vector2.x = ((float) this.背景.width) - ((float) this.地图.width);
+                mapPos.x = ((float) this.背景.width) - this.地图.width;
             }
-            if (vector2.y < 0f)
+            if (mapPos.y < 0f)
             {
-                vector2.y = 0f;
+                mapPos.y = 0f;
             }
-            if (vector2.y > (((float) this.地图.height) - ((float) this.背景.height)))
+            if (mapPos.y > (((float) this.地图.height) - this.背景.height))
             {
-                vector2.y = ((float) this.地图.height) - ((float) this.背景.height);
+                mapPos.y = ((float) this.地图.height) - this.背景.height;
             }
-            this.地图.transform.localPosition = vector2;
+            this.地图.transform.localPosition = mapPos;
             this.StartCoroutine("DoFollowMe");
         }
 
@@ -299,13 +299,13 @@ namespace Assets.Script.UIView.Main
             this.mNeedFollow = false;
             yield return 0;
             Vector3 localPosition = obj.CtrlTrans.localPosition;
-            float num = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
-            float num2 = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x) / this.mSceneSize.x;
-            float num3 = this.地图.height * num;
-            float num4 = this.地图.width * num2;
+            float posYRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
+            float posXRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x) / this.mSceneSize.x;
+            float posY = this.地图.height * posYRatio;
+            float posX = this.地图.width * posXRatio;
             sp.pivot = UIWidget.Pivot.TopLeft;
             sp.depth = 6;
-            sp.transform.localPosition = new Vector3(num4 - (((float) sp.width) * 0.5f), num3 + (((float) sp.height) * 0.6f));
+            sp.transform.localPosition = new Vector3(posX - (sp.width * 0.5f), posY + (sp.height * 0.6f));
             this.mNpcs.Add(obj, sp);
             this.mNeedFollow = true;
         }
@@ -345,13 +345,13 @@ namespace Assets.Script.UIView.Main
             this.mNeedFollow = false;
             yield return 0;
             Vector3 localPosition = obj.transform.localPosition;
-            float num = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
-            float num2 = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x) / this.mSceneSize.x;
-            float num3 = this.地图.height * num;
-            float num4 = this.地图.width * num2;
+            float posYRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
+            float posXRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x) / this.mSceneSize.x;
+            float posY = this.地图.height * posYRatio;
+            float posX = this.地图.width * posXRatio;
             sp.pivot = UIWidget.Pivot.TopLeft;
             sp.depth = 5;
-            sp.transform.localPosition = new Vector3(num4 - (((float) sp.width) * 0.5f), num3 + (((float) sp.height) * 0.5f));
+            sp.transform.localPosition = new Vector3(posX - (sp.width * 0.5f), posY + (sp.height * 0.5f));
             this.mTransPoints.Add(obj, sp);
             this.mNeedFollow = true;
         }
@@ -363,30 +363,30 @@ namespace Assets.Script.UIView.Main
             {
                 yield return 10;
                 Vector3 localPosition = trans.localPosition;
-                float num = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
-                float num2 = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x - 0.5f) / this.mSceneSize.x;
-                float num3 = this.地图.height * num;
-                float num4 = this.地图.width * num2;
-                Vector2 vector2 = new Vector2(((float) this.背景.width) * 0.5f - num4, -((float) this.背景.height) * 0.5f - num3);
-                Vector2 centerPos = new Vector2(-vector2.x + (((float) this.背景.width) * 0.5f), -vector2.y - (((float) this.背景.height) * 0.5f));
+                float posYRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
+                float posXRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x - 0.5f) / this.mSceneSize.x;
+                float posY = this.地图.height * posYRatio;
+                float posX = this.地图.width * posXRatio;
+                Vector2 mapPos = new Vector2(this.背景.width * 0.5f - posX, -((float) this.背景.height) * 0.5f - posY);
+                Vector2 centerPos = new Vector2(-mapPos.x + (this.背景.width * 0.5f), -mapPos.y - (this.背景.height * 0.5f));
                 this.mLocalPlayer.transform.localPosition = new Vector3(centerPos.x, centerPos.y + this.mLocalPlayer.height);
-                if (vector2.x > 0f)
+                if (mapPos.x > 0f)
                 {
-                    vector2.x = 0f;
+                    mapPos.x = 0f;
                 }
-                if (vector2.x < (((float) this.背景.width) - ((float) this.地图.width)))
+                if (mapPos.x < (((float) this.背景.width) - this.地图.width))
                 {
-                    vector2.x = ((float) this.背景.width) - ((float) this.地图.width);
+                    mapPos.x = ((float) this.背景.width) - this.地图.width;
                 }
-                if (vector2.y < 0f)
+                if (mapPos.y < 0f)
                 {
-                    vector2.y = 0f;
+                    mapPos.y = 0f;
                 }
-                if (vector2.y > (((float) this.地图.height) - ((float) this.背景.height)))
+                if (mapPos.y > (((float) this.地图.height) - this.背景.height))
                 {
-                    vector2.y = ((float) this.地图.height) - ((float) this.背景.height);
+                    mapPos.y = ((float) this.地图.height) - this.背景.height;
                 }
-                this.地图.transform.localPosition = vector2;
+                this.地图.transform.localPosition = mapPos;
             }
         }
 
@@ -429,9 +429,9 @@ namespace Assets.Script.UIView.Main
                     if (this.mHWs.Count > 0)
                     {
                         this.mNeedFollow = false;
-                        foreach (object x in this.mHWs.Keys)
+                        foreach (object key in this.mHWs.Keys)
                         {
-                            Destroy(this.mHWs[x].gameObject);
+                            Destroy(this.mHWs[key].gameObject);
                         }
                         this.mHWs.Clear();
                         this.mNeedFollow = true;
@@ -466,9 +466,9 @@ namespace Assets.Script.UIView.Main
                     if (this.mMonsters.Count > 0)
                     {
                         this.mNeedFollow = false;
-                        foreach (object x in this.mMonsters.Keys)
+                        foreach (object key in this.mMonsters.Keys)
                         {
-                            Destroy(this.mMonsters[x].gameObject);
+                            Destroy(this.mMonsters[key].gameObject);
                         }
                         this.mMonsters.Clear();
                         this.mNeedFollow = true;
@@ -503,9 +503,9 @@ namespace Assets.Script.UIView.Main
                     if (this.mNpcs.Count > 0)
                     {
                         this.mNeedFollow = false;
-                        foreach (object x in this.mNpcs.Keys)
+                        foreach (object key in this.mNpcs.Keys)
                         {
-                            Destroy(this.mNpcs[x].gameObject);
+                            Destroy(this.mNpcs[key].gameObject);
                         }
                         this.mNpcs.Clear();
                         this.mNeedFollow = true;
@@ -540,9 +540,9 @@ namespace Assets.Script.UIView.Main
                     if (this.mPlayers.Count > 0)
                     {
                         this.mNeedFollow = false;
-                        foreach (object x in this.mPlayers.Keys)
+                        foreach (object key in this.mPlayers.Keys)
                         {
-                            Destroy(this.mPlayers[x].gameObject);
+                            Destroy(this.mPlayers[key].gameObject);
                         }
                         this.mPlayers.Clear();
                         this.mNeedFollow = true;
@@ -561,96 +561,96 @@ namespace Assets.Script.UIView.Main
 
         private IEnumerator Start()
         {
-            UIPanel component = base.GetComponent<UIPanel>();
-            while (null == component)
+            UIPanel panel = base.GetComponent<UIPanel>();
+            while (null == panel)
             {
-                component = base.GetComponent<UIPanel>();
+                panel = base.GetComponent<UIPanel>();
                 yield return 0;
             }
-            component.widgetsAreStatic = false;
-            global::Assets.Script.Logic.Models.InSceneLogicModel inst = global::Assets.Script.Logic.Models.InSceneLogicModel.Inst;
-            if (null != inst)
+            panel.widgetsAreStatic = false;
+            global::Assets.Script.Logic.Models.InSceneLogicModel sceneModel = global::Assets.Script.Logic.Models.InSceneLogicModel.Inst;
+            if (null != sceneModel)
             {
-                while (inst.Loading)
+                while (sceneModel.Loading)
                 {
                     yield return 0;
                 }
-                if (inst.Grounds == null)
+                if (sceneModel.Grounds == null)
                 {
                     this.StopAllCoroutines();
                     Destroy(base.gameObject);
                     yield break;
                 }
-                this.mSceneType = inst.SceneType;
-                this.mSceneSize.x = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(inst.SceneEdge.size.x);
-                this.mSceneSize.y = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(Mathf.Abs(inst.SceneEdge.size.y));
-                float num = this.mSceneSize.x / 3000f;
-                float num2 = this.mSceneSize.y / 1800f;
-                if ((num < 1f) || (num2 < 1f))
+                this.mSceneType = sceneModel.SceneType;
+                this.mSceneSize.x = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(sceneModel.SceneEdge.size.x);
+                this.mSceneSize.y = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(Mathf.Abs(sceneModel.SceneEdge.size.y));
+                float widthScale = this.mSceneSize.x / 3000f;
+                float heightScale = this.mSceneSize.y / 1800f;
+                if ((widthScale < 1f) || (heightScale < 1f))
                 {
                     this.地图.width = this.背景.width;
                     this.地图.height = this.背景.height;
                 }
                 else
                 {
-                    this.地图.width = (int) (((float) this.背景.width) * num);
-                    this.地图.height = (int) (((float) this.背景.height) * num2);
+                    this.地图.width = (int) (this.背景.width * widthScale);
+                    this.地图.height = (int) (this.背景.height * heightScale);
                 }
-                for (int i = 0; i < inst.Grounds.Length; i++)
+                for (int i = 0; i < sceneModel.Grounds.Length; i++)
                 {
-                    this.StartCoroutine(this.DoAddSceneObj(MapObjectType.ground, inst.Grounds[i]));
+                    this.StartCoroutine(this.DoAddSceneObj(MapObjectType.ground, sceneModel.Grounds[i]));
                 }
                 this.StartCoroutine(this.DoCreateLocalPlayer());
-                inst.OnTransPointEnter += new global::Assets.Script.Logic.Models.InSceneLogicModel.TPEventHandler(this.OnTransPointEntered);
-                for (int i = 0; i < inst.关卡传送阵.Count; i++)
+                sceneModel.OnTransPointEnter += new global::Assets.Script.Logic.Models.InSceneLogicModel.TPEventHandler(this.OnTransPointEntered);
+                for (int i = 0; i < sceneModel.关卡传送阵.Count; i++)
                 {
-                    if (inst.关卡传送阵[i].gameObject.activeSelf)
+                    if (sceneModel.关卡传送阵[i].gameObject.activeSelf)
                     {
-                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.tp, inst.关卡传送阵[i]));
+                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.tp, sceneModel.关卡传送阵[i]));
                     }
                 }
-                for (int i = 0; i < inst.场景传送阵.Count; i++)
+                for (int i = 0; i < sceneModel.场景传送阵.Count; i++)
                 {
-                    this.StartCoroutine(this.DoAddSceneObj(MapObjectType.tp, inst.场景传送阵[i]));
+                    this.StartCoroutine(this.DoAddSceneObj(MapObjectType.tp, sceneModel.场景传送阵[i]));
                 }
-                PlayerManager manager = global::Assets.Script.Tools.AutoSingleT<PlayerManager>.Inst;
-                MonsterManager manager2 = global::Assets.Script.Tools.AutoSingleT<MonsterManager>.Inst;
-                NpcManager manager3 = global::Assets.Script.Tools.AutoSingleT<NpcManager>.Inst;
-                global::Assets.Script.Objects.Movables.HideWeaponManager manager4 = global::Assets.Script.Tools.AutoSingleT<global::Assets.Script.Objects.Movables.HideWeaponManager>.Inst;
-                manager.OnObjectChanged += new global::Assets.Script.Objects.ObjectManager<global::Assets.Script.Objects.Characters.PlayerManager, global::Assets.Script.Objects.Characters.Player, string>.EventHandler(this.OnPlayersChanged);
-                Player[] allObjs = manager.AllObjs;
-                for (int i = 0; i < allObjs.Length; i++)
+                PlayerManager playerManager = global::Assets.Script.Tools.AutoSingleT<PlayerManager>.Inst;
+                MonsterManager monsterManager = global::Assets.Script.Tools.AutoSingleT<MonsterManager>.Inst;
+                NpcManager npcManager = global::Assets.Script.Tools.AutoSingleT<NpcManager>.Inst;
+                global::Assets.Script.Objects.Movables.HideWeaponManager hwManager = global::Assets.Script.Tools.AutoSingleT<global::Assets.Script.Objects.Movables.HideWeaponManager>.Inst;
+                playerManager.OnObjectChanged += new global::Assets.Script.Objects.ObjectManager<global::Assets.Script.Objects.Characters.PlayerManager, global::Assets.Script.Objects.Characters.Player, string>.EventHandler(this.OnPlayersChanged);
+                Player[] players = playerManager.AllObjs;
+                for (int i = 0; i < players.Length; i++)
                 {
-                    if (manager.Attached(allObjs[i]))
+                    if (playerManager.Attached(players[i]))
                     {
-                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.player, allObjs[i]));
+                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.player, players[i]));
                     }
                 }
-                manager2.OnObjectChanged += new global::Assets.Script.Objects.ObjectManager<global::Assets.Script.Objects.Characters.MonsterManager, global::Assets.Script.Objects.Characters.Monster, string>.EventHandler(this.OnMonstersChanged);
-                Monster[] monsterArray = manager2.AllObjs;
-                for (int i = 0; i < monsterArray.Length; i++)
+                monsterManager.OnObjectChanged += new global::Assets.Script.Objects.ObjectManager<global::Assets.Script.Objects.Characters.MonsterManager, global::Assets.Script.Objects.Characters.Monster, string>.EventHandler(this.OnMonstersChanged);
+                Monster[] monsters = monsterManager.AllObjs;
+                for (int i = 0; i < monsters.Length; i++)
                 {
-                    if (manager2.Attached(monsterArray[i]))
+                    if (monsterManager.Attached(monsters[i]))
                     {
-                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.monster, monsterArray[i]));
+                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.monster, monsters[i]));
                     }
                 }
-                manager3.OnObjectChanged += new global::Assets.Script.Objects.ObjectManager<global::Assets.Script.Objects.Characters.NpcManager, global::Assets.Script.Objects.Characters.Npc, int>.EventHandler(this.OnNpcsChanged);
-                Npc[] localArray = manager3.AllObjs;
-                for (int i = 0; i < localArray.Length; i++)
+                npcManager.OnObjectChanged += new global::Assets.Script.Objects.ObjectManager<global::Assets.Script.Objects.Characters.NpcManager, global::Assets.Script.Objects.Characters.Npc, int>.EventHandler(this.OnNpcsChanged);
+                Npc[] npcs = npcManager.AllObjs;
+                for (int i = 0; i < npcs.Length; i++)
                 {
-                    if (manager3.Attached(localArray[i]))
+                    if (npcManager.Attached(npcs[i]))
                     {
-                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.npc, localArray[i]));
+                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.npc, npcs[i]));
                     }
                 }
-                manager4.OnObjectChanged += new global::Assets.Script.Objects.ObjectManager<global::Assets.Script.Objects.Movables.HideWeaponManager, global::Assets.Script.Objects.Movables.HideWeaponObject, string>.EventHandler(this.OnHideWeaponsChanged);
-                global::Assets.Script.Objects.Movables.HideWeaponObject[] objectArray3 = manager4.AllObjs;
-                for (int i = 0; i < objectArray3.Length; i++)
+                hwManager.OnObjectChanged += new global::Assets.Script.Objects.ObjectManager<global::Assets.Script.Objects.Movables.HideWeaponManager, global::Assets.Script.Objects.Movables.HideWeaponObject, string>.EventHandler(this.OnHideWeaponsChanged);
+                global::Assets.Script.Objects.Movables.HideWeaponObject[] hws = hwManager.AllObjs;
+                for (int i = 0; i < hws.Length; i++)
                 {
-                    if (manager4.Attached(objectArray3[i]))
+                    if (hwManager.Attached(hws[i]))
                     {
-                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.hw, objectArray3[i]));
+                        this.StartCoroutine(this.DoAddSceneObj(MapObjectType.hw, hws[i]));
                     }
                 }
                 this.mNeedFollow = true;
@@ -661,55 +661,46 @@ namespace Assets.Script.UIView.Main
         {
             if (this.mNeedFollow)
             {
-                using (Dictionary<object, UIWidget>.KeyCollection.Enumerator enumerator = this.mPlayers.Keys.GetEnumerator())
+                foreach (object key in this.mPlayers.Keys)
                 {
-                    while (enumerator.MoveNext())
+                    Player player = key as Player;
+                    if ((player != null) && !(null == player.Controller))
                     {
-                        Player current = enumerator.Current as Player;
-                        if ((current != null) && !(null == current.Controller))
-                        {
-                            UIWidget widget = this.mPlayers[current];
-                            Vector3 localPosition = current.CtrlTrans.localPosition;
-                            float num = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
-                            float num2 = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x) / this.mSceneSize.x;
-                            float num3 = this.地图.height * num;
-                            float num4 = this.地图.width * num2;
-                            widget.transform.localPosition = new Vector3(num4, num3 + widget.height);
-                        }
+                        UIWidget widget = this.mPlayers[player];
+                        Vector3 localPosition = player.CtrlTrans.localPosition;
+                        float posYRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
+                        float posXRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x) / this.mSceneSize.x;
+                        float posY = this.地图.height * posYRatio;
+                        float posX = this.地图.width * posXRatio;
+                        widget.transform.localPosition = new Vector3(posX, posY + widget.height);
                     }
                 }
-                using (Dictionary<object, UIWidget>.KeyCollection.Enumerator enumerator2 = this.mMonsters.Keys.GetEnumerator())
+                foreach (object key in this.mMonsters.Keys)
                 {
-                    while (enumerator2.MoveNext())
+                    Monster monster = key as Monster;
+                    if ((monster != null) && !(null == monster.Controller))
                     {
-                        Monster current = enumerator2.Current as Monster;
-                        if ((current != null) && !(null == current.Controller))
-                        {
-                            UIWidget widget2 = this.mMonsters[current];
-                            Vector3 vector2 = current.CtrlTrans.localPosition;
-                            float num5 = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(vector2.y) / this.mSceneSize.y;
-                            float num6 = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(vector2.x) / this.mSceneSize.x;
-                            float num7 = this.地图.height * num5;
-                            float num8 = this.地图.width * num6;
-                            widget2.transform.localPosition = new Vector3(num8, num7 + widget2.height);
-                        }
+                        UIWidget widget = this.mMonsters[monster];
+                        Vector3 localPosition = monster.CtrlTrans.localPosition;
+                        float posYRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
+                        float posXRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x) / this.mSceneSize.x;
+                        float posY = this.地图.height * posYRatio;
+                        float posX = this.地图.width * posXRatio;
+                        widget.transform.localPosition = new Vector3(posX, posY + widget.height);
                     }
                 }
-                using (Dictionary<object, UIWidget>.KeyCollection.Enumerator enumerator3 = this.mHWs.Keys.GetEnumerator())
+                foreach (object key in this.mHWs.Keys)
                 {
-                    while (enumerator3.MoveNext())
+                    HideWeaponObject hw = key as HideWeaponObject;
+                    if ((hw != null) && !(null == hw.Controller))
                     {
-                        HideWeaponObject current = enumerator3.Current as HideWeaponObject;
-                        if ((current != null) && !(null == current.Controller))
-                        {
-                            UIWidget widget3 = this.mHWs[current];
-                            Vector3 vector3 = current.CtrlTrans.localPosition;
-                            float num9 = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(vector3.y) / this.mSceneSize.y;
-                            float num10 = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(vector3.x) / this.mSceneSize.x;
-                            float num11 = this.地图.height * num9;
-                            float num12 = this.地图.width * num10;
-                            widget3.transform.localPosition = new Vector3(num12, num11 + widget3.height);
-                        }
+                        UIWidget widget = this.mHWs[hw];
+                        Vector3 localPosition = hw.CtrlTrans.localPosition;
+                        float posYRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.y) / this.mSceneSize.y;
+                        float posXRatio = global::Assets.Script.Shared.SharedGlobalParams.U3DUnit2Pixel(localPosition.x) / this.mSceneSize.x;
+                        float posY = this.地图.height * posYRatio;
+                        float posX = this.地图.width * posXRatio;
+                        widget.transform.localPosition = new Vector3(posX, posY + widget.height);
                     }
                 }
             }
