@@ -75,28 +75,28 @@ namespace Assets.Script.UIView.Template
         {
             if ((SingletonMBT<NGUI2DRootPanel>.Inst != null) && (this.格子.渲染UIROOT != null))
             {
-                UIRoot mUIRoot = SingletonMBT<NGUI2DRootPanel>.Inst.mUIRoot;
-                GameObject target = new GameObject("RenderTargetUpperRoot") {
+                UIRoot uiRoot = SingletonMBT<NGUI2DRootPanel>.Inst.mUIRoot;
+                GameObject rootObj = new GameObject("RenderTargetUpperRoot") {
                     layer = 0x1f
                 };
-                Transform transform = target.transform;
-                transform.localPosition = this.格子.渲染UIROOT.transform.localPosition;
-                this.mRenderTargetUpperRoot = target.AddComponent<UIRoot>();
-                this.mRenderTargetUpperRoot.scalingStyle = mUIRoot.scalingStyle;
-                this.mRenderTargetUpperRoot.manualWidth = mUIRoot.manualWidth;
-                this.mRenderTargetUpperRoot.manualHeight = mUIRoot.manualHeight;
-                GameObject obj3 = UnityEngine.Object.Instantiate(SingletonMBT<NGUI2DRootPanel>.Inst.mUICamera.gameObject) as GameObject;
-                Transform transform2 = obj3.transform;
-                transform2.parent = target.transform;
-                transform2.localPosition = Vector3.zero;
-                transform2.localScale = Vector3.one;
-                transform2.localRotation = SharedGlobalParams.IdentityQuat;
-                UICamera component = obj3.GetComponent<UICamera>();
-                component.eventReceiverMask = component.eventReceiverMask | (1 << (ScrollCameraViewport.ScrollLayer & 0x1f));
-                Camera camera = obj3.camera;
+                Transform rootTrans = rootObj.transform;
+                rootTrans.localPosition = this.格子.渲染UIROOT.transform.localPosition;
+                this.mRenderTargetUpperRoot = rootObj.AddComponent<UIRoot>();
+                this.mRenderTargetUpperRoot.scalingStyle = uiRoot.scalingStyle;
+                this.mRenderTargetUpperRoot.manualWidth = uiRoot.manualWidth;
+                this.mRenderTargetUpperRoot.manualHeight = uiRoot.manualHeight;
+                GameObject cameraObj = UnityEngine.Object.Instantiate(SingletonMBT<NGUI2DRootPanel>.Inst.mUICamera.gameObject) as GameObject;
+                Transform cameraTrans = cameraObj.transform;
+                cameraTrans.parent = rootObj.transform;
+                cameraTrans.localPosition = Vector3.zero;
+                cameraTrans.localScale = Vector3.one;
+                cameraTrans.localRotation = SharedGlobalParams.IdentityQuat;
+                UICamera uiCamera = cameraObj.GetComponent<UICamera>();
+                uiCamera.eventReceiverMask = uiCamera.eventReceiverMask | (1 << (ScrollCameraViewport.ScrollLayer & 0x1f));
+                Camera camera = cameraObj.camera;
                 camera.depth = 格子.滚动相机.滚动相机.depth + 1f;
-                obj3.SetActive(false);
-                obj3.SetActive(true);
+                cameraObj.SetActive(false);
+                cameraObj.SetActive(true);
                 if (GuideListDialog.Inst != null)
                 {
                     GuideListDialog.Inst.OnClose();
@@ -120,13 +120,13 @@ namespace Assets.Script.UIView.Template
         private IEnumerator DoGuideToItemIcon(Camera cam, Transform srcTrans)
         {
             yield return null;
-            GameObject newObj = new GameObject("ArrowParent") {
+            GameObject arrowParent = new GameObject("ArrowParent") {
                 layer = 0x1f
             };
-            newObj.AddComponent<UIPanel>().alpha = 1f;
-            Camera tcam = null;
-            this.BindToUpperRootObj(cam, newObj, srcTrans, ref tcam);
-            this.物品指引箭头.transform.parent = newObj.transform;
+            arrowParent.AddComponent<UIPanel>().alpha = 1f;
+            Camera targetCam = null;
+            this.BindToUpperRootObj(cam, arrowParent, srcTrans, ref targetCam);
+            this.物品指引箭头.transform.parent = arrowParent.transform;
             this.物品指引箭头.transform.localPosition = new Vector3(-60f, 0f, 0f);
             this.物品指引箭头.transform.localScale = Vector3.one;
             this.物品指引箭头.gameObject.SetActive(true);
@@ -140,68 +140,68 @@ namespace Assets.Script.UIView.Template
             if (((this.场合 == 背包显示场合.装备镶嵌界面) && ((tab == 背包筛选类型.宝石) || (tab == 背包筛选类型.咒文))) && ((UISingleViewFadePanel<EquipInlayView>.Inst != null) && (UISingleViewFadePanel<EquipInlayView>.Inst.PutonEquip != null)))
             {
                 int lv = UISingleViewFadePanel<EquipInlayView>.Inst.PutonEquip.Strong;
-                List<short> list = new List<short>();
+                List<short> sortedIndexs = new List<short>();
                 for (int i = 0; i < itemIndexs.Count; i++)
                 {
-                    list.Add(itemIndexs[i]);
+                    sortedIndexs.Add(itemIndexs[i]);
                 }
-                list.Sort((short ii1, short ii2) =>
+                sortedIndexs.Sort((short idx1, short idx2) =>
                 {
-                    ItemLuaTable.ValDesc limitDesc = ItemLuaTable.Inst[AutoSingleT<SharedItemBag>.Inst[ii1].id];
-                    ItemLuaTable.ValDesc limitDesc2 = ItemLuaTable.Inst[AutoSingleT<SharedItemBag>.Inst[ii2].id];
+                    ItemLuaTable.ValDesc limitDesc = ItemLuaTable.Inst[AutoSingleT<SharedItemBag>.Inst[idx1].id];
+                    ItemLuaTable.ValDesc limitDesc2 = ItemLuaTable.Inst[AutoSingleT<SharedItemBag>.Inst[idx2].id];
                     int key1 = ((limitDesc != null) && (limitDesc.LimitLV < lv)) ? 0 : 1;
                     int key2 = ((limitDesc2 != null) && (limitDesc2.LimitLV < lv)) ? 0 : 1;
                     return key1.CompareTo(key2);
                 });
-                for (int j = 0; j < list.Count; j++)
+                for (int j = 0; j < sortedIndexs.Count; j++)
                 {
-                    ItemBaseData itemData = AutoSingleT<SharedItemBag>.Inst[list[j]];
-                    ItemLuaTable.ValDesc qualityDesc = ItemLuaTable.Inst[itemData.id];
-                    if (qualityDesc != null)
+                    ItemBaseData itemData = AutoSingleT<SharedItemBag>.Inst[sortedIndexs[j]];
+                    ItemLuaTable.ValDesc itemDesc = ItemLuaTable.Inst[itemData.id];
+                    if (itemDesc != null)
                     {
-                        this.格子.AddItem(new object[] { BagType.bag, itemData, newItem, qualityDesc.LimitLV > lv });
+                        this.格子.AddItem(new object[] { BagType.bag, itemData, newItem, itemDesc.LimitLV > lv });
                         pageItemCount++;
                     }
                 }
             }
             else if ((this.场合 == 背包显示场合.装备强化界面) && (tab != 背包筛选类型.装备))
             {
-                EquipIntensifyView view = UISingleViewFadePanel<EquipIntensifyView>.Inst;
-                if (view != null)
+                EquipIntensifyView intensifyView = UISingleViewFadePanel<EquipIntensifyView>.Inst;
+                if (intensifyView != null)
                 {
-                    List<short> list2 = new List<short>();
+                    List<short> prefixIndexs = new List<short>();
                     for (int k = 0; k < itemIndexs.Count; k++)
                     {
-                        ItemBaseData data4 = bag[itemIndexs[k]];
-                        if ((data4 != null) && (data4.ItemType == 物品类型.前后缀))
+                        ItemBaseData itemData = bag[itemIndexs[k]];
+                        if ((itemData != null) && (itemData.ItemType == 物品类型.前后缀))
                         {
-                            list2.Add(itemIndexs[k]);
+                            prefixIndexs.Add(itemIndexs[k]);
                         }
                     }
-                    ItemLuaTable.ValDesc desc2 = null;
-                    if (view.PutOnEquip != null)
+                    ItemLuaTable.ValDesc equipDesc = null;
+                    if (intensifyView.PutOnEquip != null)
                     {
-                        desc2 = table[view.PutOnEquip.id];
+                        equipDesc = table[intensifyView.PutOnEquip.id];
                     }
-                    for (int m = 0; m < list2.Count; m++)
+                    for (int m = 0; m < prefixIndexs.Count; m++)
                     {
-                        ItemBaseData data5 = bag[list2[m]];
-                        ItemLuaTable.ValDesc desc3 = table[data5.id];
-                        if (desc3 != null)
+                        ItemBaseData prefixItem = bag[prefixIndexs[m]];
+                        ItemLuaTable.ValDesc prefixDesc = table[prefixItem.id];
+                        if (prefixDesc != null)
                         {
-                            if (view.PutOnEquip != null)
+                            if (intensifyView.PutOnEquip != null)
                             {
-                                uint index = 0;
-                                desc3.GetRePrefixInfo(ref index);
-                                if (PrefixLuaTable.ContainsPart(index, desc2.EquipType) && (desc3.LimitLV <= view.PutOnEquip.Strong))
+                                uint prefixIndex = 0;
+                                prefixDesc.GetRePrefixInfo(ref prefixIndex);
+                                if (PrefixLuaTable.ContainsPart(prefixIndex, equipDesc.EquipType) && (prefixDesc.LimitLV <= intensifyView.PutOnEquip.Strong))
                                 {
-                                    this.格子.AddItem(new object[] { BagType.bag, data5, newItem, desc3.LimitLV > view.PutOnEquip.Strong });
+                                    this.格子.AddItem(new object[] { BagType.bag, prefixItem, newItem, prefixDesc.LimitLV > intensifyView.PutOnEquip.Strong });
                                     pageItemCount++;
                                 }
                             }
                             else
                             {
-                                this.格子.AddItem(new object[] { BagType.bag, data5, newItem, false });
+                                this.格子.AddItem(new object[] { BagType.bag, prefixItem, newItem, false });
                                 pageItemCount++;
                             }
                         }
@@ -212,19 +212,19 @@ namespace Assets.Script.UIView.Template
             {
                 for (int n = 0; n < itemIndexs.Count; n++)
                 {
-                    ItemBaseData data1 = AutoSingleT<SharedItemBag>.Inst[itemIndexs[n]];
+                    ItemBaseData itemData = AutoSingleT<SharedItemBag>.Inst[itemIndexs[n]];
                     if ((this.场合 == 背包显示场合.装备镶嵌界面) && (tab == 背包筛选类型.装备))
                     {
-                        EquipLuaTable.ValDesc equipDesc = EquipLuaTable.Inst[data1.id];
+                        EquipLuaTable.ValDesc equipDesc = EquipLuaTable.Inst[itemData.id];
                         if ((equipDesc != null) && (equipDesc.SlotMaxNum > 0))
                         {
-                            this.格子.AddItem(new object[] { BagType.bag, data1, newItem });
+                            this.格子.AddItem(new object[] { BagType.bag, itemData, newItem });
                             pageItemCount++;
                         }
                     }
                     else
                     {
-                        this.格子.AddItem(new object[] { BagType.bag, data1, newItem });
+                        this.格子.AddItem(new object[] { BagType.bag, itemData, newItem });
                         pageItemCount++;
                     }
                 }
@@ -323,12 +323,12 @@ namespace Assets.Script.UIView.Template
                 this.mToggleDefalutPos.Add((byte) this.标签页[i].页签, this.标签页[i].transform.localPosition);
                 this.标签页[i].OnTabSelected += new CharacterBagTabToggleModel.ToggleEvent(this.OnTabChanged);
             }
-            List<KeyValuePair<byte, Vector3>> list = new List<KeyValuePair<byte, Vector3>>(this.mToggleDefalutPos);
-            list.Sort(new Comparison<KeyValuePair<byte, Vector3>>(ItemGridsViewPanel.CompareToggleKey));
+            List<KeyValuePair<byte, Vector3>> sortedPos = new List<KeyValuePair<byte, Vector3>>(this.mToggleDefalutPos);
+            sortedPos.Sort(new Comparison<KeyValuePair<byte, Vector3>>(ItemGridsViewPanel.CompareToggleKey));
             this.mToggleDefalutPos.Clear();
-            for (int j = 0; j < list.Count; j++)
+            for (int j = 0; j < sortedPos.Count; j++)
             {
-                this.mToggleDefalutPos.Add(list[j].Key, list[j].Value);
+                this.mToggleDefalutPos.Add(sortedPos[j].Key, sortedPos[j].Value);
             }
             this.UpdatePrices(LocalPlayer.Inst.ConsumeInfo);
             if (InSceneLogicModel.Inst != null)
@@ -390,10 +390,10 @@ namespace Assets.Script.UIView.Template
 
         public void OnChangePage(背包筛选类型 tab)
         {
-            UIToggle component = this.标签页[(int) tab].GetComponent<UIToggle>();
-            if (component != null)
+            UIToggle toggle = this.标签页[(int) tab].GetComponent<UIToggle>();
+            if (toggle != null)
             {
-                component.value = true;
+                toggle.value = true;
             }
         }
 
@@ -445,9 +445,9 @@ namespace Assets.Script.UIView.Template
 
         private void OnItemGridChanged(int index, TableItemOpt opt, GameObject item, params object[] ps)
         {
-            int num;
-            ItemBaseData data;
-            bool flag;
+            int bagType;
+            ItemBaseData itemData;
+            bool isNew;
             switch (opt)
             {
                 case TableItemOpt.add:
@@ -455,83 +455,83 @@ namespace Assets.Script.UIView.Template
                 {
                     if ((ps != null) && !(ps.Length < 2))
                     {
-                        num = (int) ps[0];
-                        data = ps[1] as ItemBaseData;
-                        if (data == null)
+                        bagType = (int) ps[0];
+                        itemData = ps[1] as ItemBaseData;
+                        if (itemData == null)
                         {
                             return;
                         }
-                        flag = (bool) ps[2];
-                        IconViewDynamicItem componentInChildren = item.GetComponentInChildren<IconViewDynamicItem>();
-                        if (componentInChildren != null)
+                        isNew = (bool) ps[2];
+                        IconViewDynamicItem icon = item.GetComponentInChildren<IconViewDynamicItem>();
+                        if (icon != null)
                         {
-                            UnityEngine.Object.Destroy(componentInChildren.gameObject);
+                            UnityEngine.Object.Destroy(icon.gameObject);
                         }
-                        componentInChildren = SharedUIViewData.AddDynamicItemIcon(data, item, this.格子.TablePanel, false, 0x10, -1, false, string.Empty, string.Empty);
-                        componentInChildren.NotDrawGeometry = true;
-                        componentInChildren.滚动相机 = this.格子.滚动相机;
-                        componentInChildren.OnItemGridClick += new IconViewDynamicItem.GridEventHandler(this.OnViewItem);
-                        if (((ps.Length > 3) && ((bool) ps[3])) && (null == componentInChildren.蒙版))
+                        icon = SharedUIViewData.AddDynamicItemIcon(itemData, item, this.格子.TablePanel, false, 0x10, -1, false, string.Empty, string.Empty);
+                        icon.NotDrawGeometry = true;
+                        icon.滚动相机 = this.格子.滚动相机;
+                        icon.OnItemGridClick += new IconViewDynamicItem.GridEventHandler(this.OnViewItem);
+                        if (((ps.Length > 3) && ((bool) ps[3])) && (null == icon.蒙版))
                         {
-                            componentInChildren.蒙版 = SharedUIViewData.AddUISprite(componentInChildren.gameObject, UI图包类型.物品图标图包1, 30, this.格子.TablePanel, UIBasicSprite.Type.Sliced, 70, 70);
-                            if (null != componentInChildren.蒙版)
+                            icon.蒙版 = SharedUIViewData.AddUISprite(icon.gameObject, UI图包类型.物品图标图包1, 30, this.格子.TablePanel, UIBasicSprite.Type.Sliced, 70, 70);
+                            if (null != icon.蒙版)
                             {
-                                componentInChildren.蒙版.color = new Color(1f, 0f, 0f, 0.3f);
+                                icon.蒙版.color = new Color(1f, 0f, 0f, 0.3f);
                             }
                         }
-                        if (((data is EquipItemData) && EquipIntensifyView.MakeItemMask(data as EquipItemData, componentInChildren, ref this.mIntensifyCanUsedSameLvIndex)) && ((this.mIntensifyCanUsedIndex == -1) || (this.mIntensifyCanUsedIndex > index)))
+                        if (((itemData is EquipItemData) && EquipIntensifyView.MakeItemMask(itemData as EquipItemData, icon, ref this.mIntensifyCanUsedSameLvIndex)) && ((this.mIntensifyCanUsedIndex == -1) || (this.mIntensifyCanUsedIndex > index)))
                         {
                             this.mIntensifyCanUsedIndex = index;
                         }
-                        componentInChildren.SetData((BagType) num, (short) index, data, true);
-                        this.mAllIconList.Add(componentInChildren);
-                        if (((BagType) num) == BagType.equip)
+                        icon.SetData((BagType) bagType, (short) index, itemData, true);
+                        this.mAllIconList.Add(icon);
+                        if (((BagType) bagType) == BagType.equip)
                         {
-                            UISprite sprite = SharedUIViewData.AddUISprite(componentInChildren.gameObject, UI图包类型.D_zhuangbei, "已装备", this.格子.TablePanel, UIBasicSprite.Type.Simple, 0, 0);
-                            sprite.depth = componentInChildren.depth + 5;
-                            sprite.transform.localPosition = new Vector3(15f, -20f);
-                            if (this.mEquipBagIcons.ContainsKey(data.index))
+                            UISprite equipedMark = SharedUIViewData.AddUISprite(icon.gameObject, UI图包类型.D_zhuangbei, "已装备", this.格子.TablePanel, UIBasicSprite.Type.Simple, 0, 0);
+                            equipedMark.depth = icon.depth + 5;
+                            equipedMark.transform.localPosition = new Vector3(15f, -20f);
+                            if (this.mEquipBagIcons.ContainsKey(itemData.index))
                             {
-                                this.mEquipBagIcons.Remove(data.index);
+                                this.mEquipBagIcons.Remove(itemData.index);
                             }
-                            this.mEquipBagIcons.Add(data.index, componentInChildren);
+                            this.mEquipBagIcons.Add(itemData.index, icon);
                         }
                         else
                         {
-                            if (this.mBagItemIcons.ContainsKey(data.index))
+                            if (this.mBagItemIcons.ContainsKey(itemData.index))
                             {
-                                this.mBagItemIcons.Remove(data.index);
+                                this.mBagItemIcons.Remove(itemData.index);
                             }
-                            this.mBagItemIcons.Add(data.index, componentInChildren);
+                            this.mBagItemIcons.Add(itemData.index, icon);
                         }
-                        if (flag)
+                        if (isNew)
                         {
-                            componentInChildren.新物品 = SharedUIViewData.AddUISprite(componentInChildren.gameObject, UI图包类型.物品图标图包1, 0x24, this.格子.TablePanel, UIBasicSprite.Type.Simple, 0, 0);
-                            componentInChildren.新物品.depth = componentInChildren.depth + 8;
-                            componentInChildren.新物品.transform.localPosition = new Vector3(15f, -16f);
-                            componentInChildren.新物品.MakePixelPerfect();
-                            (componentInChildren.新物品 as UISpriteEx).NeedMakePixelPerfect = true;
-                            componentInChildren.IsNewItem = true;
+                            icon.新物品 = SharedUIViewData.AddUISprite(icon.gameObject, UI图包类型.物品图标图包1, 0x24, this.格子.TablePanel, UIBasicSprite.Type.Simple, 0, 0);
+                            icon.新物品.depth = icon.depth + 8;
+                            icon.新物品.transform.localPosition = new Vector3(15f, -16f);
+                            icon.新物品.MakePixelPerfect();
+                            (icon.新物品 as UISpriteEx).NeedMakePixelPerfect = true;
+                            icon.IsNewItem = true;
                         }
                         if (this.筛选页 == 背包筛选类型.装备)
                         {
-                            EquipInlayView inst = UISingleViewFadePanel<EquipInlayView>.Inst;
-                            if ((inst != null) && (data == inst.PutonEquip))
+                            EquipInlayView inlayView = UISingleViewFadePanel<EquipInlayView>.Inst;
+                            if ((inlayView != null) && (itemData == inlayView.PutonEquip))
                             {
-                                UISprite sprite2 = SharedUIViewData.AddUISprite(componentInChildren.gameObject, UI图包类型.D_jiugongge, "白色选中", null, UIBasicSprite.Type.Sliced, 0x5e, 0x5e);
-                                sprite2.name = "InlayEdge";
-                                sprite2.color = new Color(1f, 0.65f, 0f, 1f);
+                                UISprite inlayEdge = SharedUIViewData.AddUISprite(icon.gameObject, UI图包类型.D_jiugongge, "白色选中", null, UIBasicSprite.Type.Sliced, 0x5e, 0x5e);
+                                inlayEdge.name = "InlayEdge";
+                                inlayEdge.color = new Color(1f, 0.65f, 0f, 1f);
                                 this.mLastSelectShowIndex = index;
                             }
                         }
-                        if ((null == this.mFirstCanEquipedItem) && AutoSingleT<SharedItemBag>.Inst.CanEquip(data.index))
+                        if ((null == this.mFirstCanEquipedItem) && AutoSingleT<SharedItemBag>.Inst.CanEquip(itemData.index))
                         {
-                            this.mFirstCanEquipedItem = componentInChildren;
+                            this.mFirstCanEquipedItem = icon;
                         }
                         if (index == this.mLastSelectShowIndex)
                         {
-                            componentInChildren.AutoSelect = true;
-                            componentInChildren.OnClick();
+                            icon.AutoSelect = true;
+                            icon.OnClick();
                         }
                     }
                     break;
@@ -566,11 +566,11 @@ namespace Assets.Script.UIView.Template
                     case 物品类型.礼包:
                         for (int j = 0; j < this.mAllIconList.Count; j++)
                         {
-                            ItemBaseData data3 = this.mAllIconList[j].ItemData;
-                            if (data3 != null)
+                            ItemBaseData itemData = this.mAllIconList[j].ItemData;
+                            if (itemData != null)
                             {
-                                ItemLuaTable.ValDesc desc2 = table[data3.id];
-                                if (((desc2.ItemType != t) || (desc2.SubType != subType)) || !bag.CanUsed(data3))
+                                ItemLuaTable.ValDesc desc = table[itemData.id];
+                                if (((desc.ItemType != t) || (desc.SubType != subType)) || !bag.CanUsed(itemData))
                                 {
                                     continue;
                                 }
@@ -586,21 +586,21 @@ namespace Assets.Script.UIView.Template
 
         public Vector3 BindToUpperRootObj(Camera cam, GameObject obj, Transform srcTrans, ref Camera targetCam)
         {
-            Transform transform = obj.transform;
-            transform.parent = this.RenderTargetUpperRoot.transform;
-            transform.localScale = Vector3.one;
+            Transform objTrans = obj.transform;
+            objTrans.parent = this.RenderTargetUpperRoot.transform;
+            objTrans.localScale = Vector3.one;
             Rect rect = cam.rect;
-            Vector3 vector = cam.WorldToViewportPoint(srcTrans.position);
-            vector.x = (vector.x * rect.width) + rect.x;
-            vector.y = (vector.y * rect.height) + rect.y;
+            Vector3 viewportPos = cam.WorldToViewportPoint(srcTrans.position);
+            viewportPos.x = (viewportPos.x * rect.width) + rect.x;
+            viewportPos.y = (viewportPos.y * rect.height) + rect.y;
             targetCam = this.RenderTargetUpperRoot.GetComponentInChildren<Camera>();
-            transform.position = targetCam.ViewportToWorldPoint(vector);
-            return vector;
+            objTrans.position = targetCam.ViewportToWorldPoint(viewportPos);
+            return viewportPos;
         }
 
         private void OnTableBuilded(List<Transform> ch)
         {
-            bool flag = false;
+            bool guided = false;
             if (this.物品指引箭头 != null)
             {
                 if (this.mInTaskGuide && (this.mFirstCanEquipedItem != null))
@@ -617,17 +617,17 @@ namespace Assets.Script.UIView.Template
                     {
                         this.格子.ResetPosWithIndex(this.mLastGuideIndex, false);
                         item.OnClick();
-                        flag = true;
+                        guided = true;
                     }
                 }
                 else if (AutoSingleT<SharedGuideList>.Inst.ProcessType == GuideType.首次获得经验类消耗品)
                 {
-                    IconViewDynamicItem item2 = this.FindItem(背包筛选类型.消耗品, 物品类型.礼包, 5, 0);
-                    if (item2 != null)
+                    IconViewDynamicItem item = this.FindItem(背包筛选类型.消耗品, 物品类型.礼包, 5, 0);
+                    if (item != null)
                     {
                         this.格子.ResetPosWithIndex(this.mLastGuideIndex, false);
-                        item2.OnClick();
-                        flag = true;
+                        item.OnClick();
+                        guided = true;
                     }
                 }
                 else if (AutoSingleT<SharedGuideList>.Inst.ProcessType == GuideType.镶嵌指引)
@@ -643,7 +643,7 @@ namespace Assets.Script.UIView.Template
             {
                 this.格子.ResetPosWithIndex(this.mIntensifyCanUsedIndex, true);
             }
-            else if (!flag)
+            else if (!guided)
             {
                 this.格子.ScrollToIndex(this.mLastSelectShowIndex, true);
             }
@@ -657,48 +657,48 @@ namespace Assets.Script.UIView.Template
 
         private bool OnViewItem(IconViewItemBase icon, BagType bag, ItemBaseData item)
         {
-            bool flag = true;
-            ItemLuaTable.ValDesc p = ItemLuaTable.Inst[item.id];
+            bool result = true;
+            ItemLuaTable.ValDesc itemDesc = ItemLuaTable.Inst[item.id];
             if ((this.场合 == 背包显示场合.人物背包界面) && (UISingleViewFadePanel<GambleShopView>.Inst == null))
             {
                 BagItemPresentView.背包 = BagType.bag;
                 BagItemPresentView.物品背包索引 = item.index;
-                BagItemPresentView uiView = UISingleViewFadePanel<BagItemPresentView>.Inst;
-                if (uiView != null)
+                BagItemPresentView presentView = UISingleViewFadePanel<BagItemPresentView>.Inst;
+                if (presentView != null)
                 {
-                    uiView.UpdateItem(item.index, BagType.bag);
+                    presentView.UpdateItem(item.index, BagType.bag);
                 }
                 else
                 {
-                    uiView = SharedUIViewData.LoadUIViewRes<BagItemPresentView>(界面类型.背包物品介绍界面, null);
+                    presentView = SharedUIViewData.LoadUIViewRes<BagItemPresentView>(界面类型.背包物品介绍界面, null);
                 }
                 if (this.mLastGuideIndex == icon.ShowIndex)
                 {
                     this.物品指引箭头.gameObject.SetActive(false);
                     if (AutoSingleT<SharedGuideList>.Inst.ProcessType == GuideType.首次获得经验类消耗品)
                     {
-                        uiView.OnPointToUseBtn();
+                        presentView.OnPointToUseBtn();
                     }
                     AutoSingleT<SharedGuideList>.Inst.ProcessType = GuideType.max;
                     this.mLastGuideIndex = -1;
                 }
-                flag = false;
+                result = false;
             }
             else if ((this.mLastSelectShowIndex == icon.ShowIndex) && (this.场合 != 背包显示场合.人物属性界面))
             {
-                GemComposeView view2 = UISingleViewFadePanel<GemComposeView>.Inst;
-                if ((view2 != null) && !view2.BagUpdating)
+                GemComposeView gemView = UISingleViewFadePanel<GemComposeView>.Inst;
+                if ((gemView != null) && !gemView.BagUpdating)
                 {
-                    flag = true;
+                    result = true;
                 }
                 else
                 {
-                    flag = false;
+                    result = false;
                 }
             }
             else if (icon.AutoSelect)
             {
-                flag = false;
+                result = false;
             }
             else
             {
@@ -711,23 +711,23 @@ namespace Assets.Script.UIView.Template
                             {
                                 case 物品类型.装备:
                                     PopupDialogView.Popup(弹框类型.装备物品详情, new object[] { 物品操作类型.装备, BagType.bag, item, false });
-                                    flag = false;
+                                    result = false;
                                     break;
 
                                 case 物品类型.宝石:
                                 case 物品类型.咒文:
                                     PopupDialogView.Popup(弹框类型.镶嵌物品详情, new object[] { item });
-                                    flag = false;
+                                    result = false;
                                     break;
 
                                 case 物品类型.礼包:
                                     PopupDialogView.Popup(弹框类型.礼包物品详情, new object[] { item });
-                                    flag = false;
+                                    result = false;
                                     break;
 
                                 default:
                                     PopupDialogView.Popup(弹框类型.物品详情, new object[] { item });
-                                    flag = false;
+                                    result = false;
                                     break;
                             }
                         }
@@ -735,16 +735,16 @@ namespace Assets.Script.UIView.Template
 
                     case 背包显示场合.人物属性界面:
                         {
-                            EquipItemData itemData = AutoSingleT<SharedItemBag>.Inst[p.EquipType];
-                            if (itemData == null)
+                            EquipItemData equipedItem = AutoSingleT<SharedItemBag>.Inst[itemDesc.EquipType];
+                            if (equipedItem == null)
                             {
                                 bool isGuide = false;
                                 if ((this.mLastGuideIndex == icon.ShowIndex) && (AutoSingleT<SharedGuideList>.Inst.ProcessType == GuideType.首次穿戴紫装))
                                 {
                                     isGuide = true;
                                 }
-                                CharacterAttributeView view = UISingleViewFadePanel<CharacterAttributeView>.Inst;
-                                if ((view != null) && view.查看其他玩家)
+                                CharacterAttributeView attrView = UISingleViewFadePanel<CharacterAttributeView>.Inst;
+                                if ((attrView != null) && attrView.查看其他玩家)
                                 {
                                     PopupDialogView.Popup(弹框类型.装备物品详情, new object[] { 物品操作类型.max, BagType.bag, item, isGuide });
                                 }
@@ -754,33 +754,33 @@ namespace Assets.Script.UIView.Template
                                 }
                                 if (icon is IconViewDynamicItem)
                                 {
-                                    IconViewDynamicItem item2 = icon as IconViewDynamicItem;
-                                    if (item2.IsNewItem)
+                                    IconViewDynamicItem dynamicIcon = icon as IconViewDynamicItem;
+                                    if (dynamicIcon.IsNewItem)
                                     {
                                         AutoSingleT<SharedItemBag>.Inst.OnViewdNewItem(item.index);
-                                        item2.IsNewItem = false;
+                                        dynamicIcon.IsNewItem = false;
                                     }
                                 }
-                                flag = false;
+                                result = false;
                             }
                             else
                             {
-                                EquipCampDetailsView view2 = SharedUIViewData.LoadUIViewRes<EquipCampDetailsView>(界面类型.装备对比界面, null);
-                                view2.UpdateDetails(p.EquipType, BagType.bag, item.index);
+                                EquipCampDetailsView compareView = SharedUIViewData.LoadUIViewRes<EquipCampDetailsView>(界面类型.装备对比界面, null);
+                                compareView.UpdateDetails(itemDesc.EquipType, BagType.bag, item.index);
                                 if ((this.mLastGuideIndex == icon.ShowIndex) && (AutoSingleT<SharedGuideList>.Inst.ProcessType == GuideType.首次穿戴紫装))
                                 {
-                                    view2.OnPointToEquipBtn();
+                                    compareView.OnPointToEquipBtn();
                                 }
                                 if (icon is IconViewDynamicItem)
                                 {
-                                    IconViewDynamicItem item3 = icon as IconViewDynamicItem;
-                                    if (item3.IsNewItem)
+                                    IconViewDynamicItem dynamicIcon = icon as IconViewDynamicItem;
+                                    if (dynamicIcon.IsNewItem)
                                     {
                                         AutoSingleT<SharedItemBag>.Inst.OnViewdNewItem(item.index);
-                                        item3.IsNewItem = false;
+                                        dynamicIcon.IsNewItem = false;
                                     }
                                 }
-                                flag = false;
+                                result = false;
                             }
                             if ((this.mFirstCanEquipedItem != null) && (item.index == this.mFirstCanEquipedItem.ItemIndex))
                             {
@@ -804,12 +804,12 @@ namespace Assets.Script.UIView.Template
             {
                 this.mLastSelectShowIndex = icon.ShowIndex;
             }
-            if (flag && (this.OnItemGridSelected != null))
+            if (result && (this.OnItemGridSelected != null))
             {
-                flag = this.OnItemGridSelected(bag, item);
+                result = this.OnItemGridSelected(bag, item);
             }
             item.isNew = false;
-            return flag;
+            return result;
         }
 
         private void OnTabChanged(UIToggle sender, 背包筛选类型 tab)
@@ -871,10 +871,10 @@ namespace Assets.Script.UIView.Template
             {
                 case 背包显示场合.人物背包界面:
                     {
-                        for (int num6 = 0; num6 < this.标签页.Length; num6++)
+                        for (int i = 0; i < this.标签页.Length; i++)
                         {
-                            this.标签页[num6].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[num6].页签];
-                            this.标签页[num6].gameObject.SetActive(true);
+                            this.标签页[i].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[i].页签];
+                            this.标签页[i].gameObject.SetActive(true);
                         }
                         if (this.去镶嵌 != null)
                         {
@@ -889,38 +889,38 @@ namespace Assets.Script.UIView.Template
                 case 背包显示场合.人物属性界面:
                 case 背包显示场合.装备强化界面:
                     {
-                        CharacterBagTabToggleModel model = null;
-                        CharacterBagTabToggleModel model2 = null;
-                        EquipIntensifyView view2 = UISingleViewFadePanel<EquipIntensifyView>.Inst;
-                        bool flag2 = (view2 != null) && view2.InRePrefixPage;
-                        for (int num9 = 0; num9 < this.标签页.Length; num9++)
+                        CharacterBagTabToggleModel equipTab = null;
+                        CharacterBagTabToggleModel materialTab = null;
+                        EquipIntensifyView intensifyView = UISingleViewFadePanel<EquipIntensifyView>.Inst;
+                        bool inRePrefixPage = (intensifyView != null) && intensifyView.InRePrefixPage;
+                        for (int i = 0; i < this.标签页.Length; i++)
                         {
-                            this.标签页[num9].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[num9].页签];
-                            if (this.标签页[num9].页签 == 背包筛选类型.装备)
+                            this.标签页[i].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[i].页签];
+                            if (this.标签页[i].页签 == 背包筛选类型.装备)
                             {
-                                model = this.标签页[num9];
+                                equipTab = this.标签页[i];
                             }
-                            else if (flag2 && (this.标签页[num9].页签 == 背包筛选类型.材料和任务))
+                            else if (inRePrefixPage && (this.标签页[i].页签 == 背包筛选类型.材料和任务))
                             {
-                                model2 = this.标签页[num9];
+                                materialTab = this.标签页[i];
                             }
                         }
-                        if (model != null)
+                        if (equipTab != null)
                         {
-                            model.transform.localPosition = this.mToggleDefalutPos[(byte) 0];
-                            model.gameObject.SetActive(true);
-                            model.Toggle.ForceUpdate(true);
+                            equipTab.transform.localPosition = this.mToggleDefalutPos[0];
+                            equipTab.gameObject.SetActive(true);
+                            equipTab.Toggle.ForceUpdate(true);
                         }
-                        if (model2 != null)
+                        if (materialTab != null)
                         {
-                            model2.transform.localPosition = this.mToggleDefalutPos[(byte) 1];
-                            model2.gameObject.SetActive(true);
+                            materialTab.transform.localPosition = this.mToggleDefalutPos[1];
+                            materialTab.gameObject.SetActive(true);
                         }
-                        for (int num7 = 0; num7 < this.标签页.Length; num7++)
+                        for (int i = 0; i < this.标签页.Length; i++)
                         {
-                            if ((this.标签页[num7] != model) && (this.标签页[num7] != model2))
+                            if ((this.标签页[i] != equipTab) && (this.标签页[i] != materialTab))
                             {
-                                this.标签页[num7].gameObject.SetActive(false);
+                                this.标签页[i].gameObject.SetActive(false);
                             }
                         }
                         if (this.去镶嵌 != null)
@@ -935,33 +935,33 @@ namespace Assets.Script.UIView.Template
                     }
                 case 背包显示场合.装备镶嵌界面:
                     {
-                        CharacterBagTabToggleModel model3 = null;
-                        CharacterBagTabToggleModel model4 = null;
-                        CharacterBagTabToggleModel model5 = null;
-                        for (int num10 = 0; num10 < this.标签页.Length; num10++)
+                        CharacterBagTabToggleModel equipTab = null;
+                        CharacterBagTabToggleModel gemTab = null;
+                        CharacterBagTabToggleModel spellTab = null;
+                        for (int i = 0; i < this.标签页.Length; i++)
                         {
-                            this.标签页[num10].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[num10].页签];
-                            if (this.标签页[num10].页签 == 背包筛选类型.装备)
+                            this.标签页[i].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[i].页签];
+                            if (this.标签页[i].页签 == 背包筛选类型.装备)
                             {
-                                model3 = this.标签页[num10];
+                                equipTab = this.标签页[i];
                             }
-                            else if (this.标签页[num10].页签 == 背包筛选类型.宝石)
+                            else if (this.标签页[i].页签 == 背包筛选类型.宝石)
                             {
-                                model4 = this.标签页[num10];
+                                gemTab = this.标签页[i];
                             }
-                            else if (this.标签页[num10].页签 == 背包筛选类型.咒文)
+                            else if (this.标签页[i].页签 == 背包筛选类型.咒文)
                             {
-                                model5 = this.标签页[num10];
+                                spellTab = this.标签页[i];
                             }
                             else
                             {
-                                this.标签页[num10].gameObject.SetActive(false);
+                                this.标签页[i].gameObject.SetActive(false);
                             }
                         }
-                        model3.transform.localPosition = this.mToggleDefalutPos[(byte) 0];
-                        model4.transform.localPosition = this.mToggleDefalutPos[(byte) 1];
-                        model5.transform.localPosition = this.mToggleDefalutPos[(byte) 2];
-                        model3.GetComponent<UIToggle>().value = true;
+                        equipTab.transform.localPosition = this.mToggleDefalutPos[0];
+                        gemTab.transform.localPosition = this.mToggleDefalutPos[1];
+                        spellTab.transform.localPosition = this.mToggleDefalutPos[2];
+                        equipTab.GetComponent<UIToggle>().value = true;
                         if (this.去镶嵌 != null)
                         {
                             this.去镶嵌.gameObject.SetActive(false);
@@ -974,21 +974,21 @@ namespace Assets.Script.UIView.Template
                     }
                 case 背包显示场合.宝石合成界面:
                     {
-                        CharacterBagTabToggleModel model6 = null;
-                        for (int num11 = 0; num11 < this.标签页.Length; num11++)
+                        CharacterBagTabToggleModel gemTab = null;
+                        for (int i = 0; i < this.标签页.Length; i++)
                         {
-                            this.标签页[num11].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[num11].页签];
-                            if (this.标签页[num11].页签 == 背包筛选类型.宝石)
+                            this.标签页[i].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[i].页签];
+                            if (this.标签页[i].页签 == 背包筛选类型.宝石)
                             {
-                                model6 = this.标签页[num11];
+                                gemTab = this.标签页[i];
                             }
                             else
                             {
-                                this.标签页[num11].gameObject.SetActive(false);
+                                this.标签页[i].gameObject.SetActive(false);
                             }
                         }
-                        model6.transform.localPosition = this.mToggleDefalutPos[(byte) 0];
-                        model6.GetComponent<UIToggle>().value = true;
+                        gemTab.transform.localPosition = this.mToggleDefalutPos[0];
+                        gemTab.GetComponent<UIToggle>().value = true;
                         if (this.去镶嵌 != null)
                         {
                             this.去镶嵌.gameObject.SetActive(false);
@@ -1001,23 +1001,23 @@ namespace Assets.Script.UIView.Template
                     }
                 case 背包显示场合.发送邮件界面:
                 {
-                    List<CharacterBagTabToggleModel> list = new List<CharacterBagTabToggleModel>();
-                    for (int num12 = 0; num12 < this.标签页.Length; num12++)
+                    List<CharacterBagTabToggleModel> mailTabs = new List<CharacterBagTabToggleModel>();
+                    for (int i = 0; i < this.标签页.Length; i++)
                     {
-                        this.标签页[num12].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[num12].页签];
-                        if ((((this.标签页[num12].页签 == 背包筛选类型.装备) || (this.标签页[num12].页签 == 背包筛选类型.宝石)) || (this.标签页[num12].页签 == 背包筛选类型.咒文)) || ((this.标签页[num12].页签 == 背包筛选类型.材料和任务) || (this.标签页[num12].页签 == 背包筛选类型.消耗品)))
+                        this.标签页[i].transform.localPosition = this.mToggleDefalutPos[(byte) this.标签页[i].页签];
+                        if ((((this.标签页[i].页签 == 背包筛选类型.装备) || (this.标签页[i].页签 == 背包筛选类型.宝石)) || (this.标签页[i].页签 == 背包筛选类型.咒文)) || ((this.标签页[i].页签 == 背包筛选类型.材料和任务) || (this.标签页[i].页签 == 背包筛选类型.消耗品)))
                         {
-                            list.Add(this.标签页[num12]);
+                            mailTabs.Add(this.标签页[i]);
                         }
                         else
                         {
-                            this.标签页[num12].gameObject.SetActive(false);
+                            this.标签页[i].gameObject.SetActive(false);
                         }
                     }
-                    for (int num13 = 0; num13 < list.Count; num13++)
+                    for (int j = 0; j < mailTabs.Count; j++)
                     {
-                        list[num13].transform.localPosition = this.mToggleDefalutPos[(byte) num13];
-                        list[num13].GetComponent<UIToggle>().value = true;
+                        mailTabs[j].transform.localPosition = this.mToggleDefalutPos[(byte) j];
+                        mailTabs[j].GetComponent<UIToggle>().value = true;
                     }
                     if (this.去镶嵌 != null)
                     {
@@ -1106,20 +1106,20 @@ namespace Assets.Script.UIView.Template
                 case 背包显示场合.人物背包界面:
                 case 背包显示场合.人物属性界面:
                 {
-                    List<short> newItem = AutoSingleT<SharedItemBag>.Inst.GetNewItem(tab);
-                    this.DoAddItems(tab, newItem, ref pageItemCount, true);
+                    List<short> newItemIndexs = AutoSingleT<SharedItemBag>.Inst.GetNewItem(tab);
+                    this.DoAddItems(tab, newItemIndexs, ref pageItemCount, true);
                     List<short> itemIndexs = AutoSingleT<SharedItemBag>.Inst[tab];
                     this.DoAddItems(tab, itemIndexs, ref pageItemCount, false);
                     break;
                 }
                 default:
                 {
-                    List<short> list4 = AutoSingleT<SharedItemBag>.Inst.GetNewItem(tab);
-                    List<short> collection = AutoSingleT<SharedItemBag>.Inst[tab];
+                    List<short> newItemIndexs = AutoSingleT<SharedItemBag>.Inst.GetNewItem(tab);
+                    List<short> bagItemIndexs = AutoSingleT<SharedItemBag>.Inst[tab];
                     List<short> itemIndexs = new List<short>();
-                    itemIndexs.AddRange(list4.ToArray());
-                    itemIndexs.AddRange(collection.ToArray());
-                    if ((list4.Count > 0) && (collection.Count > 0))
+                    itemIndexs.AddRange(newItemIndexs.ToArray());
+                    itemIndexs.AddRange(bagItemIndexs.ToArray());
+                    if ((newItemIndexs.Count > 0) && (bagItemIndexs.Count > 0))
                     {
                         BagItemShowComparer comparer = new BagItemShowComparer();
                         switch (tab)
