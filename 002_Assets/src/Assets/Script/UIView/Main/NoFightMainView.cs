@@ -98,7 +98,7 @@ namespace Assets.Script.UIView.Main
             {
                 for (int i = 0; i < this.高清放大区域.Length; i++)
                 {
-                    this.高清放大区域[i].localScale = new Vector3((float) SharedGlobalParams.HideScreenMainBtnScale, (float) SharedGlobalParams.HideScreenMainBtnScale, (float) SharedGlobalParams.HideScreenMainBtnScale);
+                    this.高清放大区域[i].localScale = new Vector3(SharedGlobalParams.HideScreenMainBtnScale, SharedGlobalParams.HideScreenMainBtnScale, SharedGlobalParams.HideScreenMainBtnScale);
                 }
             }
 
