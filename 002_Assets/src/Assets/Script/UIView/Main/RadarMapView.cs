@@ -208,6 +208,19 @@ namespace Assets.Script.UIView.Main
             sp.transform.localPosition = new Vector3(Mathf.Min(posX1, posX2), Mathf.Max(posY1, posY2));
         }
 
+        // A marker made a frame ago is kept only while its object is still in the scene and has none yet.
+        private void AddMarker(Dictionary<object, UIWidget> markers, object obj, bool attached, UISprite sp)
+        {
+            if (markers.ContainsKey(obj) || !attached)
+            {
+                Destroy(sp.gameObject);
+            }
+            else
+            {
+                markers.Add(obj, sp);
+            }
+        }
+
         private IEnumerator DoCreateHW(HideWeaponObject obj)
         {
             UISprite sp = global::Assets.Script.UIHlp.SharedUIViewData.AddUISprite(this.地图.gameObject, global::Assets.Script.UIHlp.UI图包类型.UI_主界面通用, "暗器敌", null, UIBasicSprite.Type.Simple, 0, 0);
@@ -215,14 +228,7 @@ namespace Assets.Script.UIView.Main
             sp.depth = 10;
             this.mNeedFollow = false;
             yield return 0;
-            if (this.mHWs.ContainsKey(obj) || !global::Assets.Script.Tools.AutoSingleT<HideWeaponManager>.Inst.Attached(obj))
-            {
-                Destroy(sp.gameObject);
-            }
-            else
-            {
-                this.mHWs.Add(obj, sp);
-            }
+            this.AddMarker(this.mHWs, obj, global::Assets.Script.Tools.AutoSingleT<HideWeaponManager>.Inst.Attached(obj), sp);
             this.mNeedFollow = true;
         }
 
@@ -282,14 +288,7 @@ namespace Assets.Script.UIView.Main
             sp.depth = 7;
             this.mNeedFollow = false;
             yield return 0;
-            if (this.mMonsters.ContainsKey(obj) || !global::Assets.Script.Tools.AutoSingleT<MonsterManager>.Inst.Attached(obj))
-            {
-                Destroy(sp.gameObject);
-            }
-            else
-            {
-                this.mMonsters.Add(obj, sp);
-            }
+            this.AddMarker(this.mMonsters, obj, global::Assets.Script.Tools.AutoSingleT<MonsterManager>.Inst.Attached(obj), sp);
             this.mNeedFollow = true;
         }
 
@@ -327,14 +326,7 @@ namespace Assets.Script.UIView.Main
                 sp.depth = 8;
                 this.mNeedFollow = false;
                 yield return 0;
-                if (this.mPlayers.ContainsKey(obj) || !global::Assets.Script.Tools.AutoSingleT<PlayerManager>.Inst.Attached(obj))
-                {
-                    Destroy(sp.gameObject);
-                }
-                else
-                {
-                    this.mPlayers.Add(obj, sp);
-                }
+                this.AddMarker(this.mPlayers, obj, global::Assets.Script.Tools.AutoSingleT<PlayerManager>.Inst.Attached(obj), sp);
                 this.mNeedFollow = true;
             }
         }
