@@ -109,16 +109,23 @@ namespace Game.Tests
             return c;
         }
 
-        [Fact]
-        public void CameraFollowsThePlayerInsideItsBounds()
+        // a camera bound by the walls of a room from 0 to rightWall - 1 and 0 to 10, following a player
+        static (Camera, GameObject, Transform) CameraRoom(float rightWall, float middle)
         {
             var cam = new GameObject("cam") { tag = "MainCamera" }.AddComponent<Camera>();
             cam.orthographic = true; cam.orthographicSize = 5;
             var bounds = cam.gameObject.AddComponent<H2DCameraBoundsController>();
             var room = new GameObject("room").transform;
-            bounds.摄像机锁定左边界 = Wall(room, -1, 5, 2, 20); bounds.摄像机锁定右边界 = Wall(room, 41, 5, 2, 20);
-            bounds.摄像机锁定上边界 = Wall(room, 20, 11, 50, 2); bounds.摄像机锁定下边界 = Wall(room, 20, -1, 50, 2);
+            bounds.摄像机锁定左边界 = Wall(room, -1, 5, 2, 20); bounds.摄像机锁定右边界 = Wall(room, rightWall, 5, 2, 20);
+            bounds.摄像机锁定上边界 = Wall(room, middle, 11, 50, 2); bounds.摄像机锁定下边界 = Wall(room, middle, -1, 50, 2);
             var player = new GameObject("player"); player.AddComponent<Followed>(); player.AddComponent<H2DCameraController>().摄像机 = cam;
+            return (cam, player, room);
+        }
+
+        [Fact]
+        public void CameraFollowsThePlayerInsideItsBounds()
+        {
+            var (cam, player, room) = CameraRoom(41, 20);
             try
             {
                 player.transform.position = new Vector3(1, 0, 0);
@@ -138,13 +145,7 @@ namespace Game.Tests
         [Fact]
         public void CameraCentresOnBoundsNarrowerThanItsView()
         {
-            var cam = new GameObject("cam") { tag = "MainCamera" }.AddComponent<Camera>();
-            cam.orthographic = true; cam.orthographicSize = 5;
-            var bounds = cam.gameObject.AddComponent<H2DCameraBoundsController>();
-            var room = new GameObject("room").transform;
-            bounds.摄像机锁定左边界 = Wall(room, -1, 5, 2, 20); bounds.摄像机锁定右边界 = Wall(room, 11, 5, 2, 20);
-            bounds.摄像机锁定上边界 = Wall(room, 5, 11, 50, 2); bounds.摄像机锁定下边界 = Wall(room, 5, -1, 50, 2);
-            var player = new GameObject("player"); player.AddComponent<Followed>(); player.AddComponent<H2DCameraController>().摄像机 = cam;
+            var (cam, player, room) = CameraRoom(11, 5);
             try
             {
                 player.transform.position = new Vector3(1, 0, 0);
