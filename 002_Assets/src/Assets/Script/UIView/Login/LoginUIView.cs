@@ -22,7 +22,7 @@ namespace Assets.Script.UIView.Login
     public class LoginUIView : UISingleViewFadePanel<LoginUIView>
     {
         #region 更新服地址
-        public static string 更新服地址 = "http://203.0.113.10:9090/";
+        public static string 更新服地址 = "https://203.0.113.10:9090/";
         #endregion
 
         #region 各面板对象
