@@ -234,7 +234,7 @@ namespace Assets.Script.UIView.Activity
                    SharedUIViewData.LoadUIViewRes<TaskMainUIView>(界面类型.任务界面);
                   break;
                 case 事件类型.购买商城道具:
-                   SharedUIViewData.LoadUIViewRes<ArenaMainView>(界面类型.竞技场界面);
+                   SharedUIViewData.LoadUIViewRes<ItemMallView>(界面类型.商城界面);
                    break;
                 case 事件类型.前往无尽挑战:
                    MultiActivityCopySceneView vvvv = SharedUIViewData.LoadUIViewRes<MultiActivityCopySceneView>(界面类型.多人活动界面);

@@ -650,7 +650,7 @@ namespace Assets.Script.UIView.Task
                         SharedUIViewData.LoadUIViewRes<TaskMainUIView>(界面类型.任务界面);
                         break;
                     case 事件类型.购买商城道具:
-                        SharedUIViewData.LoadUIViewRes<ArenaMainView>(界面类型.竞技场界面);
+                        SharedUIViewData.LoadUIViewRes<ItemMallView>(界面类型.商城界面);
                         break;
                     case 事件类型.前往无尽挑战:
                         var foreverView2 =
