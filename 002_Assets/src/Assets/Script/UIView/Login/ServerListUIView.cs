@@ -191,7 +191,7 @@ namespace Assets.Script.UIView.Login
                 return;
             }
 
-            if (null != 当前选择)
+            if (null != 当前选择 && null != m.Selected)
             {
                 当前选择.SetData(m.Selected);
             }
