@@ -166,7 +166,6 @@ namespace Assets.Script.UIView.Chat
                     if (null != p)
                     {
                         SharedChatMessages.选中私聊对象名 = p.ActorName;
-                        聊天输入.OnPrivateChat(SharedChatMessages.选中私聊对象名);
                     }
                 }
                 else if (string.IsNullOrEmpty(targetID))
