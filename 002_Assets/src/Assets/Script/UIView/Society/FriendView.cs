@@ -223,7 +223,7 @@ namespace Assets.Script.UIView.Society
 			PopupDialogView.Popup(
 				弹框类型.输入弹框,
 				OnAddedToBlack,
-				SharedShowStrings.添加好友.ToString(),
+				SharedShowStrings.拉黑好友.ToString(),
 				SharedShowStrings.输入玩家名称.ToString(),
 				new[] { SharedShowStrings.确.ToString() + " " + SharedShowStrings.定.ToString() }
 				);
