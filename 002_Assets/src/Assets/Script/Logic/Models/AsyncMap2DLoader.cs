@@ -572,9 +572,9 @@ namespace Assets.Script.Logic.Models
                             ++mLoadedBlockCount;
                         }
                     }
-                }
 
-                texture = null;
+                    texture = null;
+                }
 
                 for (int i = 0; i < imgPackerABList.Count; i++)
                 {
