@@ -264,7 +264,7 @@ namespace Assets.Script.Logic.Models
                     var t = (SharedMaterial)Enum.Parse(typeof(SharedMaterial), objs[i].name);
                     LogicModel.mSharedMaterialList.Add((byte)t, mat);
                 }
-                matFile.assetBundle.Unload(true);
+                matFile.assetBundle.Unload(false);
             }
             matFile.Dispose();
             matFile = null;
