@@ -48,27 +48,10 @@ namespace Assets.Script.Controllers
 
                 for (int skinNo = 0; skinNo < skins.Length; skinNo++)
                 {
-                    // combine材质
+                    // combine材质: 子mesh不合并, 每个子mesh用自己的材质, 同名的材质也各占一位
                     if (skins[skinNo].sharedMaterials != null)
                     {
-                        for (int matNo = 0; matNo < skins[skinNo].sharedMaterials.Length; matNo++)
-                        {
-                            // 检查材质是否相同，保证相同的材质不会添加到材质list里
-                            bool sameMat = false;
-                            for (int compareNo = 0; compareNo < materialList.Count; compareNo++)
-                            {
-                                if (materialList[compareNo].name == skins[skinNo].sharedMaterials[matNo].name)
-                                {
-                                    sameMat = true;
-                                    break;
-                                }
-                            }
-
-                            if (!sameMat)
-                            {
-                                materialList.Add(skins[skinNo].sharedMaterials[matNo]);
-                            }
-                        }
+                        materialList.AddRange(skins[skinNo].sharedMaterials);
                     }
 
                     // 骨骼combine
