@@ -5,7 +5,7 @@
  * EffectResourceManager to load 图包文件 and rebuilds again once the atlas arrives. Update advances
  * one entry per frame interval and hides the sprite on blank entries. When the list wraps, it
  * stops, repeats, or re-sorts the list for the bounce modes. FrameAnimSpritesComparer supplies the
- * reverse ordering through a static flag that every animator shares.
+ * reverse ordering through its 正向 flag, which each animator sets from its own direction.
  */
 using System;
 using System.Collections.Generic;
@@ -31,10 +31,10 @@ internal class FrameAnimSpritesComparer : IComparer<string>
     }
 
     /// <summary>
-    /// Static, so every animator and every comparer instance share one direction; RebuildSpriteList
-    /// sets it for the reverse modes, and the bounce modes flip it on each wrap.
+    /// Set by the animator that sorts: RebuildSpriteList clears it for the reverse modes, and the
+    /// bounce modes set it to the animator's new direction on each wrap.
     /// </summary>
-    public static bool 正向 = true;
+    public bool 正向 = true;
 
     public int Compare(string s1, string s2)
 
@@ -44,22 +44,19 @@ internal class FrameAnimSpritesComparer : IComparer<string>
             return string.Compare(s1, s2);
         }
 
-        // Replace removes every occurrence of the prefix, not only the leading one; with prefix
-        // "fx", "fx12" leaves "12".
-        string digits1 = s1.Replace(mPrefix, string.Empty);
-        string digits2 = s2.Replace(mPrefix, string.Empty);
+        // Every name starts with the prefix, which may be empty; with prefix "fx", "fx12" leaves "12".
+        string digits1 = s1.Substring(mPrefix.Length);
+        string digits2 = s2.Substring(mPrefix.Length);
 
         int i1 =0,i2 =0;
         if (!int.TryParse(digits1, out i1))
         {
-            new System.Exception("序列帧图片排序失败，错误的前缀名:" + mPrefix + ", 原名:" + s1);
-            return -1;
+            throw new System.Exception("序列帧图片排序失败，错误的前缀名:" + mPrefix + ", 原名:" + s1);
         }
         if (!int.TryParse(digits2, out i2))
         {
             
-            new System.Exception("序列帧图片排序失败，错误的前缀名:" + mPrefix + ", 原名:"  + s2);
-            return -1;
+            throw new System.Exception("序列帧图片排序失败，错误的前缀名:" + mPrefix + ", 原名:"  + s2);
         }
         if (i2 != i1)
         {
@@ -155,6 +152,11 @@ public class UIFrameSprite : MonoBehaviour
     int mIndex = 0;
 
     bool mActive = true;
+
+    /// <summary>
+    /// This animator's own order: false while its list runs in the reverse (numeric descending) order.
+    /// </summary>
+    bool m正向 = true;
 
     /// <summary>
     /// The ordered frame list, with blank frames stored as empty strings.
@@ -310,13 +312,13 @@ public class UIFrameSprite : MonoBehaviour
                                     }
                                 }
                                 FrameAnimSpritesComparer sortComparer = new FrameAnimSpritesComparer(mPrefix);
-                                // The sort uses the shared flag's value before the flip below, and
-                                // the blank-frame placement uses its value after.
+                                // The direction flips first; the sort and the blank-frame placement
+                                // both use the new one.
+                                m正向 = !m正向;
+                                sortComparer.正向 = m正向;
                                 mSpriteNames.Sort(sortComparer);
 
-                                FrameAnimSpritesComparer.正向 = !FrameAnimSpritesComparer.正向;
-
-                                if (FrameAnimSpritesComparer.正向)
+                                if (m正向)
                                 {
                                     for (int i = 0; i < 前置空白帧数; ++i)
                                     {
@@ -480,6 +482,7 @@ public class UIFrameSprite : MonoBehaviour
                     {
                         // Forward modes use the default string ordering, so names must sort
                         // correctly as text.
+                        m正向 = true;
                         mSpriteNames.Sort();
                         for (int i = 0; i < 前置空白帧数; ++i)
                         {
@@ -499,9 +502,8 @@ public class UIFrameSprite : MonoBehaviour
 
 
                         FrameAnimSpritesComparer sortComparer = new FrameAnimSpritesComparer(mPrefix);
-                        // Setting the shared flag picks the numeric descending order for this sort
-                        // and for any animator that sorts afterwards.
-                        FrameAnimSpritesComparer.正向 = false;
+                        // Clearing the flag picks the numeric descending order for this sort.
+                        sortComparer.正向 = m正向 = false;
                         mSpriteNames.Sort(sortComparer);
 
                         // With 前置空白帧数 2, 后置空白帧数 1 and fx1 to fx3, forward gives blank, blank, fx1,

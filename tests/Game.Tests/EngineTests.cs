@@ -1,3 +1,4 @@
+using System.Linq;
 using Assets.Script.Effect;
 using Assets.Script.Tools;
 using Assets.Script.UIView;
@@ -119,6 +120,71 @@ namespace Game.Tests
             Frames(5);
             Assert.Equal(1, called);                               // the caller learns the load failed
             Assert.True(got == null);
+        }
+
+        /// <summary>A frame animation on an atlas of these sprites, at ten frames a second.</summary>
+        static UISprite FrameAnimation(Assets.Script.Events.特效播放模式 mode, string prefix, params string[] sprites)
+        {
+            var atlas = new GameObject("atlas").AddComponent<UIAtlas>();
+            atlas.spriteList = sprites.Select(n => new UISpriteData { name = n }).ToList();
+            var sprite = new GameObject("anim").AddComponent<UISprite>();
+            sprite.atlas = atlas;
+            var anim = sprite.gameObject.AddComponent<UIFrameSprite>();
+            anim.播放模式 = mode;
+            anim.namePrefix = prefix;
+            anim.framesPerSecond = 10;
+            return sprite;
+        }
+
+        /// <summary>The names that each sprite changes to over these frames.</summary>
+        static string[][] Watch(int frames, params UISprite[] sprites)
+        {
+            var seen = sprites.Select(s => new System.Collections.Generic.List<string>()).ToArray();
+            for (int f = 0; f < frames; f++)
+            {
+                Frames(1);
+                for (int i = 0; i < sprites.Length; i++)
+                    if (seen[i].LastOrDefault() != sprites[i].spriteName) seen[i].Add(sprites[i].spriteName);
+            }
+            return seen.Select(l => l.ToArray()).ToArray();
+        }
+
+        [Fact]
+        public void AReverseFrameAnimationPlaysItsNumberedSpritesDownwardAndRefusesANameWithNoNumber()
+        {
+            var noPrefix = FrameAnimation(Assets.Script.Events.特效播放模式.反向循环, "", "1", "2", "3");
+            Assert.Equal(new[] { "2", "1", "3", "2" }, Watch(30, noPrefix)[0].Skip(1).Take(4));
+
+            var refused = Assert.ThrowsAny<System.Exception>(() => FrameAnimation(Assets.Script.Events.特效播放模式.单次反向, "fx", "fx1", "fxA"));
+            Assert.Contains("序列帧图片排序失败", refused.ToString());
+        }
+
+        [Fact]
+        public void BounceFrameAnimationsEachTurnBackAtTheirEnd()
+        {
+            var one = FrameAnimation(Assets.Script.Events.特效播放模式.正反回弹, "fx", "fx1", "fx2", "fx3");
+            var other = FrameAnimation(Assets.Script.Events.特效播放模式.正反回弹, "fx", "fx1", "fx2", "fx3");
+            foreach (var seen in Watch(40, one, other))
+                Assert.Equal(new[] { "fx2", "fx3", "fx2", "fx1", "fx2", "fx3" }, seen.Skip(1).Take(6));
+        }
+
+        [Fact]
+        public void SkinMeshCombinGivesEachSubmeshItsOwnMaterialThoughTwoShareAName()
+        {
+            var parts = new[] { "头", "身" }.Select(n =>
+            {
+                var skin = new GameObject(n + "皮").AddComponent<SkinnedMeshRenderer>();
+                skin.sharedMesh = new Mesh { vertices = new Vector3[3], triangles = new[] { 0, 1, 2 } };
+                skin.sharedMaterials = new[] { new Material { name = "皮肤" } };
+                skin.transform.parent = new GameObject(n).transform;
+                return skin.transform.parent.gameObject;
+            }).ToArray();
+            var combin = new GameObject("合并").AddComponent<Assets.Script.Controllers.SkinMeshCombin>();
+            combin.模型 = parts;
+            Frames(1);
+            var merged = combin.GetComponent<SkinnedMeshRenderer>();
+            Assert.Equal(2, merged.sharedMesh.subMeshCount);
+            Assert.Equal(2, merged.sharedMaterials.Length);
         }
 
         [Fact]
