@@ -59,7 +59,7 @@ namespace Assets.Script.Controllers.Movables
                 Mathf.Abs(垂直初速度) > 0.001f || Mathf.Abs(重力) > 0.001f;
 
             // 最大生存时间
-            mMoveTimer = mObject.MetaData.MoveDist / 水平速度;
+            mMoveTimer = mObject.MetaData.MoveDist / Mathf.Max(水平速度, Mathf.Abs(垂直速度));
 
             mController = GetComponent<CharacterController>();
             mController.radius = mObject.MetaData.BoxSize.x / 2;
