@@ -9,6 +9,7 @@ using Assets.Script.Tools;
 using Assets.Script.UIHlp;
 using Assets.Script.UIView;
 using Assets.Script.UIView.CopyScene;
+using Assets.Script.UIView.Login;
 using Assets.Script.UIView.Main;
 using Assets.Script.UIView.Popup;
 using Assets.Script.UIView.Skill;
@@ -26,15 +27,28 @@ namespace Game.Tests
 
         public void Dispose() { AutoSingleT<SharedMessageBtns>.Inst.Clear(); mScene.Dispose(); }
 
-        [Fact]
-        public void TheSkillScreensRequirementPartsWakeWithTheirEditorSetFields()
+        static string Log(Action open)
         {
             var log = new StringWriter();
             var was = Console.Out;
             Console.SetOut(log);
-            try { SharedUIViewData.LoadUIViewRes<SkillUIView>(界面类型.技能界面); GameTestKit.InScene.Frames(10); }
+            try { open(); GameTestKit.InScene.Frames(10); }
             finally { Console.SetOut(was); }
-            Assert.DoesNotContain("[Exception]", log.ToString());
+            return log.ToString();
+        }
+
+        [Fact]
+        public void TheSkillScreensRequirementPartsWakeWithTheirEditorSetFields()
+        {
+            Assert.DoesNotContain("[Exception]", Log(() => SharedUIViewData.LoadUIViewRes<SkillUIView>(界面类型.技能界面)));
+        }
+
+        [Fact]
+        public void AnEmptyServerListOpensTheServerScreenWithNoServerChosen()
+        {
+            SingletonT<SharedServerList>.Create(new GameServerInfo[0]);
+            Assert.DoesNotContain("[Exception]", Log(() => SharedUIViewData.LoadUIViewRes<ServerListUIView>(界面类型.服务器选择界面)));
+            Assert.Null(SingletonT<SharedServerList>.Inst.Selected);
         }
 
         [Fact]

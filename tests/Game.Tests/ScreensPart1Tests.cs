@@ -219,7 +219,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheChatScreenSendsALineOnItsChannel()
+        public void TheChatScreenSendsALineOnItsChannelAndNamesAPrivateChatsTargetOnce()
         {
             InScene();
             var view = SharedUIViewData.LoadUIViewRes<ChatMainView>(界面类型.聊天界面);
@@ -233,6 +233,10 @@ namespace Game.Tests
             sent.Read(out string actor); sent.Read(out string name);
             Assert.Equal("大家好", sent.Read(out string line));
             Assert.Equal("", view.聊天输入.GetComponent<UIInput>().value);
+
+            AutoSingleT<PlayerManager>.Inst.NewPlayer("7", new BaseCharacterInfo { actorId = "7", Name = "八戒" }, false);
+            view.OnSendChannelChanged(聊天频道.私聊, "7", "");      // a private chat by the player's ID alone
+            Assert.Equal("/八戒 ", view.聊天输入.GetComponent<UIInput>().value);
         }
 
         // the combat values: HP, energy, attack, defence, hit, dodge, fatal, crit, the element attacks and defences, the effects, speed and the fight value

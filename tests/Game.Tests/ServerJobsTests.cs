@@ -229,15 +229,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnItemBoughtCountsAtOnceForTheTaskThatCollectsIt()
+        public void AnItemBoughtCountsAtOnceForTheTaskThatCollectsItAndForTheVitality()
         {
             Enter();
-            // the first task's 100 铜钱, then five 玄铁 from the mall; 收集玄铁 (a day-to-day task) wants three
-            Run(FirstTask + "tap 非战斗主界面/商城按钮\nframes 30\ntap 商城界面/材料页签\nframes 20\ntap 商城界面/列表/表格/0/购买按钮\nframes 30\n"
+            // the first task's 100 铜钱, then five 玄铁 from the mall, which the vitality task 购买商城道具 goes to; 收集玄铁 (a day-to-day task) wants three
+            Run(FirstTask + "tap 非战斗主界面/日常按钮\nframes 30\ntap 日常界面/活跃度页签\nframes 10\ntap 日常界面/活跃度列表/表格/=购买商城道具/前往按钮\nframes 30\n"
+                + "tap 商城界面/材料页签\nframes 20\ntap 商城界面/列表/表格/0/购买按钮\nframes 30\n"
                 + "tap 买卖物品/确认按钮\nframes 30\ntap 商城界面/关闭按钮\nframes 20\n"
                 + "tap 非战斗主界面/任务按钮\nframes 30\ntap 任务界面/列表/任务类型模板(Clone)#2/任务容器/任务条目模板(Clone)\nframes 20");
             Assert.Equal("收集玄铁", Label("任务界面/任务内容/底板/收集玄铁"));
             Assert.Contains(GameObject.Find("任务界面/任务内容/底板").GetComponentsInChildren<UILabel>(), l => l.text == "3/3");
+            lock (Server.Lock) Assert.Equal(10, Me.活跃度);
         }
 
         [Fact]
