@@ -46,6 +46,7 @@ namespace Game.Tests
         [Fact]
         public void AnEmptyServerListOpensTheServerScreenWithNoServerChosen()
         {
+            UnityEngine.PlayerPrefs.DeleteKey("lastserver");      // a first start, with no last server
             SingletonT<SharedServerList>.Create(new GameServerInfo[0]);
             Assert.DoesNotContain("[Exception]", Log(() => SharedUIViewData.LoadUIViewRes<ServerListUIView>(界面类型.服务器选择界面)));
             Assert.Null(SingletonT<SharedServerList>.Inst.Selected);

@@ -105,6 +105,8 @@ frames 150";
             EngineLoop.RunFrame();
             LocalPlayer.Inst.DoDestroy();
             Assets.Script.Controllers.H2DColliderController.StaticSegments = null;     // the map's ground, which the game clears with the scene
+            SharedTaskInfo.SelectTaskID = 0;     // the task chosen in the task screen, which the game keeps for the process
+            SharedTaskInfo.UnfoldedTaskTypes.Clear();
         }
 
         static bool Free(int port)
