@@ -75,6 +75,17 @@ namespace Game.Tests
             return Path.Combine(d.FullName, "StreamingAssets");
         }
 
+        /// <summary>这段运行期间控制台上的输出（引擎的[Log]、[Exception]等行）</summary>
+        public static string ConsoleOutput(Action run)
+        {
+            var log = new StringWriter();
+            var was = Console.Out;
+            Console.SetOut(log);
+            try { run(); }
+            finally { Console.SetOut(was); }
+            return log.ToString();
+        }
+
         /// <summary>数据表还没载入时从StreamingAssets载入</summary>
         public static void Tables()
         {

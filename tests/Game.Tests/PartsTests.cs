@@ -29,11 +29,8 @@ namespace Game.Tests
         [Fact]
         public void ANewItemInTheBagShowsItsNewMark()
         {
-            var log = new StringWriter();
-            var was = Console.Out;
-            Console.SetOut(log);
-            IconViewDynamicItem icon;
-            try
+            IconViewDynamicItem icon = null;
+            string log = GameTestKit.ConsoleOutput(() =>
             {
                 SharedUIViewData.LoadUIViewRes<CharacterBagView>(界面类型.人物背包界面);
                 GameTestKit.InScene.Frames(10);
@@ -48,10 +45,9 @@ namespace Game.Tests
                 UICamera.Tap(grid.标签页[(int)背包筛选类型.消耗品].gameObject);
                 GameTestKit.InScene.Frames(5);
                 icon = Assert.Single(grid.格子.GetComponentsInChildren<IconViewDynamicItem>());
-            }
-            finally { Console.SetOut(was); }
-            Assert.DoesNotContain("[Exception]", log.ToString());
-            Assert.DoesNotContain("Root For Bounds", log.ToString());     // 图标的滚动相机是格子的
+            });
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.DoesNotContain("Root For Bounds", log);     // 图标的滚动相机是格子的
             Assert.Equal(4001, icon.ItemData.id);
             Assert.True(icon.IsNewItem);
             Assert.True(((UISpriteEx)icon.新物品).NeedMakePixelPerfect);
@@ -89,12 +85,8 @@ namespace Game.Tests
                 s.Write(1); s.Write("id悟空"); s.Write("悟空"); s.Write((byte)0); s.Write(3); s.Write(150); s.Write(150L); s.Write(""); s.Write((short)0);
                 s.Write(2); s.Write("id八戒"); s.Write("八戒"); s.Write((byte)1); s.Write(3); s.Write(140); s.Write(140L); s.Write(""); s.Write((short)0);
             });
-            var log = new StringWriter();
-            var was = Console.Out;
-            Console.SetOut(log);
-            try { foreach (var row in view.列表.Rows.Take(2)) { UICamera.Tap(row); GameTestKit.InScene.Frames(20); } }     // the preview's model of each job
-            finally { Console.SetOut(was); }
-            Assert.DoesNotContain("[Exception]", log.ToString());
+            string log = GameTestKit.ConsoleOutput(() => { foreach (var row in view.列表.Rows.Take(2)) { UICamera.Tap(row); GameTestKit.InScene.Frames(20); } });     // the preview's model of each job
+            Assert.DoesNotContain("[Exception]", log);
             LocalPlayer.Inst.DestoryController();
             UnityEngine.Object.DestroyImmediate(camera);
         }

@@ -27,15 +27,7 @@ namespace Game.Tests
 
         public void Dispose() { AutoSingleT<SharedMessageBtns>.Inst.Clear(); mScene.Dispose(); }
 
-        static string Log(Action open)
-        {
-            var log = new StringWriter();
-            var was = Console.Out;
-            Console.SetOut(log);
-            try { open(); GameTestKit.InScene.Frames(10); }
-            finally { Console.SetOut(was); }
-            return log.ToString();
-        }
+        static string Log(Action open) => GameTestKit.ConsoleOutput(() => { open(); GameTestKit.InScene.Frames(10); });
 
         [Fact]
         public void TheSkillScreensRequirementPartsWakeWithTheirEditorSetFields()
